@@ -1,0 +1,371 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+
+internal sealed class AuditEventRepository : DbHelper
+{
+	internal const string ApplicationEventTypeName = "TApplicationEvent";
+
+	internal static bool IsTracingEnabled;
+
+	internal const string InfoLevelCode = "I";
+
+	internal const string WarningLevelCode = "W";
+
+	internal const string ErrorLevelCode = "E";
+
+	internal static readonly List<string> RequiredColumns;
+
+	internal static readonly List<string> OptionalColumns;
+
+	static AuditEventRepository()
+	{
+		IsTracingEnabled = IntConstants.ctj(1) != 0;
+		RequiredColumns = new List<string>
+		{
+			ResourceStrings.GetString(84498),
+			ResourceStrings.GetString(84524),
+			ResourceStrings.GetString(84526)
+		};
+		OptionalColumns = new List<string>
+		{
+			ResourceStrings.GetString(84520),
+			ResourceStrings.GetString(84559),
+			ResourceStrings.GetString(84561),
+			ResourceStrings.GetString(84579),
+			ResourceStrings.GetString(84594),
+			ResourceStrings.GetString(83328),
+			ResourceStrings.GetString(83355),
+			ResourceStrings.GetString(83366),
+			ResourceStrings.GetString(83378),
+			ResourceStrings.GetString(83417),
+			ResourceStrings.GetString(83435),
+			ResourceStrings.GetString(83209),
+			ResourceStrings.GetString(83228),
+			ResourceStrings.GetString(83245),
+			ResourceStrings.GetString(83262),
+			ResourceStrings.GetString(83279),
+			ResourceStrings.GetString(83295),
+			ResourceStrings.GetString(83311),
+			ResourceStrings.GetString(83323),
+			ResourceStrings.GetString(83073),
+			ResourceStrings.GetString(83117),
+			ResourceStrings.GetString(83106),
+			ResourceStrings.GetString(83150)
+		};
+	}
+
+	internal static AuditEventRepository.AuditEventRecord emptyTApplicationEvent(bool initialize = false)
+	{
+		AuditEventRepository.AuditEventRecord record = DbHelper.FillStructFields<AuditEventRepository.AuditEventRecord>(initialize);
+		record.EventName = ResourceStrings.GetString(87302);
+		return record;
+	}
+
+	internal static AuditEventRepository.AuditEventRecord APEVEventIDGetRecord(int lID)
+	{
+		DbConnection dbConnection = ConnectionFactory.CreateDefaultConnection();
+		DbDataReader dbDataReader = DbHelper.ExecuteReader2(DbHelper.BuildErrorMessage(ResourceStrings.GetString(87371), lID), dbConnection, null, IntConstants.ctj(1) != 0);
+		AuditEventRepository.AuditEventRecord result = AuditEventRepository.emptyTApplicationEvent(IntConstants.ctj(0) != 0);
+		try
+		{
+			if (dbDataReader.Read())
+			{
+				result.Id = DbHelper.GetValueOrNull<int>(dbDataReader, ResourceStrings.GetString(87377));
+				result.SequenceNumber = DbHelper.GetValueOrNull<int>(dbDataReader, ResourceStrings.GetString(87733));
+				result.EventName = dbDataReader[ResourceStrings.GetString(87961)].ToString();
+				result.Category = dbDataReader[ResourceStrings.GetString(87212)].ToString();
+				result.Priority = DbHelper.GetValueOrNull<int>(dbDataReader, ResourceStrings.GetString(87992));
+				result.Source = dbDataReader[ResourceStrings.GetString(87270)].ToString();
+				result.UserName = dbDataReader[ResourceStrings.GetString(87093)].ToString();
+				result.HostName = dbDataReader[ResourceStrings.GetString(87151)].ToString();
+				result.ProcessName = dbDataReader[ResourceStrings.GetString(87958)].ToString();
+				result.ThreadName = dbDataReader[ResourceStrings.GetString(87044)].ToString();
+				result.ClientAddress = dbDataReader[ResourceStrings.GetString(87107)].ToString();
+				result.SessionId = dbDataReader[ResourceStrings.GetString(87951)].ToString();
+				result.RequestPath = dbDataReader[ResourceStrings.GetString(87206)].ToString();
+				result.ErrorMessage = dbDataReader[ResourceStrings.GetString(88009)].ToString();
+				result.Details = dbDataReader[ResourceStrings.GetString(87247)].ToString();
+				result.Location = dbDataReader[ResourceStrings.GetString(87978)].ToString();
+				result.Reference = dbDataReader[ResourceStrings.GetString(87168)].ToString();
+				result.Description = dbDataReader[ResourceStrings.GetString(87936)].ToString();
+				result.Context = dbDataReader[ResourceStrings.GetString(87259)].ToString();
+				result.RecordAuditInfo.Id = DbHelper.GetValueOrNull<long>(dbDataReader, ResourceStrings.GetString(87285));
+				result.RecordAuditInfo.Title = dbDataReader[ResourceStrings.GetString(87221)].ToString();
+				result.RecordAuditInfo.CategoryId = DbHelper.GetValueOrNull<long>(dbDataReader, ResourceStrings.GetString(87758));
+			}
+		}
+		finally
+		{
+			DbHelper.CloseReaderAndConnection(dbConnection, dbDataReader);
+		}
+		return result;
+	}
+
+	internal static AuditEventRepository.AuditEventRecord normalizeTApplicationEvent(AuditEventRepository.AuditEventRecord m)
+	{
+		m.EventName = DbHelper.TruncateString(m.EventName, IntConstants.ctj(7));
+		m.Category = DbHelper.TruncateString(m.Category, IntConstants.ctj(8));
+		m.Source = DbHelper.TruncateString(m.Source, IntConstants.ctj(1));
+		m.UserName = DbHelper.TruncateString(m.UserName, IntConstants.ctj(8));
+		m.HostName = DbHelper.TruncateString(m.HostName, IntConstants.ctj(50));
+		m.ProcessName = DbHelper.TruncateString(m.ProcessName, IntConstants.ctj(8));
+		m.ThreadName = DbHelper.TruncateString(m.ThreadName, IntConstants.ctj(50));
+		m.ClientAddress = DbHelper.TruncateString(m.ClientAddress, IntConstants.ctj(8));
+		m.SessionId = DbHelper.TruncateString(m.SessionId, IntConstants.ctj(7));
+		m.RequestPath = DbHelper.TruncateString(m.RequestPath, IntConstants.ctj(7));
+		m.ErrorMessage = DbHelper.TruncateString(m.ErrorMessage, IntConstants.ctj(8));
+		m.Details = DbHelper.TruncateString(m.Details, IntConstants.ctj(7));
+		m.Location = DbHelper.TruncateString(m.Location, IntConstants.ctj(7));
+		m.Reference = DbHelper.TruncateString(m.Reference, IntConstants.ctj(7));
+		m.Description = DbHelper.TruncateString(m.Description, IntConstants.ctj(1));
+		m.Context = DbHelper.TruncateString(m.Context, IntConstants.ctj(47));
+		m.RecordAuditInfo.Title = DbHelper.TruncateString(m.RecordAuditInfo.Title, IntConstants.ctj(10));
+		m.RecordAuditInfo.Code = DbHelper.TruncateString(m.RecordAuditInfo.Code, IntConstants.ctj(10));
+		return m;
+	}
+
+	internal static int APEVEventIDAdd(AuditEventRepository.AuditEventRecord m)
+	{
+		m = AuditEventRepository.normalizeTApplicationEvent(m);
+		if (m.Id <= IntConstants.ctj(0))
+		{
+			m.Id = DatabaseContext.GetInstance(IntConstants.ctj(1) != 0).IncrementCounter(ResourceStrings.GetString(86443), "");
+		}
+		string format = ResourceStrings.GetString(86453);
+		object[] array = new object[IntConstants.ctj(28)];
+		array[IntConstants.ctj(0)] = m.Id;
+		array[IntConstants.ctj(1)] = DbHelper.GetRetryLimit();
+		array[IntConstants.ctj(4)] = m.EventName;
+		array[IntConstants.ctj(13)] = m.Category;
+		array[IntConstants.ctj(14)] = m.Priority;
+		array[IntConstants.ctj(15)] = m.Source;
+		array[IntConstants.ctj(16)] = DbHelper.QuoteOrNull(m.UserName);
+		array[IntConstants.ctj(9)] = DbHelper.QuoteOrNull(m.HostName);
+		array[IntConstants.ctj(17)] = DbHelper.QuoteOrNull(m.ProcessName);
+		array[IntConstants.ctj(18)] = DbHelper.QuoteOrNull(m.ThreadName);
+		array[IntConstants.ctj(19)] = DbHelper.QuoteOrNull(m.ClientAddress);
+		array[IntConstants.ctj(20)] = DbHelper.QuoteOrNull(m.SessionId);
+		array[IntConstants.ctj(21)] = DbHelper.QuoteOrNull(m.RequestPath);
+		array[IntConstants.ctj(22)] = DbHelper.QuoteOrNull(m.ErrorMessage);
+		array[IntConstants.ctj(23)] = DbHelper.QuoteOrNull(m.Details);
+		array[IntConstants.ctj(10)] = DbHelper.QuoteOrNull(m.Location);
+		array[IntConstants.ctj(11)] = DbHelper.QuoteOrNull(m.Reference);
+		array[IntConstants.ctj(24)] = DbHelper.QuoteOrNull(m.Context);
+		array[IntConstants.ctj(25)] = m.Description;
+		array[IntConstants.ctj(26)] = UnixTime.UnixSecondsNow();
+		array[IntConstants.ctj(7)] = DbHelper.GetNullText();
+		array[IntConstants.ctj(27)] = DbHelper.FormatNullableDouble(new double?((double)m.RecordAuditInfo.CategoryId));
+		if (DbHelper.ExecuteNonQuery2(string.Format(format, array), null, null) == IntConstants.ctj(1))
+		{
+			return m.Id;
+		}
+		return -1;
+	}
+
+	internal static bool APEVEventIDExists(int piID)
+	{
+		return DbHelper.RecordExists(ResourceStrings.GetString(86866), piID);
+	}
+
+	internal static bool APEVEventIDUpdByRowVersion(long piRowVersion)
+	{
+		string text = ResourceStrings.GetString(86896);
+		text += DbHelper.BuildRetryMessage("");
+		if (piRowVersion > IntConstants.ctj(0))
+		{
+			text += string.Format(ResourceStrings.GetString(86728), piRowVersion);
+		}
+		return DbHelper.ExecuteNonQuery2(text, null, null) == IntConstants.ctj(1);
+	}
+
+	internal static string APEVGetEventTypeMessage(string psStatus)
+	{
+		if (psStatus == ResourceStrings.GetString(86560))
+		{
+			return ResourceStrings.GetString(85625);
+		}
+		if (psStatus == ResourceStrings.GetString(85629))
+		{
+			return ResourceStrings.GetString(84365);
+		}
+		if (psStatus == ResourceStrings.GetString(85631))
+		{
+			return ResourceStrings.GetString(84357);
+		}
+		return "";
+	}
+
+	internal static bool AddEvent(int priority, string category, string source, string context)
+	{
+		AuditEventRepository.AuditEventRecord record = AuditEventRepository.emptyTApplicationEvent(IntConstants.ctj(0) != 0);
+		record.Id = -1;
+		record.EventName = ResourceStrings.GetString(84355);
+		record.Description = ResourceStrings.GetString(84381);
+		record.Priority = priority;
+		record.Category = category;
+		record.Source = source;
+		record.Context = context;
+		bool loggingEnabled = DbHelper.IsLoggingEnabled;
+		bool traceEnabled = DbHelper.IsTraceEnabled;
+		bool result;
+		try
+		{
+			DbHelper.IsLoggingEnabled = IntConstants.ctj(0) != 0;
+			DbHelper.IsTraceEnabled = IntConstants.ctj(0) != 0;
+			result = (AuditEventRepository.APEVEventIDAdd(record) == -1 ? 1 : 0) == IntConstants.ctj(0);
+		}
+		finally
+		{
+			DbHelper.IsLoggingEnabled = loggingEnabled;
+			DbHelper.IsTraceEnabled = traceEnabled;
+		}
+		return result;
+	}
+
+	internal static bool AddTwoValueEvent(string first, string second)
+	{
+		string context = ResourceStrings.GetString(84403) + first + ResourceStrings.GetString(84463) + second;
+		return AuditEventRepository.AddEvent(IntConstants.ctj(13), ResourceStrings.GetString(84449), ResourceStrings.GetString(84226), context);
+	}
+
+	internal static bool AddTwoValueEventAlt(string first, string second)
+	{
+		string context = ResourceStrings.GetString(84241) + first + ResourceStrings.GetString(84295) + second;
+		return AuditEventRepository.AddEvent(IntConstants.ctj(14), ResourceStrings.GetString(84289), ResourceStrings.GetString(84304), context);
+	}
+
+	internal static bool AddEmptyEvent()
+	{
+		return AuditEventRepository.AddEvent(IntConstants.ctj(17), ResourceStrings.GetString(84306), ResourceStrings.GetString(84348), "");
+	}
+
+	internal static bool AddEscapedEvent(string value, string extra)
+	{
+		DbHelper.IsLoggingEnabled = IntConstants.ctj(0) != 0;
+		string context = string.Concat(ResourceStrings.GetString(84350), TextUtil.ayb(value), ResourceStrings.GetString(84100));
+		DbHelper.IsTraceEnabled = IntConstants.ctj(0) != 0;
+		if (extra != "")
+		{
+			context = string.Concat(context, ResourceStrings.GetString(84123), extra);
+		}
+		context = context.Replace(ResourceStrings.GetString(84141), ResourceStrings.GetString(84100));
+		return AuditEventRepository.AddEvent(IntConstants.ctj(19), ResourceStrings.GetString(84143), ResourceStrings.GetString(84144), context);
+	}
+
+	internal static bool AddSingleValueEvent(string value)
+	{
+		string context = ResourceStrings.GetString(84191) + value + ResourceStrings.GetString(84203);
+		return AuditEventRepository.AddEvent(IntConstants.ctj(28), ResourceStrings.GetString(84197), ResourceStrings.GetString(83980), context);
+	}
+
+	internal static bool AddValueWithOptionalEvent(string value, string optional)
+	{
+		string context = ResourceStrings.GetString(83982) + value + ResourceStrings.GetString(83993);
+		if (!string.IsNullOrWhiteSpace(optional))
+		{
+			context = context + ResourceStrings.GetString(83995) + optional + ResourceStrings.GetString(83993);
+		}
+		return AuditEventRepository.AddEvent(IntConstants.ctj(28), ResourceStrings.GetString(84011), ResourceStrings.GetString(84018), context);
+	}
+
+	internal static bool AddValueWithOptionalEventAlt(string value, string optional)
+	{
+		string context = ResourceStrings.GetString(84059) + value + ResourceStrings.GetString(84089);
+		if (!string.IsNullOrWhiteSpace(optional))
+		{
+			context = context + ResourceStrings.GetString(84091) + optional + ResourceStrings.GetString(84089);
+		}
+		return AuditEventRepository.AddEvent(IntConstants.ctj(12), ResourceStrings.GetString(84875), ResourceStrings.GetString(84882), context);
+	}
+
+	internal static bool AddSingleValueEventAlt(string value)
+	{
+		string context = ResourceStrings.GetString(84910) + value + ResourceStrings.GetString(84921);
+		return AuditEventRepository.AddEvent(IntConstants.ctj(51), ResourceStrings.GetString(84923), ResourceStrings.GetString(84949), context);
+	}
+
+	internal static bool AddSingleValueEventThird(string value)
+	{
+		string context = ResourceStrings.GetString(84960) + value + ResourceStrings.GetString(84747);
+		return AuditEventRepository.AddEvent(IntConstants.ctj(75), ResourceStrings.GetString(84741), ResourceStrings.GetString(84792), context);
+	}
+
+	internal static string GetEventsQuery()
+	{
+		return ResourceStrings.GetString(84794) + DbHelper.BuildRetryMessage("");
+	}
+
+	internal static string BuildEventsQuery(bool includeFirst, bool includeSecond, bool includeThird)
+	{
+		List<string> conditions = new List<string>();
+		string query = AuditEventRepository.GetEventsQuery();
+		if (includeFirst)
+		{
+			conditions.Add(ResourceStrings.GetString(84720));
+		}
+		if (includeSecond)
+		{
+			conditions.Add(ResourceStrings.GetString(84722));
+		}
+		if (includeThird)
+		{
+			conditions.Add(ResourceStrings.GetString(84492));
+		}
+		if (conditions.Count > IntConstants.ctj(0))
+		{
+			query = string.Concat(query, ResourceStrings.GetString(84494), StringHelpers.BuildStringList(ResourceStrings.GetString(84484), conditions, IntConstants.ctj(0) != 0), ResourceStrings.GetString(84510));
+		}
+		else
+		{
+			query += ResourceStrings.GetString(84504);
+		}
+		return query;
+	}
+
+	internal struct AuditEventRecord
+	{
+		internal DbHelper.OptionsRecord DOStatus;
+
+		internal int Id;
+
+		internal int SequenceNumber;
+
+		internal string EventName;
+
+		internal string Category;
+
+		internal int Priority;
+
+		internal string Source;
+
+		internal string UserName;
+
+		internal string HostName;
+
+		internal string ProcessName;
+
+		internal string ThreadName;
+
+		internal string ClientAddress;
+
+		internal string SessionId;
+
+		internal string RequestPath;
+
+		internal string ErrorMessage;
+
+		internal string Details;
+
+		internal string Location;
+
+		internal string Reference;
+
+		internal string Description;
+
+		internal string Context;
+
+		internal DbHelper.EmailRecord RecordAuditInfo;
+	}
+}

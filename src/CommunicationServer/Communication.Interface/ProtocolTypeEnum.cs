@@ -1,0 +1,8 @@
+namespace Project.Utility.Email.Inbound.Abstractions
+{
+    public enum ProtocolTypeEnum
+    {
+        Pop,
+        Imap
+    }
+}

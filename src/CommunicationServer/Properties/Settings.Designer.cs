@@ -1,0 +1,26 @@
+using System.Configuration;
+using System.Resources;
+using Project;
+
+
+namespace Project.Properties
+{
+        [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "16.5.0.0")]
+        internal sealed class Settings : global::System.Configuration.ApplicationSettingsBase
+    {
+        public static Settings Default
+        {
+            get
+            {
+                return defaultInstance;
+            }
+        }
+
+        public Settings()
+        {
+        }
+
+        private static Settings defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
+    }
+}

@@ -1,0 +1,6 @@
+using System.Text.RegularExpressions;
+
+internal sealed partial class RegexHolder
+{
+    internal static Regex CompiledPattern = new Regex(ResourceStrings.GetString(7710), (RegexOptions)IntConstants.GetValue(11));
+}

@@ -1,0 +1,11 @@
+namespace Pop3
+{
+    internal enum Pop3ConnectionStateEnumType
+    {
+        None,
+        Disconnected,
+        Authorization,
+        Connected,
+        Closed
+    }
+}

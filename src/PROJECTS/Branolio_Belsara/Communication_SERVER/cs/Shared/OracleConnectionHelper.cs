@@ -1,0 +1,201 @@
+using System;
+using System.ComponentModel;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+
+internal sealed class MessageBoxHelper
+{
+    internal static string GetLastErrorMessage()
+    {
+        return MessageBoxHelper.GetWin32ErrorMessage(Marshal.GetLastWin32Error());
+    }
+
+    internal static string GetWin32ErrorMessage(int errorCode)
+    {
+        return new Win32Exception(errorCode).Message;
+    }
+
+    internal static string NormalizeNewLines(string text)
+    {
+        return text.Replace(ResourceStrings.GetString(88197), Environment.NewLine);
+    }
+
+    internal static DialogResult ShowMessageInOwner(IWin32Window owner, string message, string title, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defaultButton)
+    {
+        return MessageBox.Show(owner, MessageBoxHelper.NormalizeNewLines(message), title, buttons, icon, defaultButton);
+    }
+
+    internal static DialogResult ShowMessageWithTitle(string message, string title, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defaultButton)
+    {
+        return MessageBox.Show(MessageBoxHelper.NormalizeNewLines(message), title, buttons, icon, defaultButton);
+    }
+
+    internal static DialogResult ShowDefaultMessage(string message)
+    {
+        return MessageBox.Show(MessageBoxHelper.NormalizeNewLines(message), Project.Properties.Resources.LocalizedString63, MessageBoxButtons.OK, MessageBoxIcon.Information);
+    }
+
+    internal static DialogResult ShowMessageWithButtons(string message, MessageBoxButtons buttons)
+    {
+        return MessageBox.Show(MessageBoxHelper.NormalizeNewLines(message), Project.Properties.Resources.LocalizedString63, buttons, MessageBoxIcon.Information);
+    }
+
+    internal static DialogResult ShowWarningMessage(string message)
+    {
+        return MessageBox.Show(MessageBoxHelper.NormalizeNewLines(message), Project.Properties.Resources.LocalizedString69, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+    }
+
+    internal static DialogResult ShowWarningWithButtons(string message, MessageBoxButtons buttons)
+    {
+        return MessageBox.Show(MessageBoxHelper.NormalizeNewLines(message), Project.Properties.Resources.LocalizedString69, buttons, MessageBoxIcon.Exclamation);
+    }
+
+    internal static DialogResult ShowErrorMessage(string message)
+    {
+        return MessageBox.Show(MessageBoxHelper.NormalizeNewLines(message), Project.Properties.Resources.LocalizedString49, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+    }
+
+    internal static DialogResult ShowErrorWithButtons(string message, MessageBoxButtons buttons)
+    {
+        return MessageBox.Show(MessageBoxHelper.NormalizeNewLines(message), Project.Properties.Resources.LocalizedString49, buttons, MessageBoxIcon.Hand);
+    }
+
+    internal static DialogResult ShowNoticeMessage(string message)
+    {
+        return MessageBox.Show(MessageBoxHelper.NormalizeNewLines(message), Project.Properties.Resources.LocalizedString53, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+    }
+
+    internal static DialogResult ShowNoticeWithButtons(string message, MessageBoxButtons buttons)
+    {
+        return MessageBox.Show(MessageBoxHelper.NormalizeNewLines(message), Project.Properties.Resources.LocalizedString53, buttons, MessageBoxIcon.Hand);
+    }
+
+    internal static DialogResult ShowAlertMessage(string message)
+    {
+        return MessageBox.Show(MessageBoxHelper.NormalizeNewLines(message), Project.Properties.Resources.LocalizedString64, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+    }
+
+    internal static DialogResult ShowAlertWithButtons(string message, MessageBoxButtons buttons)
+    {
+        return MessageBox.Show(MessageBoxHelper.NormalizeNewLines(message), Project.Properties.Resources.LocalizedString64, buttons, MessageBoxIcon.Hand);
+    }
+
+    internal static DialogResult ShowConfirmMessage(string message)
+    {
+        return MessageBox.Show(MessageBoxHelper.NormalizeNewLines(message), Project.Properties.Resources.LocalizedString66, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+    }
+
+    internal static DialogResult ShowTwoPartMessage(string message, string detail)
+    {
+        return MessageBox.Show(message + Environment.NewLine + Environment.NewLine + detail, Project.Properties.Resources.LocalizedString68, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+    }
+
+    internal static DialogResult ShowTwoPartMessageInOwner(IWin32Window owner, string message, string detail)
+    {
+        return MessageBox.Show(owner, message + Environment.NewLine + Environment.NewLine + detail, Project.Properties.Resources.LocalizedString68, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+    }
+
+    internal static DialogResult ShowErrorWithDetail(string value, string detail)
+    {
+        return MessageBoxHelper.ShowErrorMessage(Project.Properties.Resources.LocalizedString52.Replace(ResourceStrings.GetString(88223), value) + Environment.NewLine + Environment.NewLine + detail);
+    }
+
+    internal static DialogResult ShowErrorWithThreeParts(string value, string detail, string extra)
+    {
+        return MessageBoxHelper.ShowErrorMessage(Project.Properties.Resources.LocalizedString52.Replace(ResourceStrings.GetString(88219), value) + Environment.NewLine + detail + Environment.NewLine + Environment.NewLine + extra);
+    }
+
+    internal static DialogResult ShowErrorWithReason(string value, string detail)
+    {
+        return MessageBoxHelper.ShowErrorMessage(Project.Properties.Resources.LocalizedString44.Replace(ResourceStrings.GetString(88298), value) + Environment.NewLine + detail);
+    }
+
+    internal static DialogResult ShowErrorWithCause(string value, string detail)
+    {
+        return MessageBoxHelper.ShowErrorMessage(Project.Properties.Resources.LocalizedString45.Replace(ResourceStrings.GetString(88294), value) + Environment.NewLine + detail);
+    }
+
+    internal static DialogResult ShowWarningWithDetail(string value, string detail)
+    {
+        return MessageBoxHelper.ShowWarningMessage(Project.Properties.Resources.LocalizedString46.Replace(ResourceStrings.GetString(88075), value) + Environment.NewLine + detail);
+    }
+
+    internal static DialogResult ShowWarningWithCause(string value, string detail)
+    {
+        return MessageBoxHelper.ShowWarningMessage(Project.Properties.Resources.LocalizedString47.Replace(ResourceStrings.GetString(88071), value) + Environment.NewLine + detail);
+    }
+
+    internal static DialogResult ShowWarningUnlessEmpty(string detail)
+    {
+        string message = Project.Properties.Resources.LocalizedString48;
+        if (!string.IsNullOrWhiteSpace(detail))
+        {
+            message = message + Environment.NewLine + Environment.NewLine + Project.Properties.Resources.LocalizedString2 + ResourceStrings.GetString(88092) + detail + ResourceStrings.GetString(88659);
+        }
+        return MessageBoxHelper.ShowWarningMessage(message);
+    }
+
+    internal static DialogResult ShowErrorWithTarget(string value, string detail)
+    {
+        return MessageBoxHelper.ShowErrorMessage(Project.Properties.Resources.LocalizedString55.Replace(ResourceStrings.GetString(88685), value) + Environment.NewLine + detail);
+    }
+
+    internal static DialogResult ShowErrorWithSource(string value, string detail)
+    {
+        return MessageBoxHelper.ShowErrorMessage(Project.Properties.Resources.LocalizedString60.Replace(ResourceStrings.GetString(88681), value) + Environment.NewLine + detail);
+    }
+
+    internal static DialogResult ShowErrorWithPath(string value, string detail)
+    {
+        return MessageBoxHelper.ShowErrorMessage(Project.Properties.Resources.LocalizedString62.Replace(ResourceStrings.GetString(88702), value) + Environment.NewLine + detail);
+    }
+
+    internal static DialogResult ShowErrorWithName(string value, string detail)
+    {
+        return MessageBoxHelper.ShowErrorMessage(Project.Properties.Resources.LocalizedString56.Replace(ResourceStrings.GetString(87438), value) + Environment.NewLine + detail);
+    }
+
+    internal static DialogResult ShowErrorWithNameAndDetail(string firstValue, string secondValue, string detail)
+    {
+        return MessageBoxHelper.ShowErrorMessage(Project.Properties.Resources.LocalizedString54.Replace(ResourceStrings.GetString(87441), firstValue).Replace(ResourceStrings.GetString(87462), secondValue) + Environment.NewLine + detail);
+    }
+
+    internal static DialogResult ShowErrorWithTwoValues(string firstValue, string secondValue, string detail)
+    {
+        return MessageBoxHelper.ShowErrorMessage(Project.Properties.Resources.LocalizedString61.Replace(ResourceStrings.GetString(87346), firstValue).Replace(ResourceStrings.GetString(87381), secondValue) + Environment.NewLine + detail);
+    }
+
+    internal static DialogResult ShowWarningWithName(string value, string detail)
+    {
+        return MessageBoxHelper.ShowWarningMessage(Project.Properties.Resources.LocalizedString57.Replace(ResourceStrings.GetString(87420), value) + Environment.NewLine + detail);
+    }
+
+    internal static DialogResult ShowQuestionWithName(string value, string detail)
+    {
+        return MessageBoxHelper.ShowWarningWithButtons(Project.Properties.Resources.LocalizedString58.Replace(ResourceStrings.GetString(87418), value) + Environment.NewLine + detail, MessageBoxButtons.YesNo);
+    }
+
+    internal static DialogResult ShowErrorWithItem(string value, string detail)
+    {
+        return MessageBoxHelper.ShowErrorMessage(Project.Properties.Resources.LocalizedString59.Replace(ResourceStrings.GetString(87414), value) + Environment.NewLine + detail);
+    }
+
+    internal static DialogResult ShowErrorWithCode(int errorCode, string detail)
+    {
+        string message = Project.Properties.Resources.LocalizedString65 + ResourceStrings.GetString(87174);
+        if (errorCode != 0)
+        {
+            message = message + Environment.NewLine + Environment.NewLine + Project.Properties.Resources.LocalizedString50 + ResourceStrings.GetString(87279) + errorCode.ToString();
+            if (detail == "")
+            {
+                message = message + Environment.NewLine + Project.Properties.Resources.LocalizedString51 + ResourceStrings.GetString(87279) + MessageBoxHelper.GetWin32ErrorMessage(errorCode);
+            }
+        }
+        return MessageBoxHelper.ShowErrorMessage(message);
+    }
+
+    internal static DialogResult ShowErrorWithValues(string firstValue, string secondValue)
+    {
+        return MessageBoxHelper.ShowErrorMessage(Project.Properties.Resources.LocalizedString67.Replace(ResourceStrings.GetString(87274), firstValue).Replace(ResourceStrings.GetString(87054), secondValue));
+    }
+}

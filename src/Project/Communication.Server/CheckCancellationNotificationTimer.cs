@@ -1,0 +1,113 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+internal sealed class ResourceMonitor
+{
+    private MainForm.LogLineHandler notifyAction;
+    private readonly System.Timers.Timer WatcherTimer;
+
+    internal ResourceMonitor()
+    {
+        WatcherTimer = new System.Timers.Timer { Enabled = false };
+        WatcherTimer.Elapsed += TimedEvent;
+    }
+
+    internal void SetCallback(MainForm.LogLineHandler action)
+    {
+        notifyAction = action;
+    }
+
+    internal void SetEnabled(bool timerActive)
+    {
+        WatcherTimer.Interval = 60000;
+        WatcherTimer.Enabled = timerActive;
+    }
+
+    internal bool RunSync()
+    {
+        WatcherTimer.Enabled = false;
+
+        try
+        {
+            ConnectionFactory.SetConnectionString(ConfigStore.settings.Database.ConnectionString);
+
+            if (notifyAction != null)
+                notifyAction(Project.Properties.Resources.LocalizedString39);
+
+            List<DeputyRepository.Record> records = DeputyRepository.LoadToday();
+
+            foreach (DeputyRepository.Record record in records)
+            {
+                if (!AssignRuleData.Exists(record.Quantity, record.Status, ResourceStrings.GetString(87416)))
+                {
+                    AssignRuleData.AssignRuleRecord rule = AssignRuleData.CreateRecord(false);
+                    rule.Group = ResourceStrings.GetString(85972);
+                    rule.Cap = record.Id;
+                    rule.Revision = DbHelper.GetRetryLimit();
+                    rule.Offset = record.Status;
+                    rule.Kind = ResourceStrings.GetString(87416);
+                    rule.ExpiryDays = record.Quantity;
+                    rule.Code = ResourceStrings.GetString(85974);
+                    rule.Priority = 1;
+                    AssignRuleData.Insert(rule);
+                }
+            }
+
+            foreach (DeputyRepository.Record record in records)
+            {
+                foreach (int requestId in DeputyRepository.GetIdsForRange(record.Quantity, record.Rank))
+                {
+                    UserRequestDao.UserRequest request = UserRequestDao.LoadRecord(requestId);
+                    List<int> matches = records
+                        .Where(r => r.Rank == request.Quantity && r.Quantity == request.Width)
+                        .Select(r => r.Status)
+                        .ToList();
+
+                    if (matches.Count > 0)
+                    {
+                        UserRequestDao.ApplyStatusChange(requestId, record.Status, record.Level, record.Rank, record.Id, Project.Properties.Resources.LocalizedString40);
+                    }
+                }
+            }
+
+            foreach (DeputyRepository.Record record in DeputyRepository.LoadForCurrentDate())
+            {
+                foreach (int requestId in UserRequestDao.ListIds(record.Id))
+                {
+                    UserRequestDao.UserRequest request = UserRequestDao.LoadRecord(requestId);
+                    UserRequestDao.ApplyStatusChange(requestId, request.Minimum, record.Level, request.Minimum, null, Project.Properties.Resources.LocalizedString38);
+                }
+
+                AssignRuleData.IsFlagged(record.Id);
+            }
+
+            DeputyRepository.IsDatabaseEmpty();
+        }
+        catch (Exception ex)
+        {
+            ConfigStore.logger.WriteError(ResourceStrings.GetString(86008) + ex.Message + ResourceStrings.GetString(85818));
+            return false;
+
+        }
+        finally
+        {
+            WatcherTimer.Enabled = true;
+        }
+
+        return true;
+    }
+
+    private void TimedEvent(object source, System.Timers.ElapsedEventArgs e)
+    {
+        try
+        {
+            RunSync();
+        }
+        catch
+        {
+            WatcherTimer.Enabled = true;
+        }
+    }
+}

@@ -1,0 +1,132 @@
+#pragma warning disable 108
+
+using System;
+
+internal sealed class RequestNote : DbHelper
+{
+	internal const string NoteTypeName = "THDRequestNote";
+	internal const string TypeCodeP = "P";
+	internal const string TypeCodeC = "C";
+
+	internal NoteRecord Record;
+
+	internal struct NoteRecord
+	{
+		internal DbHelper.OptionsRecord DOStatus;
+
+		internal int RequestId;
+		internal int SecondaryId;
+		internal string Title;
+		internal string Owner;
+		internal string Quantity;
+		internal string Rate;
+		internal string Reference;
+		internal string Count;
+		internal string Total;
+		internal int Version;
+		internal int AccountId;
+		internal System.Nullable<int> Category;
+		internal System.Nullable<int> Level;
+		internal System.Nullable<int> Phase;
+		internal System.Nullable<int> Region;
+		internal System.Nullable<int> Sequence;
+		internal DbHelper.EmailRecord RecordAuditInfo;
+	}
+
+	internal static NoteRecord CreateRecord(bool initialize = false)
+	{
+		NoteRecord record = FillStructFields<NoteRecord>(initialize);
+		record.Title = ResourceStrings.GetString(24031);
+		record.Owner = ResourceStrings.GetString(23893);
+		return record;
+	}
+
+	internal static NoteRecord NormalizeRecord(NoteRecord record)
+	{
+		record.Title = DbHelper.TruncateString(record.Title, IntConstants.Value(1));
+		record.RecordAuditInfo.Title = DbHelper.TruncateString(record.RecordAuditInfo.Title, IntConstants.Value(10));
+		record.Quantity = DbHelper.TruncateString(record.Quantity, IntConstants.Value(31));
+		record.Count = DbHelper.TruncateString(record.Count, IntConstants.Value(6));
+		record.Total = DbHelper.TruncateString(record.Total, IntConstants.Value(6));
+		record.RecordAuditInfo.Code = DbHelper.TruncateString(record.RecordAuditInfo.Code, IntConstants.Value(10));
+		record.Owner = DbHelper.TruncateString(record.Owner, IntConstants.Value(1));
+		record.Reference = DbHelper.TruncateString(record.Reference, IntConstants.Value(1));
+		return record;
+	}
+
+	internal static bool Submit(NoteRecord record)
+	{
+		if (UserRequestDao.FormatDescription(record.AccountId) == ResourceStrings.GetString(23681))
+		{
+			NotificationMailer.BuildAndSendNotification(record.AccountId, IntConstants.Value(15), record.Quantity, record.Category.ToString(), "", "", "");
+		}
+		return (Save(record) == -1 ? 1 : 0) == IntConstants.Value(0);
+	}
+
+	internal static int Save(NoteRecord record)
+	{
+		return SaveWithConnection(record, null, null);
+	}
+
+	internal static int SaveWithConnection(NoteRecord record, System.Data.Common.DbConnection connection, System.Data.Common.DbTransaction transaction)
+	{
+		record = NormalizeRecord(record);
+		if (record.RequestId == -1)
+		{
+			record.RequestId = DatabaseContext.GetInstance(IntConstants.Value(1) != 0).IncrementCounter(ResourceStrings.GetString(23697), "");
+		}
+		string[] parts = new string[IntConstants.Value(32)];
+		parts[IntConstants.Value(0)] = ResourceStrings.GetString(23729);
+		parts[IntConstants.Value(1)] = string.Format(ResourceStrings.GetString(24340), record.RequestId, DbHelper.GetRetryLimit());
+		parts[IntConstants.Value(4)] = ResourceStrings.GetString(24393);
+		parts[IntConstants.Value(13)] = EscapeSqlLiteral(record.Title);
+		parts[IntConstants.Value(14)] = ResourceStrings.GetString(24413);
+		parts[IntConstants.Value(15)] = EscapeSqlLiteral(record.Owner);
+		parts[IntConstants.Value(16)] = ResourceStrings.GetString(24308);
+		parts[IntConstants.Value(9)] = DbHelper.QuoteOrNull(record.Quantity);
+		parts[IntConstants.Value(17)] = ResourceStrings.GetString(24307);
+		parts[IntConstants.Value(18)] = DbHelper.QuoteOrNull(record.Rate);
+		parts[IntConstants.Value(19)] = ResourceStrings.GetString(24076);
+		parts[IntConstants.Value(20)] = EscapeSqlLiteral(record.Reference);
+		parts[IntConstants.Value(21)] = ResourceStrings.GetString(24075);
+		parts[IntConstants.Value(22)] = DbHelper.QuoteOrNull(record.Count);
+		parts[IntConstants.Value(23)] = ResourceStrings.GetString(24307);
+		parts[IntConstants.Value(10)] = DbHelper.QuoteOrNull(record.Total);
+		parts[IntConstants.Value(11)] = ResourceStrings.GetString(24307);
+		parts[IntConstants.Value(24)] = string.Format(ResourceStrings.GetString(24071), UnixTime.UnixSecondsNow(), EscapeSqlLiteral(record.RecordAuditInfo.Title), DbHelper.FormatNullableDouble((double)record.RecordAuditInfo.CategoryId));
+		parts[IntConstants.Value(25)] = string.Format(ResourceStrings.GetString(24080), record.Version, record.AccountId, DbHelper.NullableIntToString(record.Category));
+		parts[IntConstants.Value(26)] = ResourceStrings.GetString(24099);
+		parts[IntConstants.Value(7)] = DbHelper.NullableIntToString(record.Level);
+		parts[IntConstants.Value(27)] = ResourceStrings.GetString(24307);
+		parts[IntConstants.Value(28)] = DbHelper.NullableIntToString(record.Phase);
+		parts[IntConstants.Value(12)] = ResourceStrings.GetString(24307);
+		parts[IntConstants.Value(33)] = DbHelper.NullableIntToString(record.Region);
+		parts[IntConstants.Value(34)] = ResourceStrings.GetString(24307);
+		parts[IntConstants.Value(35)] = DbHelper.NullableIntToString(record.Sequence);
+		parts[IntConstants.Value(36)] = ResourceStrings.GetString(24125);
+		if (DbHelper.ExecuteNonQuery2(string.Concat(parts), connection, transaction) == IntConstants.Value(1))
+		{
+			return record.RequestId;
+		}
+		return -1;
+	}
+
+	internal static string BuildMessage(string accountNumber, int requestId, bool includeAll)
+	{
+		string sql = ResourceStrings.GetString(24152) + string.Format(ResourceStrings.GetString(21507), requestId);
+		if (!string.IsNullOrEmpty(accountNumber))
+		{
+			sql = sql + ResourceStrings.GetString(21555) + EscapeSqlLiteral(accountNumber) + ResourceStrings.GetString(21612);
+		}
+		if (!includeAll)
+		{
+			sql += ResourceStrings.GetString(21609);
+		}
+		return sql;
+	}
+
+	private static string EscapeSqlLiteral(string value)
+	{
+		return value == null ? null : value.Replace("'", "''");
+	}
+}

@@ -1,0 +1,508 @@
+#pragma warning disable 160
+#pragma warning disable 219
+#pragma warning disable 414
+#pragma warning disable 618
+#pragma warning disable RetargetedType
+using Project.Utility.Email.Inbound.DataObjects;
+using MailKit.Security;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Timers;
+
+/// <summary>
+/// Classe para chamar o serviço responsável por ler caixa de entrada para adicionar uma task para o cliente no sistema
+/// </summary>
+internal sealed class InboundMailProcessor
+{
+  /// <summary>
+  /// Referência para a funcao utilizada para adicionar uma informação no log exibido na tela de acompanhamento
+  /// </summary>
+  private MainForm.LogLineHandler statusCallback;
+
+  /// <summary>
+  /// Indica se a leitura da caixa de entrada está habilitada
+  /// </summary>
+  private bool processingEnabled;
+
+  /// <summary>
+  /// Objeto responsável pela leitura
+  /// </summary>
+  private MailRetriever mailRetriever;
+
+  /// <summary>
+  /// Timer responsável por executar o serviço a cada X minutos
+  /// </summary>
+  private readonly System.Timers.Timer timer;
+
+  /// <summary>
+  /// Construtor
+  /// </summary>
+  internal InboundMailProcessor()
+  {
+    this.timer = new System.Timers.Timer() { Enabled = false };
+    this.processingEnabled = false;
+    this.statusCallback = null;
+    this.timer.Elapsed += new ElapsedEventHandler(this.OnTimerElapsed);
+  }
+
+  /// <summary>
+  /// Seta a referência para addLogInfo
+  /// </summary>
+  /// <param name="addLogInfo">Referência para a funcao utilizada para adicionar uma informação no log exibido na tela de acompanhamento</param>
+  internal void SetStatusCallback(MainForm.LogLineHandler addLogInfo) => this.statusCallback = addLogInfo;
+
+  /// <summary>
+  /// Habilita ou desabilita o serviço
+  /// </summary>
+  /// <param name="enabled">Se o serviço deve ser executado</param>
+  internal void SetProcessingEnabled(bool enabled)
+  {
+    this.timer.Interval = (double)(ConfigStore.settings.bct.bcg * IntConstants.ctj(47) * IntConstants.ctj(73));
+    this.processingEnabled = enabled;
+    this.timer.Enabled = enabled;
+  }
+
+  /// <summary>
+  /// Lê a caixa de e-mail e adiciona uma task para o cliente no sistema.
+  /// </summary>
+  internal bool ProcessInbox()
+  {
+    if (!this.processingEnabled)
+      return false;
+    var message = Project.Properties.Resources.LocalizedString17;
+    message = message.Replace(ResourceStrings.GetString(33321), ConfigStore.settings.bcr.ait);
+    message = message.Replace(ResourceStrings.GetString(33317), ConfigStore.settings.bcr.aiu.ToString());
+    message = message.Replace(ResourceStrings.GetString(33337), ConfigStore.settings.bcr.aiv);
+    this.statusCallback?.Invoke(message);
+
+    ConnectionSettings settings = new ConnectionSettings()
+    {
+      Host = ConfigStore.settings.bcr.ait,
+      Port = ConfigStore.settings.bcr.aiu.GetValueOrDefault((ushort)IntConstants.ctj(42)),
+      UseSsl = ConfigStore.settings.bcr.air,
+      RequireAuthentication = ConfigStore.settings.bcr.ais,
+      UserName = ConfigStore.settings.bcr.aiv,
+      Password = ConfigStore.settings.bcr.aiw,
+      AccessToken = ConfigStore.settings.bcr.aiy,
+      RefreshToken = ConfigStore.settings.bcr.aiz,
+      ClientId = ConfigStore.settings.bcr.aja,
+    };
+    if (ConfigStore.settings.bcr.aiq == ResourceStrings.GetString(33357))
+    {
+      this.mailRetriever = new ImapInbox(settings, ConfigStore.settings.bcm.bbj.bbg);
+    }
+    else if (ConfigStore.settings.bcr.aiq == ResourceStrings.GetString(33359))
+    {
+      this.mailRetriever = new Pop3Mailbox(settings, ConfigStore.settings.bcm.bbj.bbg);
+    }
+
+    this.mailRetriever.SetTimeout((short)IntConstants.ctj(45));
+    string errorText;
+    try
+    {
+      if (!this.mailRetriever.Connect())
+      {
+        message = Project.Properties.Resources.LocalizedString18;
+        message = message.Replace(ResourceStrings.GetString(33321), string.Format(ResourceStrings.GetString(33353), (object)settings.Host, (object)settings.Port, (object)this.mailRetriever.LastError));
+        this.statusCallback?.Invoke(message);
+        return false;
+      }
+
+      if (settings.RequireAuthentication)
+      {
+        SaslMechanismOAuth2 oauth2;
+        if (!this.mailRetriever.TryGetOAuth2Token(out oauth2))
+        {
+          string[] parts = new string[11];
+          parts[0] = ResourceStrings.GetString(48527);
+          parts[1] = "***";
+          parts[2] = ResourceStrings.GetString(48583);
+          parts[3] = "***";
+          parts[4] = ResourceStrings.GetString(48428);
+          parts[5] = settings.ClientId;
+          parts[6] = ResourceStrings.GetString(48449);
+          parts[7] = settings.UserName;
+          parts[8] = ResourceStrings.GetString(48471);
+          parts[9] = this.mailRetriever.LastError;
+          parts[10] = ResourceStrings.GetString(48491);
+          message = string.Concat(parts);
+          this.statusCallback?.Invoke(message);
+          return false;
+        }
+      }
+
+      if (!this.mailRetriever.AuthenticateOAuth2())
+      {
+        string[] parts = new string[5];
+        parts[0] = ResourceStrings.GetString(48484);
+        parts[1] = settings.UserName;
+        parts[2] = ResourceStrings.GetString(48471);
+        parts[3] = this.mailRetriever.LastError;
+        parts[4] = ResourceStrings.GetString(48491);
+        message = string.Concat(parts);
+        this.statusCallback?.Invoke(message);
+        return false;
+      }
+
+      ConnectionFactory.SetConnectionString(ConfigStore.settings.bcq.bbu);
+      if (!ConnectionFactory.TestConnection(out errorText))
+      {
+        message = Project.Properties.Resources.LocalizedString16;
+        message = message.Replace(ResourceStrings.GetString(33321), ConnectionFactory.GetConnectionString());
+        message = message.Replace(ResourceStrings.GetString(33317), errorText);
+        this.statusCallback?.Invoke(message);
+        return false;
+      }
+
+      int statusId = RequestStatusData.UpdateStatus(1);
+      int defaultCategoryId = RequestCategoryStore.DeleteByCode(ResourceStrings.GetString(48277));
+
+      UserRequestDao.UserRequest request = UserRequestDao.CreateRecord(false);
+      request.ParentId = 1;
+      request.CategoryId = 1;
+      request.Subject = ResourceStrings.GetString(48267);
+      request.Department = ResourceStrings.GetString(48261);
+      request.Resolution = ResourceStrings.GetString(48265);
+      request.Source = ResourceStrings.GetString(48265);
+      request.Notes = ResourceStrings.GetString(48265);
+      request.Channel = ResourceStrings.GetString(48257);
+      request.Label = ResourceStrings.GetString(48265);
+      request.Rank = 0;
+      request.Width = -1;
+      request.Height = statusId;
+
+      AttachmentRepository.AttachmentRecord attachment = AttachmentRepository.CreateRecord(false);
+      attachment.DisplayOrder = 1;
+      attachment.Name = ResourceStrings.GetString(48267);
+      attachment.Category = ResourceStrings.GetString(48259);
+
+      RequestNote.NoteRecord note = RequestNote.CreateRecord(false);
+      note.SecondaryId = 1;
+      note.Title = ResourceStrings.GetString(48267);
+      note.Owner = ResourceStrings.GetString(48263);
+      note.Reference = ResourceStrings.GetString(48257);
+
+      List<Email> emails = this.mailRetriever.GetEmails();
+      long totalSize = emails.Sum(mail => (long)mail.Size);
+      message = Project.Properties.Resources.LocalizedString19;
+      message = message.Replace(ResourceStrings.GetString(33321), emails.Count.ToString());
+      message = message.Replace(ResourceStrings.GetString(33317), totalSize.ToString());
+      this.statusCallback?.Invoke(message);
+
+      List<KeyValuePair<int, string>> categoryKeywords = RequestCategoryStore.LoadLookupPairs();
+      foreach (Email email in emails)
+      {
+        try
+        {
+          if (ConfigStore.settings.bcm.bbi.bat)
+          {
+            File.WriteAllText(Path.Combine(ConfigStore.settings.bco.bbd, email.Id.ToString() + ResourceStrings.GetString(48272)), email.Recipients, Encoding.GetEncoding(IntConstants.ctj(60)));
+          }
+
+          if (string.IsNullOrWhiteSpace(email.Recipients))
+          {
+            continue;
+          }
+
+          MimeMessage2 mime = new MimeMessage2(email.Recipients);
+          mime.ParseMessage();
+          string subject = mime.Subject;
+          string body = mime.Body;
+          if (subject.StartsWith(ResourceStrings.GetString(48297), StringComparison.CurrentCultureIgnoreCase)
+          || subject.StartsWith(ResourceStrings.GetString(48903), StringComparison.CurrentCultureIgnoreCase))
+          {
+            string folder = "";
+            string fileName = mime.RootPart.DecodedName;
+            if (string.IsNullOrWhiteSpace(fileName))
+            {
+              continue;
+            }
+
+            if (subject.StartsWith(ResourceStrings.GetString(48297), StringComparison.CurrentCultureIgnoreCase))
+            {
+              folder = Path.Combine(ConfigStore.settings.bcs.aic, ResourceStrings.GetString(43357));
+            }
+            else if (subject.StartsWith(ResourceStrings.GetString(48903), StringComparison.CurrentCultureIgnoreCase))
+            {
+              folder = Path.Combine(ConfigStore.settings.bcs.aic, ResourceStrings.GetString(41962));
+            }
+
+            string targetPath = Path.Combine(folder, fileName);
+            mime.RootPart.TrySaveTo(targetPath, out message);
+            if (!string.IsNullOrWhiteSpace(message))
+            {
+              this.statusCallback?.Invoke(message);
+            }
+
+            this.CompleteMessage(email);
+            continue;
+          }
+
+          request.Width = defaultCategoryId;
+          string categoryTag = NotificationMailer.ExtractTaggedValue(subject, ResourceStrings.GetString(41970));
+          if (!string.IsNullOrWhiteSpace(categoryTag))
+          {
+            request.Width = RequestCategoryStore.DeleteByCode(categoryTag);
+          }
+
+          if (request.Width == defaultCategoryId)
+          {
+            if (!string.IsNullOrWhiteSpace(ConfigStore.settings.bct.bcl))
+            {
+              int subjectCategoryId = RequestCategoryStore.DeleteByCode(ConfigStore.settings.bct.bcl);
+              if (subjectCategoryId != -1)
+              {
+                request.Width = subjectCategoryId;
+              }
+            }
+          }
+
+          if (request.Width == -1)
+          {
+            request.Width = defaultCategoryId;
+          }
+
+          if (categoryKeywords.Count > 0)
+          {
+            foreach (KeyValuePair<int, string> keyword in categoryKeywords)
+            {
+              if (!string.IsNullOrWhiteSpace(keyword.Value)
+              && subject.IndexOf(keyword.Value, StringComparison.CurrentCultureIgnoreCase) >= 0)
+              {
+                request.Width = keyword.Key;
+                break;
+              }
+            }
+          }
+
+          string priorityTag = NotificationMailer.ExtractTaggedValue(subject, ResourceStrings.GetString(41748));
+          if (!string.IsNullOrWhiteSpace(priorityTag))
+          {
+            request.Month = new int?(RequestPriorityData.ExecuteParameterUpdate(priorityTag, new int?(request.Width)));
+            if (request.Month.GetValueOrDefault() == -1)
+            {
+              request.Month = default(int?);
+            }
+          }
+
+          if (request.Width == -1)
+          {
+            request.Width = defaultCategoryId;
+          }
+
+          if (request.Width != defaultCategoryId)
+          {
+            if (request.Month.HasValue)
+            {
+              DateTime? dueDate = UserRequestDao.CalculateDueDate(request.Width, request.Month.Value);
+              request.Amount = UnixTime.ToNullableUnixSeconds(dueDate);
+            }
+          }
+
+          if (request.Width != defaultCategoryId)
+          {
+            int? minutes = RequestCategoryStore.FindNullableId(request.Width);
+            if (minutes.HasValue)
+            {
+              request.StartTicks = new long?(UnixTime.ToUnixSeconds(RequestPriorityData.AddBusinessMinutes(new int?(request.Width), DateTime.Now, minutes.Value)));
+            }
+          }
+
+          string requester = NotificationMailer.ExtractTaggedValue(subject, ResourceStrings.GetString(41791));
+          if (string.IsNullOrWhiteSpace(requester))
+          {
+            requester = mime.FromAddress;
+          }
+
+          foreach (string tag in new List<string>()
+          {
+            ResourceStrings.GetString(41970), ResourceStrings.GetString(41748), ResourceStrings.GetString(41791),
+          })
+          {
+            subject = Regex.Replace(subject,
+            string.Concat(ResourceStrings.GetString(41828), tag, ResourceStrings.GetString(41645)), "");
+          }
+
+          subject = subject.Trim();
+
+          body = br.StripSection(body, ResourceStrings.GetString(41659));
+          request.Id = -1;
+          request.Location = TextUtil.axx(subject, ResourceStrings.GetString(41709));
+          request.Location = request.Location.Replace(ResourceStrings.GetString(41678), "");
+          request.ContactName = TextUtil.axx(body, ResourceStrings.GetString(41664));
+          request.ContactName = request.ContactName.Replace(ResourceStrings.GetString(41678), "");
+          request.Queue = requester;
+          request.Level = UserRequestDao.FindIdByName(request.Queue);
+          request.Score = new int?(request.Level);
+          string requestIdText = NotificationMailer.ExtractTaggedValue(subject, ResourceStrings.GetString(41718));
+
+          if (!string.IsNullOrWhiteSpace(requestIdText))
+          {
+            try
+            {
+              int existingRequestId = Convert.ToInt32(requestIdText);
+              note.Version = 1;
+              note.AccountId = existingRequestId;
+              note.Rate = null;
+              note.Quantity = body.Trim();
+              note.Category = request.Score;
+              note.RequestId = -1;
+              note.RecordAuditInfo.chx = 0;
+              foreach (string marker in new List<string>()
+              {
+                ResourceStrings.GetString(89535), ResourceStrings.GetString(89597), ResourceStrings.GetString(89388),
+                ResourceStrings.GetString(89456), ResourceStrings.GetString(89216),
+              })
+              {
+                int markerIndex = body.IndexOf(marker, StringComparison.Ordinal);
+                if (markerIndex >= 5)
+                {
+                  if (body[markerIndex - 1] == '\n' || body[markerIndex - 1] == IntConstants.ctj(22))
+                  {
+                    note.Quantity = body.Substring(0, markerIndex).Trim();
+                    break;
+                  }
+                }
+              }
+
+              RequestNote.Submit(note);
+              this.CompleteMessage(email);
+            }
+            catch (Exception ex)
+            {
+              this.statusCallback?.Invoke(ex.Message);
+            }
+
+            continue;
+          }
+
+          PersonStore.PersonRecord person;
+          PersonStore.InitializeRecord(out person);
+          person = PersonStore.LoadPerson(request.Level);
+          request.Id = DatabaseContext.GetInstance(true).IncrementCounter(ResourceStrings.GetString(89234), "");
+          if (request.Id <= 0)
+          {
+            this.statusCallback?.Invoke(string.Concat(ResourceStrings.GetString(89285), DatabaseContext.LastError, ResourceStrings.GetString(48491)));
+            continue;
+          }
+
+          request.SubCategory = person.Remarks;
+          request.Assignee = person.Title;
+          request.Weight = new int?(person.Level);
+          int savedRequestId = UserRequestDao.Save(request);
+          if (savedRequestId != -1)
+          {
+            foreach (MimePart part in mime.Parts)
+            {
+              if (!string.IsNullOrEmpty(part.OutputName))
+              {
+                attachment.Id = DatabaseContext.GetInstance(true).IncrementCounter(ResourceStrings.GetString(89119), "");
+                string partName = part.OutputName;
+                if (string.IsNullOrWhiteSpace(partName))
+                {
+                  partName = ResourceStrings.GetString(89133);
+                  if (!string.IsNullOrWhiteSpace(part.ContentLocation))
+                  {
+                    partName = partName + ResourceStrings.GetString(89151) + part.ContentLocation;
+                  }
+                }
+
+                attachment.Path = AttachmentRepository.BuildFileName(attachment.Id, partName);
+                attachment.Length = part.HeaderLength;
+                attachment.Owner = partName;
+                attachment.Version = savedRequestId;
+                if (AttachmentRepository.Save(attachment) <= 0)
+                {
+                  this.statusCallback?.Invoke(string.Concat(ResourceStrings.GetString(89211), DbHelper.LastError, ResourceStrings.GetString(48491)));
+                }
+                else
+                {
+                  string localPath = Path.Combine(ConfigStore.settings.bco.bbd, attachment.Path);
+                  string sharedPath = Path.Combine(ConfigStore.settings.bct.bck, attachment.Path);
+                  try
+                  {
+                    part.TrySaveTo(localPath, out errorText);
+                    if (!string.IsNullOrWhiteSpace(errorText))
+                    {
+                      throw new Exception(errorText);
+                    }
+
+                    File.Delete(sharedPath);
+                    File.Copy(localPath, sharedPath);
+                  }
+                  catch (Exception ex)
+                  {
+                    message = Project.Properties.Resources.LocalizedString24;
+                    message = message.Replace(ResourceStrings.GetString(33321), localPath);
+                    message = message.Replace(ResourceStrings.GetString(33317), sharedPath);
+                    message = message.Replace(ResourceStrings.GetString(33337), ex.Message);
+                    this.statusCallback?.Invoke(message);
+                  }
+                }
+              }
+            }
+          }
+
+          this.statusCallback?.Invoke(string.Format(ResourceStrings.GetString(90079), (object)savedRequestId));
+          NotificationMailer.BuildAndSendNotification(savedRequestId, 1, request.Location, "", "", "", "");
+          this.statusCallback?.Invoke(ResourceStrings.GetString(89856));
+          this.CompleteMessage(email);
+        }
+        catch (Exception ex)
+        {
+          this.statusCallback?.Invoke(ResourceStrings.GetString(89891) + ex.Message);
+        }
+      }
+
+      return true;
+    }
+    catch (Exception)
+    {
+      return true;
+    }
+    finally
+    {
+      this.statusCallback?.Invoke(Project.Properties.Resources.LocalizedString21);
+      this.mailRetriever.Disconnect();
+    }
+  }
+
+  private bool CompleteMessage(Email email)
+  {
+    if (!ConfigStore.settings.bcm.bbi.bat)
+    {
+      if (!this.mailRetriever.HasMessage(email.UniqueId))
+      {
+        this.statusCallback?.Invoke(this.mailRetriever.LastError);
+        return false;
+      }
+    }
+
+    return true;
+  }
+
+  /// <summary>
+  /// Callback do timer
+  /// </summary>
+  private void OnTimerElapsed(object sender, System.Timers.ElapsedEventArgs e)
+  {
+    this.timer.Enabled = false;
+    try
+    {
+      this.ProcessInbox();
+    }
+    finally
+    {
+      this.timer.Enabled = true;
+    }
+  }
+}
+#pragma warning restore RetargetedType
+#pragma warning restore 618
+#pragma warning restore 414
+#pragma warning restore 219
+#pragma warning restore 160

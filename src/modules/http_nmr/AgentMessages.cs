@@ -1,0 +1,11 @@
+internal sealed class NamedLimit
+{
+    private readonly string workspace = "";
+    private readonly int count = IntConstants.ctj(49);
+
+    internal NamedLimit(string workspace, int count)
+    {
+        this.workspace = workspace;
+        this.count = count;
+    }
+}
