@@ -114,7 +114,10 @@ internal sealed class HelpDeskSettings : DbHelper
         ExpandRequestCategoryTree,
         ShowIdInCategorySelection,
         ShowDescriptionInCategorySelection,
-        ShowRemarksInCategorySelection
+        ShowRemarksInCategorySelection,
+        DatabaseType,
+        EmailNotificationNewRequestSolverGroupOnly,
+        EmailNotificationNewRequestSolverGroupOnly2
     };
 
     internal enum ParameterKind : int

@@ -499,7 +499,7 @@ internal sealed class MimeMessage2
             part.Parse();
             if (IsTextPart(part.ContentType) && Body == "")
             {
-                Body = part.dgm;
+                Body = part.Text;
                 continue;
             }
             if (!IsBinaryPart(part.ContentType) && !IsTextPart(part.ContentType))

@@ -3,6 +3,8 @@ namespace Project.Utility.Email.Inbound.Abstractions
     public enum ProtocolTypeEnum
     {
         Pop,
-        Imap
+        Imap,
+        Pop3 = Pop,
+        IMAP = Imap
     }
 }

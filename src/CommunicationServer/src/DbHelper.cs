@@ -687,7 +687,7 @@ internal class DbHelper {
         } catch (Exception ex) {
 
 
-            AuditEventRepository.bnt(strSql, ex.Message);
+            AuditEventRepository.AddTwoValueEvent(strSql, ex.Message);
             if (IsLoggingEnabled) {
                 MessageBoxHelper.ShowTwoPartMessage(strSql, ex.Message);
             } else {

@@ -15,7 +15,7 @@ using Project.Utility.Email.Inbound.Abstractions;
 /// If you want to implement a class for other mail server or make a mock class,
 /// you can refer to this class.
 /// </summary>
-internal class MailRetriever : MailSourceBase
+internal partial class MailRetriever : MailSourceBase
 {  
     internal string LastError { get; set; }
 
@@ -82,7 +82,7 @@ internal class MailRetriever : MailSourceBase
     /// </summary>
     /// <param name="pProtocolType"></param>
     /// <returns></returns>
-    private MailKit.IMailService CreateMailService(ProtocolTypeEnum pProtocolType)
+    public override MailKit.IMailService CreateMailService(ProtocolTypeEnum pProtocolType)
     {
         //if Open Log Function, the instance client will bind MailKit Log Object.
         if (_protocolLog)

@@ -1,0 +1,1 @@
+-- The help-desk database (Microsoft SQL Server, T-SQL). The SQL Server stand-in in stubs/SqlServer loads it too.
