@@ -89,7 +89,7 @@ internal class DbHelper {
         int count = 1;
 
         Type t = typeof(T);
-        FieldInfo[] org_f = t.GetFields(BindingFlags.Public | BindingFlags.Instance);
+        FieldInfo[] org_f = t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 
         for (int i = 0; i < org_f.Length; i++) {
             FieldInfo fi = org_f[i];
@@ -99,12 +99,12 @@ internal class DbHelper {
 
                 OptionsRecord tdata;
                 ResetOptions(out tdata);
-                t.GetField(fi.Name, BindingFlags.Public | BindingFlags.Instance).SetValueDirect(__makeref(data), tdata);
+                t.GetField(fi.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValueDirect(__makeref(data), tdata);
 
             } else if (fi.Name == ResourceStrings.GetString(92960)) {
                 EmailRecord tdata;
                 ResetRecord(out tdata);
-                t.GetField(fi.Name, BindingFlags.Public | BindingFlags.Instance).SetValueDirect(__makeref(data), tdata);
+                t.GetField(fi.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValueDirect(__makeref(data), tdata);
 
 
             } else if (fi.FieldType.UnderlyingSystemType == typeof(short)
@@ -127,7 +127,7 @@ internal class DbHelper {
                     count++;
                 }
 
-                t.GetField(fi.Name, BindingFlags.Public | BindingFlags.Instance).SetValueDirect(__makeref(data), tdata);
+                t.GetField(fi.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValueDirect(__makeref(data), tdata);
 
             } else if (fi.FieldType.UnderlyingSystemType == typeof(short?)
                 || fi.FieldType.UnderlyingSystemType == typeof(int?)
@@ -151,7 +151,7 @@ internal class DbHelper {
 
 
 
-                t.GetField(fi.Name, BindingFlags.Public | BindingFlags.Instance).SetValueDirect(__makeref(data), tdata);
+                t.GetField(fi.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValueDirect(__makeref(data), tdata);
 
             } else if (fi.FieldType.UnderlyingSystemType == typeof(string)) {
 
@@ -162,18 +162,18 @@ internal class DbHelper {
                 }
 
 
-                t.GetField(fi.Name, BindingFlags.Public | BindingFlags.Instance).SetValueDirect(__makeref(data), tdata);
+                t.GetField(fi.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValueDirect(__makeref(data), tdata);
 
             } else if (fi.FieldType.UnderlyingSystemType == typeof(bool)) {
-                t.GetField(fi.Name, BindingFlags.Public | BindingFlags.Instance).SetValueDirect(__makeref(data), false);
+                t.GetField(fi.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValueDirect(__makeref(data), false);
 
             } else if (fi.FieldType.UnderlyingSystemType == typeof(DateTime)) {
 
-                t.GetField(fi.Name, BindingFlags.Public | BindingFlags.Instance).SetValueDirect(__makeref(data), DateTime.Now);
+                t.GetField(fi.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValueDirect(__makeref(data), DateTime.Now);
 
             } else if (fi.FieldType.UnderlyingSystemType == typeof(DateTime?)) {
 
-                t.GetField(fi.Name, BindingFlags.Public | BindingFlags.Instance).SetValueDirect(__makeref(data), null);
+                t.GetField(fi.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValueDirect(__makeref(data), null);
 
             }
 
