@@ -59,7 +59,7 @@ service pop3-login {
 pop3_uidl_format = %08Xu%08Xv
 CONF
   dovecot -c "$ROOT/dovecot.conf"
-  python3 -m aiosmtpd -n -l 127.0.0.1:10025 -c aiosmtpd.handlers.Mailbox "$ROOT/sent" > "$ROOT/smtp.log" 2>&1 &
+  /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:10025 -c aiosmtpd.handlers.Mailbox "$ROOT/sent" > "$ROOT/smtp.log" 2>&1 &
   echo $! > "$ROOT/smtp.pid"
   # the stand-in loads the schema only into a data file without tables: start afresh when the schema changed
   [ "$here/../src/Database/HelpDesk.sql" -nt "$ROOT/helpdesk.db" ] && rm -f "$ROOT"/helpdesk.db*
