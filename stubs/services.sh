@@ -18,7 +18,7 @@ stop() {
 
 start() {
   stop
-  mkdir -p "$ROOT/run" "$ROOT/mail" "$ROOT/sent"
+  mkdir -p "$ROOT/run" "$ROOT/mail" "$ROOT/sent/new" "$ROOT/sent/cur" "$ROOT/sent/tmp"
   chown -R mail:mail "$ROOT/mail"
   chmod 755 "$ROOT" "$ROOT/run"
   echo "helpdesk:{PLAIN}secret::::::" > "$ROOT/users"
