@@ -61,7 +61,7 @@ internal sealed class InboundMailProcessor
   /// <param name="enabled">Se o serviço deve ser executado</param>
   internal void SetProcessingEnabled(bool enabled)
   {
-    this.timer.Interval = (double)(ConfigStore.settings.bct.bcg * IntConstants.ctj(47) * IntConstants.ctj(73));
+    this.timer.Interval = (double)(ConfigStore.settings.Timers.InboundMailInterval * IntConstants.ctj(47) * IntConstants.ctj(73));
     this.processingEnabled = enabled;
     this.timer.Enabled = enabled;
   }
@@ -74,30 +74,30 @@ internal sealed class InboundMailProcessor
     if (!this.processingEnabled)
       return false;
     var message = Project.Properties.Resources.LocalizedString17;
-    message = message.Replace(ResourceStrings.GetString(33321), ConfigStore.settings.bcr.ait);
-    message = message.Replace(ResourceStrings.GetString(33317), ConfigStore.settings.bcr.aiu.ToString());
-    message = message.Replace(ResourceStrings.GetString(33337), ConfigStore.settings.bcr.aiv);
+    message = message.Replace(ResourceStrings.GetString(33321), ConfigStore.settings.Mail.Host);
+    message = message.Replace(ResourceStrings.GetString(33317), ConfigStore.settings.Mail.Port.ToString());
+    message = message.Replace(ResourceStrings.GetString(33337), ConfigStore.settings.Mail.UserName);
     this.statusCallback?.Invoke(message);
 
     ConnectionSettings settings = new ConnectionSettings()
     {
-      Host = ConfigStore.settings.bcr.ait,
-      Port = ConfigStore.settings.bcr.aiu.GetValueOrDefault((ushort)IntConstants.ctj(42)),
-      UseSsl = ConfigStore.settings.bcr.air,
-      RequireAuthentication = ConfigStore.settings.bcr.ais,
-      UserName = ConfigStore.settings.bcr.aiv,
-      Password = ConfigStore.settings.bcr.aiw,
-      AccessToken = ConfigStore.settings.bcr.aiy,
-      RefreshToken = ConfigStore.settings.bcr.aiz,
-      ClientId = ConfigStore.settings.bcr.aja,
+      Host = ConfigStore.settings.Mail.Host,
+      Port = ConfigStore.settings.Mail.Port.GetValueOrDefault((ushort)IntConstants.ctj(42)),
+      UseSsl = ConfigStore.settings.Mail.UseSsl,
+      RequireAuthentication = ConfigStore.settings.Mail.RequireAuthentication,
+      UserName = ConfigStore.settings.Mail.UserName,
+      Password = ConfigStore.settings.Mail.Password,
+      AccessToken = ConfigStore.settings.Mail.AccessToken,
+      RefreshToken = ConfigStore.settings.Mail.RefreshToken,
+      ClientId = ConfigStore.settings.Mail.ClientId,
     };
-    if (ConfigStore.settings.bcr.aiq == ResourceStrings.GetString(33357))
+    if (ConfigStore.settings.Mail.Protocol == ResourceStrings.GetString(33357))
     {
-      this.mailRetriever = new ImapInbox(settings, ConfigStore.settings.bcm.bbj.bbg);
+      this.mailRetriever = new ImapInbox(settings, ConfigStore.settings.General.ProtocolLog);
     }
-    else if (ConfigStore.settings.bcr.aiq == ResourceStrings.GetString(33359))
+    else if (ConfigStore.settings.Mail.Protocol == ResourceStrings.GetString(33359))
     {
-      this.mailRetriever = new Pop3Mailbox(settings, ConfigStore.settings.bcm.bbj.bbg);
+      this.mailRetriever = new Pop3Mailbox(settings, ConfigStore.settings.General.ProtocolLog);
     }
 
     this.mailRetriever.SetTimeout((short)IntConstants.ctj(45));
@@ -148,7 +148,7 @@ internal sealed class InboundMailProcessor
         return false;
       }
 
-      ConnectionFactory.SetConnectionString(ConfigStore.settings.bcq.bbu);
+      ConnectionFactory.SetConnectionString(ConfigStore.settings.Database.ConnectionString);
       if (!ConnectionFactory.TestConnection(out errorText))
       {
         message = Project.Properties.Resources.LocalizedString16;
@@ -198,9 +198,9 @@ internal sealed class InboundMailProcessor
       {
         try
         {
-          if (ConfigStore.settings.bcm.bbi.bat)
+          if (ConfigStore.settings.General.Debug)
           {
-            File.WriteAllText(Path.Combine(ConfigStore.settings.bco.bbd, email.Id.ToString() + ResourceStrings.GetString(48272)), email.Recipients, Encoding.GetEncoding(IntConstants.ctj(60)));
+            File.WriteAllText(Path.Combine(ConfigStore.settings.Paths.WorkingFolder, email.Id.ToString() + ResourceStrings.GetString(48272)), email.Recipients, Encoding.GetEncoding(IntConstants.ctj(60)));
           }
 
           if (string.IsNullOrWhiteSpace(email.Recipients))
@@ -224,11 +224,11 @@ internal sealed class InboundMailProcessor
 
             if (subject.StartsWith(ResourceStrings.GetString(48297), StringComparison.CurrentCultureIgnoreCase))
             {
-              folder = Path.Combine(ConfigStore.settings.bcs.aic, ResourceStrings.GetString(43357));
+              folder = Path.Combine(ConfigStore.settings.Folder.Path, ResourceStrings.GetString(43357));
             }
             else if (subject.StartsWith(ResourceStrings.GetString(48903), StringComparison.CurrentCultureIgnoreCase))
             {
-              folder = Path.Combine(ConfigStore.settings.bcs.aic, ResourceStrings.GetString(41962));
+              folder = Path.Combine(ConfigStore.settings.Folder.Path, ResourceStrings.GetString(41962));
             }
 
             string targetPath = Path.Combine(folder, fileName);
@@ -251,9 +251,9 @@ internal sealed class InboundMailProcessor
 
           if (request.Width == defaultCategoryId)
           {
-            if (!string.IsNullOrWhiteSpace(ConfigStore.settings.bct.bcl))
+            if (!string.IsNullOrWhiteSpace(ConfigStore.settings.General.DefaultCategoryCode))
             {
-              int subjectCategoryId = RequestCategoryStore.DeleteByCode(ConfigStore.settings.bct.bcl);
+              int subjectCategoryId = RequestCategoryStore.DeleteByCode(ConfigStore.settings.General.DefaultCategoryCode);
               if (subjectCategoryId != -1)
               {
                 request.Width = subjectCategoryId;
@@ -421,8 +421,8 @@ internal sealed class InboundMailProcessor
                 }
                 else
                 {
-                  string localPath = Path.Combine(ConfigStore.settings.bco.bbd, attachment.Path);
-                  string sharedPath = Path.Combine(ConfigStore.settings.bct.bck, attachment.Path);
+                  string localPath = Path.Combine(ConfigStore.settings.Paths.WorkingFolder, attachment.Path);
+                  string sharedPath = Path.Combine(ConfigStore.settings.Paths.AttachmentShareFolder, attachment.Path);
                   try
                   {
                     part.TrySaveTo(localPath, out errorText);
@@ -473,7 +473,7 @@ internal sealed class InboundMailProcessor
 
   private bool CompleteMessage(Email email)
   {
-    if (!ConfigStore.settings.bcm.bbi.bat)
+    if (!ConfigStore.settings.General.Debug)
     {
       if (!this.mailRetriever.HasMessage(email.UniqueId))
       {

@@ -471,7 +471,7 @@ internal sealed class MimeMessage2
             if (index < lines.Count - 1 && IsBoundaryLine(lines[index]))
             {
                 partLines.Add(line);
-                MimePart part = new MimePart(partLines, "");
+                MimePart part = new MimePart(partLines, boundary);
                 Parts.Add(part);
                 partLines.Clear();
                 if (!lines[index].EndsWith(ResourceStrings.GetString(33115)))
@@ -675,7 +675,7 @@ internal sealed class MimeMessage2
         Encoding encoding = Encoding.GetEncoding(charsetName);
         if (encodingType.ToLower() == ResourceStrings.GetString(44651))
         {
-            word = DecodeQuotedPrintableText(encoding, word);
+            word = DecodeQuotedPrintableText(encoding, word.Replace('_', ' '));
             return word;
         }
         if (encodingType.ToLower() != ResourceStrings.GetString(44656))
