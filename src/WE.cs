@@ -329,7 +329,7 @@ internal sealed class InboundMailProcessor
 
           subject = subject.Trim();
 
-          body = br.StripSection(body, ResourceStrings.GetString(41659));
+          body = TemplateSections.StripSection(body, ResourceStrings.GetString(41659));
           request.Id = -1;
           request.Location = TextUtil.axx(subject, ResourceStrings.GetString(41709));
           request.Location = request.Location.Replace(ResourceStrings.GetString(41678), "");
@@ -351,7 +351,7 @@ internal sealed class InboundMailProcessor
               note.Quantity = body.Trim();
               note.Category = request.Score;
               note.RequestId = -1;
-              note.RecordAuditInfo.chx = 0;
+              note.RecordAuditInfo.CategoryId = 0;
               foreach (string marker in new List<string>()
               {
                 ResourceStrings.GetString(89535), ResourceStrings.GetString(89597), ResourceStrings.GetString(89388),
