@@ -405,7 +405,7 @@ internal sealed class RequestPriorityData : DbHelper
             return start.AddMinutes(minutes);
         }
         DataRow calendarRow = calendarTable.Rows[0];
-        for (int step = 0; step < IntConstants.Get(113); step++)
+        for (int step = 0; step < IntConstants.Get(113) * IntConstants.Get(112); step++)
         {
             string dayName = current.DayOfWeek.ToString();
             int? columnValue = GetRowValue<int?>(calendarRow, dayName + ResourceStrings.GetString(75903));
@@ -426,7 +426,7 @@ internal sealed class RequestPriorityData : DbHelper
                 endMinute = IntConstants.Get(112);
             }
             TimeSpan timeOfDay = current.TimeOfDay;
-            if (timeOfDay.TotalMinutes >= startMinute.Value && timeOfDay.TotalMinutes <= endMinute.Value)
+            if (timeOfDay.TotalMinutes >= startMinute.Value && timeOfDay.TotalMinutes < endMinute.Value)
             {
                 minutes--;
             }
