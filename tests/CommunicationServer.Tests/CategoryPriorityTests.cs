@@ -7,9 +7,11 @@ public class CategoryPriorityTests
 
     public CategoryPriorityTests() => ConnectionFactory.SetConnectionString(TestDatabase.ConnectionString);
 
-    static int SaveCategory(int id, string code, int? calendarId, int? minutes)
+    static int SaveCategory(int id, string code, int? calendarId, int? minutes, int parentId = 0, string keyword = null)
     {
         var category = RequestCategoryStore.NewRecord();
+        category.Severity = parentId;
+        category.Notes = keyword;
         category.RequestId = id;
         category.Requester = "Printers " + id;
         category.SubCategory = code;
@@ -37,6 +39,13 @@ public class CategoryPriorityTests
         Assert.Equal("Printers " + n, RequestCategoryStore.GetNameById(n));
         Assert.Equal(600, RequestCategoryStore.FindNullableId(n));
         Assert.Null(RequestCategoryStore.FindNullableId(-n));
+        // A subject keyword picks only a category without subcategories.
+        Assert.Equal(n + 3, SaveCategory(n + 3, null, null, null, n, "toner" + n));
+        SaveCategory(n + 4, null, null, null, 0, "parent" + n);
+        SaveCategory(n + 5, null, null, null, n + 4, null);
+        var keywords = RequestCategoryStore.LoadLookupPairs();
+        Assert.Contains(new System.Collections.Generic.KeyValuePair<int, string>(n + 3, "toner" + n), keywords);
+        Assert.DoesNotContain(keywords, k => k.Key == n + 4);
 
         Assert.Equal(n, SavePriority(n, "HI" + n, 120));
         Assert.Equal(n, RequestPriorityData.ExecuteParameterUpdate("hi" + n, n));
