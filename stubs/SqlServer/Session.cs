@@ -83,7 +83,7 @@ sealed class Session(TcpClient client, Options options)
     void TransactionRequest(byte[] d, Tokens reply)
     {
         ushort request = BitConverter.ToUInt16(d, AllHeaders(d));
-        var (sql, env) = request switch { 5 => ("BEGIN", (byte)8), 7 => ("COMMIT", (byte)9), 8 => ("ROLLBACK", (byte)10), _ => (null, (byte)0) };
+        var (sql, env) = request switch { 5 => ("BEGIN IMMEDIATE", (byte)8), 7 => ("COMMIT", (byte)9), 8 => ("ROLLBACK", (byte)10), _ => (null, (byte)0) };
         if (sql == null) { reply.Error(50000, 16, $"Transaction request {request} is not supported."); reply.Done(0x02); return; }
         if (raw.sqlite3_exec(db.Handle, sql) != raw.SQLITE_OK) { reply.Error(50000, 16, raw.sqlite3_errmsg(db.Handle).utf8_to_string()); reply.Done(0x02); return; }
         if (request == 5) transactionId++;
