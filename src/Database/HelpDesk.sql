@@ -95,6 +95,9 @@ CREATE TABLE THDCalendar (
     ChangedAt BIGINT,
     ChangedBy NVARCHAR(100),
     RowVersion BIGINT
+)
+GO
+
 -- Application parameters (HelpDeskSettings): one row per parameter, Category = 'HelpDesk', Name = the
 -- HdApplicationParametersEnumType member name, Value = its text (booleans 'Y').
 CREATE TABLE TApplicationParam (
