@@ -1,0 +1,343 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.Globalization;
+
+/// <summary>
+/// DataObject class for Table: THDRequest (the help-desk requests)
+/// </summary>
+internal sealed class UserRequestDao : DbHelper
+{
+    internal const string TableName = "THDRequest";
+
+    /// <summary>
+    /// Structure for Table: THDRequest. Times are unix seconds; -1 (or null) is stored as NULL.
+    /// </summary>
+    internal struct UserRequest
+    {
+        internal DbHelper.OptionsRecord DOStatus;
+        internal int Id;
+        internal int Width;             // CategoryId
+        internal int Height;            // StatusId
+        internal int? Month;            // PriorityId
+        internal long? Amount;          // DueDate
+        internal long? StartTicks;      // Deadline (to be assigned by)
+        internal string Location;       // Subject
+        internal string ContactName;    // Description (the mail body)
+        internal string ContactEmail;
+        internal string Queue;          // RequesterEmail
+        internal int Level;             // RequesterId
+        internal int? Score;            // CustomerId: the person the request is for
+        internal string SubCategory;    // RequesterRemarks
+        internal string Assignee;       // RequesterTitle
+        internal int? Weight;           // SolverGroupId
+        internal int? Quantity;         // SolverId
+        internal int Minimum;           // PreviousSolverId: the solver before a deputy took over
+        internal int Rank;              // WaitingMinutes
+        internal long OpenedTicks;      // ProcessedAt
+        internal long? EndTicks;        // FirstProcessedAt
+        internal int ParentId;
+        internal int CategoryId;        // RequestTypeId
+        internal string Subject;        // Kind
+        internal string Department;
+        internal string Resolution;
+        internal string Source;
+        internal string Notes;
+        internal string Channel;
+        internal string Label;
+        internal DbHelper.EmailRecord RecordAuditInfo;
+    }
+
+    /// <summary>
+    /// A request with the names and addresses that the notification mails show.
+    /// </summary>
+    internal struct UserRequestDetail
+    {
+        internal UserRequest Request;
+        internal string OwnerName;          // the solver's name
+        internal string OwnerEmail;         // the solver's address
+        internal string EmployeeFullName;   // the requester's name
+        internal string ManagerFullName;    // the name of the person the request is for
+        internal string DisplayName;        // the title of the request's status
+    }
+
+    internal static UserRequest CreateRecord(bool initialize = false)
+    {
+        return FillStructFields<UserRequest>(initialize);
+    }
+
+    /// <summary>
+    /// Reads a request; an empty record (Id -1) when there is none.
+    /// </summary>
+    internal static UserRequest LoadRecord(int id)
+    {
+        DbConnection connection = ConnectionFactory.CreateDefaultConnection();
+        DbDataReader reader = null;
+        UserRequest record = CreateRecord(false);
+        try
+        {
+            reader = ExecuteReader2(BuildErrorMessage(TableName, id), connection, null, true);
+            if (reader.Read())
+            {
+                record.Id = GetInt32Value(reader, "ID");
+                record.Width = GetInt32Value(reader, "CategoryId");
+                record.Height = GetInt32Value(reader, "StatusId");
+                record.Month = GetValueOrNull<int?>(reader, "PriorityId");
+                record.Amount = GetValueOrNull<long?>(reader, "DueDate");
+                record.StartTicks = GetValueOrNull<long?>(reader, "Deadline");
+                record.Location = reader["Subject"].ToString();
+                record.ContactName = reader["Description"].ToString();
+                record.ContactEmail = reader["ContactEmail"].ToString();
+                record.Queue = reader["RequesterEmail"].ToString();
+                record.Level = GetInt32Value(reader, "RequesterId");
+                record.Score = GetValueOrNull<int?>(reader, "CustomerId");
+                record.SubCategory = reader["RequesterRemarks"].ToString();
+                record.Assignee = reader["RequesterTitle"].ToString();
+                record.Weight = GetValueOrNull<int?>(reader, "SolverGroupId");
+                record.Quantity = GetValueOrNull<int?>(reader, "SolverId");
+                record.Minimum = GetInt32Value(reader, "PreviousSolverId");
+                record.Rank = GetInt32Value(reader, "WaitingMinutes");
+                record.OpenedTicks = GetInt64Value(reader, "ProcessedAt");
+                record.EndTicks = GetValueOrNull<long?>(reader, "FirstProcessedAt");
+                record.ParentId = GetInt32Value(reader, "ParentId");
+                record.CategoryId = GetInt32Value(reader, "RequestTypeId");
+                record.Subject = reader["Kind"].ToString();
+                record.Department = reader["Department"].ToString();
+                record.Resolution = reader["Resolution"].ToString();
+                record.Source = reader["Source"].ToString();
+                record.Notes = reader["Notes"].ToString();
+                record.Channel = reader["Channel"].ToString();
+                record.Label = reader["Label"].ToString();
+                record.RecordAuditInfo = ReadRecordFromReader(reader);
+            }
+            return record;
+        }
+        finally
+        {
+            CloseReaderAndConnection(connection, reader);
+        }
+    }
+
+    /// <summary>
+    /// Inserts the request (a new key when its Id is not set). Returns its Id, -1 when it was not written.
+    /// </summary>
+    internal static int Save(UserRequest record)
+    {
+        if (record.Id <= 0)
+            record.Id = DatabaseContext.GetInstance(true).IncrementCounter(TableName, "");
+
+        string sql = @"INSERT INTO THDRequest (ID, OpyId, CategoryId, StatusId, PriorityId, DueDate, Deadline, Subject, Description,
+ContactEmail, RequesterEmail, RequesterId, CustomerId, RequesterRemarks, RequesterTitle, SolverGroupId, SolverId, PreviousSolverId,
+WaitingMinutes, ProcessedAt, FirstProcessedAt, ParentId, RequestTypeId, Kind, Department, Resolution, Source, Notes, Channel, Label,
+CreatedAt, CreatedBy, RowVersion)
+VALUES ({0}, {1}, {2}, {3}, {4}, {5}, {6}, {7}, {8}, {9}, {10}, {11}, {12}, {13}, {14}, {15}, {16}, {17}, {18}, {19}, {20}, {21}, {22},
+{23}, {24}, {25}, {26}, {27}, {28}, {29}, {30}, {31}, 0)";
+        object[] values = {record.Id, GetRetryLimit(), NullableIntToString(record.Width), NullableIntToString(record.Height),
+            NullableIntToString(record.Month), LongText(record.Amount), LongText(record.StartTicks),
+            SqlText(record.Location, IntConstants.ctj(52)), SqlText(record.ContactName, IntConstants.ctj(110)),
+            SqlText(record.ContactEmail, IntConstants.ctj(99)), SqlText(record.Queue, IntConstants.ctj(99)),
+            NullableIntToString(record.Level), NullableIntToString(record.Score), SqlText(record.SubCategory, 30),
+            SqlText(record.Assignee, 30), NullableIntToString(record.Weight), NullableIntToString(record.Quantity),
+            NullableIntToString(record.Minimum), NullableIntToString(record.Rank), LongText(record.OpenedTicks), LongText(record.EndTicks),
+            NullableIntToString(record.ParentId), NullableIntToString(record.CategoryId), SqlText(record.Subject, IntConstants.ctj(6)),
+            SqlText(record.Department, IntConstants.ctj(6)), SqlText(record.Resolution, IntConstants.ctj(6)),
+            SqlText(record.Source, IntConstants.ctj(6)), SqlText(record.Notes, IntConstants.ctj(6)),
+            SqlText(record.Channel, IntConstants.ctj(6)), SqlText(record.Label, IntConstants.ctj(6)),
+            UnixTime.UnixSecondsNow(), GetNullText()};
+
+        if (ExecuteNonQuery2(string.Format(sql, values), null, null) == 1)
+            return record.Id;
+        return -1;
+    }
+
+    /// <summary>
+    /// Writes the request's fields over its row. False when no row was changed.
+    /// </summary>
+    internal static bool TryUpdate(UserRequest record)
+    {
+        string sql = @"UPDATE THDRequest SET CategoryId = {0}, StatusId = {1}, PriorityId = {2}, DueDate = {3}, Deadline = {4},
+Subject = {5}, Description = {6}, ContactEmail = {7}, RequesterEmail = {8}, RequesterId = {9}, CustomerId = {10},
+RequesterRemarks = {11}, RequesterTitle = {12}, SolverGroupId = {13}, SolverId = {14}, PreviousSolverId = {15},
+WaitingMinutes = {16}, ProcessedAt = {17}, FirstProcessedAt = {18}, ParentId = {19}, RequestTypeId = {20}, Kind = {21},
+Department = {22}, Resolution = {23}, Source = {24}, Notes = {25}, Channel = {26}, Label = {27}, ChangedAt = {28}, ChangedBy = {29}
+WHERE ID = {30} AND OpyId = {31}";
+        object[] values = {NullableIntToString(record.Width), NullableIntToString(record.Height), NullableIntToString(record.Month),
+            LongText(record.Amount), LongText(record.StartTicks), SqlText(record.Location, IntConstants.ctj(52)),
+            SqlText(record.ContactName, IntConstants.ctj(110)), SqlText(record.ContactEmail, IntConstants.ctj(99)),
+            SqlText(record.Queue, IntConstants.ctj(99)), NullableIntToString(record.Level), NullableIntToString(record.Score),
+            SqlText(record.SubCategory, 30), SqlText(record.Assignee, 30), NullableIntToString(record.Weight),
+            NullableIntToString(record.Quantity), NullableIntToString(record.Minimum), NullableIntToString(record.Rank),
+            LongText(record.OpenedTicks), LongText(record.EndTicks), NullableIntToString(record.ParentId),
+            NullableIntToString(record.CategoryId), SqlText(record.Subject, IntConstants.ctj(6)),
+            SqlText(record.Department, IntConstants.ctj(6)), SqlText(record.Resolution, IntConstants.ctj(6)),
+            SqlText(record.Source, IntConstants.ctj(6)), SqlText(record.Notes, IntConstants.ctj(6)),
+            SqlText(record.Channel, IntConstants.ctj(6)), SqlText(record.Label, IntConstants.ctj(6)),
+            UnixTime.UnixSecondsNow(), GetNullText(), record.Id, GetRetryLimit()};
+
+        return ExecuteNonQuery2(string.Format(sql, values), null, null) == 1;
+    }
+
+    /// <summary>
+    /// The person (TPerson.ID) whose mail address this is; -1 when there is none.
+    /// </summary>
+    internal static int FindIdByName(string address)
+    {
+        if (string.IsNullOrWhiteSpace(address))
+            return -1;
+
+        return ExecuteScalarInt(string.Format("SELECT MIN(ID) FROM TPerson WHERE LOWER(Email) = {0} AND OpyId = {1}",
+            SqlText(address.ToLowerInvariant(), IntConstants.ctj(99)), GetRetryLimit()), null);
+    }
+
+    /// <summary>
+    /// When a request of this category and priority, opened now, is due: the priority's time counted in the
+    /// category's working hours. Null when the priority is unknown or gives no time.
+    /// </summary>
+    internal static DateTime? CalculateDueDate(int categoryId, int priorityId)
+    {
+        RequestPriorityData.RequestPriorityRecord priority = RequestPriorityData.GetById(priorityId);
+        if (priority.Id <= 0 || (!priority.Days.HasValue && !priority.Hours.HasValue && !priority.Minutes.HasValue))
+            return null;
+
+        int minutes = priority.Days.GetValueOrDefault() * IntConstants.ctj(112)
+            + priority.Hours.GetValueOrDefault() * IntConstants.ctj(73)
+            + priority.Minutes.GetValueOrDefault();
+        return RequestPriorityData.AddBusinessMinutes(categoryId, DateTime.Now, minutes);
+    }
+
+    /// <summary>
+    /// The request with the names and addresses of its people, for the notification mails.
+    /// </summary>
+    internal static UserRequestDetail LoadDetail(int requestId)
+    {
+        UserRequestDetail detail = new UserRequestDetail();
+        detail.Request = LoadRecord(requestId);
+        detail.OwnerName = PersonName(detail.Request.Quantity);
+        detail.OwnerEmail = PersonStore.FormatOptionalId(detail.Request.Quantity);
+        detail.EmployeeFullName = PersonName(detail.Request.Level);
+        detail.ManagerFullName = PersonName(detail.Request.Score);
+        detail.DisplayName = ExecuteScalarString(string.Format(
+            "SELECT Title FROM THDRequestStatus WHERE ID = {0} AND OpyId = {1}", detail.Request.Height, GetRetryLimit()), null, null);
+        return detail;
+    }
+
+    /// <summary>
+    /// The IsClosed flag (Y/N) of the request's status; empty when the request is not found.
+    /// </summary>
+    internal static string FormatDescription(int requestId)
+    {
+        return ExecuteScalarString(string.Format(@"SELECT S.IsClosed FROM THDRequest R INNER JOIN THDRequestStatus S ON S.ID = R.StatusId
+WHERE R.ID = {0} AND R.OpyId = {1}", requestId, GetRetryLimit()), null, null);
+    }
+
+    /// <summary>
+    /// Gives the request to another solver (a deputy, or back to the solver it had) and notes why.
+    /// </summary>
+    internal static bool ApplyStatusChange(int requestId, int solverId, int level, int previousSolverId, int? deputyId, string noteText)
+    {
+        UserRequest request = LoadRecord(requestId);
+        if (request.Id <= 0)
+            return false;
+
+        string sql = string.Format(@"UPDATE THDRequest SET SolverId = {0}, SolverGroupId = {1}, PreviousSolverId = {2}, DeputyRecordId = {3},
+ChangedAt = {4}, ChangedBy = {5} WHERE ID = {6} AND OpyId = {7}", NullableIntToString(solverId), NullableIntToString(level),
+            NullableIntToString(previousSolverId), NullableIntToString(deputyId), UnixTime.UnixSecondsNow(), GetNullText(), requestId,
+            GetRetryLimit());
+        if (ExecuteNonQuery2(sql, null, null) != 1)
+            return false;
+
+        RequestNote.NoteRecord note = RequestNote.CreateRecord(false);
+        note.Version = 1;
+        note.AccountId = requestId;
+        note.Quantity = noteText;
+        note.Level = request.Height;
+        return RequestNote.Save(note) != -1;
+    }
+
+    /// <summary>
+    /// The requests that the deputy record (TDeputy.ID) has taken over.
+    /// </summary>
+    internal static List<int> ListIds(int deputyId)
+    {
+        return GetKeyList(string.Format("SELECT ID FROM THDRequest WHERE DeputyRecordId = {0} AND OpyId = {1} ORDER BY ID",
+            deputyId, GetRetryLimit()), "ID");
+    }
+
+    /// <summary>
+    /// Reminds of the open requests that no solver took by their deadline (notification 6): to the category's
+    /// solvers and primary contacts. Adds the reminded requests' ids to userIds and the addresses to userEmails.
+    /// </summary>
+    internal static void CollectUserIds(List<string> userIds, List<string> userEmails)
+    {
+        SendReminders(6, "R.SolverId IS NULL AND R.Deadline < {0}", userIds, userEmails);
+    }
+
+    /// <summary>
+    /// Reminds of the open requests not closed by their due date (notification 7): to the solver (the category's
+    /// solvers when none) and the category's primary contacts. Skips the requests already in userIds.
+    /// </summary>
+    internal static void CollectUserEmails(List<string> userIds, List<string> userEmails)
+    {
+        SendReminders(7, "R.DueDate < {0}", userIds, userEmails);
+    }
+
+    // Mails one reminder for each open request that the condition picks: a ';'-separated recipient list, the request id
+    // and its time limit (deadline or due date) as the two values of the reminder templates.
+    private static void SendReminders(int notificationType, string condition, List<string> userIds, List<string> userEmails)
+    {
+        string sql = string.Format(@"SELECT R.ID FROM THDRequest R INNER JOIN THDRequestStatus S ON S.ID = R.StatusId
+WHERE S.Code IN ({0}) AND R.OpyId = {1} AND ", RequestStatusData.BuildStatusList(), GetRetryLimit())
+            + string.Format(condition, UnixTime.UnixSecondsNow()) + " ORDER BY R.ID";
+
+        foreach (int requestId in GetKeyList(sql, "ID"))
+        {
+            if (userIds.Contains(requestId.ToString()))
+                continue;
+
+            UserRequest request = LoadRecord(requestId);
+            List<string> recipients = new List<string>();
+            if (notificationType == 7 && request.Quantity.HasValue)
+                recipients.Add(PersonStore.FormatOptionalId(request.Quantity));
+            else
+                recipients.AddRange(PersonStore.ListByCode(request.Width, null));
+            recipients.AddRange(PersonStore.ListPrimaryCodes(request.Width));
+            recipients.RemoveAll(address => string.IsNullOrWhiteSpace(address));
+            if (recipients.Count == 0)
+                continue;
+
+            long limit = notificationType == 6 ? request.StartTicks.Value : request.Amount.Value;
+            string limitText = UnixTime.FromUnixSeconds(limit).ToString(ResourceStrings.GetString(87933), DateTimeFormatInfo.CurrentInfo);
+            if (NotificationMailer.BuildAndSendNotification(requestId, notificationType, string.Join(";", recipients), requestId.ToString(), limitText))
+            {
+                userIds.Add(requestId.ToString());
+                foreach (string address in recipients)
+                {
+                    if (!userEmails.Contains(address))
+                        userEmails.Add(address);
+                }
+            }
+        }
+    }
+
+    private static string PersonName(int? personId)
+    {
+        return personId.HasValue && personId.Value > 0 ? PersonStore.LoadDisplayName(personId.Value) : "";
+    }
+
+    // A text value for the SQL: cut to its column's length, quotes doubled, NULL when empty.
+    private static string SqlText(string value, int maxLength)
+    {
+        if (string.IsNullOrWhiteSpace(value))
+            return GetNullText();
+
+        value = value.Trim();
+        if (value.Length > maxLength)
+            value = value.Substring(0, maxLength);
+        return "N'" + value.Replace("'", "''") + "'";
+    }
+
+    private static string LongText(long? value)
+    {
+        return value.HasValue && value.Value != -1L ? value.Value.ToString(CultureInfo.InvariantCulture) : GetNullText();
+    }
+}
