@@ -570,7 +570,7 @@ internal sealed class RequestStatusData :
 		
 		try
 		{
-			UserRequest request = UserRequestDao.LoadRecord( requestCode );
+			UserRequestDao.UserRequest request = UserRequestDao.LoadRecord( requestCode );
 
 			RequestRecord dao = ReadRecord( request.Height );
 

@@ -212,7 +212,7 @@ internal sealed class NotificationMailer
 
         List<string> recipients = new List<string>();
 
-        string url = HelpDeskSettings.GetParameterText(HelpDeskSettings.HdApplicationParametersEnumType.ApplicationUrl).TrimEnd('/');
+        string url = HelpDeskSettings.GetParameterText(HelpDeskSettings.HdApplicationParametersEnumType.BaseURL).TrimEnd('/');
         string applicationUrl;
 
         if (requestId != -1)
@@ -239,7 +239,7 @@ internal sealed class NotificationMailer
 
             if (notificationType == 1)
             {
-                string roles = HelpDeskSettings.GetParameterText(HelpDeskSettings.HdApplicationParametersEnumType.EmailNotificationNewRequestRecipientRoles2);
+                string roles = HelpDeskSettings.GetParameterText(HelpDeskSettings.HdApplicationParametersEnumType.EmailNotificationNewRequestRecipientRoles);
                 if (roles.Contains(ResourceStrings.GetString(87651)))
                 {
                     recipients.Add(ResolveRecipientEmail(detail.Request));
@@ -275,7 +275,7 @@ internal sealed class NotificationMailer
             }
             else if (notificationType == 2)
             {
-                string roles = HelpDeskSettings.GetParameterText(HelpDeskSettings.HdApplicationParametersEnumType.EmailNotificationSolverAssignmentRecipientRoles2);
+                string roles = HelpDeskSettings.GetParameterText(HelpDeskSettings.HdApplicationParametersEnumType.EmailNotificationSolverAssignmentRecipientRoles);
                 if (roles.Contains(ResourceStrings.GetString(87651)))
                 {
                     recipients.Add(ResolveRecipientEmail(detail.Request));
@@ -302,7 +302,7 @@ internal sealed class NotificationMailer
             }
             else if (notificationType == IntConstants.Get(17))
             {
-                string roles = HelpDeskSettings.GetParameterText(HelpDeskSettings.HdApplicationParametersEnumType.EmailNotificationRequestDelegationRecipientRoles2);
+                string roles = HelpDeskSettings.GetParameterText(HelpDeskSettings.HdApplicationParametersEnumType.EmailNotificationRequestDelegationRecipientRoles);
                 if (roles.Contains(ResourceStrings.GetString(87651)))
                 {
                     recipients.Add(ResolveRecipientEmail(detail.Request));
@@ -342,7 +342,7 @@ internal sealed class NotificationMailer
             }
             else if (notificationType == 9)
             {
-                string roles = HelpDeskSettings.GetParameterText(HelpDeskSettings.HdApplicationParametersEnumType.EmailNotificationRequestDeputyDelegationRecipientRoles2);
+                string roles = HelpDeskSettings.GetParameterText(HelpDeskSettings.HdApplicationParametersEnumType.EmailNotificationRequestDeputyDelegationRecipientRoles);
                 if (roles.Contains(ResourceStrings.GetString(87651)))
                 {
                     recipients.Add(ResolveRecipientEmail(detail.Request));
@@ -371,7 +371,7 @@ internal sealed class NotificationMailer
             }
             else if (notificationType == 5)
             {
-                string roles = HelpDeskSettings.GetParameterText(HelpDeskSettings.HdApplicationParametersEnumType.EmailNotificationNoteAdditionRecipientRoles2);
+                string roles = HelpDeskSettings.GetParameterText(HelpDeskSettings.HdApplicationParametersEnumType.EmailNotificationNoteAdditionRecipientRoles);
                 if (roles.Contains(ResourceStrings.GetString(87789)))
                 {
                     if (string.IsNullOrWhiteSpace(value2) == false)
