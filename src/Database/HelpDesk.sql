@@ -11,7 +11,7 @@ CREATE TABLE THDRequestStatus (
     RoleId INT,
     IsClosed NVARCHAR(1),
     Code NVARCHAR(50),
-    ShortName NVARCHAR(50),
+    Abbrev NVARCHAR(50),
     NextId INT,
     ParentId INT,
     CreatedAt BIGINT,
@@ -21,7 +21,7 @@ CREATE TABLE THDRequestStatus (
     RowVersion BIGINT
 )
 GO
-INSERT INTO THDRequestStatus (ID, OpyId, StatusNo, IsDefault, Title, Comment, RoleId, IsClosed, Code, ShortName, NextId, ParentId, CreatedAt, CreatedBy, ChangedAt, ChangedBy, RowVersion) VALUES
+INSERT INTO THDRequestStatus (ID, OpyId, StatusNo, IsDefault, Title, Comment, RoleId, IsClosed, Code, Abbrev, NextId, ParentId, CreatedAt, CreatedBy, ChangedAt, ChangedBy, RowVersion) VALUES
     (1, 1, 1, 'Y', N'New', N'New request', NULL, 'N', N'New', N'New', NULL, NULL, 0, NULL, NULL, NULL, 0),
     (2, 1, 2, 'N', N'Waiting', N'Waiting for the requester', NULL, 'N', N'Waiting', N'Waiting', NULL, NULL, 0, NULL, NULL, NULL, 0),
     (3, 1, 3, 'N', N'Processed', N'In process', NULL, 'N', N'Processed', N'Processed', NULL, NULL, 0, NULL, NULL, NULL, 0),
