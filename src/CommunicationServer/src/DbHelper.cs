@@ -151,7 +151,7 @@ internal class DbHelper {
 
 
 
-                t.GetField(fi.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValueDirect(__makeref(data), tdata);
+                if (tdata.HasValue) t.GetField(fi.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValueDirect(__makeref(data), tdata);
 
             } else if (fi.FieldType.UnderlyingSystemType == typeof(string)) {
 
@@ -173,7 +173,6 @@ internal class DbHelper {
 
             } else if (fi.FieldType.UnderlyingSystemType == typeof(DateTime?)) {
 
-                t.GetField(fi.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValueDirect(__makeref(data), null);
 
             }
 
