@@ -190,19 +190,16 @@ WHERE ID = {30} AND OpyId = {31}";
     }
 
     /// <summary>
-    /// When a request of this category and priority, opened now, is due: the priority's time counted in the
+    /// When a request of this category and priority, opened now, is due: the priority's resolve minutes counted in the
     /// category's working hours. Null when the priority is unknown or gives no time.
     /// </summary>
     internal static DateTime? CalculateDueDate(int categoryId, int priorityId)
     {
         RequestPriorityData.RequestPriorityRecord priority = RequestPriorityData.GetById(priorityId);
-        if (priority.Id <= 0 || (!priority.Days.HasValue && !priority.Hours.HasValue && !priority.Minutes.HasValue))
+        if (priority.Id <= 0 || !priority.Minutes.HasValue)
             return null;
 
-        int minutes = priority.Days.GetValueOrDefault() * IntConstants.ctj(112)
-            + priority.Hours.GetValueOrDefault() * IntConstants.ctj(73)
-            + priority.Minutes.GetValueOrDefault();
-        return RequestPriorityData.AddBusinessMinutes(categoryId, DateTime.Now, minutes);
+        return RequestPriorityData.AddBusinessMinutes(categoryId, DateTime.Now, priority.Minutes.Value);
     }
 
     /// <summary>
