@@ -1,0 +1,24 @@
+using Xunit;
+
+public class RequestStatusTests
+{
+    [Fact]
+    public void StatusIsLookedUpByItsCode()
+    {
+        ConnectionFactory.SetConnectionString(TestDatabase.ConnectionString);
+        int processed = RequestStatusData.UpdateStatus(3);
+        Assert.Equal("In process", RequestStatusData.ReadRecord(processed).Comment);
+        Assert.Equal("Processed", RequestStatusData.GetStatusMessage(3));
+        Assert.Equal(-1, RequestStatusData.UpdateStatus(9));   // a number without a code
+        Assert.Equal("", RequestStatusData.GetStatusMessage(9));
+
+        int open = UserRequestDaoTests.NewId(), closed = UserRequestDaoTests.NewId();
+        UserRequestDaoTests.NewRequest(open, "Waiting");
+        UserRequestDaoTests.NewRequest(closed, "Refused");
+        Assert.Equal(2, RequestStatusData.ParseStatusId(open));
+        Assert.False(RequestStatusData.IsStatusClosedByCode(open));
+        Assert.True(RequestStatusData.IsStatusClosedByCode(closed));
+        Assert.Equal("N", UserRequestDao.FormatDescription(open));
+        Assert.Equal("Y", UserRequestDao.FormatDescription(closed));
+    }
+}

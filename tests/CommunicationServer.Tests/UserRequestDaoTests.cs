@@ -1,0 +1,66 @@
+using System;
+using Xunit;
+
+public class UserRequestDaoTests
+{
+    internal static int NewId() => 1000000 + Math.Abs(Guid.NewGuid().GetHashCode() % 1000000000);
+
+    internal static UserRequestDao.UserRequest NewRequest(int id, string statusCode)
+    {
+        ConnectionFactory.SetConnectionString(TestDatabase.ConnectionString);
+        UserRequestDao.UserRequest request = UserRequestDao.CreateRecord(false);
+        request.Id = id;
+        request.Width = 7;
+        request.Height = RequestStatusData.UpdateStatus(RequestStatusData.ParseStatusCode(statusCode));
+        request.Location = "Printer";
+        request.Queue = "someone@example.org";
+        request.ParentId = 1;
+        request.CategoryId = 1;
+        Assert.Equal(id, UserRequestDao.Save(request));
+        return request;
+    }
+
+    [Fact]
+    public void RequestIsSavedLoadedBackAndUpdated()
+    {
+        ConnectionFactory.SetConnectionString(TestDatabase.ConnectionString);
+        int id = NewId();
+        UserRequestDao.UserRequest request = UserRequestDao.CreateRecord(false);
+        request.Id = id;
+        request.Width = 7;
+        request.Height = 1;
+        request.Month = 2;
+        request.Amount = 1700000000L;
+        request.Location = new string('x', 254) + "'s tail";   // cut to 255 characters before the quote is doubled
+        request.ContactName = "Grüße, it's broken";
+        request.Queue = "someone@example.org";
+        request.Level = 12;
+        request.Score = 12;
+        request.Weight = 3;
+        request.Rank = 0;
+        request.OpenedTicks = 1700000100L;
+        request.ParentId = 1;
+        request.CategoryId = 1;
+        request.Channel = "M";
+
+        Assert.Equal(id, UserRequestDao.Save(request));
+        Assert.Equal(-1, UserRequestDao.Save(request));    // the key is taken
+
+        UserRequestDao.UserRequest back = UserRequestDao.LoadRecord(id);
+        Assert.Equal(new object[] { id, 7, 1, 2, 1700000000L, null, new string('x', 254) + "'", "Grüße, it's broken", "someone@example.org" },
+            new object[] { back.Id, back.Width, back.Height, back.Month, back.Amount, back.StartTicks, back.Location, back.ContactName, back.Queue });
+        Assert.Equal(new object[] { 12, 12, 3, null, -1, 0, 1700000100L, null, 1, 1, "M", "" },
+            new object[] { back.Level, back.Score, back.Weight, back.Quantity, back.Minimum, back.Rank, back.OpenedTicks, back.EndTicks, back.ParentId, back.CategoryId, back.Channel, back.Label });
+
+        back.Quantity = 42;
+        back.EndTicks = 1700000200L;
+        Assert.True(UserRequestDao.TryUpdate(back));
+        UserRequestDao.UserRequest updated = UserRequestDao.LoadRecord(id);
+        Assert.Equal(42, updated.Quantity);
+        Assert.Equal(1700000200L, updated.EndTicks);
+
+        back.Id = NewId();
+        Assert.False(UserRequestDao.TryUpdate(back));       // no such request
+        Assert.Equal(-1, UserRequestDao.LoadRecord(back.Id).Id);
+    }
+}
