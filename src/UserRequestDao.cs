@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Globalization;
+using System.Linq;
 
 /// <summary>
 /// DataObject class for Table: THDRequest (the help-desk requests)
@@ -11,7 +12,7 @@ internal sealed class UserRequestDao : DbHelper
     internal const string TableName = "THDRequest";
 
     /// <summary>
-    /// Structure for Table: THDRequest. Times are unix seconds; -1 (or null) is stored as NULL.
+    /// Structure for Table: THDRequest. Times are unix seconds; -1 (or null) is stored as NULL, but for the requester ids.
     /// </summary>
     internal struct UserRequest
     {
@@ -136,7 +137,7 @@ VALUES ({0}, {1}, {2}, {3}, {4}, {5}, {6}, {7}, {8}, {9}, {10}, {11}, {12}, {13}
             NullableIntToString(record.Month), LongText(record.Amount), LongText(record.StartTicks),
             SqlText(record.Location, IntConstants.ctj(52)), SqlText(record.ContactName, IntConstants.ctj(110)),
             SqlText(record.ContactEmail, IntConstants.ctj(99)), SqlText(record.Queue, IntConstants.ctj(99)),
-            NullableIntToString(record.Level), NullableIntToString(record.Score), SqlText(record.SubCategory, 30),
+            record.Level, IntText(record.Score), SqlText(record.SubCategory, 30),
             SqlText(record.Assignee, 30), NullableIntToString(record.Weight), NullableIntToString(record.Quantity),
             NullableIntToString(record.Minimum), NullableIntToString(record.Rank), LongText(record.OpenedTicks), LongText(record.EndTicks),
             NullableIntToString(record.ParentId), NullableIntToString(record.CategoryId), SqlText(record.Subject, IntConstants.ctj(6)),
@@ -164,7 +165,7 @@ WHERE ID = {30} AND OpyId = {31}";
         object[] values = {NullableIntToString(record.Width), NullableIntToString(record.Height), NullableIntToString(record.Month),
             LongText(record.Amount), LongText(record.StartTicks), SqlText(record.Location, IntConstants.ctj(52)),
             SqlText(record.ContactName, IntConstants.ctj(110)), SqlText(record.ContactEmail, IntConstants.ctj(99)),
-            SqlText(record.Queue, IntConstants.ctj(99)), NullableIntToString(record.Level), NullableIntToString(record.Score),
+            SqlText(record.Queue, IntConstants.ctj(99)), record.Level, IntText(record.Score),
             SqlText(record.SubCategory, 30), SqlText(record.Assignee, 30), NullableIntToString(record.Weight),
             NullableIntToString(record.Quantity), NullableIntToString(record.Minimum), NullableIntToString(record.Rank),
             LongText(record.OpenedTicks), LongText(record.EndTicks), NullableIntToString(record.ParentId),
@@ -278,14 +279,16 @@ ChangedAt = {4}, ChangedBy = {5} WHERE ID = {6} AND OpyId = {7}", NullableIntToS
         SendReminders(7, "R.DueDate < {0}", userIds, userEmails);
     }
 
-    // Mails one reminder for each open request that the condition picks: a ';'-separated recipient list, the request id
-    // and its time limit (deadline or due date) as the two values of the reminder templates.
+    // Mails one reminder to each set of recipients of the open requests that the condition picks (the ones not yet in
+    // userIds): the ';'-separated recipients, the number of requests and their list (one "id - subject (time limit)" a line).
     private static void SendReminders(int notificationType, string condition, List<string> userIds, List<string> userEmails)
     {
         string sql = string.Format(@"SELECT R.ID FROM THDRequest R INNER JOIN THDRequestStatus S ON S.ID = R.StatusId
 WHERE S.Code IN ({0}) AND R.OpyId = {1} AND ", RequestStatusData.BuildStatusList(), GetRetryLimit())
             + string.Format(condition, UnixTime.UnixSecondsNow()) + " ORDER BY R.ID";
 
+        List<string> recipientSets = new List<string>();
+        List<List<UserRequest>> requestSets = new List<List<UserRequest>>();
         foreach (int requestId in GetKeyList(sql, "ID"))
         {
             if (userIds.Contains(requestId.ToString()))
@@ -302,12 +305,32 @@ WHERE S.Code IN ({0}) AND R.OpyId = {1} AND ", RequestStatusData.BuildStatusList
             if (recipients.Count == 0)
                 continue;
 
-            long limit = notificationType == 6 ? request.StartTicks.Value : request.Amount.Value;
-            string limitText = UnixTime.FromUnixSeconds(limit).ToString(ResourceStrings.GetString(87933), DateTimeFormatInfo.CurrentInfo);
-            if (NotificationMailer.BuildAndSendNotification(requestId, notificationType, string.Join(";", recipients), requestId.ToString(), limitText))
+            string recipientSet = string.Join(";", recipients.Distinct(StringComparer.OrdinalIgnoreCase));
+            int index = recipientSets.IndexOf(recipientSet);
+            if (index < 0)
             {
-                userIds.Add(requestId.ToString());
-                foreach (string address in recipients)
+                recipientSets.Add(recipientSet);
+                requestSets.Add(new List<UserRequest>());
+                index = recipientSets.Count - 1;
+            }
+            requestSets[index].Add(request);
+        }
+
+        for (int i = 0; i < recipientSets.Count; i++)
+        {
+            List<string> lines = new List<string>();
+            foreach (UserRequest request in requestSets[i])
+            {
+                long limit = notificationType == 6 ? request.StartTicks.Value : request.Amount.Value;
+                lines.Add(string.Format("{0} - {1} ({2})", request.Id, request.Location,
+                    UnixTime.FromUnixSeconds(limit).ToString(ResourceStrings.GetString(87933), DateTimeFormatInfo.CurrentInfo)));
+            }
+
+            if (NotificationMailer.BuildAndSendNotification(-1, notificationType, recipientSets[i], lines.Count.ToString(), string.Join("\n", lines)))
+            {
+                foreach (UserRequest request in requestSets[i])
+                    userIds.Add(request.Id.ToString());
+                foreach (string address in recipientSets[i].Split(';'))
                 {
                     if (!userEmails.Contains(address))
                         userEmails.Add(address);
@@ -331,6 +354,12 @@ WHERE S.Code IN ({0}) AND R.OpyId = {1} AND ", RequestStatusData.BuildStatusList
         if (value.Length > maxLength)
             value = value.Substring(0, maxLength);
         return "N'" + value.Replace("'", "''") + "'";
+    }
+
+    // The requester ids keep -1 (unknown person): NotificationMailer mails Queue when Level equals Score.
+    private static string IntText(int? value)
+    {
+        return value.HasValue ? value.Value.ToString(CultureInfo.InvariantCulture) : GetNullText();
     }
 
     private static string LongText(long? value)
