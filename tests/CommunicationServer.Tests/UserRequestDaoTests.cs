@@ -34,8 +34,8 @@ public class UserRequestDaoTests
         request.Location = new string('x', 254) + "'s tail";   // cut to 255 characters before the quote is doubled
         request.ContactName = "Grüße, it's broken";
         request.Queue = "someone@example.org";
-        request.Level = 12;
-        request.Score = 12;
+        request.Level = -1;                                  // an unknown requester stays -1 on both, so Level == Score
+        request.Score = -1;
         request.Weight = 3;
         request.Rank = 0;
         request.OpenedTicks = 1700000100L;
@@ -49,7 +49,7 @@ public class UserRequestDaoTests
         UserRequestDao.UserRequest back = UserRequestDao.LoadRecord(id);
         Assert.Equal(new object[] { id, 7, 1, 2, 1700000000L, null, new string('x', 254) + "'", "Grüße, it's broken", "someone@example.org" },
             new object[] { back.Id, back.Width, back.Height, back.Month, back.Amount, back.StartTicks, back.Location, back.ContactName, back.Queue });
-        Assert.Equal(new object[] { 12, 12, 3, null, -1, 0, 1700000100L, null, 1, 1, "M", "" },
+        Assert.Equal(new object[] { -1, -1, 3, null, -1, 0, 1700000100L, null, 1, 1, "M", "" },
             new object[] { back.Level, back.Score, back.Weight, back.Quantity, back.Minimum, back.Rank, back.OpenedTicks, back.EndTicks, back.ParentId, back.CategoryId, back.Channel, back.Label });
 
         back.Quantity = 42;
@@ -59,8 +59,25 @@ public class UserRequestDaoTests
         Assert.Equal(42, updated.Quantity);
         Assert.Equal(1700000200L, updated.EndTicks);
 
+        int person = NewId();
+        Assert.Equal(1, DbHelper.ExecuteNonQuery2("INSERT INTO TPerson (ID, OpyId, Email) VALUES (" + person + ", 1, 'P" + person + "@Example.org')"));
+        Assert.Equal(person, UserRequestDao.FindIdByName("p" + person + "@example.org"));
+        Assert.Equal(-1, UserRequestDao.FindIdByName("nobody" + person + "@example.org"));
+
         back.Id = NewId();
         Assert.False(UserRequestDao.TryUpdate(back));       // no such request
         Assert.Equal(-1, UserRequestDao.LoadRecord(back.Id).Id);
+    }
+
+    [Fact]
+    public void DueDateIsThePrioritysResolveTime()
+    {
+        ConnectionFactory.SetConnectionString(TestDatabase.ConnectionString);
+        int priority = NewId();
+        Assert.Equal(1, DbHelper.ExecuteNonQuery2("INSERT INTO THDRequestPriority (ID, OpyId, ResolveMinutes) VALUES (" + priority + ", 1, 90)"));
+        DateTime before = DateTime.Now;
+        DateTime? due = UserRequestDao.CalculateDueDate(NewId(), priority);    // a category without calendar: every minute counts
+        Assert.InRange(due.Value, before.AddMinutes(90), DateTime.Now.AddMinutes(90));
+        Assert.Null(UserRequestDao.CalculateDueDate(NewId(), NewId()));        // no such priority
     }
 }

@@ -1,0 +1,48 @@
+using System;
+using System.Linq;
+using Xunit;
+
+public class DeputyTests
+{
+    [Fact]
+    public void DeputyTakesTheOpenRequestsOfTheAbsentSolverAndGivesThemBack()
+    {
+        long today = UnixTime.ToUnixSeconds(DateTime.Now.Date);
+        int category = UserRequestDaoTests.NewId(), solver = UserRequestDaoTests.NewId(), deputy = UserRequestDaoTests.NewId();
+        int open = UserRequestDaoTests.NewId(), closed = UserRequestDaoTests.NewId();
+        foreach (int id in new[] { open, closed })
+        {
+            UserRequestDao.UserRequest request = UserRequestDaoTests.NewRequest(id, id == open ? "Processed" : "Resolved");
+            request.Width = category;
+            request.Quantity = solver;
+            Assert.True(UserRequestDao.TryUpdate(request));
+        }
+
+        DeputyRepository.Record record = DeputyRepository.NewRecord(false);
+        record.Timestamp = today - 86400;
+        record.Ticks = today;
+        record.Quantity = category;
+        record.Rank = solver;
+        record.Status = deputy;
+        record.Level = 5;
+        record.Id = DeputyRepository.Insert(record);
+        Assert.True(record.Id > 0);
+        Assert.Contains(record.Id, DeputyRepository.LoadToday().Select(r => r.Id));
+        Assert.Equal(new[] { open }, DeputyRepository.GetIdsForRange(category, solver));   // only the open request
+
+        Assert.True(UserRequestDao.ApplyStatusChange(open, deputy, 5, solver, record.Id, "Taken over"));
+        UserRequestDao.UserRequest taken = UserRequestDao.LoadRecord(open);
+        Assert.Equal(new object[] { deputy, solver, 5 }, new object[] { taken.Quantity, taken.Minimum, taken.Weight });
+        Assert.Equal(new[] { open }, UserRequestDao.ListIds(record.Id));
+        Assert.DoesNotContain(record.Id, DeputyRepository.LoadForCurrentDate().Select(r => r.Id));   // not over yet
+
+        record.Ticks = today - 86400;                     // the period is over: the requests go back
+        Assert.True(DeputyRepository.Update(record));
+        Assert.Contains(record.Id, DeputyRepository.LoadForCurrentDate().Select(r => r.Id));
+        Assert.True(UserRequestDao.ApplyStatusChange(open, taken.Minimum, 5, taken.Minimum, null, "Given back"));
+        Assert.Equal(solver, UserRequestDao.LoadRecord(open).Quantity);
+        Assert.Empty(UserRequestDao.ListIds(record.Id));
+        Assert.Equal(2, DbHelper.ExecuteScalarInt("SELECT COUNT(*) FROM THDRequestNote WHERE RequestId = " + open));
+        Assert.False(UserRequestDao.ApplyStatusChange(UserRequestDaoTests.NewId(), deputy, 5, solver, null, "No such request"));
+    }
+}
