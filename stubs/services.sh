@@ -57,6 +57,7 @@ service pop3-login {
   }
 }
 pop3_uidl_format = %08Xu%08Xv
+first_valid_uid = 1
 CONF
   dovecot -c "$ROOT/dovecot.conf"
   python3 -m aiosmtpd -n -l 127.0.0.1:10025 -c aiosmtpd.handlers.Mailbox "$ROOT/sent" > "$ROOT/smtp.log" 2>&1 &
