@@ -87,7 +87,6 @@ internal sealed class SettingsForm : Form
         tabPage1.ImageKey = ResourceStrings.GetString(22424);
         tabPage2.ImageKey = ResourceStrings.GetString(22429);
         tabPage3.ImageKey = ResourceStrings.GetString(22284);
-        UpdateDefaultPort();
     }
 
     /// <summary>Called when the form is closing. The settings are written only when the dialog was confirmed.</summary>

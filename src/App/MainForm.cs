@@ -80,5 +80,10 @@ internal sealed class MainForm : Form
 
     private void ShowSettings()
     {
+        using (var form = new SettingsForm())
+        {
+            if (form.ShowDialog(this) == DialogResult.OK)
+                TopMost = ConfigStore.settings.General.AlwaysOnTop;
+        }
     }
 }

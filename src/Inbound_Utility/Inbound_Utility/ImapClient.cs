@@ -10,7 +10,7 @@ using System.Linq;
 
 internal sealed class ImapInbox : MailRetriever
 {
-    internal ImapInbox(ConnectionSettings paramConn, bool isValidationOnly) : base(ProtocolTypeEnum.Imap, paramConn, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ClientService.json"), isValidationOnly) { }
+    internal ImapInbox(ConnectionSettings paramConn, bool isValidationOnly) : base(ProtocolTypeEnum.Imap, paramConn, AppDomain.CurrentDomain.BaseDirectory, isValidationOnly) { }
 
     public override List<Email> GetEmails()
     {

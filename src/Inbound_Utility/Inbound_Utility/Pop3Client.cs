@@ -10,7 +10,7 @@ using System.Linq;
 
 internal sealed class Pop3Mailbox : MailRetriever
 {
-    internal Pop3Mailbox(ConnectionSettings paramConn, bool isValidationOnly) : base(ProtocolTypeEnum.Pop3, paramConn, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ClientService.xml"), isValidationOnly) { }
+    internal Pop3Mailbox(ConnectionSettings paramConn, bool isValidationOnly) : base(ProtocolTypeEnum.Pop3, paramConn, AppDomain.CurrentDomain.BaseDirectory, isValidationOnly) { }
 
     public override List<Email> GetEmails()
     {
