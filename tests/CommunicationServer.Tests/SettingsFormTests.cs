@@ -8,6 +8,10 @@ using System.Runtime.ExceptionServices;
 using System.Windows.Forms;
 using Xunit;
 
+// The tests share static state (ConfigStore.settings, ConnectionFactory's connection string) and WinForms under Mono:
+// they run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 /// <summary>The settings dialog, opened with the main window's Settings button and driven through its own controls
 /// against the local servers (SQL Server stand-in, Dovecot).</summary>
 public class SettingsFormTests
