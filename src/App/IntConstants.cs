@@ -13,7 +13,7 @@ internal static class IntConstants
         p[8] = 100;     // title and audit column length
         p[29] = -1;
         p[30] = ',';
-        p[31] = 20;     // short text column length
+        p[31] = 4000;   // note text, file extension and parameter location length
         p[32] = 28;     // note column count
         p[41] = '.';
         p[42] = 110;    // POP3 port

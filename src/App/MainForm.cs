@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
 using Project.Properties;
 
@@ -12,6 +13,10 @@ internal sealed class MainForm : Form
     private readonly Button btnStart;
     private readonly Button btnStop;
     private readonly Button btnSettings;
+    private readonly InboundMailProcessor inboundMail = new InboundMailProcessor();
+    private readonly ResourceMonitor deputySync = new ResourceMonitor();
+    private readonly ResourceLoader reminders = new ResourceLoader();
+    private AgentEventFileReader agentEvents;
 
     internal MainForm()
     {
@@ -75,6 +80,19 @@ internal sealed class MainForm : Form
         btnStart.Enabled = !enabled;
         btnStop.Enabled = enabled;
         btnSettings.Enabled = !enabled;
+        ConnectionFactory.SetConnectionString(ConfigStore.settings.Database.ConnectionString);
+        inboundMail.SetStatusCallback(AddLogLine);
+        inboundMail.SetProcessingEnabled(enabled);
+        deputySync.SetCallback(AddLogLine);
+        deputySync.SetEnabled(enabled);
+        reminders.SetCallback(AddLogLine);
+        reminders.SetEnabled(enabled);
+        // the agent-event reader has no stop: it is started once and keeps watching its folder
+        if (enabled && agentEvents == null && Directory.Exists(ConfigStore.settings.Paths.AgentEventFolder))
+        {
+            agentEvents = new AgentEventFileReader(ConfigStore.settings.Paths.AgentEventFolder);
+            agentEvents.StartWatching();
+        }
         AddLogLine(enabled ? "Services started." : "Services stopped.");
     }
 

@@ -19,7 +19,7 @@ public class NoteAndAttachmentTests
         note.RequestId = noteId;
         note.AccountId = requestId;
         note.Version = 1;
-        note.Quantity = "Thanks, it works again";    // the note text column holds 20 characters
+        note.Quantity = "Thanks, it works again";
         note.Category = 12;
         note.Level = RequestStatusData.UpdateStatus(4);
 
@@ -27,7 +27,7 @@ public class NoteAndAttachmentTests
         Assert.Equal(-1, RequestNote.Save(note));    // the key is taken
 
         DataRow row = Row("THDRequestNote", noteId);
-        Assert.Equal(new object[] { requestId, "Thanks, it works aga", 12, 4, 1, "N", "C" },
+        Assert.Equal(new object[] { requestId, "Thanks, it works again", 12, 4, 1, "N", "C" },
             new object[] { row["RequestId"], row["NoteText"], row["AuthorId"], row["StatusId"], row["Version"], row["Title"], row["NoteType"] });
     }
 
