@@ -243,6 +243,9 @@ internal sealed class InboundMailProcessor
           }
 
           request.Width = defaultCategoryId;
+          request.Month = null;
+          request.Amount = null;
+          request.StartTicks = null;
           string categoryTag = NotificationMailer.ExtractTaggedValue(subject, ResourceStrings.GetString(41970));
           if (!string.IsNullOrWhiteSpace(categoryTag))
           {

@@ -81,7 +81,7 @@ internal sealed class MainForm : Form
         btnStop.Enabled = enabled;
         btnSettings.Enabled = !enabled;
         ConnectionFactory.SetConnectionString(ConfigStore.settings.Database.ConnectionString);
-        inboundMail.SetStatusCallback(AddLogLine);
+        inboundMail.SetStatusCallback(ConfigStore.logger.WriteLog);   // the file and, through LineWritten, the window
         inboundMail.SetProcessingEnabled(enabled);
         deputySync.SetCallback(AddLogLine);
         deputySync.SetEnabled(enabled);

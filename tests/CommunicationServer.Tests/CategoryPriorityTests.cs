@@ -7,7 +7,7 @@ public class CategoryPriorityTests
 
     public CategoryPriorityTests() => ConnectionFactory.SetConnectionString(TestDatabase.ConnectionString);
 
-    static int SaveCategory(int id, string code, int? calendarId, int? minutes, int parentId = 0, string keyword = null)
+    internal static int SaveCategory(int id, string code, int? calendarId, int? minutes, int parentId = 0, string keyword = null)
     {
         var category = RequestCategoryStore.NewRecord();
         category.Severity = parentId;
@@ -20,7 +20,7 @@ public class CategoryPriorityTests
         return RequestCategoryStore.Save(category);
     }
 
-    static int SavePriority(int id, string code, int minutes)
+    internal static int SavePriority(int id, string code, int minutes)
     {
         var priority = RequestPriorityData.CreateRequestPriority();
         priority.Id = id;

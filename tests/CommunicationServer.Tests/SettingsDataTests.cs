@@ -4,7 +4,7 @@ using Xunit;
 
 public class SettingsDataTests
 {
-    static int Save(string category, string name, string value)
+    internal static int Save(string category, string name, string value)
     {
         HelpDeskSettings.SettingsRecord record = HelpDeskSettings.CreateSettings();
         record.Summary = category;

@@ -27,7 +27,7 @@ internal sealed class ImapInbox : MailRetriever
             return null;
         }
 
-        mailClient.Inbox.Open(MailKit.FolderAccess.ReadOnly);
+        mailClient.Inbox.Open(MailKit.FolderAccess.ReadWrite);
         foreach (var uid in mailClient.Inbox.Search(SearchQuery.All))
         {
             var message = mailClient.Inbox.GetMessage(uid);
