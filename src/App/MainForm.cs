@@ -71,7 +71,7 @@ internal sealed class MainForm : Form
             BeginInvoke(new LogLineHandler(AddLogLine), text);
             return;
         }
-        txtLog.AppendText(DateTime.Now.ToString("HH:mm:ss") + " " + text + Environment.NewLine);
+        txtLog.AppendText(text + Environment.NewLine);
     }
 
     /// <summary>Starts or stops the background services.</summary>
@@ -81,11 +81,12 @@ internal sealed class MainForm : Form
         btnStop.Enabled = enabled;
         btnSettings.Enabled = !enabled;
         ConnectionFactory.SetConnectionString(ConfigStore.settings.Database.ConnectionString);
-        inboundMail.SetStatusCallback(ConfigStore.logger.WriteLog);   // the file and, through LineWritten, the window
+        // the services' lines go to the log file and, through LineWritten, to the window
+        inboundMail.SetStatusCallback(ConfigStore.logger.WriteLog);
         inboundMail.SetProcessingEnabled(enabled);
-        deputySync.SetCallback(AddLogLine);
+        deputySync.SetCallback(ConfigStore.logger.WriteLog);
         deputySync.SetEnabled(enabled);
-        reminders.SetCallback(AddLogLine);
+        reminders.SetCallback(ConfigStore.logger.WriteLog);
         reminders.SetEnabled(enabled);
         // the agent-event reader has no stop: it is started once and keeps watching its folder
         if (enabled && agentEvents == null && Directory.Exists(ConfigStore.settings.Paths.AgentEventFolder))
@@ -93,7 +94,7 @@ internal sealed class MainForm : Form
             agentEvents = new AgentEventFileReader(ConfigStore.settings.Paths.AgentEventFolder);
             agentEvents.StartWatching();
         }
-        AddLogLine(enabled ? "Services started." : "Services stopped.");
+        ConfigStore.logger.WriteLog(enabled ? "Services started." : "Services stopped.");
     }
 
     private void ShowSettings()
