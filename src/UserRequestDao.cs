@@ -229,7 +229,7 @@ WHERE R.ID = {0} AND R.OpyId = {1}", requestId, GetRetryLimit()), null, null);
     }
 
     /// <summary>
-    /// Gives the request to another solver (a deputy, or back to the solver it had) and notes why.
+    /// Gives the request to another solver (a deputy, or back to the solver it had), notes why and mails it.
     /// </summary>
     internal static bool ApplyStatusChange(int requestId, int solverId, int level, int previousSolverId, int? deputyId, string noteText)
     {
@@ -249,7 +249,19 @@ ChangedAt = {4}, ChangedBy = {5} WHERE ID = {6} AND OpyId = {7}", NullableIntToS
         note.AccountId = requestId;
         note.Quantity = noteText;
         note.Level = request.Height;
-        return RequestNote.Save(note) != -1;
+        if (RequestNote.Save(note) == -1)
+            return false;
+
+        // the deputy-delegation mail (9), the note's text as its [Remark]; a mail that cannot be built is logged by the
+        // mailer and does not undo the change
+        try
+        {
+            NotificationMailer.BuildAndSendNotification(requestId, 9, noteText);
+        }
+        catch (Exception)
+        {
+        }
+        return true;
     }
 
     /// <summary>

@@ -230,7 +230,6 @@ internal sealed class NotificationMailer
             MailMessage message = new MailMessage
             {
                 BodyEncoding = Encoding.UTF8,
-                BodyTransferEncoding = TransferEncoding.Base64,
                 IsBodyHtml = true,
                 From = new MailAddress(parameters.EmailAddressFrom2),
                 Subject = ReplaceMailTokens(parameters.EmailNotificationSubject2, detail),
@@ -442,7 +441,7 @@ internal sealed class NotificationMailer
                     recipients.AddRange(value1.Split(new char[] { (char)IntConstants.Get(78) }));
                 }
 
-                if (string.IsNullOrWhiteSpace(parameters.EmailNotificationRequestCloseTimeoutRecipientRoles2.Trim()) == false)
+                if (string.IsNullOrWhiteSpace(parameters.EmailNotificationRequestCloseTimeoutTempl2.Trim()) == false)
                 {
                     parameters.EmailNotificationRequestCloseTimeoutTemplSubject2 = parameters.EmailNotificationRequestCloseTimeoutTemplSubject2.Replace(ResourceStrings.GetString(86713), value2);
                     parameters.EmailNotificationRequestCloseTimeoutTemplSubject2 = parameters.EmailNotificationRequestCloseTimeoutTemplSubject2.Replace(ResourceStrings.GetString(86736), value3);
@@ -528,7 +527,6 @@ internal sealed class NotificationMailer
     {
         SmtpClient client = new SmtpClient(parameters.SmtpServerName, (int)parameters.SmtpServerPort)
         {
-            UseDefaultCredentials = string.IsNullOrEmpty(parameters.SmtpServerUserName),
             Credentials = new NetworkCredential(parameters.SmtpServerUserName, parameters.SmtpServerPassword),
             EnableSsl = parameters.SmtpUseSsl,
             DeliveryMethod = SmtpDeliveryMethod.Network

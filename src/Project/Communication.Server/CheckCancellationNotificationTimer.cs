@@ -80,7 +80,8 @@ internal sealed class ResourceMonitor
                     UserRequestDao.ApplyStatusChange(requestId, request.Minimum, record.Level, request.Minimum, null, Project.Properties.Resources.LocalizedString38);
                 }
 
-                AssignRuleData.IsFlagged(record.Id);
+                foreach (int ruleId in DbHelper.GetKeyList("SELECT ID FROM MELRILIXAssignRule WHERE T_Group_Cert_User_Level = " + record.Id + DbHelper.BuildRetryMessage(""), "ID"))
+                    AssignRuleData.IsFlagged(ruleId);
             }
 
             DeputyRepository.IsDatabaseEmpty();
