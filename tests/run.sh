@@ -12,4 +12,9 @@ if [ -z "${DISPLAY:-}" ]; then
   trap 'bash stubs/services.sh stop; kill $xvfb' EXIT
   export DISPLAY=:97
 fi
-dotnet test tests/CommunicationServer.Tests -nologo
+out=$(mktemp)
+dotnet test tests/CommunicationServer.Tests -nologo | tee "$out"
+status=${PIPESTATUS[0]}
+sed -nE 's/.*Failed: +([0-9]+), Passed: +([0-9]+), Skipped: +([0-9]+).*/\2 passed, \1 failed, \3 skipped/p' "$out"
+rm -f "$out"
+exit $status

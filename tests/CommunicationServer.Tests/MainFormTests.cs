@@ -1,5 +1,5 @@
 using System.Linq;
-using System.Threading.Tasks;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -17,7 +17,9 @@ public class MainFormTests
             start.PerformClick();
             Assert.False(start.Enabled);
             Assert.True(stop.Enabled);
-            Task.Run(() => ConfigStore.logger.LogWarning("from a worker thread")).Wait();
+            var worker = new Thread(() => ConfigStore.logger.LogWarning("from a worker thread"));
+            worker.Start();
+            worker.Join();
             Application.DoEvents();
             stop.PerformClick();
 
