@@ -3,7 +3,7 @@
 #   SQL Server stand-in (stubs/SqlServer) on 14330, login hd / secret, schema src/Database/HelpDesk.sql
 #   Dovecot (Debian) IMAP on 10143 and POP3 on 10110, user helpdesk / secret (the password is also its XOAUTH2 token)
 #   an SMTP server (Debian's python3-aiosmtpd) on 10025 that stores every mail it gets in the Maildir $ROOT/sent
-# ROOT defaults to /tmp/hd-services; its mailboxes are $ROOT/mail/USER/Maildir.
+# ROOT (HD_SERVICES) defaults to /tmp/hd-services; its mailboxes are $ROOT/mail/USER/Maildir.
 set -eu
 here=$(cd "$(dirname "$0")" && pwd)
 ROOT=${HD_SERVICES:-/tmp/hd-services}
@@ -63,9 +63,11 @@ CONF
   /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:10025 -c aiosmtpd.handlers.Mailbox "$ROOT/sent" > "$ROOT/smtp.log" 2>&1 &
   echo $! > "$ROOT/smtp.pid"
   # the stand-in loads the schema only into a data file without tables: start afresh when the schema changed
-  [ "$here/../src/Database/HelpDesk.sql" -nt "$ROOT/helpdesk.db" ] && rm -f "$ROOT"/helpdesk.db*
+  # HD_SEED may name a file of first data loaded after the schema
+  cat "$here/../src/Database/HelpDesk.sql" ${HD_SEED:+"$HD_SEED"} > "$ROOT/schema.new"
+  cmp -s "$ROOT/schema.new" "$ROOT/schema.sql" || { mv "$ROOT/schema.new" "$ROOT/schema.sql"; rm -f "$ROOT"/helpdesk.db*; }
   dotnet "$here/SqlServer/bin/SqlServerStandIn.dll" --port 14330 --user hd --password secret \
-    --schema "$here/../src/Database/HelpDesk.sql" --data "$ROOT/helpdesk.db" > "$ROOT/sqlserver.log" 2>&1 &
+    --schema "$ROOT/schema.sql" --data "$ROOT/helpdesk.db" > "$ROOT/sqlserver.log" 2>&1 &
   echo $! > "$ROOT/sqlserver.pid"
   for i in $(seq 1 100); do
     grep -q "listening" "$ROOT/sqlserver.log" 2>/dev/null && return 0

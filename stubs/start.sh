@@ -5,7 +5,7 @@ set -eu
 cd "$(dirname "$0")/.."
 dotnet build stubs/SqlServer -nologo -v q
 dotnet build src -nologo -v q
-bash stubs/services.sh start
+HD_SEED=stubs/start-data.sql bash stubs/services.sh start
 bin=src/bin/Debug/net48
 work=${HD_SERVICES:-/tmp/hd-services}/work
 mkdir -p "$work/raw" "$work/share" "$work/storage" "$work/agent-events"
