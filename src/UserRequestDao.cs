@@ -119,6 +119,27 @@ internal sealed class UserRequestDao : DbHelper
         }
     }
 
+    // The request's columns that Save and TryUpdate write, in the order of ColumnValues.
+    private static readonly string[] Columns = {"CategoryId", "StatusId", "PriorityId", "DueDate", "Deadline", "Subject",
+        "Description", "ContactEmail", "RequesterEmail", "RequesterId", "CustomerId", "RequesterRemarks", "RequesterTitle",
+        "SolverGroupId", "SolverId", "PreviousSolverId", "WaitingMinutes", "ProcessedAt", "FirstProcessedAt", "ParentId",
+        "RequestTypeId", "Kind", "Department", "Resolution", "Source", "Notes", "Channel", "Label"};
+
+    private static string[] ColumnValues(UserRequest record)
+    {
+        return new[] {NullableIntToString(record.Width), NullableIntToString(record.Height), NullableIntToString(record.Month),
+            LongText(record.Amount), LongText(record.StartTicks), SqlText(record.Location, IntConstants.ctj(52)),
+            SqlText(record.ContactName, IntConstants.ctj(110)), SqlText(record.ContactEmail, IntConstants.ctj(99)),
+            SqlText(record.Queue, IntConstants.ctj(99)), record.Level.ToString(CultureInfo.InvariantCulture), IntText(record.Score),
+            SqlText(record.SubCategory, 30), SqlText(record.Assignee, 30), NullableIntToString(record.Weight),
+            NullableIntToString(record.Quantity), NullableIntToString(record.Minimum), NullableIntToString(record.Rank),
+            LongText(record.OpenedTicks), LongText(record.EndTicks), NullableIntToString(record.ParentId),
+            NullableIntToString(record.CategoryId), SqlText(record.Subject, IntConstants.ctj(6)),
+            SqlText(record.Department, IntConstants.ctj(6)), SqlText(record.Resolution, IntConstants.ctj(6)),
+            SqlText(record.Source, IntConstants.ctj(6)), SqlText(record.Notes, IntConstants.ctj(6)),
+            SqlText(record.Channel, IntConstants.ctj(6)), SqlText(record.Label, IntConstants.ctj(6))};
+    }
+
     /// <summary>
     /// Inserts the request (a new key when its Id is not set). Returns its Id, -1 when it was not written.
     /// </summary>
@@ -127,26 +148,11 @@ internal sealed class UserRequestDao : DbHelper
         if (record.Id <= 0)
             record.Id = DatabaseContext.GetInstance(true).IncrementCounter(TableName, "");
 
-        string sql = @"INSERT INTO THDRequest (ID, OpyId, CategoryId, StatusId, PriorityId, DueDate, Deadline, Subject, Description,
-ContactEmail, RequesterEmail, RequesterId, CustomerId, RequesterRemarks, RequesterTitle, SolverGroupId, SolverId, PreviousSolverId,
-WaitingMinutes, ProcessedAt, FirstProcessedAt, ParentId, RequestTypeId, Kind, Department, Resolution, Source, Notes, Channel, Label,
-CreatedAt, CreatedBy, RowVersion)
-VALUES ({0}, {1}, {2}, {3}, {4}, {5}, {6}, {7}, {8}, {9}, {10}, {11}, {12}, {13}, {14}, {15}, {16}, {17}, {18}, {19}, {20}, {21}, {22},
-{23}, {24}, {25}, {26}, {27}, {28}, {29}, {30}, {31}, 0)";
-        object[] values = {record.Id, GetRetryLimit(), NullableIntToString(record.Width), NullableIntToString(record.Height),
-            NullableIntToString(record.Month), LongText(record.Amount), LongText(record.StartTicks),
-            SqlText(record.Location, IntConstants.ctj(52)), SqlText(record.ContactName, IntConstants.ctj(110)),
-            SqlText(record.ContactEmail, IntConstants.ctj(99)), SqlText(record.Queue, IntConstants.ctj(99)),
-            record.Level, IntText(record.Score), SqlText(record.SubCategory, 30),
-            SqlText(record.Assignee, 30), NullableIntToString(record.Weight), NullableIntToString(record.Quantity),
-            NullableIntToString(record.Minimum), NullableIntToString(record.Rank), LongText(record.OpenedTicks), LongText(record.EndTicks),
-            NullableIntToString(record.ParentId), NullableIntToString(record.CategoryId), SqlText(record.Subject, IntConstants.ctj(6)),
-            SqlText(record.Department, IntConstants.ctj(6)), SqlText(record.Resolution, IntConstants.ctj(6)),
-            SqlText(record.Source, IntConstants.ctj(6)), SqlText(record.Notes, IntConstants.ctj(6)),
-            SqlText(record.Channel, IntConstants.ctj(6)), SqlText(record.Label, IntConstants.ctj(6)),
-            UnixTime.UnixSecondsNow(), GetNullText()};
+        string sql = string.Format("INSERT INTO THDRequest (ID, OpyId, {0}, CreatedAt, CreatedBy, RowVersion) VALUES ({1}, {2}, {3}, {4}, {5}, 0)",
+            string.Join(", ", Columns), record.Id, GetRetryLimit(), string.Join(", ", ColumnValues(record)), UnixTime.UnixSecondsNow(),
+            GetNullText());
 
-        if (ExecuteNonQuery2(string.Format(sql, values), null, null) == 1)
+        if (ExecuteNonQuery2(sql, null, null) == 1)
             return record.Id;
         return -1;
     }
@@ -156,26 +162,11 @@ VALUES ({0}, {1}, {2}, {3}, {4}, {5}, {6}, {7}, {8}, {9}, {10}, {11}, {12}, {13}
     /// </summary>
     internal static bool TryUpdate(UserRequest record)
     {
-        string sql = @"UPDATE THDRequest SET CategoryId = {0}, StatusId = {1}, PriorityId = {2}, DueDate = {3}, Deadline = {4},
-Subject = {5}, Description = {6}, ContactEmail = {7}, RequesterEmail = {8}, RequesterId = {9}, CustomerId = {10},
-RequesterRemarks = {11}, RequesterTitle = {12}, SolverGroupId = {13}, SolverId = {14}, PreviousSolverId = {15},
-WaitingMinutes = {16}, ProcessedAt = {17}, FirstProcessedAt = {18}, ParentId = {19}, RequestTypeId = {20}, Kind = {21},
-Department = {22}, Resolution = {23}, Source = {24}, Notes = {25}, Channel = {26}, Label = {27}, ChangedAt = {28}, ChangedBy = {29}
-WHERE ID = {30} AND OpyId = {31}";
-        object[] values = {NullableIntToString(record.Width), NullableIntToString(record.Height), NullableIntToString(record.Month),
-            LongText(record.Amount), LongText(record.StartTicks), SqlText(record.Location, IntConstants.ctj(52)),
-            SqlText(record.ContactName, IntConstants.ctj(110)), SqlText(record.ContactEmail, IntConstants.ctj(99)),
-            SqlText(record.Queue, IntConstants.ctj(99)), record.Level, IntText(record.Score),
-            SqlText(record.SubCategory, 30), SqlText(record.Assignee, 30), NullableIntToString(record.Weight),
-            NullableIntToString(record.Quantity), NullableIntToString(record.Minimum), NullableIntToString(record.Rank),
-            LongText(record.OpenedTicks), LongText(record.EndTicks), NullableIntToString(record.ParentId),
-            NullableIntToString(record.CategoryId), SqlText(record.Subject, IntConstants.ctj(6)),
-            SqlText(record.Department, IntConstants.ctj(6)), SqlText(record.Resolution, IntConstants.ctj(6)),
-            SqlText(record.Source, IntConstants.ctj(6)), SqlText(record.Notes, IntConstants.ctj(6)),
-            SqlText(record.Channel, IntConstants.ctj(6)), SqlText(record.Label, IntConstants.ctj(6)),
-            UnixTime.UnixSecondsNow(), GetNullText(), record.Id, GetRetryLimit()};
+        string sql = string.Format("UPDATE THDRequest SET {0}, ChangedAt = {1}, ChangedBy = {2} WHERE ID = {3} AND OpyId = {4}",
+            string.Join(", ", Columns.Zip(ColumnValues(record), (column, value) => column + " = " + value)), UnixTime.UnixSecondsNow(),
+            GetNullText(), record.Id, GetRetryLimit());
 
-        return ExecuteNonQuery2(string.Format(sql, values), null, null) == 1;
+        return ExecuteNonQuery2(sql, null, null) == 1;
     }
 
     /// <summary>
