@@ -8,7 +8,7 @@ dotnet build src -nologo -v q
 HD_SEED=stubs/start-data.sql bash stubs/services.sh start
 bin=src/bin/Debug/net48
 work=${HD_SERVICES:-/tmp/hd-services}/work
-mkdir -p "$work/raw" "$work/share" "$work/storage" "$work/agent-events"
+mkdir -p "$work/raw" "$work/share" "$work/storage/Upload" "$work/storage/Archive" "$work/agent-events"
 if [ ! -f "$bin/CommunicationServer.settings.xml" ]; then
   cat > "$bin/CommunicationServer.settings.xml" <<XML
 <?xml version="1.0"?>
