@@ -29,9 +29,10 @@ sealed class Session(TcpClient client, Options options)
                     case 0x12: reply.PreLogin(); break;
                     case 0x10: if (!Login(data, reply)) { Send(reply); return; } break;
                     case 0x01: ResetIfAsked(status, reply); Batch(Encoding.Unicode.GetString(data[AllHeaders(data)..]), reply); break;
+                    case 0x03: ResetIfAsked(status, reply); Rpc(data, reply); break;
                     case 0x0E: ResetIfAsked(status, reply); TransactionRequest(data, reply); break;
                     case 0x06: reply.Done(0x20); break; // attention: we never run in the background, so just acknowledge
-                    default: reply.Error(50000, 16, $"SqlServerStandIn does not support TDS request type 0x{type:X2} (e.g. parameterized commands / RPC)."); reply.Done(0x02); break;
+                    default: reply.Error(50000, 16, $"SqlServerStandIn does not support TDS request type 0x{type:X2}."); reply.Done(0x02); break;
                 }
                 Send(reply);
             }
@@ -100,6 +101,29 @@ sealed class Session(TcpClient client, Options options)
             else Execute(TSql.Translate(text), null, reply);
         }
         catch (Exception e) { reply.Error(2812, 16, e.Message); reply.Done(0x02); }
+    }
+
+    // RPC request: only sp_executesql (proc id 10), as SqlClient sends a text command with parameters:
+    // @stmt, @params (the declarations, not needed here), then the values, bound to SQLite by name.
+    void Rpc(byte[] d, Tokens reply)
+    {
+        try
+        {
+            var r = new BinaryReader(new MemoryStream(d, AllHeaders(d), d.Length - AllHeaders(d)));
+            ushort nameLength = r.ReadUInt16();
+            if (nameLength != 0xFFFF || r.ReadUInt16() != 10) throw new Exception("SqlServerStandIn supports only sp_executesql as an RPC.");
+            r.ReadUInt16(); // option flags
+            var values = new List<(string Name, object Value)>();
+            while (r.BaseStream.Position < r.BaseStream.Length)
+            {
+                string name = Encoding.Unicode.GetString(r.ReadBytes(r.ReadByte() * 2));
+                r.ReadByte(); // status flags
+                values.Add((name, RpcValue.Read(r)));
+            }
+            var args = values.Skip(2).ToDictionary(v => v.Name, v => v.Value, StringComparer.OrdinalIgnoreCase);
+            Execute(TSql.Translate((string)values[0].Value), args, reply);
+        }
+        catch (Exception e) { reply.Error(50000, 16, e.Message); reply.Done(0x02); }
     }
 
     // Runs the statements one by one: each gives COLMETADATA/ROW.../DONE or a DONE with its row count.

@@ -156,3 +156,61 @@ sealed class Tokens
         }
     }
 }
+
+// Reads an RPC parameter's TYPE_INFO and value (as SqlClient sends them) into what SQLite binds: long, double, string or null.
+static class RpcValue
+{
+    public static object Read(BinaryReader r)
+    {
+        byte type = r.ReadByte();
+        switch (type)
+        {
+            case 0x26: case 0x68: case 0x6D: case 0x6F: // INTN, BITN, FLTN, DATETIMN: BYTE max length, BYTE length + value
+            {
+                r.ReadByte();
+                byte n = r.ReadByte();
+                if (n == 0) return null;
+                if (type == 0x6D) return n == 4 ? r.ReadSingle() : r.ReadDouble();
+                if (type == 0x6F) // days since 1900-01-01, then 1/300 s (8 bytes) or days and minutes (4 bytes)
+                    return (n == 8 ? new DateTime(1900, 1, 1).AddDays(r.ReadInt32()).AddMilliseconds(r.ReadUInt32() * 10 / 3.0)
+                        : new DateTime(1900, 1, 1).AddDays(r.ReadUInt16()).AddMinutes(r.ReadUInt16())).ToString("yyyy-MM-dd HH:mm:ss.fff");
+                return n switch { 1 => (long)r.ReadByte(), 2 => r.ReadInt16(), 4 => r.ReadInt32(), _ => r.ReadInt64() };
+            }
+            case 0x6A: case 0x6C: // DECIMALN, NUMERICN: BYTE max length, precision, scale; BYTE length, sign, magnitude
+            {
+                r.ReadBytes(2);
+                byte scale = r.ReadByte(), n = r.ReadByte();
+                if (n == 0) return null;
+                bool positive = r.ReadByte() == 1;
+                var magnitude = new System.Numerics.BigInteger(r.ReadBytes(n - 1).Concat(new byte[] { 0 }).ToArray());
+                return (positive ? 1 : -1) * (double)magnitude / Math.Pow(10, scale);
+            }
+            case 0xE7: case 0xEF: case 0xA7: case 0xAF: // N/VARCHAR, N/CHAR: USHORT max length, collation; USHORT length or PLP
+            {
+                ushort max = r.ReadUInt16();
+                r.ReadBytes(5);
+                byte[] bytes = max == 0xFFFF ? Plp(r) : r.ReadUInt16() is var n && n == 0xFFFF ? null : r.ReadBytes(n);
+                return Text(type, bytes);
+            }
+            case 0x63: case 0x23: // NTEXT, TEXT: LONG max length, collation; LONG length
+            {
+                r.ReadInt32();
+                r.ReadBytes(5);
+                int n = r.ReadInt32();
+                return Text(type, n < 0 ? null : r.ReadBytes(n));
+            }
+            default: throw new Exception($"SqlServerStandIn does not support RPC parameters of TDS type 0x{type:X2}.");
+        }
+    }
+
+    static string Text(byte type, byte[] bytes) => bytes == null ? null : type is 0xE7 or 0xEF or 0x63 ? Encoding.Unicode.GetString(bytes) : Encoding.Latin1.GetString(bytes);
+
+    // PLP: ULONGLONG total length (all ones = NULL), then chunks of ULONG length, ended by a zero length.
+    static byte[] Plp(BinaryReader r)
+    {
+        if (r.ReadUInt64() == ulong.MaxValue) return null;
+        var data = new MemoryStream();
+        for (uint n; (n = r.ReadUInt32()) != 0;) data.Write(r.ReadBytes((int)n));
+        return data.ToArray();
+    }
+}

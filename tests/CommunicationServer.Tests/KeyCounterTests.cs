@@ -20,5 +20,19 @@ public class KeyCounterTests
         Assert.Equal(-1, context.IncrementCounter(table, ""));
         Assert.Contains("locked", DatabaseContext.LastError);
         Assert.Equal(3, DbHelper.ExecuteScalarInt(lastKey));
+        Assert.Equal(3, context.RunScalar(table));
+    }
+
+    [Fact]
+    public void ATableNameWithAQuoteGetsItsOwnCounter()
+    {
+        ConnectionFactory.SetConnectionString(TestDatabase.ConnectionString);
+        string table = "TTest'" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        DatabaseContext context = DatabaseContext.GetInstance(true);
+
+        Assert.Equal(1, context.IncrementCounter(table, ""));
+        Assert.Equal(2, context.IncrementCounter(table, ""));
+        Assert.True(context.RunCommand(table, 7));
+        Assert.Equal(7, context.RunScalar(table));
     }
 }

@@ -41,6 +41,26 @@ public class PersonDataTests
     }
 
     [Fact]
+    public void PersonalNumberAndGroupAreStoredAsGiven()
+    {
+        ConnectionFactory.SetConnectionString(TestDatabase.ConnectionString);
+        string n = Guid.NewGuid().ToString("N").Substring(0, 8);
+        PersonStore.PersonRecord person;
+        PersonStore.InitializeRecord(out person);
+        person.LastName = "L" + n;
+        person.ReferenceNumber = "O'Neil-" + n;
+        person.Group = "Printers' desk";
+        int id = PersonStore.SavePerson(person);
+        Assert.True(id > 0);
+
+        person = PersonStore.LoadPerson(id);
+        Assert.Equal(("O'Neil-" + n, "Printers' desk"), (person.ReferenceNumber, person.Group));
+        person.Group = "Field's desk";
+        Assert.True(PersonStore.IsDuplicate(person));
+        Assert.Equal("Field's desk", PersonStore.LoadPerson(id).Group);
+    }
+
+    [Fact]
     public void CategoryRecipientsFollowKindAndSolverGroup()
     {
         ConnectionFactory.SetConnectionString(TestDatabase.ConnectionString);

@@ -127,7 +127,7 @@ internal class DbHelper {
                     count++;
                 }
 
-                t.GetField(fi.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValueDirect(__makeref(data), tdata);
+                t.GetField(fi.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValueDirect(__makeref(data), Convert.ChangeType(tdata, fi.FieldType));
 
             } else if (fi.FieldType.UnderlyingSystemType == typeof(short?)
                 || fi.FieldType.UnderlyingSystemType == typeof(int?)
@@ -151,7 +151,7 @@ internal class DbHelper {
 
 
 
-                if (tdata.HasValue) t.GetField(fi.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValueDirect(__makeref(data), tdata);
+                if (tdata.HasValue) t.GetField(fi.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValueDirect(__makeref(data), Convert.ChangeType(tdata.Value, Nullable.GetUnderlyingType(fi.FieldType)));
 
             } else if (fi.FieldType.UnderlyingSystemType == typeof(string)) {
 
@@ -482,6 +482,10 @@ internal class DbHelper {
         ConnectionFactory.CloseConnection(conn);
     }
 
+    internal static DbParameter CreateParameter(string name, object value) {
+        return new SqlParameter(ResourceStrings.GetString(71848) + name, value ?? DBNull.Value);
+    }
+
     internal static DbParameter CreateParameter(string name, DbType DataType, int size) {
 
         if (GetProviderKind() == 0) {
@@ -524,12 +528,12 @@ internal class DbHelper {
     /// <param name="strSql"></param>
     /// <param name="conn"></param>
     /// <returns></returns>
-    internal static DbCommand CreateCommand(string strSql, DbConnection conn) {
+    internal static DbCommand CreateCommand(string strSql, DbConnection conn, params DbParameter[] parameters) {
 
-        return CreateCommandWithTransaction(strSql, conn, null);
+        return CreateCommandWithTransaction(strSql, conn, null, parameters);
     }
 
-    internal static DbCommand CreateCommandWithTransaction(string strSql, DbConnection conn, DbTransaction trans) {
+    internal static DbCommand CreateCommandWithTransaction(string strSql, DbConnection conn, DbTransaction trans, params DbParameter[] parameters) {
         DbCommand cmd = null;
 
         if (GetDatabaseType() == 0) {
@@ -544,6 +548,7 @@ internal class DbHelper {
         }
 
         cmd.CommandTimeout = IntConstants.ctj(123);
+        cmd.Parameters.AddRange(parameters);
 
         return cmd;
     }
@@ -566,11 +571,11 @@ internal class DbHelper {
         return TryExecuteScalarInt(strSql, conn, trans, defValue).GetValueOrDefault(defValue);
     }
 
-    public static int? TryExecuteScalarInt(string strSql, DbConnection conn = null, DbTransaction trans = null, int? defValue = null) {
+    public static int? TryExecuteScalarInt(string strSql, DbConnection conn = null, DbTransaction trans = null, int? defValue = null, params DbParameter[] parameters) {
 
 
         try {
-            object ansValue = ExecuteScalarObject(strSql, conn, trans);
+            object ansValue = ExecuteScalarObject(strSql, conn, trans, parameters);
             if (ansValue == null || (ansValue == DBNull.Value)) {
                 return defValue;
             } else if (string.IsNullOrEmpty(ansValue?.ToString())) {
@@ -609,7 +614,7 @@ internal class DbHelper {
 
     }
 
-    internal static object ExecuteScalarObject(string strSql, DbConnection conn, DbTransaction trans) {
+    internal static object ExecuteScalarObject(string strSql, DbConnection conn, DbTransaction trans, params DbParameter[] parameters) {
 
 
         if (strSql.Trim().Length == 0) {
@@ -629,7 +634,7 @@ internal class DbHelper {
                 conn.Open();
             }
 
-            return CreateCommandWithTransaction(strSql, conn, trans).ExecuteScalar();
+            return CreateCommandWithTransaction(strSql, conn, trans, parameters).ExecuteScalar();
 
         } catch (Exception ex) {
 
@@ -672,12 +677,13 @@ internal class DbHelper {
 
 
 
-            DbDataReader dr = CreateCommandWithTransaction(strSql, conn, trans).ExecuteReader();
-
-            if (dr.Read()) {
-                return dr.GetValue(swidth);
-            } else {
-                return null;
+            using (DbCommand cmd = CreateCommandWithTransaction(strSql, conn, trans))
+            using (DbDataReader dr = cmd.ExecuteReader()) {
+                if (dr.Read()) {
+                    return dr.GetValue(swidth);
+                } else {
+                    return null;
+                }
             }
 
 
@@ -705,7 +711,7 @@ internal class DbHelper {
 
 
 
-    internal static DbDataReader ExecuteReader2(string strSql, DbConnection conn, DbTransaction trans = null, bool AutoCloseConnection = true) {
+    internal static DbDataReader ExecuteReader2(string strSql, DbConnection conn, DbTransaction trans = null, bool AutoCloseConnection = true, params DbParameter[] parameters) {
 
         if (strSql.Trim().Length == 0) {
             throw new Exception(ResourceStrings.GetString(70487));
@@ -718,14 +724,15 @@ internal class DbHelper {
             }
 
             if (trans != null) {
-                return CreateCommandWithTransaction(strSql, conn, trans).ExecuteReader();
+                return CreateCommandWithTransaction(strSql, conn, trans, parameters).ExecuteReader();
             } else {
-                return CreateCommand(strSql, conn).ExecuteReader();
+                return CreateCommand(strSql, conn, parameters).ExecuteReader();
             }
 
 
         } catch (Exception ex) {
             LastError = strSql + ResourceStrings.GetString(70282) + ex.Message;
+            throw;
         }
 
 
@@ -739,14 +746,14 @@ internal class DbHelper {
     /// <param name="strSql"></param>
     /// <param name="conn"></param>
     /// <returns></returns>
-    internal static int ExecuteNonQuery2(string strSql, DbConnection conn = null, DbTransaction trans = null) {
+    internal static int ExecuteNonQuery2(string strSql, DbConnection conn = null, DbTransaction trans = null, params DbParameter[] parameters) {
 
         string notifyMessage;
-        return ExecuteNonQueryWithError(strSql, conn, trans, true, out notifyMessage);
+        return ExecuteNonQueryWithError(strSql, conn, trans, true, out notifyMessage, parameters);
 
     }
 
-    internal static int ExecuteNonQueryWithError(string strSql, DbConnection conn, DbTransaction trans, bool AutoCloseConnection, out string notifyMessage) {
+    internal static int ExecuteNonQueryWithError(string strSql, DbConnection conn, DbTransaction trans, bool AutoCloseConnection, out string notifyMessage, params DbParameter[] parameters) {
 
         notifyMessage = "";
 
@@ -768,9 +775,9 @@ internal class DbHelper {
             }
 
             if (trans != null) {
-                return CreateCommandWithTransaction(strSql, conn, trans).ExecuteNonQuery();
+                return CreateCommandWithTransaction(strSql, conn, trans, parameters).ExecuteNonQuery();
             } else {
-                return CreateCommandWithTransaction(strSql, conn, null).ExecuteNonQuery();
+                return CreateCommandWithTransaction(strSql, conn, null, parameters).ExecuteNonQuery();
             }
 
 
@@ -838,6 +845,10 @@ internal class DbHelper {
         }
 
 
+
+        if (sdr.IsDBNull(index)) {
+            return default(T);
+        }
 
         T result = sdr.GetFieldValue<T>(index);
         if (result is System.DBNull) {
@@ -927,7 +938,9 @@ internal class DbHelper {
         try {
             sda.SelectCommand.CommandTimeout = IntConstants.ctj(123);
             sda.Fill(dt);
-        } catch {
+        } catch (Exception ex) {
+            LastError = strSql + ResourceStrings.GetString(70282) + ex.Message;
+            throw;
         }
 
         return dt;

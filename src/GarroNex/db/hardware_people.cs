@@ -176,7 +176,7 @@ internal sealed class PersonStore : DbHelper
 		object[] values = new object[44];
 		values[0] = record.RecordId;
 		values[1] = GetRetryLimit();
-		values[2] = record.ReferenceNumber;
+		values[2] = "@PersNo";
 		values[3] = QuoteOrNull(record.LastName);
 		values[4] = QuoteOrNull(record.FirstName);
 		values[5] = QuoteOrNull(record.MiddleName);
@@ -202,7 +202,7 @@ internal sealed class PersonStore : DbHelper
 		values[25] = QuoteOrNull(record.Division);
 		values[26] = QuoteOrNull(record.Country);
 		values[27] = QuoteOrNull(record.Zone);
-		values[28] = record.Group;
+		values[28] = "@UserGroup";
 		values[29] = QuoteOrNull(record.Category);
 		values[30] = QuoteOrNull(record.Tag);
 		values[31] = NullableIntToString(record.Priority);
@@ -218,7 +218,7 @@ internal sealed class PersonStore : DbHelper
 		values[41] = record.RecordAuditInfo.CategoryId;
 		values[42] = record.Flags;
 		values[43] = record.Level;
-		if (ExecuteNonQuery2(string.Format(sqlFormat, values), null, null) == 1)
+		if (ExecuteNonQuery2(string.Format(sqlFormat, values), null, null, CreateParameter("PersNo", record.ReferenceNumber), CreateParameter("UserGroup", record.Group)) == 1)
 		{
 			return record.RecordId;
 		}
@@ -271,7 +271,7 @@ internal sealed class PersonStore : DbHelper
 		record = TrimFields(record);
 		string sqlFormat = ResourceStrings.GetString(65720);
 		object[] values = new object[43];
-		values[0] = record.ReferenceNumber;
+		values[0] = "@PersNo";
 		values[1] = QuoteOrNull(record.LastName);
 		values[2] = QuoteOrNull(record.FirstName);
 		values[3] = QuoteOrNull(record.MiddleName);
@@ -297,7 +297,7 @@ internal sealed class PersonStore : DbHelper
 		values[23] = QuoteOrNull(record.Division);
 		values[24] = QuoteOrNull(record.Country);
 		values[25] = QuoteOrNull(record.Zone);
-		values[26] = record.Group;
+		values[26] = "@UserGroup";
 		values[27] = QuoteOrNull(record.Category);
 		values[28] = QuoteOrNull(record.Tag);
 		values[29] = NullableIntToString(record.Priority);
@@ -314,7 +314,7 @@ internal sealed class PersonStore : DbHelper
 		values[40] = record.Flags;
 		values[41] = record.Level;
 		values[42] = record.RecordId;
-		return ExecuteNonQuery2(string.Format(sqlFormat, values) + BuildRetryMessage(""), null, null) >= 0;
+		return ExecuteNonQuery2(string.Format(sqlFormat, values) + BuildRetryMessage(""), null, null, CreateParameter("PersNo", record.ReferenceNumber), CreateParameter("UserGroup", record.Group)) >= 0;
 	}
 
 	internal static int WriteLogEntry(int mode, int parentId, string filterValue, string nameValue, string keyValue)

@@ -57,8 +57,8 @@ internal sealed class DatabaseContext
 	{
 		try
 		{
-			string sql = ResourceStrings.GetString(82160) + filter + ResourceStrings.GetString(82034);
-			return DbHelper.TryExecuteScalarInt(sql, connection, null, null).GetValueOrDefault(-1);
+			string sql = ResourceStrings.GetString(82160) + ResourceStrings.GetString(82034);
+			return DbHelper.TryExecuteScalarInt(sql, connection, null, null, DbHelper.CreateParameter("TableName", filter)).GetValueOrDefault(-1);
 		}
 		catch (Exception ex)
 		{
@@ -87,8 +87,8 @@ internal sealed class DatabaseContext
 				dbTransaction = connection.BeginTransaction();
 
 				reader = DbHelper.ExecuteReader2(
-					ResourceStrings.GetString(82863) + ip + ResourceStrings.GetString(82542)
-					, dbTransaction.Connection, dbTransaction, true
+					ResourceStrings.GetString(82863)
+					, dbTransaction.Connection, dbTransaction, true, DbHelper.CreateParameter("TableName", ip)
 					);
 
 				if (reader.Read() && !reader.IsDBNull(0))
@@ -106,9 +106,8 @@ internal sealed class DatabaseContext
 							ResourceStrings.GetString(97409),
 							(num < 1) ? 1 : num,
 							(hostname == "") ? ResourceStrings.GetString(97354) : ResourceStrings.GetString(97636),
-							DbHelper.QuoteOrNull(hostname),
-							ip
-							), dbTransaction.Connection, dbTransaction
+							DbHelper.QuoteOrNull(hostname)
+							), dbTransaction.Connection, dbTransaction, DbHelper.CreateParameter("TableName", ip)
 						);
 					return num;
 				}
@@ -121,10 +120,9 @@ internal sealed class DatabaseContext
 					string.Format(
 						ResourceStrings.GetString(98248),
 						newKey,
-						ip,
 						(hostname == "") ? ResourceStrings.GetString(97354) : ResourceStrings.GetString(97636),
 						DbHelper.QuoteOrNull(hostname)
-						), dbTransaction.Connection, dbTransaction
+						), dbTransaction.Connection, dbTransaction, DbHelper.CreateParameter("TableName", ip)
 					);
 				num = 1;
 				return num;
@@ -156,7 +154,7 @@ internal sealed class DatabaseContext
 
 	internal bool RunCommand(string ip, int last_key)
 	{
-		DbHelper.ExecuteNonQuery2(string.Format(ResourceStrings.GetString(96637), last_key, ip), connection, null);
+		DbHelper.ExecuteNonQuery2(string.Format(ResourceStrings.GetString(96637), last_key), connection, null, DbHelper.CreateParameter("TableName", ip));
 		return true;
 	}
 }
