@@ -56,6 +56,19 @@ public class CategoryPriorityTests
     }
 
     [Fact]
+    public void ANameWithAQuoteAtItsColumnLimitIsStoredWhole()
+    {
+        var priority = RequestPriorityData.CreateRequestPriority();
+        priority.Id = n + 6;
+        priority.Owner = "Sales" + new string('x', 94) + "'";
+        Assert.Equal(n + 6, RequestPriorityData.Save(priority));
+        Assert.Equal(priority.Owner, RequestPriorityData.GetById(n + 6).Owner);
+        priority.Owner = "O'Brien";
+        Assert.True(RequestPriorityData.Update(priority));
+        Assert.Equal("O'Brien", RequestPriorityData.GetById(n + 6).Owner);
+    }
+
+    [Fact]
     public void DueDateCountsOnlyBusinessMinutes()
     {
         int id = n + 1;

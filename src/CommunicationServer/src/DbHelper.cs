@@ -377,11 +377,11 @@ internal class DbHelper {
 
         inputValue = inputValue.Trim();
 
-        inputValue = inputValue.Replace(ResourceStrings.GetString(72996), ResourceStrings.GetString(72998));
-
         if (inputValue.Length > maxLength) {
-            return inputValue.Substring(0, maxLength);
+            inputValue = inputValue.Substring(0, maxLength);
         }
+
+        inputValue = inputValue.Replace(ResourceStrings.GetString(72996), ResourceStrings.GetString(72998));
 
         return inputValue;
     }

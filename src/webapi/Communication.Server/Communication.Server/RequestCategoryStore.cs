@@ -138,7 +138,7 @@ internal sealed class RequestCategoryStore : DbHelper
                 myValue.OpenedByUserId = GetValueOrNull<System.Nullable<int>>(myDr, ResourceStrings.GetString(73162));
                 myValue.ClosedByUserId = GetValueOrNull<System.Nullable<int>>(myDr, ResourceStrings.GetString(71850));
                 myValue.Notes = myDr[ResourceStrings.GetString(71806)].ToString();
-                myValue.Severity = new System.Nullable<int>(GetValueOrNull<int>(myDr, ResourceStrings.GetString(71793)));
+                myValue.Severity = GetValueOrNull<System.Nullable<int>>(myDr, ResourceStrings.GetString(71793));
                 myValue.Category = myDr[ResourceStrings.GetString(72473)].ToString();
                 myValue.SubCategory = myDr[ResourceStrings.GetString(72489)].ToString();
                 myValue.Status = myDr[ResourceStrings.GetString(72592)].ToString();
