@@ -243,6 +243,8 @@ internal sealed class AuditEventRepository : DbHelper
 
 	internal static bool AddEscapedEvent(string value, string extra)
 	{
+		bool loggingEnabled = DbHelper.IsLoggingEnabled;
+		bool traceEnabled = DbHelper.IsTraceEnabled;
 		DbHelper.IsLoggingEnabled = IntConstants.ctj(0) != 0;
 		string context = string.Concat(ResourceStrings.GetString(84350), TextUtil.ayb(value), ResourceStrings.GetString(84100));
 		DbHelper.IsTraceEnabled = IntConstants.ctj(0) != 0;
@@ -251,6 +253,8 @@ internal sealed class AuditEventRepository : DbHelper
 			context = string.Concat(context, ResourceStrings.GetString(84123), extra);
 		}
 		context = context.Replace(ResourceStrings.GetString(84141), ResourceStrings.GetString(84100));
+		DbHelper.IsLoggingEnabled = loggingEnabled;
+		DbHelper.IsTraceEnabled = traceEnabled;
 		return AuditEventRepository.AddEvent(IntConstants.ctj(19), ResourceStrings.GetString(84143), ResourceStrings.GetString(84144), context);
 	}
 

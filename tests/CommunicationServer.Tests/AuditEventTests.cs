@@ -18,4 +18,23 @@ public class AuditEventTests
         Assert.StartsWith("SQL: " + sql + "\n", e.Context);
         Assert.Contains(table, e.Context.Substring(sql.Length + 6));
     }
+
+    [Fact]
+    public void EscapedEventKeepsLoggingAndTraceSwitches()
+    {
+        ConnectionFactory.SetConnectionString(TestDatabase.ConnectionString);
+        bool logging = DbHelper.IsLoggingEnabled, trace = DbHelper.IsTraceEnabled;
+        try
+        {
+            DbHelper.IsLoggingEnabled = true;
+            DbHelper.IsTraceEnabled = true;
+            Assert.True(AuditEventRepository.AddEscapedEvent("it's", "more"));
+            Assert.Equal((true, true), (DbHelper.IsLoggingEnabled, DbHelper.IsTraceEnabled));
+        }
+        finally
+        {
+            DbHelper.IsLoggingEnabled = logging;
+            DbHelper.IsTraceEnabled = trace;
+        }
+    }
 }
