@@ -18,8 +18,8 @@ internal sealed class PacketCodec
   internal static byte[] StringToBytes(string s, int count)
   {
     byte[] buff = new byte[count];
-    for (int i = 0; i < s.Length; i++)
-      buff[i] = Convert.ToByte(s[i]);
+    for (int i = 0; i < s.Length && i < count; i++)
+      buff[i] = s[i] > 255 ? (byte)'?' : Convert.ToByte(s[i]);
     return buff;
   }
 
