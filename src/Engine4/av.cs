@@ -172,7 +172,7 @@ internal sealed class FileUtil
     {
         try
         {
-            File.WriteAllLines(@as, by, Encoding.GetEncoding("iso-8859-1")); // Latin-1
+            File.WriteAllLines(@as, by, new UTF8Encoding(false)); // UTF-8
 
             return true;
         }
@@ -295,7 +295,7 @@ internal sealed class FileUtil
     //  CRLFを自動判別するぜ - 指定ファイル版
     internal static string DescribeFileLineEndings(string @as)
     {
-        return FileUtil.DescribeLineEndings(FileUtil.ReadFileLines(@as));
+        return FileUtil.DescribeLineEndings(new List<string> { FileUtil.ReadFileText(@as) });
     }
 
     //  拡張子取得関数
@@ -350,16 +350,23 @@ internal sealed class FileUtil
                 string by = @do.GetValue("").ToString();
                 if (by != "")
                 {
-                    RegistryKey @in = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(by + "\\ShellNew");
+                    RegistryKey @in = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(by);
                     if (@in != null)
                     {
-                        return @in.GetValue("").ToString();
+                        using (@in)
+                        {
+                            return @in.GetValue("").ToString();
+                        }
                     }
                 }
             }
             catch
             {
 
+            }
+            finally
+            {
+                @do.Close();
             }
         }
         return "";
@@ -402,12 +409,18 @@ internal sealed class FileUtil
     [DllImport("Shell32.dll", EntryPoint = "ExtractIconExW", ExactSpelling = true, CharSet = CharSet.Unicode)]
     internal static extern int ExtractIconEx(string @as, int by, out IntPtr @do, out IntPtr id, int @in);
 
+    [DllImport("User32.dll")]
+    internal static extern bool DestroyIcon(IntPtr @as);
+
     internal static Icon GetFileIcon(string @as)
     {
         IntPtr by, id;
         if (ExtractIconEx(@as, 0, out by, out id, 1) > 0)
         {
-            return Icon.FromHandle(id);
+            DestroyIcon(by);
+            Icon @do = (Icon)Icon.FromHandle(id).Clone();
+            DestroyIcon(id);
+            return @do;
         }
         return null;
     }
