@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -114,6 +115,27 @@ public class ServiceTimersTests
             Delete("TApplicationParam", parameters);
             Delete("MELRILIXAssignRule", new[] { record.Id });
             Delete("TDeputy", new[] { record.Id });
+        }
+    }
+
+    [Fact]
+    public void DeputySyncLeavesTheTimerAsSwitched()
+    {
+        ConfigStore.settings.Database.ConnectionString = TestDatabase.ConnectionString;
+        ResourceMonitor monitor = new ResourceMonitor();
+        var timer = (System.Timers.Timer)typeof(ResourceMonitor).GetField("WatcherTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(monitor);
+        try
+        {
+            monitor.SetEnabled(true);
+            monitor.RunSync();
+            Assert.Equal((true, 60000.0), (timer.Enabled, timer.Interval));
+            monitor.SetEnabled(false);
+            monitor.RunSync();
+            Assert.False(timer.Enabled);
+        }
+        finally
+        {
+            monitor.SetEnabled(false);
         }
     }
 

@@ -7,6 +7,7 @@ internal sealed class ResourceMonitor
 {
     private MainForm.LogLineHandler notifyAction;
     private readonly System.Timers.Timer WatcherTimer;
+    private bool isActive;
 
     internal ResourceMonitor()
     {
@@ -22,6 +23,7 @@ internal sealed class ResourceMonitor
     internal void SetEnabled(bool timerActive)
     {
         WatcherTimer.Interval = 60000;
+        isActive = timerActive;
         WatcherTimer.Enabled = timerActive;
     }
 
@@ -94,7 +96,7 @@ internal sealed class ResourceMonitor
         }
         finally
         {
-            WatcherTimer.Enabled = true;
+            WatcherTimer.Enabled = isActive;
         }
 
         return true;
@@ -108,7 +110,7 @@ internal sealed class ResourceMonitor
         }
         catch
         {
-            WatcherTimer.Enabled = true;
+            WatcherTimer.Enabled = isActive;
         }
     }
 }
