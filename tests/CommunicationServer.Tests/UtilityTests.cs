@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Microsoft.Win32;
 using Xunit;
 
 public class UtilityTests
@@ -46,6 +47,7 @@ public class UtilityTests
         Assert.Equal(day, UnixTime.ParseLongDate(Sample.ToString("D")));
         Assert.Equal(day, UnixTime.ParseDigitsDate("130519"));
         Assert.Equal(day, UnixTime.ParseDigitsDate("13/05/19"));
+        Assert.Equal(-1L, UnixTime.ParseDigitsDate("1305"));
         Assert.Equal(day, UnixTime.ParseUnixSeconds("2019-05-13", "yyyy-MM-dd HH:mm:ss"));
         Assert.Equal(-1L, UnixTime.ParseUnixSeconds(" ", "yyyy"));
         Assert.Equal(-1L, UnixTime.ParseCompactDate("2019-05-13"));
@@ -101,6 +103,51 @@ public class UtilityTests
             ConfigStore.FilePath = oldPath;
             ConfigStore.settings = oldSettings;
             File.Delete(path);
+        }
+    }
+
+    [Fact]
+    public void PacketFieldTakesLongAndWideText()
+    {
+        Assert.Equal(new byte[] { 97, 98, 99 }, PacketCodec.StringToBytes("abcd", 3));
+        Assert.Equal("x?", PacketCodec.BytesToString(PacketCodec.StringToBytes("x\u65e5", 4)));
+    }
+
+    [Fact]
+    public void TextFilesKeepTheirTextAndLineEndings()
+    {
+        string path = Path.GetTempFileName();
+        try
+        {
+            Assert.True(FileUtil.WriteFileLines(path, new List<string> { "\u65e5\u672c", "\u00fc" }));
+            Assert.Equal("\u65e5\u672c" + Environment.NewLine + "\u00fc" + Environment.NewLine, FileUtil.ReadFileText(path));
+            File.WriteAllText(path, "a\nb\n");
+            Assert.Equal("LF", FileUtil.DescribeFileLineEndings(path));
+            File.WriteAllText(path, "a\r\nb\r\n");
+            Assert.Equal("CRLF", FileUtil.DescribeFileLineEndings(path));
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+    }
+
+    [Fact]
+    public void FileTypeDescriptionIsTheRegisteredTypeName()
+    {
+        string n = Guid.NewGuid().ToString("N").Substring(0, 8), extension = ".hd" + n, type = "HdTest" + n;
+        using (RegistryKey key = Registry.ClassesRoot.CreateSubKey(extension))
+            key.SetValue("", type);
+        using (RegistryKey key = Registry.ClassesRoot.CreateSubKey(type))
+            key.SetValue("", "Help desk test file");
+        try
+        {
+            Assert.Equal("Help desk test file", FileUtil.GetFileTypeDescription("a" + extension));
+        }
+        finally
+        {
+            Registry.ClassesRoot.DeleteSubKeyTree(extension);
+            Registry.ClassesRoot.DeleteSubKeyTree(type);
         }
     }
 }
