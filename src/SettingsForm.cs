@@ -220,6 +220,7 @@ internal sealed class SettingsForm : Form
         {
             txtFolder.Text = fbd.SelectedPath;
         }
+        fbd.Dispose();
     }
 
     /// <summary>Tests the entered database connection string.</summary>

@@ -9,7 +9,7 @@ internal sealed class TemplateSections {
 		}
 
 		string endMarker = ResourceStrings.GetString(33478) + name + ResourceStrings.GetString(33492);
-		int end = text.IndexOf(endMarker, System.StringComparison.Ordinal);
+		int end = text.IndexOf(endMarker, start, System.StringComparison.Ordinal);
 		if (end <= start) {
 			return text;
 		}

@@ -31,7 +31,7 @@ internal static class StringEncryptor
                 }
                 return ~crc;
             }
-            catch (IOException)
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
             {
                 return -1;
             }

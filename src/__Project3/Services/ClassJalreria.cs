@@ -68,8 +68,8 @@ internal sealed class OperatingSystemInfo
             return intReturned;
         }
 
-        Int32 major = osInfo.Version.Major;
-        Int32 minor = osInfo.Version.Minor;
+        Int32 major = vOsInfoEx.MajorVersion;
+        Int32 minor = vOsInfoEx.MinorVersion;
         Byte productType = vOsInfoEx.ProductType;
 
         if (major == 5)
@@ -89,7 +89,7 @@ internal sealed class OperatingSystemInfo
             {
                 intReturned = 3;
             }
-            else if (minor == 0 && productType == 3)
+            else if (minor == 0 && productType != 1)
             {
                 intReturned = 5;
             }
@@ -97,7 +97,7 @@ internal sealed class OperatingSystemInfo
             {
                 intReturned = 6;
             }
-            else if (minor == 1 && productType == 3)
+            else if (minor == 1 && productType != 1)
             {
                 intReturned = 7;
             }
@@ -105,7 +105,7 @@ internal sealed class OperatingSystemInfo
             {
                 intReturned = 8;
             }
-            else if (minor == 2 && productType == 3)
+            else if (minor == 2 && productType != 1)
             {
                 intReturned = 9;
             }
@@ -113,7 +113,7 @@ internal sealed class OperatingSystemInfo
             {
                 intReturned = 10;
             }
-            else if (minor == 3 && productType == 3)
+            else if (minor == 3 && productType != 1)
             {
                 intReturned = 11;
             }
@@ -124,7 +124,7 @@ internal sealed class OperatingSystemInfo
             {
                 intReturned = 12;
             }
-            else if (minor == 0 && productType == 3)
+            else if (minor == 0 && productType != 1)
             {
                 intReturned = 13;
             }
@@ -173,8 +173,8 @@ internal sealed class OperatingSystemInfo
     private struct OsVersionInfo
     {
         internal int InfoSize;
-        private readonly int majorVersion;
-        private readonly int minorVersion;
+        internal readonly int MajorVersion;
+        internal readonly int MinorVersion;
         private readonly int buildNumber;
         private readonly int platformId;
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]

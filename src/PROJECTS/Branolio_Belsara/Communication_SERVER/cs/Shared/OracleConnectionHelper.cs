@@ -186,12 +186,9 @@ internal sealed class MessageBoxHelper
         if (errorCode != 0)
         {
             message = message + Environment.NewLine + Environment.NewLine + Project.Properties.Resources.LocalizedString50 + ResourceStrings.GetString(87279) + errorCode.ToString();
-            if (detail == "")
-            {
-                message = message + Environment.NewLine + Project.Properties.Resources.LocalizedString51 + ResourceStrings.GetString(87279) + MessageBoxHelper.GetWin32ErrorMessage(errorCode);
-            }
+            message = message + Environment.NewLine + Project.Properties.Resources.LocalizedString51 + ResourceStrings.GetString(87279) + MessageBoxHelper.GetWin32ErrorMessage(errorCode);
         }
-        return MessageBoxHelper.ShowErrorMessage(message);
+        return MessageBoxHelper.ShowErrorMessage(message + Environment.NewLine + detail);
     }
 
     internal static DialogResult ShowErrorWithValues(string firstValue, string secondValue)
