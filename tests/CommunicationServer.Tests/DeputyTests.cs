@@ -28,6 +28,8 @@ public class DeputyTests
         record.Id = DeputyRepository.Insert(record);
         Assert.True(record.Id > 0);
         Assert.Contains(record.Id, DeputyRepository.LoadToday().Select(r => r.Id));
+        Assert.True(DeputyRepository.IsTodayRecorded(category, solver));
+        Assert.False(DeputyRepository.IsTodayRecorded(category, deputy));   // no deputy stands in for this solver
         Assert.Equal(new[] { open }, DeputyRepository.GetIdsForRange(category, solver));   // only the open request
 
         Assert.True(UserRequestDao.ApplyStatusChange(open, deputy, 5, solver, record.Id, "Taken over"));

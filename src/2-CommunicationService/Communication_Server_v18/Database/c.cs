@@ -261,7 +261,7 @@ internal sealed class DeputyRepository : DbHelper
         pt[15] = rec.Level;
         pt[16] = rec.Id;
         pt[17] = DbHelper.GetRetryLimit();
-        return ExecuteNonQuery2(string.Format(SQLCommand, pt), conn, trans) >= 0;
+        return ExecuteNonQuery2(string.Format(SQLCommand, pt), conn, trans) == 1;
     }
 
     internal static DbCommand PrepareUpdateCommand(DbConnection connection)
@@ -309,7 +309,7 @@ internal sealed class DeputyRepository : DbHelper
     internal static bool IsTodayRecorded(int deputyID, int buildingID)
     {
         long today = UnixTime.ToUnixSeconds(DateTime.Now.Date);
-        return (DbHelper.ExecuteScalarInt(string.Format(ResourceStrings.GetString(45985), today, today), null) == 1);
+        return (DbHelper.ExecuteScalarInt(string.Format(ResourceStrings.GetString(45985), today, today, deputyID, buildingID), null) == 1);
     }
 
     internal static List<int> GetIdsForRange(int deputyID, int buildingID)
