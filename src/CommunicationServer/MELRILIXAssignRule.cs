@@ -57,17 +57,17 @@ internal sealed class AssignRuleData : DbHelper
 
         try
         {
-            reader = DbHelper.ExecuteReader2(DbHelper.BuildErrorMessage("SELECT * FROM MELRILIXAssignRule WHERE ID=", id), connection, null, true);
+            reader = DbHelper.ExecuteReader2(DbHelper.BuildErrorMessage("MELRILIXAssignRule", id), connection, null, true);
             if (reader.Read())
             {
                 record.Id = DbHelper.GetValueOrNull<int>(reader, "ID");
                 record.Revision = DbHelper.GetValueOrNull<int>(reader, "OpyId");
                 record.Priority = DbHelper.GetValueOrNull<int>(reader, "CntId");
                 record.Code = reader["DfnId"].ToString();
-                record.Kind = reader["Name"].ToString();
+                record.Kind = reader["FlowStatus"].ToString();
                 record.Label = reader["Descr"].ToString();
                 record.Description = reader["WfName"].ToString();
-                record.Group = reader["FlowStatus"].ToString();
+                record.Group = reader["Name"].ToString();
                 record.LimitValue = DbHelper.GetValueOrNull<int>(reader, "UserReturnStep");
                 record.Remarks = reader["TableCode"].ToString();
                 record.Owner = reader["ItemCode"].ToString();
@@ -100,8 +100,7 @@ internal sealed class AssignRuleData : DbHelper
 
         try
         {
-            reader = DbHelper.ExecuteReader2(DbHelper.BuildQuery(@"
-SELECT  ID , OpyId , CntId , Name , Descr , DfnId , WfName , FlowStatus , UserReturnStep , TableCode , ItemCode , ValueCode , LastModified , LastModified_UserSerNum , LastActionTaken , SecondaryFlow , T_ACL_Group , T_ACL_User , T_Group_Cert_Group_or_Individual , SecondaryFlowID , T_Group_Cert_Group_or_User , T_Group_Cert_User_Level FROM MELRILIXAssignRule  ", filter), connection, null, true);
+            reader = DbHelper.ExecuteReader2(DbHelper.BuildQuery("MELRILIXAssignRule", filter), connection, null, true);
 
             while (reader.Read())
             {
@@ -260,7 +259,7 @@ DOMID = {8}, SesID = {9}, OpyId = {11}
 WHERE ID = {10}";
         object[] values = {DbHelper.QuoteOrNull(record.Code), EscapeQuotes(record.Kind), DbHelper.QuoteOrNull(record.Label), DbHelper.QuoteOrNull(record.Description), EscapeQuotes(record.Group), EscapeQuotes(record.Remarks), DbHelper.QuoteOrNull(record.Owner), DbHelper.QuoteOrNull(record.Category), UnixTime.UnixSecondsNow(), DbHelper.GetNullText(), record.Id, DbHelper.GetRetryLimit()};
 
-        return (DbHelper.ExecuteNonQuery2(string.Format(sql, values), connection, transaction) >= 0);
+        return (DbHelper.ExecuteNonQuery2(string.Format(sql, values), connection, transaction) == 1);
     }
 
     internal static DbCommand PrepareUpdateCommand(DbConnection connection)

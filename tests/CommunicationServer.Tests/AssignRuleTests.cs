@@ -1,4 +1,5 @@
 using System.Data;
+using System.Linq;
 using Xunit;
 
 public class AssignRuleTests
@@ -31,6 +32,11 @@ public class AssignRuleTests
         Assert.Equal(new object[] { 1, content, "D", "S", workflow, "G", "M", 7, 8, 9, null },
             new object[] { row["OpyId"], row["CntId"], row["DfnId"], row["FlowStatus"], row["WfName"], row["Name"], row["TableCode"],
                 row["LastModified_UserSerNum"], row["SecondaryFlowID"], row["T_Group_Cert_User_Level"], row["Descr"] as string });
+
+        AssignRuleData.AssignRuleRecord back = AssignRuleData.FindById(id);
+        Assert.Equal(new object[] { id, "S", "G", 9 }, new object[] { back.Id, back.Kind, back.Group, back.Cap });
+        back = AssignRuleData.ListAll("ID = " + id).Single();
+        Assert.Equal(new object[] { id, "S", "G", 9 }, new object[] { back.Id, back.Kind, back.Group, back.Cap });
 
         rule.Kind = "M";                                 // the same ID again: the procedure updates the row
         Assert.Equal(id, AssignRuleData.Insert(rule));
