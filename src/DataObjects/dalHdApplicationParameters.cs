@@ -452,7 +452,7 @@ internal sealed class HelpDeskSettings : DbHelper
                                   string.Format(ResourceStrings.GetString(96142), DbHelper.GetRetryLimit())
                               };
 
-        return (DbHelper.ExecuteNonQuery2(String.Concat(sqlCommand), connection, transaction) >= 0);
+        return (DbHelper.ExecuteNonQuery2(String.Concat(sqlCommand), connection, transaction) == 1);
     }
 
     /// <summary>
@@ -838,7 +838,7 @@ internal sealed class HelpDeskSettings : DbHelper
                             settings.SmtpServerPort = (short)IntConstants.GetValue(98);
                         }
                         break;
-                    case 2:
+                    case 3:
                         settings.SmtpServerUserName = value;
                         break;
                 }

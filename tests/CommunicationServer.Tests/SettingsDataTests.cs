@@ -44,6 +44,10 @@ public class SettingsDataTests
             Assert.True(HelpDeskSettings.IsValueEqual(category, "Flag"));
             ids.Add(Save(category, "Flag", "Y"));
             Assert.False(HelpDeskSettings.HasNamedValue(category, "Flag"));
+
+            ids.Add(Save("HelpDesk", "SMTPServerUserName", "user" + n));
+            HelpDeskSettings.SmtpSettings smtp = HelpDeskSettings.LoadSmtpSettings();   // the SSL flag is not the user name
+            Assert.Equal(("127.0.0.1", port, "user" + n), (smtp.SmtpServerName, smtp.SmtpServerPort, smtp.SmtpServerUserName));
         }
         finally
         {
