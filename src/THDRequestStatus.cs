@@ -345,7 +345,7 @@ internal sealed class RequestStatusData :
 			};
 
 		int updateResult = ExecuteNonQuery2( string.Concat( dbConcatString ), existingConn, existingTran );
-		return updateResult >= 0;
+		return updateResult == 1;
 	}
 
 	internal static DbCommand PrepareUpdateCommand(
@@ -583,6 +583,10 @@ internal sealed class RequestStatusData :
 			{
 				newStatus = UpdateStatus( statusCode );
 				remark = GetStatusMessage( statusCode );
+			}
+			if ( newStatus == -1 )
+			{
+				return false;
 			}
 
 			//-- Update Request --

@@ -20,5 +20,11 @@ public class RequestStatusTests
         Assert.True(RequestStatusData.IsStatusClosedByCode(closed));
         Assert.Equal("N", UserRequestDao.FormatDescription(open));
         Assert.Equal("Y", UserRequestDao.FormatDescription(closed));
+
+        // No status for code 0 or a code without status: nothing is stored, the request keeps its status.
+        int waiting = UserRequestDao.LoadRecord(open).Height;
+        Assert.False(RequestStatusData.TryProcessRequest(open, 0, 12, "someone@example.org", out int _));
+        Assert.False(RequestStatusData.TryProcessRequest(open, 9, 12, "someone@example.org", out int _));
+        Assert.Equal(waiting, UserRequestDao.LoadRecord(open).Height);
     }
 }
