@@ -45,6 +45,10 @@ public class NoteAndAttachmentTests
 
         Assert.Equal(id, AttachmentRepository.Save(attachment));
         Assert.Equal(-1, AttachmentRepository.Save(attachment));
+        Assert.True(AttachmentRepository.Exists(attachment));
+        attachment.Id = UserRequestDaoTests.NewId();
+        Assert.False(AttachmentRepository.Exists(attachment));   // no such row to update
+        attachment.Id = id;
 
         DataRow row = Row("THDAttachment", id);
         Assert.Equal(new object[] { "Brien report-" + id + ".pdf", "Brien report.pdf", 5000000000L, requestId, 1 },

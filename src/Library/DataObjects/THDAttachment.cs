@@ -240,7 +240,7 @@ internal sealed class AttachmentRepository : DbHelper
         CmdStr += string.Format(ResourceStrings.GetString(90586), GetRetryLimit());
 
 
-        return (ExecuteNonQuery2(CmdStr, DbConnection, DbTransaction) < 0) == true ? false : true;
+        return (ExecuteNonQuery2(CmdStr, DbConnection, DbTransaction) < 1) == true ? false : true;
     }
 
     internal static System.Data.Common.DbCommand CreateUpdateCommand(System.Data.Common.DbConnection dbConnection)
