@@ -405,7 +405,7 @@ internal sealed class RequestPriorityData : DbHelper
             return start.AddMinutes(minutes);
         }
         DataRow calendarRow = calendarTable.Rows[0];
-        for (int step = 0; step < IntConstants.Get(113) * IntConstants.Get(112); step++)
+        for (int step = 0; minutes > 0 && step < IntConstants.Get(113) * IntConstants.Get(112); step++)
         {
             string dayName = current.DayOfWeek.ToString();
             int? columnValue = GetRowValue<int?>(calendarRow, dayName + ResourceStrings.GetString(75903));
