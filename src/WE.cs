@@ -95,7 +95,7 @@ internal sealed class InboundMailProcessor
     {
       this.mailRetriever = new ImapInbox(settings, ConfigStore.settings.General.ProtocolLog);
     }
-    else if (ConfigStore.settings.Mail.Protocol == ResourceStrings.GetString(33359))
+    else
     {
       this.mailRetriever = new Pop3Mailbox(settings, ConfigStore.settings.General.ProtocolLog);
     }
@@ -231,7 +231,7 @@ internal sealed class InboundMailProcessor
               folder = Path.Combine(ConfigStore.settings.Folder.Path, ResourceStrings.GetString(41962));
             }
 
-            string targetPath = Path.Combine(folder, fileName);
+            string targetPath = Path.Combine(folder, Path.GetFileName(fileName));
             mime.RootPart.TrySaveTo(targetPath, out message);
             if (!string.IsNullOrWhiteSpace(message))
             {
@@ -463,9 +463,10 @@ internal sealed class InboundMailProcessor
 
       return true;
     }
-    catch (Exception)
+    catch (Exception ex)
     {
-      return true;
+      this.statusCallback?.Invoke(ex.Message);
+      return false;
     }
     finally
     {

@@ -18,6 +18,7 @@ public class InboundMailTests : IDisposable
     readonly List<int> parameters = new List<int>();
     readonly List<string> log = new List<string>();
     readonly ConfigStore.Settings saved = ConfigStore.settings;
+    bool result;
 
     public InboundMailTests()
     {
@@ -88,7 +89,7 @@ public class InboundMailTests : IDisposable
         processor.SetProcessingEnabled(true);
         try
         {
-            processor.ProcessInbox();
+            result = processor.ProcessInbox();
         }
         finally
         {
@@ -197,6 +198,83 @@ public class InboundMailTests : IDisposable
 
         Assert.Equal("content of prices" + n + ".csv", File.ReadAllText(Path.Combine(work, "storage", "Upload", "prices" + n + ".csv")));
         Assert.Equal(0, MailCount());
+
+        // a name that carries the sender's folder is stored by its file name
+        Deliver("up" + n + "@localhost", "#ARCHIVE report", "", "2024/report" + n + ".pdf");
+        Assert.Empty(Run("P"));
+        Assert.Equal("content of 2024/report" + n + ".pdf", File.ReadAllText(Path.Combine(work, "storage", "Archive", "report" + n + ".pdf")));
+    }
+
+    [Fact]
+    public void AProtocolOtherThanImapReadsByPop3AsTheSettingsDialogShowsIt()
+    {
+        Deliver("pop" + n + "@localhost", "Scanner " + n, "Scanner offline.");
+
+        int id = Run("P", s => s.Mail.Protocol = "POP3").Single();
+
+        Assert.Equal("Scanner " + n, Request(id)["Subject"]);
+        Assert.Equal(0, MailCount());
+    }
+
+    [Fact]
+    public void ImapSizesAreThoseOfEachMail()
+    {
+        Deliver("a" + n + "@localhost", "Short " + n, "Short.");
+        Deliver("b" + n + "@localhost", "Long " + n, new string('x', 500));
+        long bytes = Directory.GetFiles(Path.Combine(Maildir, "new")).Sum(f => (long)File.ReadAllText(f).Replace("\n", "\r\n").Length);
+
+        Assert.Equal(2, Run("I").Count);
+
+        Assert.Contains(log, line => line.EndsWith("2 mail(s) in the mailbox, " + bytes + " bytes"));
+    }
+
+    [Fact]
+    public void Pop3UniqueIdsAreTheIdsOfTheMails()
+    {
+        Deliver("a" + n + "@localhost", "One " + n, "First.");
+        Deliver("b" + n + "@localhost", "Two " + n, "Second.");
+        var mailbox = new Pop3Mailbox(new ConnectionSettings { Host = "127.0.0.1", Port = 10110, UserName = "helpdesk", Password = "secret" }, false);
+        try
+        {
+            Assert.True(mailbox.Connect() && mailbox.AuthenticateOAuth2(), mailbox.LastError);
+            Assert.True(mailbox.TryGetUniqueIds(out List<long> ids), mailbox.LastError);
+            Assert.Equal(mailbox.GetEmails().Select(mail => (long)mail.Id), ids);
+        }
+        finally
+        {
+            mailbox.Disconnect();
+        }
+    }
+
+    [Theory]
+    [InlineData("P", "pop3.log")]
+    [InlineData("I", "imap.log")]
+    public void WithTheProtocolLogTheSessionEndsAndHandledMailIsDeleted(string protocol, string logName)
+    {
+        Deliver("log" + n + "@localhost", "Logged " + n, "Protocol log on.");
+
+        Run(protocol, s => s.General.ProtocolLog = true).Single();
+
+        Assert.Equal(0, MailCount());
+        string logged;
+        using (var reader = new StreamReader(new FileStream(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, logName), FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            logged = reader.ReadToEnd();
+        Assert.Contains(protocol == "P" ? "QUIT" : "LOGOUT", logged);
+    }
+
+    [Fact]
+    public void AMailTheServerCannotHandOutFailsTheRunWithItsError()
+    {
+        Deliver("lost" + n + "@localhost", "Unreadable " + n, "Text.");
+        foreach (string file in Directory.GetFiles(Path.Combine(Maildir, "new")))
+            Process.Start("chmod", "000 " + file).WaitForExit();
+        int first = log.Count;
+
+        Assert.Empty(Run("I"));
+
+        Assert.False(result);
+        Assert.Equal(1, MailCount());
+        Assert.Contains(log.Skip(first), line => line.Contains("FETCH"));
     }
 
     [Fact]

@@ -31,7 +31,7 @@ internal sealed class ImapInbox : MailRetriever
         foreach (var uid in mailClient.Inbox.Search(SearchQuery.All))
         {
             var message = mailClient.Inbox.GetMessage(uid);
-            var summaries = mailClient.Inbox.Fetch(0, -1, MessageSummaryItems.UniqueId | MessageSummaryItems.Flags | MessageSummaryItems.Size);
+            var summaries = mailClient.Inbox.Fetch(new[] { uid }, MessageSummaryItems.UniqueId | MessageSummaryItems.Flags | MessageSummaryItems.Size);
             long totalSize = summaries.Sum(summary => (long)summary.Size.GetValueOrDefault());
 
             var email = new Email

@@ -61,7 +61,7 @@ internal sealed class Pop3Mailbox : MailRetriever
         try
         {
             var mailClient = (IPop3Client)this.mailClient;
-            emailIds = mailClient.GetMessageUids().Select(d => Convert.ToInt64(d)).ToList();
+            emailIds = Enumerable.Range(1, mailClient.Count).Select(d => (long)d).ToList();
             return true;
         }
         catch (Exception ex)

@@ -166,11 +166,11 @@ internal partial class MailRetriever : MailSourceBase
 
         try
         {
-            //MailKit.Log File Stream close
-            _fsProtocolLogger?.Close();
-
             mailClient.Disconnect(true);
             mailClient.Dispose();
+
+            //MailKit.Log File Stream close
+            _fsProtocolLogger?.Close();
 
             isSuccess = true;
         }
