@@ -403,7 +403,7 @@ internal sealed class MimeMessage2
             Charset = Encoding.ASCII.EncodingName;
         }
         To = DecodeEncodedWords(headers[ResourceStrings.GetString(25330)]);
-        FromAddress = ExtractEmailAddress(headers[ResourceStrings.GetString(25108)]);
+        FromAddress = ExtractEmailAddress(TextUtil.axx(headers[ResourceStrings.GetString(25108)], ""));
         Subject = DecodeEncodedWords(headers[ResourceStrings.GetString(25107)]);
         Body = "";
         if (!IsMultipart(ContentType))
@@ -418,19 +418,19 @@ internal sealed class MimeMessage2
             }
             if (To.Equals(ResourceStrings.GetString(33075), StringComparison.CurrentCultureIgnoreCase))
             {
-                Encoding encoding = Encoding.GetEncoding(Charset);
+                Encoding encoding = GetCharsetEncoding(Charset);
                 Body = DecodeQuotedPrintableText(encoding, Body);
             }
             else if (To.Equals(ResourceStrings.GetString(33090), StringComparison.CurrentCultureIgnoreCase))
             {
-                Encoding encoding = Encoding.GetEncoding(Charset);
+                Encoding encoding = GetCharsetEncoding(Charset);
                 try
                 {
                     Body = encoding.GetString(Convert.FromBase64String(Body));
                 }
                 catch
                 {
-                    Body = Encoding.ASCII.GetString(Convert.FromBase64String(Body));
+                    Body = Encoding.ASCII.GetString(Encoding.ASCII.GetBytes(Body));
                 }
             }
             else
@@ -468,7 +468,7 @@ internal sealed class MimeMessage2
                     boundaries.Add(nestedBoundary);
                 }
             }
-            if (index < lines.Count - 1 && IsBoundaryLine(lines[index]))
+            if (index < lines.Count && IsBoundaryLine(lines[index]))
             {
                 partLines.Add(line);
                 MimePart part = new MimePart(partLines, boundary);
@@ -672,7 +672,7 @@ internal sealed class MimeMessage2
         String charsetName = fields[0].Trim();
         String encodingType = fields[1].Trim();
         word = word.Substring(separatorIndex + 1);
-        Encoding encoding = Encoding.GetEncoding(charsetName);
+        Encoding encoding = GetCharsetEncoding(charsetName);
         if (encodingType.ToLower() == ResourceStrings.GetString(44651))
         {
             word = DecodeQuotedPrintableText(encoding, word.Replace('_', ' '));
@@ -682,8 +682,31 @@ internal sealed class MimeMessage2
         {
             return word;
         }
-        word = encoding.GetString(Convert.FromBase64String(word));
+        try
+        {
+            word = encoding.GetString(Convert.FromBase64String(word));
+        }
+        catch (FormatException)
+        {
+        }
         return word;
+    }
+
+    /// <summary>
+    /// Возвращает кодировку по имени; неизвестное имя читается как UTF-8
+    /// </summary>
+    /// <param name="charset">Имя кодировки</param>
+    /// <returns>Кодировка</returns>
+    internal static Encoding GetCharsetEncoding(string charset)
+    {
+        try
+        {
+            return Encoding.GetEncoding(charset);
+        }
+        catch (ArgumentException)
+        {
+            return Encoding.UTF8;
+        }
     }
 
     /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Text;
 using Xunit;
 
@@ -87,5 +88,124 @@ public class MimeParserTests
             " aus Bern");
         Assert.Equal("Grüße aus Bern", quoted.Subject);
         Assert.StartsWith("Grüße aus Bern", quoted.Body);
+    }
+
+    [Fact]
+    public void AnUnknownCharsetIsReadAsUtf8()
+    {
+        MimeMessage2 multipart = Parse(
+            "From: jane@example.com",
+            "Subject: =?utf8?Q?Gr=C3=BC=C3=9Fe?=",
+            "Content-Type: multipart/mixed; boundary=\"XX\"",
+            "",
+            "--XX",
+            "Content-Type: text/plain; charset=utf8",
+            "",
+            "Grüße",
+            "--XX--");
+        Assert.Equal("Grüße", multipart.Subject);
+        Assert.StartsWith("Grüße", multipart.Body);
+
+        MimeMessage2 quoted = Parse(
+            "From: jane@example.com",
+            "Subject: =?utf8?B?R3LDvMOfZQ==?=",
+            "Content-Type: text/plain; charset=utf8",
+            "Content-Transfer-Encoding: quoted-printable",
+            "",
+            "Gr=C3=BC=C3=9Fe");
+        Assert.Equal("Grüße", quoted.Subject);
+        Assert.StartsWith("Grüße", quoted.Body);
+
+        MimeMessage2 base64 = Parse(
+            "From: jane@example.com",
+            "Subject: Plain",
+            "Content-Type: text/plain; charset=utf8",
+            "Content-Transfer-Encoding: base64",
+            "",
+            "R3LDvMOfZQ==");
+        Assert.Equal("Grüße", base64.Body);
+    }
+
+    [Fact]
+    public void TextDeclaredBase64ThatIsNotBase64IsKeptAsItIs()
+    {
+        MimeMessage2 multipart = Parse(
+            "From: jane@example.com",
+            "Subject: =?UTF-8?B?not base64?=",
+            "Content-Type: multipart/mixed; boundary=\"XX\"",
+            "",
+            "--XX",
+            "Content-Type: text/plain",
+            "",
+            "See the list.",
+            "--XX",
+            "Content-Type: text/csv; name=\"list.csv\"",
+            "Content-Disposition: attachment; filename=\"list.csv\"",
+            "Content-Transfer-Encoding: base64",
+            "",
+            "a;b;c",
+            "--XX--");
+        Assert.Equal("not base64", multipart.Subject);
+        Assert.Equal("list.csv", multipart.RootPart.OutputName);
+        Assert.Equal("a;b;c", Encoding.ASCII.GetString(multipart.RootPart.RawBytes).Trim());
+
+        MimeMessage2 single = Parse(
+            "From: jane@example.com",
+            "Subject: Plain",
+            "Content-Type: text/plain",
+            "Content-Transfer-Encoding: base64",
+            "",
+            "Printer jam!");
+        Assert.StartsWith("Printer jam!", single.Body);
+    }
+
+    [Fact]
+    public void AMailWithoutSenderHasNoSenderAddress()
+    {
+        MimeMessage2 mime = Parse(
+            "Subject: Anonymous",
+            "Content-Type: text/plain",
+            "",
+            "Hello");
+        Assert.Equal("", mime.FromAddress);
+        Assert.Equal("Anonymous", mime.Subject);
+    }
+
+    [Fact]
+    public void AMailLoadedFromAFileKeepsItsLastPart()
+    {
+        string path = Path.GetTempFileName();
+        try
+        {
+            File.WriteAllLines(path, new[]
+            {
+                "From: jane@example.com",
+                "Subject: Logs",
+                "Content-Type: multipart/mixed; boundary=\"XX\"",
+                "",
+                "--XX",
+                "Content-Type: text/plain",
+                "",
+                "See the log.",
+                "--XX",
+                "Content-Type: application/octet-stream; name=\"app.log\"",
+                "Content-Disposition: attachment; filename=\"app.log\"",
+                "Content-Transfer-Encoding: base64",
+                "",
+                "bG9nCg==",
+                "--XX--",
+            });
+            var mime = new MimeMessage2("");
+            Assert.True(mime.LoadFromFile(path));
+            Assert.True(mime.ParseMessage());
+
+            Assert.Equal(2, mime.Parts.Count);
+            Assert.Equal("app.log", mime.RootPart.OutputName);
+            Assert.Equal("log\n", Encoding.ASCII.GetString(mime.RootPart.RawBytes));
+        }
+        finally
+        {
+            File.Delete(path);
+        }
     }
 }

@@ -121,7 +121,7 @@ internal sealed class MimePart
 
         this.OutputName = String.IsNullOrEmpty(this.DecodedName) ? this.FileName : this.DecodedName;
 
-        Encoding encoding = Encoding.GetEncoding(this.Charset);
+        Encoding encoding = MimeMessage2.GetCharsetEncoding(this.Charset);
         this.Text = String.Join(Environment.NewLine, this.BodyLines);
 
         while (this.BodyLines.Count > 0 && String.IsNullOrWhiteSpace(this.BodyLines[0]))
@@ -143,6 +143,7 @@ internal sealed class MimePart
             }
             catch
             {
+                this.RawBytes = Encoding.ASCII.GetBytes(this.Text);
                 this.Text = Encoding.ASCII.GetString(this.RawBytes);
             }
         }
