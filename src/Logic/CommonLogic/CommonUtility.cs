@@ -224,10 +224,11 @@ internal sealed class NotificationMailer
             applicationUrl = string.Concat(url, ResourceStrings.GetString(87610));
         }
 
+        MailMessage message = null;
         try
         {
             UserRequestDao.UserRequestDetail detail = UserRequestDao.LoadDetail(requestId);
-            MailMessage message = new MailMessage
+            message = new MailMessage
             {
                 BodyEncoding = Encoding.UTF8,
                 IsBodyHtml = true,
@@ -515,6 +516,10 @@ internal sealed class NotificationMailer
             }));
             throw;
         }
+        finally
+        {
+            message?.Dispose();
+        }
     }
 
     /// <summary>
@@ -548,6 +553,10 @@ internal sealed class NotificationMailer
                 ResourceStrings.GetString(82167)
             }));
             return false;
+        }
+        finally
+        {
+            client.Dispose();
         }
     }
 }
