@@ -33,5 +33,11 @@ public class AgentEventTests
 
         data.Id = id;
         Assert.Equal(-1, AgentEventRepository.Save(data));
+
+        data.Id = -1;
+        data.Name = "Transferred to the agents" + "' desk";
+        id = AgentEventRepository.Save(data);
+        Assert.True(id > 0);
+        Assert.Equal("Transferred to the agents' des", AgentEventRepository.LoadAgentEvent(id).Name);
     }
 }

@@ -66,6 +66,15 @@ public class CategoryPriorityTests
         priority.Owner = "O'Brien";
         Assert.True(RequestPriorityData.Update(priority));
         Assert.Equal("O'Brien", RequestPriorityData.GetById(n + 6).Owner);
+
+        var category = RequestCategoryStore.NewRecord();
+        category.RequestId = n + 7;
+        category.Requester = "Printers" + new string('x', 91) + "'";
+        Assert.Equal(n + 7, RequestCategoryStore.Save(category));
+        Assert.Equal(category.Requester, RequestCategoryStore.GetNameById(n + 7));
+        category.Requester = "Printers' desk";
+        Assert.True(RequestCategoryStore.Verify(category));
+        Assert.Equal("Printers' desk", RequestCategoryStore.GetNameById(n + 7));
     }
 
     [Fact]

@@ -370,7 +370,7 @@ internal class DbHelper {
         return inputValue;
     }
 
-    internal static string TruncateString(string inputValue, int maxLength) {
+    internal static string TruncateString(string inputValue, int maxLength, bool escapeQuotes = true) {
         if (inputValue == null) {
             return "";
         }
@@ -381,7 +381,9 @@ internal class DbHelper {
             inputValue = inputValue.Substring(0, maxLength);
         }
 
-        inputValue = inputValue.Replace(ResourceStrings.GetString(72996), ResourceStrings.GetString(72998));
+        if (escapeQuotes) {
+            inputValue = inputValue.Replace(ResourceStrings.GetString(72996), ResourceStrings.GetString(72998));
+        }
 
         return inputValue;
     }

@@ -51,7 +51,7 @@ internal sealed class AgentEventRepository : DbHelper
 
 	internal static AgentEventData NormalizeFields(AgentEventData data)
 	{
-		data.Name = DbHelper.TruncateString(data.Name, 30);
+		data.Name = DbHelper.TruncateString(data.Name, 30, false);
 		data.Title = DbHelper.TruncateString(data.Title, 30);
 		data.Notes = DbHelper.TruncateString(data.Notes, 30);
 		data.Source = DbHelper.TruncateString(data.Source, 30);
@@ -132,7 +132,7 @@ internal sealed class AgentEventRepository : DbHelper
 			Environment.NewLine,
 			ResourceStrings.GetString(71830),
 			string.Format(ResourceStrings.GetString(71215), data.Id, DbHelper.GetRetryLimit()),
-			string.Format(ResourceStrings.GetString(70382), data.Name, data.Timestamp),
+			string.Format(ResourceStrings.GetString(70382), "@Name", data.Timestamp),
 			ResourceStrings.GetString(70147),
 			EscapeQuotes(data.Title),
 			ResourceStrings.GetString(70175),
@@ -161,7 +161,7 @@ internal sealed class AgentEventRepository : DbHelper
 			string.Format(ResourceStrings.GetString(70184), UnixTime.UnixSecondsNow(), DbHelper.GetNullText(), DbHelper.FormatNullableDouble(data.RecordAuditInfo.CategoryId)),
 			ResourceStrings.GetString(70260)
 		});
-		if (DbHelper.ExecuteNonQuery2(sql, connection, transaction) == 1)
+		if (DbHelper.ExecuteNonQuery2(sql, connection, transaction, DbHelper.CreateParameter("Name", data.Name)) == 1)
 		{
 			return data.Id;
 		}

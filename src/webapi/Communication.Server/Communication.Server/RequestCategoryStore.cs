@@ -183,15 +183,15 @@ internal sealed class RequestCategoryStore : DbHelper
         MySql = MySql + ResourceStrings.GetString(71575);
         MySql = MySql + string.Format(ResourceStrings.GetString(71627), MyValue.RequestId, GetRetryLimit(), MyValue.Priority);
         MySql = MySql + ResourceStrings.GetString(71233);
-        MySql = MySql + MyValue.Summary;
+        MySql = MySql + "@Summary";
         MySql = MySql + ResourceStrings.GetString(70023);
         MySql = MySql + QuoteOrNull(MyValue.Description);
         MySql = MySql + ResourceStrings.GetString(70045);
-        MySql = MySql + MyValue.Requester;
+        MySql = MySql + "@Requester";
         MySql = MySql + ResourceStrings.GetString(70041);
-        MySql = MySql + MyValue.Owner;
+        MySql = MySql + "@Owner";
         MySql = MySql + ResourceStrings.GetString(70079);
-        MySql = MySql + MyValue.Assignee;
+        MySql = MySql + "@Assignee";
         MySql = MySql + ResourceStrings.GetString(70023);
         MySql = MySql + QuoteOrNull(MyValue.Location);
         MySql = MySql + ResourceStrings.GetString(70068);
@@ -209,7 +209,7 @@ internal sealed class RequestCategoryStore : DbHelper
         MySql = MySql + ResourceStrings.GetString(70080);
         MySql = MySql + QuoteOrNull(MyValue.Notes);
         MySql = MySql + ResourceStrings.GetString(70142);
-        MySql = MySql + MyValue.Category;
+        MySql = MySql + "@Category";
         MySql = MySql + ResourceStrings.GetString(70132);
         MySql = MySql + QuoteOrNull(MyValue.SubCategory);
         MySql = MySql + ResourceStrings.GetString(70068);
@@ -231,7 +231,7 @@ internal sealed class RequestCategoryStore : DbHelper
         MySql = MySql + ResourceStrings.GetString(70068);
         MySql = MySql + NullableIntToString(MyValue.ReminderCount);
         MySql = MySql + ResourceStrings.GetString(69884);
-        if (ExecuteNonQuery2(MySql, MyDB1, MyTran1) == 1)
+        if (ExecuteNonQuery2(MySql, MyDB1, MyTran1, CreateParameter("Summary", MyValue.Summary), CreateParameter("Requester", MyValue.Requester), CreateParameter("Owner", MyValue.Owner), CreateParameter("Assignee", MyValue.Assignee), CreateParameter("Category", MyValue.Category)) == 1)
         {
             return MyValue.RequestId;
         }
@@ -251,11 +251,11 @@ internal sealed class RequestCategoryStore : DbHelper
         MySql = MySql + ResourceStrings.GetString(69880);
         MySql = MySql + string.Format(ResourceStrings.GetString(70583), MyValue.Priority);
         MySql = MySql + ResourceStrings.GetString(70616);
-        MySql = MySql + MyValue.Summary;
+        MySql = MySql + "@Summary";
         MySql = MySql + ResourceStrings.GetString(70639);
         MySql = MySql + QuoteOrNull(MyValue.Description);
         MySql = MySql + ResourceStrings.GetString(70410);
-        MySql = MySql + MyValue.Requester;
+        MySql = MySql + "@Requester";
         MySql = MySql + ResourceStrings.GetString(70432);
         MySql = MySql + QuoteOrNull(MyValue.Contact);
         MySql = MySql + ResourceStrings.GetString(70472);
@@ -267,9 +267,9 @@ internal sealed class RequestCategoryStore : DbHelper
         MySql = MySql + ResourceStrings.GetString(70330);
         MySql = MySql + NullableIntToString(MyValue.Severity);
         MySql = MySql + ResourceStrings.GetString(70344);
-        MySql = MySql + MyValue.Owner;
+        MySql = MySql + "@Owner";
         MySql = MySql + ResourceStrings.GetString(70395);
-        MySql = MySql + MyValue.Assignee;
+        MySql = MySql + "@Assignee";
         MySql = MySql + ResourceStrings.GetString(70197);
         MySql = MySql + QuoteOrNull(MyValue.Location);
         MySql = MySql + ResourceStrings.GetString(70237);
@@ -277,7 +277,7 @@ internal sealed class RequestCategoryStore : DbHelper
         MySql = MySql + ResourceStrings.GetString(70244);
         MySql = MySql + QuoteOrNull(MyValue.Notes);
         MySql = MySql + ResourceStrings.GetString(70257);
-        MySql = MySql + MyValue.Category;
+        MySql = MySql + "@Category";
         MySql = MySql + ResourceStrings.GetString(68495);
         MySql = MySql + QuoteOrNull(MyValue.SubCategory);
         MySql = MySql + ResourceStrings.GetString(68505);
@@ -301,7 +301,7 @@ internal sealed class RequestCategoryStore : DbHelper
         MySql = MySql + ResourceStrings.GetString(65860);
         MySql = MySql + string.Format(ResourceStrings.GetString(65862), MyValue.RequestId);
         MySql = MySql + string.Format(ResourceStrings.GetString(65891), GetRetryLimit());
-        if (ExecuteNonQuery2(MySql, MyDB1, MyTran1) < 0)
+        if (ExecuteNonQuery2(MySql, MyDB1, MyTran1, CreateParameter("Summary", MyValue.Summary), CreateParameter("Requester", MyValue.Requester), CreateParameter("Owner", MyValue.Owner), CreateParameter("Assignee", MyValue.Assignee), CreateParameter("Category", MyValue.Category)) < 0)
         {
             return false;
         }
@@ -311,17 +311,17 @@ internal sealed class RequestCategoryStore : DbHelper
 
     internal static RequestRecord TrimFields(RequestRecord MyValue)
     {
-        MyValue.Summary = TruncateString(MyValue.Summary, IntConstants.ctj(1));
+        MyValue.Summary = TruncateString(MyValue.Summary, IntConstants.ctj(1), false);
         MyValue.Description = TruncateString(MyValue.Description, IntConstants.ctj(8));
-        MyValue.Requester = TruncateString(MyValue.Requester, IntConstants.ctj(8));
-        MyValue.Owner = TruncateString(MyValue.Owner, IntConstants.ctj(1));
-        MyValue.Assignee = TruncateString(MyValue.Assignee, IntConstants.ctj(1));
+        MyValue.Requester = TruncateString(MyValue.Requester, IntConstants.ctj(8), false);
+        MyValue.Owner = TruncateString(MyValue.Owner, IntConstants.ctj(1), false);
+        MyValue.Assignee = TruncateString(MyValue.Assignee, IntConstants.ctj(1), false);
         MyValue.Location = TruncateString(MyValue.Location, IntConstants.ctj(52));
         MyValue.Department = TruncateString(MyValue.Department, IntConstants.ctj(110));
         MyValue.Contact = TruncateString(MyValue.Contact, IntConstants.ctj(1));
         MyValue.Email = TruncateString(MyValue.Email, IntConstants.ctj(1));
         MyValue.Notes = TruncateString(MyValue.Notes, IntConstants.ctj(8));
-        MyValue.Category = TruncateString(MyValue.Category, IntConstants.ctj(1));
+        MyValue.Category = TruncateString(MyValue.Category, IntConstants.ctj(1), false);
         MyValue.SubCategory = TruncateString(MyValue.SubCategory, IntConstants.ctj(6));
         MyValue.Status = TruncateString(MyValue.Status, IntConstants.ctj(6));
         MyValue.ReportedBy = TruncateString(MyValue.ReportedBy, IntConstants.ctj(8));

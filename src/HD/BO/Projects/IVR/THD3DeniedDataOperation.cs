@@ -127,9 +127,9 @@ internal sealed class RequestPriorityData : DbHelper
     {
         objectInfo.Title = TruncateString(objectInfo.Title, 1);
         objectInfo.Description = TruncateString(objectInfo.Description, IntConstants.Get(8));
-        objectInfo.Owner = TruncateString(objectInfo.Owner, IntConstants.Get(8));
+        objectInfo.Owner = TruncateString(objectInfo.Owner, IntConstants.Get(8), false);
         objectInfo.Category = TruncateString(objectInfo.Category, 20);
-        objectInfo.Code = TruncateString(objectInfo.Code, 1);
+        objectInfo.Code = TruncateString(objectInfo.Code, 1, false);
         objectInfo.Reference = TruncateString(objectInfo.Reference, IntConstants.Get(6));
         objectInfo.Note = TruncateString(objectInfo.Note, IntConstants.Get(6));
         objectInfo.RecordAuditInfo.Title = TruncateString(objectInfo.RecordAuditInfo.Title, IntConstants.Get(8));
@@ -223,7 +223,7 @@ internal sealed class RequestPriorityData : DbHelper
             ResourceStrings.GetString(81080),
             QuoteOrNull(objectInfo.Description),
             ResourceStrings.GetString(80898),
-            objectInfo.Owner,
+            "@Owner",
             ResourceStrings.GetString(80926),
             NullableIntToString(objectInfo.Level),
             ResourceStrings.GetString(80919),
@@ -239,7 +239,7 @@ internal sealed class RequestPriorityData : DbHelper
             ResourceStrings.GetString(80919),
             NullableIntToString(objectInfo.Score),
             ResourceStrings.GetString(80912),
-            objectInfo.Code,
+            "@Code",
             ResourceStrings.GetString(80926),
             QuoteOrNull(objectInfo.Reference),
             ResourceStrings.GetString(80919),
@@ -254,7 +254,7 @@ internal sealed class RequestPriorityData : DbHelper
             NullableIntToString(objectInfo.Rank),
             ResourceStrings.GetString(80954)
         });
-        if (ExecuteNonQuery2(opStatementSQl, dbConn, dbTrn) == 1)
+        if (ExecuteNonQuery2(opStatementSQl, dbConn, dbTrn, CreateParameter("Owner", objectInfo.Owner), CreateParameter("Code", objectInfo.Code)) == 1)
         {
             return objectInfo.Id;
         }
@@ -295,7 +295,7 @@ internal sealed class RequestPriorityData : DbHelper
             ResourceStrings.GetString(79920),
             QuoteOrNull(objectInfo.Description),
             ResourceStrings.GetString(79957),
-            objectInfo.Owner,
+            "@Owner",
             ResourceStrings.GetString(80775),
             NullableIntToString(objectInfo.Level),
             ResourceStrings.GetString(80811),
@@ -311,7 +311,7 @@ internal sealed class RequestPriorityData : DbHelper
             ResourceStrings.GetString(80515),
             NullableIntToString(objectInfo.Score),
             ResourceStrings.GetString(80548),
-            objectInfo.Code,
+            "@Code",
             ResourceStrings.GetString(80565),
             QuoteOrNull(objectInfo.Reference),
             ResourceStrings.GetString(80583),
@@ -328,7 +328,7 @@ internal sealed class RequestPriorityData : DbHelper
             string.Format(ResourceStrings.GetString(80506), objectInfo.Id),
             string.Format(ResourceStrings.GetString(79255), GetRetryLimit())
         });
-        return ExecuteNonQuery2(opStatementSQl, dbConn, dbTrn) >= 0;
+        return ExecuteNonQuery2(opStatementSQl, dbConn, dbTrn, CreateParameter("Owner", objectInfo.Owner), CreateParameter("Code", objectInfo.Code)) >= 0;
     }
 
     /// <summary>
