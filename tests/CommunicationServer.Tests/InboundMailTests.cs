@@ -269,12 +269,21 @@ public class InboundMailTests : IDisposable
         foreach (string file in Directory.GetFiles(Path.Combine(Maildir, "new")))
             Process.Start("chmod", "000 " + file).WaitForExit();
         int first = log.Count;
+        try
+        {
+            Assert.Empty(Run("I"));
 
-        Assert.Empty(Run("I"));
-
-        Assert.False(result);
-        Assert.Equal(1, MailCount());
-        Assert.Contains(log.Skip(first), line => line.Contains("FETCH"));
+            Assert.False(result);
+            Assert.Equal(1, MailCount());
+            Assert.Contains(log.Skip(first), line => line.Contains("FETCH"));
+        }
+        finally
+        {
+            // the unreadable mail would stop the next mailbox logins of other tests
+            foreach (string folder in new[] { "new", "cur" })
+                foreach (string file in Directory.GetFiles(Path.Combine(Maildir, folder)))
+                    File.Delete(file);
+        }
     }
 
     [Fact]
