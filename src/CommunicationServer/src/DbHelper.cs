@@ -736,9 +736,6 @@ internal class DbHelper {
             LastError = strSql + ResourceStrings.GetString(70282) + ex.Message;
             throw;
         }
-
-
-        return null;
     }
 
     /// <summary>
