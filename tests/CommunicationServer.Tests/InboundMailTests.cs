@@ -23,12 +23,7 @@ public class InboundMailTests : IDisposable
     public InboundMailTests()
     {
         ConnectionFactory.SetConnectionString(TestDatabase.ConnectionString);
-        foreach (string folder in new[] { "new", "cur", "tmp" })
-        {
-            Directory.CreateDirectory(Path.Combine(Maildir, folder));
-            foreach (string file in Directory.GetFiles(Path.Combine(Maildir, folder)))
-                File.Delete(file);
-        }
+        EmptyMaildir();
         Process.Start("chown", "-R mail:mail " + Maildir).WaitForExit();
         foreach (string folder in new[] { "raw", "share", "storage/Upload", "storage/Archive" })
             Directory.CreateDirectory(Path.Combine(work, folder));
@@ -43,6 +38,16 @@ public class InboundMailTests : IDisposable
         if (parameters.Count > 0)
             DbHelper.ExecuteNonQuery2("DELETE FROM TApplicationParam WHERE ID IN (" + string.Join(", ", parameters) + ")");
         Directory.Delete(work, true);
+    }
+
+    static void EmptyMaildir()
+    {
+        foreach (string folder in new[] { "new", "cur", "tmp" })
+        {
+            Directory.CreateDirectory(Path.Combine(Maildir, folder));
+            foreach (string file in Directory.GetFiles(Path.Combine(Maildir, folder)))
+                File.Delete(file);
+        }
     }
 
     static void Deliver(string from, string subject, string body, params string[] attachments)
@@ -279,10 +284,7 @@ public class InboundMailTests : IDisposable
         }
         finally
         {
-            // the unreadable mail would stop the next mailbox logins of other tests
-            foreach (string folder in new[] { "new", "cur" })
-                foreach (string file in Directory.GetFiles(Path.Combine(Maildir, folder)))
-                    File.Delete(file);
+            EmptyMaildir(); // the unreadable mail would stop the next mailbox logins of other tests
         }
     }
 
