@@ -293,7 +293,7 @@ internal sealed class SettingsForm : Form
                 protocol = ProtocolTypeEnum.Pop3;
             }
 
-            success = MailRetriever.TestConnection(protocol, connection, (short)IntConstants.Get(45), out error);
+            success = MailRetriever.TestConnection(protocol, connection, (short)IntConstants.Value(45), out error);
 
             string server = txtHost.Text.Trim() + ResourceStrings.GetString(17530) + nudPort.Value.ToString();
             string message;
@@ -490,10 +490,10 @@ internal sealed class SettingsForm : Form
         // nudPort
         // 
         resources.ApplyResources(nudPort, ResourceStrings.GetString(48178));
-        nudPort.Maximum = new decimal(new int[] { IntConstants.Get(46), 0, 0, 0 });
+        nudPort.Maximum = new decimal(new int[] { IntConstants.Value(46), 0, 0, 0 });
         nudPort.Minimum = new decimal(new int[] { 1, 0, 0, 0 });
         nudPort.Name = ResourceStrings.GetString(48178);
-        nudPort.Value = new decimal(new int[] { IntConstants.Get(42), 0, 0, 0 });
+        nudPort.Value = new decimal(new int[] { IntConstants.Value(42), 0, 0, 0 });
         // 
         // txtPassword
         // 
@@ -761,10 +761,10 @@ internal sealed class SettingsForm : Form
         // nudFolderLimit
         // 
         resources.ApplyResources(nudFolderLimit, ResourceStrings.GetString(26225));
-        nudFolderLimit.Maximum = new decimal(new int[] { IntConstants.Get(47), 0, 0, 0 });
+        nudFolderLimit.Maximum = new decimal(new int[] { IntConstants.Value(47), 0, 0, 0 });
         nudFolderLimit.Minimum = new decimal(new int[] { 1, 0, 0, 0 });
         nudFolderLimit.Name = ResourceStrings.GetString(26225);
-        nudFolderLimit.Value = new decimal(new int[] { IntConstants.Get(13), 0, 0, 0 });
+        nudFolderLimit.Value = new decimal(new int[] { IntConstants.Value(13), 0, 0, 0 });
         // 
         // txtFolder
         // 
@@ -807,10 +807,10 @@ internal sealed class SettingsForm : Form
         // nudCleanup
         // 
         resources.ApplyResources(nudCleanup, ResourceStrings.GetString(49095));
-        nudCleanup.Maximum = new decimal(new int[] { IntConstants.Get(47), 0, 0, 0 });
+        nudCleanup.Maximum = new decimal(new int[] { IntConstants.Value(47), 0, 0, 0 });
         nudCleanup.Minimum = new decimal(new int[] { 1, 0, 0, 0 });
         nudCleanup.Name = ResourceStrings.GetString(49095);
-        nudCleanup.Value = new decimal(new int[] { IntConstants.Get(13), 0, 0, 0 });
+        nudCleanup.Value = new decimal(new int[] { IntConstants.Value(13), 0, 0, 0 });
         // 
         // imageList1
         // 

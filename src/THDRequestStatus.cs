@@ -109,11 +109,11 @@ internal sealed class RequestStatusData :
 	internal static RequestRecord TrimRecord( RequestRecord dao )
 	{
 		dao.Reference = TruncateString( dao.Reference, 1 );
-		dao.Title = TruncateString( dao.Title, IntConstants.ctj( 8 ) );
-		dao.Comment = TruncateString( dao.Comment, IntConstants.ctj( 8 ) );
+		dao.Title = TruncateString( dao.Title, IntConstants.Value( 8 ) );
+		dao.Comment = TruncateString( dao.Comment, IntConstants.Value( 8 ) );
 		dao.Subject = TruncateString( dao.Subject, 1 );
-		dao.Owner = TruncateString( dao.Owner, IntConstants.ctj( 6 ) );
-		dao.Department = TruncateString( dao.Department, IntConstants.ctj( 6 ) );
+		dao.Owner = TruncateString( dao.Owner, IntConstants.Value( 6 ) );
+		dao.Department = TruncateString( dao.Department, IntConstants.Value( 6 ) );
 
 		dao.RecordAuditInfo.Title = 
 				TruncateString( dao.RecordAuditInfo.Title, 15 );
@@ -145,11 +145,11 @@ internal sealed class RequestStatusData :
 
 		//-- 5 ==
 		command.Parameters.Add(
-			CreateParameter( ResourceStrings.GetString( 75580 ), DbType.String, IntConstants.ctj( 8 ) ) );
+			CreateParameter( ResourceStrings.GetString( 75580 ), DbType.String, IntConstants.Value( 8 ) ) );
 
 		//-- 6 ==
 		command.Parameters.Add(
-			CreateParameter( ResourceStrings.GetString( 75541 ), DbType.String, IntConstants.ctj( 8 ) ) );
+			CreateParameter( ResourceStrings.GetString( 75541 ), DbType.String, IntConstants.Value( 8 ) ) );
 
 		//-- 7 ==
 		command.Parameters.Add(
@@ -161,11 +161,11 @@ internal sealed class RequestStatusData :
 
 		//-- 9 ==
 		command.Parameters.Add(
-			CreateParameter( ResourceStrings.GetString( 75499 ), DbType.String, IntConstants.ctj( 6 ) ) );
+			CreateParameter( ResourceStrings.GetString( 75499 ), DbType.String, IntConstants.Value( 6 ) ) );
 
 		//-- 10 ==
 		command.Parameters.Add(
-			CreateParameter( ResourceStrings.GetString( 75630 ), DbType.String, IntConstants.ctj( 6 ) ) );
+			CreateParameter( ResourceStrings.GetString( 75630 ), DbType.String, IntConstants.Value( 6 ) ) );
 
 		//-- 11 ==
 		command.Parameters.Add(
@@ -560,7 +560,7 @@ internal sealed class RequestStatusData :
 			}
 		}
 
-		return Convert.ToInt32( waitingTime / IntConstants.ctj( 73 ) ); 
+		return Convert.ToInt32( waitingTime / IntConstants.Value( 73 ) ); 
 	}
 
 	//-- Update the request status, add a note and send the notification e-mail --

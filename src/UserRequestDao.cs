@@ -128,16 +128,16 @@ internal sealed class UserRequestDao : DbHelper
     private static string[] ColumnValues(UserRequest record)
     {
         return new[] {NullableIntToString(record.Width), NullableIntToString(record.Height), NullableIntToString(record.Month),
-            LongText(record.Amount), LongText(record.StartTicks), SqlText(record.Location, IntConstants.ctj(52)),
-            SqlText(record.ContactName, IntConstants.ctj(110)), SqlText(record.ContactEmail, IntConstants.ctj(99)),
-            SqlText(record.Queue, IntConstants.ctj(99)), record.Level.ToString(CultureInfo.InvariantCulture), IntText(record.Score),
+            LongText(record.Amount), LongText(record.StartTicks), SqlText(record.Location, IntConstants.Value(52)),
+            SqlText(record.ContactName, IntConstants.Value(110)), SqlText(record.ContactEmail, IntConstants.Value(99)),
+            SqlText(record.Queue, IntConstants.Value(99)), record.Level.ToString(CultureInfo.InvariantCulture), IntText(record.Score),
             SqlText(record.SubCategory, 30), SqlText(record.Assignee, 30), NullableIntToString(record.Weight),
             NullableIntToString(record.Quantity), NullableIntToString(record.Minimum), NullableIntToString(record.Rank),
             LongText(record.OpenedTicks), LongText(record.EndTicks), NullableIntToString(record.ParentId),
-            NullableIntToString(record.CategoryId), SqlText(record.Subject, IntConstants.ctj(6)),
-            SqlText(record.Department, IntConstants.ctj(6)), SqlText(record.Resolution, IntConstants.ctj(6)),
-            SqlText(record.Source, IntConstants.ctj(6)), SqlText(record.Notes, IntConstants.ctj(6)),
-            SqlText(record.Channel, IntConstants.ctj(6)), SqlText(record.Label, IntConstants.ctj(6))};
+            NullableIntToString(record.CategoryId), SqlText(record.Subject, IntConstants.Value(6)),
+            SqlText(record.Department, IntConstants.Value(6)), SqlText(record.Resolution, IntConstants.Value(6)),
+            SqlText(record.Source, IntConstants.Value(6)), SqlText(record.Notes, IntConstants.Value(6)),
+            SqlText(record.Channel, IntConstants.Value(6)), SqlText(record.Label, IntConstants.Value(6))};
     }
 
     /// <summary>
@@ -178,7 +178,7 @@ internal sealed class UserRequestDao : DbHelper
             return -1;
 
         return ExecuteScalarInt(string.Format("SELECT MIN(ID) FROM TPerson WHERE LOWER(Email) = {0} AND OpyId = {1}",
-            SqlText(address.ToLowerInvariant(), IntConstants.ctj(99)), GetRetryLimit()), null);
+            SqlText(address.ToLowerInvariant(), IntConstants.Value(99)), GetRetryLimit()), null);
     }
 
     /// <summary>

@@ -61,7 +61,7 @@ internal sealed class InboundMailProcessor
   /// <param name="enabled">Se o serviço deve ser executado</param>
   internal void SetProcessingEnabled(bool enabled)
   {
-    this.timer.Interval = (double)(ConfigStore.settings.Timers.InboundMailInterval * IntConstants.ctj(47) * IntConstants.ctj(73));
+    this.timer.Interval = (double)(ConfigStore.settings.Timers.InboundMailInterval * IntConstants.Value(47) * IntConstants.Value(73));
     this.processingEnabled = enabled;
     this.timer.Enabled = enabled;
   }
@@ -82,7 +82,7 @@ internal sealed class InboundMailProcessor
     ConnectionSettings settings = new ConnectionSettings()
     {
       Host = ConfigStore.settings.Mail.Host,
-      Port = ConfigStore.settings.Mail.Port.GetValueOrDefault((ushort)IntConstants.ctj(42)),
+      Port = ConfigStore.settings.Mail.Port.GetValueOrDefault((ushort)IntConstants.Value(42)),
       UseSsl = ConfigStore.settings.Mail.UseSsl,
       RequireAuthentication = ConfigStore.settings.Mail.RequireAuthentication,
       UserName = ConfigStore.settings.Mail.UserName,
@@ -100,7 +100,7 @@ internal sealed class InboundMailProcessor
       this.mailRetriever = new Pop3Mailbox(settings, ConfigStore.settings.General.ProtocolLog);
     }
 
-    this.mailRetriever.SetTimeout((short)IntConstants.ctj(45));
+    this.mailRetriever.SetTimeout((short)IntConstants.Value(45));
     string errorText;
     try
     {
@@ -200,7 +200,7 @@ internal sealed class InboundMailProcessor
         {
           if (ConfigStore.settings.General.Debug)
           {
-            File.WriteAllText(Path.Combine(ConfigStore.settings.Paths.WorkingFolder, email.Id.ToString() + ResourceStrings.GetString(48272)), email.Recipients, Encoding.GetEncoding(IntConstants.ctj(60)));
+            File.WriteAllText(Path.Combine(ConfigStore.settings.Paths.WorkingFolder, email.Id.ToString() + ResourceStrings.GetString(48272)), email.Recipients, Encoding.GetEncoding(IntConstants.Value(60)));
           }
 
           if (string.IsNullOrWhiteSpace(email.Recipients))
@@ -334,9 +334,9 @@ internal sealed class InboundMailProcessor
 
           body = TemplateSections.StripSection(body, ResourceStrings.GetString(41659));
           request.Id = -1;
-          request.Location = TextUtil.axx(subject, ResourceStrings.GetString(41709));
+          request.Location = TextUtil.DefaultIfBlank(subject, ResourceStrings.GetString(41709));
           request.Location = request.Location.Replace(ResourceStrings.GetString(41678), "");
-          request.ContactName = TextUtil.axx(body, ResourceStrings.GetString(41664));
+          request.ContactName = TextUtil.DefaultIfBlank(body, ResourceStrings.GetString(41664));
           request.ContactName = request.ContactName.Replace(ResourceStrings.GetString(41678), "");
           request.Queue = requester;
           request.Level = UserRequestDao.FindIdByName(request.Queue);
@@ -364,7 +364,7 @@ internal sealed class InboundMailProcessor
                 int markerIndex = body.IndexOf(marker, StringComparison.Ordinal);
                 if (markerIndex >= 5)
                 {
-                  if (body[markerIndex - 1] == '\n' || body[markerIndex - 1] == IntConstants.ctj(22))
+                  if (body[markerIndex - 1] == '\n' || body[markerIndex - 1] == IntConstants.Value(22))
                   {
                     note.Quantity = body.Substring(0, markerIndex).Trim();
                     break;

@@ -1,4 +1,4 @@
-/// <summary>The program's pool of numeric constants; ctj, Get, GetValue and Value are four names of one lookup.</summary>
+/// <summary>The program's pool of numeric constants.</summary>
 internal static class IntConstants
 {
     private static readonly int[] pool = CreatePool();
@@ -40,8 +40,5 @@ internal static class IntConstants
         return p;
     }
 
-    internal static int ctj(int k) => pool[k];
-    internal static int Get(int k) => pool[k];
-    internal static int GetValue(int k) => pool[k];
     internal static int Value(int k) => pool[k];
 }

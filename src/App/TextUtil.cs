@@ -4,13 +4,13 @@ using System;
 internal static class TextUtil
 {
     /// <summary>The text, or the default when it is null or blank.</summary>
-    internal static string axx(string text, string defaultText)
+    internal static string DefaultIfBlank(string text, string defaultText)
     {
         return string.IsNullOrWhiteSpace(text) ? defaultText : text;
     }
 
     /// <summary>How many times the character occurs in the text.</summary>
-    internal static int axu(string text, char c)
+    internal static int CountChar(string text, char c)
     {
         int count = 0;
         foreach (char x in text ?? "")
@@ -19,23 +19,23 @@ internal static class TextUtil
     }
 
     /// <summary>The part before the separator; without it, the whole text when wholeIfMissing, else "".</summary>
-    internal static string axg(string text, string separator, bool wholeIfMissing)
+    internal static string TextBefore(string text, string separator, bool wholeIfMissing)
     {
         int i = (text ?? "").IndexOf(separator, StringComparison.Ordinal);
         return i < 0 ? (wholeIfMissing ? text ?? "" : "") : text.Substring(0, i);
     }
 
     /// <summary>The part after the separator; without it, the whole text when wholeIfMissing, else "".</summary>
-    internal static string axl(string text, string separator, bool wholeIfMissing)
+    internal static string TextAfter(string text, string separator, bool wholeIfMissing)
     {
         int i = (text ?? "").IndexOf(separator, StringComparison.Ordinal);
         return i < 0 ? (wholeIfMissing ? text ?? "" : "") : text.Substring(i + separator.Length);
     }
 
     /// <summary>The part between the two markers; without them, the whole text when wholeIfMissing, else "".</summary>
-    internal static string axq(string text, string start, string end, bool wholeIfMissing)
+    internal static string TextBetween(string text, string start, string end, bool wholeIfMissing)
     {
-        string after = axl(text, start, false);
+        string after = TextAfter(text, start, false);
         int i = after.IndexOf(end, StringComparison.Ordinal);
         if (text != null && text.Contains(start) && i >= 0)
             return after.Substring(0, i);
@@ -43,7 +43,7 @@ internal static class TextUtil
     }
 
     /// <summary>The text made safe inside an SQL string literal.</summary>
-    internal static string ayb(string text)
+    internal static string EscapeSqlQuotes(string text)
     {
         return (text ?? "").Replace("'", "''");
     }

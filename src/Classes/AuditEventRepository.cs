@@ -21,7 +21,7 @@ internal sealed class AuditEventRepository : DbHelper
 
 	static AuditEventRepository()
 	{
-		IsTracingEnabled = IntConstants.ctj(1) != 0;
+		IsTracingEnabled = IntConstants.Value(1) != 0;
 		RequiredColumns = new List<string>
 		{
 			ResourceStrings.GetString(84498),
@@ -66,8 +66,8 @@ internal sealed class AuditEventRepository : DbHelper
 	internal static AuditEventRepository.AuditEventRecord APEVEventIDGetRecord(int lID)
 	{
 		DbConnection dbConnection = ConnectionFactory.CreateDefaultConnection();
-		DbDataReader dbDataReader = DbHelper.ExecuteReader2(DbHelper.BuildErrorMessage(ResourceStrings.GetString(87371), lID), dbConnection, null, IntConstants.ctj(1) != 0);
-		AuditEventRepository.AuditEventRecord result = AuditEventRepository.emptyTApplicationEvent(IntConstants.ctj(0) != 0);
+		DbDataReader dbDataReader = DbHelper.ExecuteReader2(DbHelper.BuildErrorMessage(ResourceStrings.GetString(87371), lID), dbConnection, null, IntConstants.Value(1) != 0);
+		AuditEventRepository.AuditEventRecord result = AuditEventRepository.emptyTApplicationEvent(IntConstants.Value(0) != 0);
 		try
 		{
 			if (dbDataReader.Read())
@@ -105,59 +105,59 @@ internal sealed class AuditEventRepository : DbHelper
 
 	internal static AuditEventRepository.AuditEventRecord normalizeTApplicationEvent(AuditEventRepository.AuditEventRecord m)
 	{
-		m.EventName = DbHelper.TruncateString(m.EventName, IntConstants.ctj(7));
-		m.Category = DbHelper.TruncateString(m.Category, IntConstants.ctj(8));
-		m.Source = DbHelper.TruncateString(m.Source, IntConstants.ctj(1));
-		m.UserName = DbHelper.TruncateString(m.UserName, IntConstants.ctj(8));
-		m.HostName = DbHelper.TruncateString(m.HostName, IntConstants.ctj(50));
-		m.ProcessName = DbHelper.TruncateString(m.ProcessName, IntConstants.ctj(8));
-		m.ThreadName = DbHelper.TruncateString(m.ThreadName, IntConstants.ctj(50));
-		m.ClientAddress = DbHelper.TruncateString(m.ClientAddress, IntConstants.ctj(8));
-		m.SessionId = DbHelper.TruncateString(m.SessionId, IntConstants.ctj(7));
-		m.RequestPath = DbHelper.TruncateString(m.RequestPath, IntConstants.ctj(7));
-		m.ErrorMessage = DbHelper.TruncateString(m.ErrorMessage, IntConstants.ctj(8));
-		m.Details = DbHelper.TruncateString(m.Details, IntConstants.ctj(7));
-		m.Location = DbHelper.TruncateString(m.Location, IntConstants.ctj(7));
-		m.Reference = DbHelper.TruncateString(m.Reference, IntConstants.ctj(7));
-		m.Description = DbHelper.TruncateString(m.Description, IntConstants.ctj(1));
-		m.Context = DbHelper.TruncateString(m.Context, IntConstants.ctj(47));
-		m.RecordAuditInfo.Title = DbHelper.TruncateString(m.RecordAuditInfo.Title, IntConstants.ctj(10));
-		m.RecordAuditInfo.Code = DbHelper.TruncateString(m.RecordAuditInfo.Code, IntConstants.ctj(10));
+		m.EventName = DbHelper.TruncateString(m.EventName, IntConstants.Value(7));
+		m.Category = DbHelper.TruncateString(m.Category, IntConstants.Value(8));
+		m.Source = DbHelper.TruncateString(m.Source, IntConstants.Value(1));
+		m.UserName = DbHelper.TruncateString(m.UserName, IntConstants.Value(8));
+		m.HostName = DbHelper.TruncateString(m.HostName, IntConstants.Value(50));
+		m.ProcessName = DbHelper.TruncateString(m.ProcessName, IntConstants.Value(8));
+		m.ThreadName = DbHelper.TruncateString(m.ThreadName, IntConstants.Value(50));
+		m.ClientAddress = DbHelper.TruncateString(m.ClientAddress, IntConstants.Value(8));
+		m.SessionId = DbHelper.TruncateString(m.SessionId, IntConstants.Value(7));
+		m.RequestPath = DbHelper.TruncateString(m.RequestPath, IntConstants.Value(7));
+		m.ErrorMessage = DbHelper.TruncateString(m.ErrorMessage, IntConstants.Value(8));
+		m.Details = DbHelper.TruncateString(m.Details, IntConstants.Value(7));
+		m.Location = DbHelper.TruncateString(m.Location, IntConstants.Value(7));
+		m.Reference = DbHelper.TruncateString(m.Reference, IntConstants.Value(7));
+		m.Description = DbHelper.TruncateString(m.Description, IntConstants.Value(1));
+		m.Context = DbHelper.TruncateString(m.Context, IntConstants.Value(47));
+		m.RecordAuditInfo.Title = DbHelper.TruncateString(m.RecordAuditInfo.Title, IntConstants.Value(10));
+		m.RecordAuditInfo.Code = DbHelper.TruncateString(m.RecordAuditInfo.Code, IntConstants.Value(10));
 		return m;
 	}
 
 	internal static int APEVEventIDAdd(AuditEventRepository.AuditEventRecord m)
 	{
 		m = AuditEventRepository.normalizeTApplicationEvent(m);
-		if (m.Id <= IntConstants.ctj(0))
+		if (m.Id <= IntConstants.Value(0))
 		{
-			m.Id = DatabaseContext.GetInstance(IntConstants.ctj(1) != 0).IncrementCounter(ResourceStrings.GetString(86443), "");
+			m.Id = DatabaseContext.GetInstance(IntConstants.Value(1) != 0).IncrementCounter(ResourceStrings.GetString(86443), "");
 		}
 		string format = ResourceStrings.GetString(86453);
-		object[] array = new object[IntConstants.ctj(28)];
-		array[IntConstants.ctj(0)] = m.Id;
-		array[IntConstants.ctj(1)] = DbHelper.GetRetryLimit();
-		array[IntConstants.ctj(4)] = m.EventName;
-		array[IntConstants.ctj(13)] = m.Category;
-		array[IntConstants.ctj(14)] = m.Priority;
-		array[IntConstants.ctj(15)] = m.Source;
-		array[IntConstants.ctj(16)] = DbHelper.QuoteOrNull(m.UserName);
-		array[IntConstants.ctj(9)] = DbHelper.QuoteOrNull(m.HostName);
-		array[IntConstants.ctj(17)] = DbHelper.QuoteOrNull(m.ProcessName);
-		array[IntConstants.ctj(18)] = DbHelper.QuoteOrNull(m.ThreadName);
-		array[IntConstants.ctj(19)] = DbHelper.QuoteOrNull(m.ClientAddress);
-		array[IntConstants.ctj(20)] = DbHelper.QuoteOrNull(m.SessionId);
-		array[IntConstants.ctj(21)] = DbHelper.QuoteOrNull(m.RequestPath);
-		array[IntConstants.ctj(22)] = DbHelper.QuoteOrNull(m.ErrorMessage);
-		array[IntConstants.ctj(23)] = DbHelper.QuoteOrNull(m.Details);
-		array[IntConstants.ctj(10)] = DbHelper.QuoteOrNull(m.Location);
-		array[IntConstants.ctj(11)] = DbHelper.QuoteOrNull(m.Reference);
-		array[IntConstants.ctj(24)] = DbHelper.QuoteOrNull(m.Context);
-		array[IntConstants.ctj(25)] = m.Description;
-		array[IntConstants.ctj(26)] = UnixTime.UnixSecondsNow();
-		array[IntConstants.ctj(7)] = DbHelper.GetNullText();
-		array[IntConstants.ctj(27)] = DbHelper.FormatNullableDouble(new double?((double)m.RecordAuditInfo.CategoryId));
-		if (DbHelper.ExecuteNonQuery2(string.Format(format, array), null, null) == IntConstants.ctj(1))
+		object[] array = new object[IntConstants.Value(28)];
+		array[IntConstants.Value(0)] = m.Id;
+		array[IntConstants.Value(1)] = DbHelper.GetRetryLimit();
+		array[IntConstants.Value(4)] = m.EventName;
+		array[IntConstants.Value(13)] = m.Category;
+		array[IntConstants.Value(14)] = m.Priority;
+		array[IntConstants.Value(15)] = m.Source;
+		array[IntConstants.Value(16)] = DbHelper.QuoteOrNull(m.UserName);
+		array[IntConstants.Value(9)] = DbHelper.QuoteOrNull(m.HostName);
+		array[IntConstants.Value(17)] = DbHelper.QuoteOrNull(m.ProcessName);
+		array[IntConstants.Value(18)] = DbHelper.QuoteOrNull(m.ThreadName);
+		array[IntConstants.Value(19)] = DbHelper.QuoteOrNull(m.ClientAddress);
+		array[IntConstants.Value(20)] = DbHelper.QuoteOrNull(m.SessionId);
+		array[IntConstants.Value(21)] = DbHelper.QuoteOrNull(m.RequestPath);
+		array[IntConstants.Value(22)] = DbHelper.QuoteOrNull(m.ErrorMessage);
+		array[IntConstants.Value(23)] = DbHelper.QuoteOrNull(m.Details);
+		array[IntConstants.Value(10)] = DbHelper.QuoteOrNull(m.Location);
+		array[IntConstants.Value(11)] = DbHelper.QuoteOrNull(m.Reference);
+		array[IntConstants.Value(24)] = DbHelper.QuoteOrNull(m.Context);
+		array[IntConstants.Value(25)] = m.Description;
+		array[IntConstants.Value(26)] = UnixTime.UnixSecondsNow();
+		array[IntConstants.Value(7)] = DbHelper.GetNullText();
+		array[IntConstants.Value(27)] = DbHelper.FormatNullableDouble(new double?((double)m.RecordAuditInfo.CategoryId));
+		if (DbHelper.ExecuteNonQuery2(string.Format(format, array), null, null) == IntConstants.Value(1))
 		{
 			return m.Id;
 		}
@@ -173,11 +173,11 @@ internal sealed class AuditEventRepository : DbHelper
 	{
 		string text = ResourceStrings.GetString(86896);
 		text += DbHelper.BuildRetryMessage("");
-		if (piRowVersion > IntConstants.ctj(0))
+		if (piRowVersion > IntConstants.Value(0))
 		{
 			text += string.Format(ResourceStrings.GetString(86728), piRowVersion);
 		}
-		return DbHelper.ExecuteNonQuery2(text, null, null) == IntConstants.ctj(1);
+		return DbHelper.ExecuteNonQuery2(text, null, null) == IntConstants.Value(1);
 	}
 
 	internal static string APEVGetEventTypeMessage(string psStatus)
@@ -199,7 +199,7 @@ internal sealed class AuditEventRepository : DbHelper
 
 	internal static bool AddEvent(int priority, string category, string source, string context)
 	{
-		AuditEventRepository.AuditEventRecord record = AuditEventRepository.emptyTApplicationEvent(IntConstants.ctj(0) != 0);
+		AuditEventRepository.AuditEventRecord record = AuditEventRepository.emptyTApplicationEvent(IntConstants.Value(0) != 0);
 		record.Id = -1;
 		record.EventName = ResourceStrings.GetString(84355);
 		record.Description = ResourceStrings.GetString(84381);
@@ -212,9 +212,9 @@ internal sealed class AuditEventRepository : DbHelper
 		bool result;
 		try
 		{
-			DbHelper.IsLoggingEnabled = IntConstants.ctj(0) != 0;
-			DbHelper.IsTraceEnabled = IntConstants.ctj(0) != 0;
-			result = (AuditEventRepository.APEVEventIDAdd(record) == -1 ? 1 : 0) == IntConstants.ctj(0);
+			DbHelper.IsLoggingEnabled = IntConstants.Value(0) != 0;
+			DbHelper.IsTraceEnabled = IntConstants.Value(0) != 0;
+			result = (AuditEventRepository.APEVEventIDAdd(record) == -1 ? 1 : 0) == IntConstants.Value(0);
 		}
 		finally
 		{
@@ -227,27 +227,27 @@ internal sealed class AuditEventRepository : DbHelper
 	internal static bool AddTwoValueEvent(string first, string second)
 	{
 		string context = ResourceStrings.GetString(84403) + first + ResourceStrings.GetString(84463) + second;
-		return AuditEventRepository.AddEvent(IntConstants.ctj(13), ResourceStrings.GetString(84449), ResourceStrings.GetString(84226), context);
+		return AuditEventRepository.AddEvent(IntConstants.Value(13), ResourceStrings.GetString(84449), ResourceStrings.GetString(84226), context);
 	}
 
 	internal static bool AddTwoValueEventAlt(string first, string second)
 	{
 		string context = ResourceStrings.GetString(84241) + first + ResourceStrings.GetString(84295) + second;
-		return AuditEventRepository.AddEvent(IntConstants.ctj(14), ResourceStrings.GetString(84289), ResourceStrings.GetString(84304), context);
+		return AuditEventRepository.AddEvent(IntConstants.Value(14), ResourceStrings.GetString(84289), ResourceStrings.GetString(84304), context);
 	}
 
 	internal static bool AddEmptyEvent()
 	{
-		return AuditEventRepository.AddEvent(IntConstants.ctj(17), ResourceStrings.GetString(84306), ResourceStrings.GetString(84348), "");
+		return AuditEventRepository.AddEvent(IntConstants.Value(17), ResourceStrings.GetString(84306), ResourceStrings.GetString(84348), "");
 	}
 
 	internal static bool AddEscapedEvent(string value, string extra)
 	{
 		bool loggingEnabled = DbHelper.IsLoggingEnabled;
 		bool traceEnabled = DbHelper.IsTraceEnabled;
-		DbHelper.IsLoggingEnabled = IntConstants.ctj(0) != 0;
-		string context = string.Concat(ResourceStrings.GetString(84350), TextUtil.ayb(value), ResourceStrings.GetString(84100));
-		DbHelper.IsTraceEnabled = IntConstants.ctj(0) != 0;
+		DbHelper.IsLoggingEnabled = IntConstants.Value(0) != 0;
+		string context = string.Concat(ResourceStrings.GetString(84350), TextUtil.EscapeSqlQuotes(value), ResourceStrings.GetString(84100));
+		DbHelper.IsTraceEnabled = IntConstants.Value(0) != 0;
 		if (extra != "")
 		{
 			context = string.Concat(context, ResourceStrings.GetString(84123), extra);
@@ -255,13 +255,13 @@ internal sealed class AuditEventRepository : DbHelper
 		context = context.Replace(ResourceStrings.GetString(84141), ResourceStrings.GetString(84100));
 		DbHelper.IsLoggingEnabled = loggingEnabled;
 		DbHelper.IsTraceEnabled = traceEnabled;
-		return AuditEventRepository.AddEvent(IntConstants.ctj(19), ResourceStrings.GetString(84143), ResourceStrings.GetString(84144), context);
+		return AuditEventRepository.AddEvent(IntConstants.Value(19), ResourceStrings.GetString(84143), ResourceStrings.GetString(84144), context);
 	}
 
 	internal static bool AddSingleValueEvent(string value)
 	{
 		string context = ResourceStrings.GetString(84191) + value + ResourceStrings.GetString(84203);
-		return AuditEventRepository.AddEvent(IntConstants.ctj(28), ResourceStrings.GetString(84197), ResourceStrings.GetString(83980), context);
+		return AuditEventRepository.AddEvent(IntConstants.Value(28), ResourceStrings.GetString(84197), ResourceStrings.GetString(83980), context);
 	}
 
 	internal static bool AddValueWithOptionalEvent(string value, string optional)
@@ -271,7 +271,7 @@ internal sealed class AuditEventRepository : DbHelper
 		{
 			context = context + ResourceStrings.GetString(83995) + optional + ResourceStrings.GetString(83993);
 		}
-		return AuditEventRepository.AddEvent(IntConstants.ctj(28), ResourceStrings.GetString(84011), ResourceStrings.GetString(84018), context);
+		return AuditEventRepository.AddEvent(IntConstants.Value(28), ResourceStrings.GetString(84011), ResourceStrings.GetString(84018), context);
 	}
 
 	internal static bool AddValueWithOptionalEventAlt(string value, string optional)
@@ -281,19 +281,19 @@ internal sealed class AuditEventRepository : DbHelper
 		{
 			context = context + ResourceStrings.GetString(84091) + optional + ResourceStrings.GetString(84089);
 		}
-		return AuditEventRepository.AddEvent(IntConstants.ctj(12), ResourceStrings.GetString(84875), ResourceStrings.GetString(84882), context);
+		return AuditEventRepository.AddEvent(IntConstants.Value(12), ResourceStrings.GetString(84875), ResourceStrings.GetString(84882), context);
 	}
 
 	internal static bool AddSingleValueEventAlt(string value)
 	{
 		string context = ResourceStrings.GetString(84910) + value + ResourceStrings.GetString(84921);
-		return AuditEventRepository.AddEvent(IntConstants.ctj(51), ResourceStrings.GetString(84923), ResourceStrings.GetString(84949), context);
+		return AuditEventRepository.AddEvent(IntConstants.Value(51), ResourceStrings.GetString(84923), ResourceStrings.GetString(84949), context);
 	}
 
 	internal static bool AddSingleValueEventThird(string value)
 	{
 		string context = ResourceStrings.GetString(84960) + value + ResourceStrings.GetString(84747);
-		return AuditEventRepository.AddEvent(IntConstants.ctj(75), ResourceStrings.GetString(84741), ResourceStrings.GetString(84792), context);
+		return AuditEventRepository.AddEvent(IntConstants.Value(75), ResourceStrings.GetString(84741), ResourceStrings.GetString(84792), context);
 	}
 
 	internal static string GetEventsQuery()
@@ -317,9 +317,9 @@ internal sealed class AuditEventRepository : DbHelper
 		{
 			conditions.Add(ResourceStrings.GetString(84492));
 		}
-		if (conditions.Count > IntConstants.ctj(0))
+		if (conditions.Count > IntConstants.Value(0))
 		{
-			query = string.Concat(query, ResourceStrings.GetString(84494), StringHelpers.BuildStringList(ResourceStrings.GetString(84484), conditions, IntConstants.ctj(0) != 0), ResourceStrings.GetString(84510));
+			query = string.Concat(query, ResourceStrings.GetString(84494), StringHelpers.BuildStringList(ResourceStrings.GetString(84484), conditions, IntConstants.Value(0) != 0), ResourceStrings.GetString(84510));
 		}
 		else
 		{

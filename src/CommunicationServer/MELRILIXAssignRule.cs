@@ -142,13 +142,13 @@ internal sealed class AssignRuleData : DbHelper
     {
         record.Code = DbHelper.TruncateString(record.Code, 1);
         record.Remarks = DbHelper.TruncateString(record.Remarks, 1);
-        record.RecordAuditInfo.Code = DbHelper.TruncateString(record.RecordAuditInfo.Code, IntConstants.ctj(8));
+        record.RecordAuditInfo.Code = DbHelper.TruncateString(record.RecordAuditInfo.Code, IntConstants.Value(8));
         record.Group = DbHelper.TruncateString(record.Group, 1);
-        record.Label = DbHelper.TruncateString(record.Label, IntConstants.ctj(6));
-        record.RecordAuditInfo.Title = DbHelper.TruncateString(record.RecordAuditInfo.Title, IntConstants.ctj(8));
+        record.Label = DbHelper.TruncateString(record.Label, IntConstants.Value(6));
+        record.RecordAuditInfo.Title = DbHelper.TruncateString(record.RecordAuditInfo.Title, IntConstants.Value(8));
         record.Kind = DbHelper.TruncateString(record.Kind, 1);
-        record.Owner = DbHelper.TruncateString(record.Owner, IntConstants.ctj(6));
-        record.Category = DbHelper.TruncateString(record.Category, IntConstants.ctj(6));
+        record.Owner = DbHelper.TruncateString(record.Owner, IntConstants.Value(6));
+        record.Category = DbHelper.TruncateString(record.Category, IntConstants.Value(6));
         record.Description = DbHelper.TruncateString(record.Description, 20);
 
         return record;
@@ -157,7 +157,7 @@ internal sealed class AssignRuleData : DbHelper
     internal static void AddParameters2(DbCommand command, int mode)
     {
         command.Parameters.Add(DbHelper.CreateParameter("@CntId", DbType.Decimal, 15));
-        command.Parameters.Add(DbHelper.CreateParameter("@ValueCode", DbType.String, IntConstants.ctj(6)));
+        command.Parameters.Add(DbHelper.CreateParameter("@ValueCode", DbType.String, IntConstants.Value(6)));
         command.Parameters.Add(DbHelper.CreateParameter("@UserReturnStep", DbType.Decimal, 15));
         command.Parameters.Add(DbHelper.CreateParameter("@LastActionTaken", DbType.Decimal, 15));
         command.Parameters.Add(DbHelper.CreateParameter("@ID", DbType.Decimal, 15));
@@ -167,10 +167,10 @@ internal sealed class AssignRuleData : DbHelper
         command.Parameters.Add(DbHelper.CreateParameter("@LastModified_UserSerNum", DbType.Decimal, 15));
         command.Parameters.Add(DbHelper.CreateParameter("@FlowStatus", DbType.String, 1));
         command.Parameters.Add(DbHelper.CreateParameter("@Name", DbType.String, 1));
-        command.Parameters.Add(DbHelper.CreateParameter("@Descr", DbType.String, IntConstants.ctj(6)));
+        command.Parameters.Add(DbHelper.CreateParameter("@Descr", DbType.String, IntConstants.Value(6)));
         command.Parameters.Add(DbHelper.CreateParameter("@WfName", DbType.String, 20));
         command.Parameters.Add(DbHelper.CreateParameter("@TableCode", DbType.String, 1));
-        command.Parameters.Add(DbHelper.CreateParameter("@ItemCode", DbType.String, IntConstants.ctj(6)));
+        command.Parameters.Add(DbHelper.CreateParameter("@ItemCode", DbType.String, IntConstants.Value(6)));
         command.Parameters.Add(DbHelper.CreateParameter("@SecondaryFlow", DbType.Decimal, 15));
         command.Parameters.Add(DbHelper.CreateParameter("@OpyId", DbType.Decimal, 15));
         command.Parameters.Add(DbHelper.CreateParameter("@DfnId", DbType.String, 1));
@@ -277,7 +277,7 @@ WHERE ID = {10}";
     internal static bool IsFlagged(int id)
     {
         return DbHelper.ExecuteNonQuery2(string.Format(@"DELETE FROM MELRILIXAssignRule 
- WHERE ID={0}", id), null, null) != IntConstants.ctj(29);
+ WHERE ID={0}", id), null, null) != IntConstants.Value(29);
     }
 
     internal static bool Exists(int contentId, int ruleContentId, string workflowName)
@@ -320,7 +320,7 @@ WHERE ID = {10}";
                 joined = joined + DbHelper.GetValueOrNull<string>(reader, "FlowStatus") + ":";
             }
 
-            joined = joined.Trim().TrimEnd((char)IntConstants.ctj(30));
+            joined = joined.Trim().TrimEnd((char)IntConstants.Value(30));
             return joined;
         }
         finally

@@ -16,58 +16,58 @@ internal sealed class TypeResolver
     internal static Type ResolveType(Counters sig, DelegateTypeKey context = null)
     {
         Type result = null;
-        if (sig.diu == 0)
+        if (sig.Kind == 0)
         {
-            int token = ((TypeTokenSig)sig).djj;
+            int token = ((TypeTokenSig)sig).Token;
             if (token == 0)
                 result = ResolveTypeByName(sig);
             else
                 result = Type.GetTypeFromHandle(moduleHandle.ResolveTypeHandle(token));
         }
-        else if (sig.diy)
+        else if (sig.IsGenericInstance)
         {
             GenericInstSig genericInst = (GenericInstSig)sig;
-            result = ResolveType(((ElementSig)genericInst).din, context).MakeGenericType(ResolveTypes(genericInst.cqe, context));
+            result = ResolveType(genericInst.ElementType, context).MakeGenericType(ResolveTypes(genericInst.GenericArguments, context));
         }
-        else if (sig.dja)
+        else if (sig.IsGenericParameter)
         {
-            if (context == null || context.cnb == null)
-                throw new InvalidOperationException(string.Format("babel e8 {0}", sig.djf));
+            if (context == null || context.Method == null)
+                throw new InvalidOperationException(string.Format("babel e8 {0}", sig.TypeName));
             GenericParamSig genericParam = (GenericParamSig)sig;
-            if (genericParam.dhz is Counters)
-                result = context.cnb.DeclaringType.GetGenericArguments()[genericParam.dia];
-            else if (genericParam.dhz is MethodSig)
-                result = context.cnb.GetGenericArguments()[genericParam.dia];
+            if (genericParam.Owner is Counters)
+                result = context.Method.DeclaringType.GetGenericArguments()[genericParam.Position];
+            else if (genericParam.Owner is MethodSig)
+                result = context.Method.GetGenericArguments()[genericParam.Position];
         }
-        else if (sig.dix)
+        else if (sig.IsArray)
         {
             ArraySig arraySig = (ArraySig)sig;
-            result = ResolveType(((ElementSig)arraySig).din, context);
-            if (arraySig.dhv > 1)
-                result = result.MakeArrayType(arraySig.dhv);
+            result = ResolveType(arraySig.ElementType, context);
+            if (arraySig.Rank > 1)
+                result = result.MakeArrayType(arraySig.Rank);
             else
                 result = result.MakeArrayType();
         }
-        else if (sig.diz)
+        else if (sig.IsByRef)
         {
-            result = ResolveType(((ByRefSig)sig).din, context).MakeByRefType();
+            result = ResolveType(((ByRefSig)sig).ElementType, context).MakeByRefType();
         }
-        else if (sig.djb)
+        else if (sig.IsPointer)
         {
-            result = ResolveType(((PointerSig)sig).din, context).MakePointerType();
+            result = ResolveType(((PointerSig)sig).ElementType, context).MakePointerType();
         }
         return result;
     }
 
     internal static Type ResolveTypeByName(Counters sig)
     {
-        Type type = Type.GetType(sig.djf);
+        Type type = Type.GetType(sig.TypeName);
         if (type == null)
         {
-            type = Type.GetType(sig.djm);
-            if (type == null && sig.djm != "<Module>")
+            type = Type.GetType(sig.FallbackTypeName);
+            if (type == null && sig.FallbackTypeName != "<Module>")
             {
-                throw new InvalidOperationException(string.Format("babel e9 {0}", sig.djf));
+                throw new InvalidOperationException(string.Format("babel e9 {0}", sig.TypeName));
             }
         }
         return type;

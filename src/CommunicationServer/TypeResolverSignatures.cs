@@ -3,35 +3,35 @@ using System.Reflection;
 // The obfuscator's type signatures that TypeResolver reads.
 internal class Counters
 {
-    internal int diu;
-    internal bool diy;
-    internal bool dja;
-    internal bool dix;
-    internal bool diz;
-    internal bool djb;
-    internal string djf;
-    internal string djm;
+    internal int Kind;
+    internal bool IsGenericInstance;
+    internal bool IsGenericParameter;
+    internal bool IsArray;
+    internal bool IsByRef;
+    internal bool IsPointer;
+    internal string TypeName;
+    internal string FallbackTypeName;
 }
 
 internal class TypeTokenSig : Counters
 {
-    internal int djj;
+    internal int Token;
 }
 
 internal class ElementSig : Counters
 {
-    internal Counters din;
+    internal Counters ElementType;
 }
 
 internal sealed class GenericInstSig : ElementSig
 {
-    internal Counters[] cqe;
+    internal Counters[] GenericArguments;
 }
 
 internal sealed class GenericParamSig : Counters
 {
-    internal object dhz;
-    internal int dia;
+    internal object Owner;
+    internal int Position;
 }
 
 internal sealed class MethodSig
@@ -40,7 +40,7 @@ internal sealed class MethodSig
 
 internal sealed class ArraySig : ElementSig
 {
-    internal int dhv;
+    internal int Rank;
 }
 
 internal sealed class ByRefSig : ElementSig
@@ -53,7 +53,7 @@ internal sealed class PointerSig : ElementSig
 
 internal sealed class DelegateTypeKey
 {
-    internal MethodBase cnb;
+    internal MethodBase Method;
 }
 
 internal sealed class AssemblyAnchor

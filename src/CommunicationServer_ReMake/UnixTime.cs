@@ -102,7 +102,7 @@ internal sealed class UnixTime
 
     internal static long ParseDigitsDate(string text)
     {
-        if (TextUtil.axu(text, '/') == 0 && text.Length >= 6)
+        if (TextUtil.CountChar(text, '/') == 0 && text.Length >= 6)
             text = text.Substring(0, 2) + ResourceStrings.GetString(28521) + text.Substring(2, 2) + ResourceStrings.GetString(28521) + text.Substring(4, 2);
         return UnixTime.ParseUnixSeconds(text, ResourceStrings.GetString(28523));
     }

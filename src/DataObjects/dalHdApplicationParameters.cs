@@ -276,14 +276,14 @@ internal sealed class HelpDeskSettings : DbHelper
     internal static SettingsRecord NormalizeSettings(SettingsRecord record)
     {
         record.Subject = DbHelper.TruncateString(record.Subject, 1);
-        record.Description = DbHelper.TruncateString(record.Description, IntConstants.GetValue(8));
-        record.Summary = DbHelper.TruncateString(record.Summary, IntConstants.GetValue(6));
-        record.Remarks = DbHelper.TruncateString(record.Remarks, IntConstants.GetValue(6));
-        record.Notes = DbHelper.TruncateString(record.Notes, IntConstants.GetValue(84));
-        record.Location = DbHelper.TruncateString(record.Location, IntConstants.GetValue(31));
+        record.Description = DbHelper.TruncateString(record.Description, IntConstants.Value(8));
+        record.Summary = DbHelper.TruncateString(record.Summary, IntConstants.Value(6));
+        record.Remarks = DbHelper.TruncateString(record.Remarks, IntConstants.Value(6));
+        record.Notes = DbHelper.TruncateString(record.Notes, IntConstants.Value(84));
+        record.Location = DbHelper.TruncateString(record.Location, IntConstants.Value(31));
         record.Reference = DbHelper.TruncateString(record.Reference, 1);
-        record.Owner = DbHelper.TruncateString(record.Owner, IntConstants.GetValue(6));
-        record.Contact = DbHelper.TruncateString(record.Contact, IntConstants.GetValue(6));
+        record.Owner = DbHelper.TruncateString(record.Owner, IntConstants.Value(6));
+        record.Contact = DbHelper.TruncateString(record.Contact, IntConstants.Value(6));
         record.RecordAuditInfo.Title = DbHelper.TruncateString(record.RecordAuditInfo.Title, 15);
         record.RecordAuditInfo.Code = DbHelper.TruncateString(record.RecordAuditInfo.Code, 15);
 
@@ -298,14 +298,14 @@ internal sealed class HelpDeskSettings : DbHelper
     internal static void AddParameters3(System.Data.Common.DbCommand dbcmd, int kind)
     {
         dbcmd.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(84044), DbType.Int32, 15));
-        dbcmd.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(84074), DbType.String, IntConstants.GetValue(6)));
-        dbcmd.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(84951), DbType.String, IntConstants.GetValue(31)));
-        dbcmd.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(83661), DbType.String, IntConstants.GetValue(6)));
+        dbcmd.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(84074), DbType.String, IntConstants.Value(6)));
+        dbcmd.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(84951), DbType.String, IntConstants.Value(31)));
+        dbcmd.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(83661), DbType.String, IntConstants.Value(6)));
         dbcmd.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(83525), DbType.String, 1));
-        dbcmd.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(83522), DbType.String, IntConstants.GetValue(84)));
-        dbcmd.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(83539), DbType.String, IntConstants.GetValue(6)));
-        dbcmd.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(83559), DbType.String, IntConstants.GetValue(6)));
-        dbcmd.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(83583), DbType.String, IntConstants.GetValue(8)));
+        dbcmd.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(83522), DbType.String, IntConstants.Value(84)));
+        dbcmd.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(83539), DbType.String, IntConstants.Value(6)));
+        dbcmd.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(83559), DbType.String, IntConstants.Value(6)));
+        dbcmd.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(83583), DbType.String, IntConstants.Value(8)));
         dbcmd.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(83568), DbType.Int32, 15));
         dbcmd.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(82309), DbType.Int32, 15));
         dbcmd.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(82324), DbType.String, 1));
@@ -808,7 +808,7 @@ internal sealed class HelpDeskSettings : DbHelper
         SmtpSettings settings = default(SmtpSettings);
 
         settings.SmtpServerName = "";
-        settings.SmtpServerPort = (short)IntConstants.GetValue(98);
+        settings.SmtpServerPort = (short)IntConstants.Value(98);
         settings.SmtpServerUserName = "";
 
         System.Data.Common.DbConnection sqlConn = ConnectionFactory.CreateDefaultConnection();
@@ -823,7 +823,7 @@ internal sealed class HelpDeskSettings : DbHelper
                 string value = sqlReadCmd[ResourceStrings.GetString(94040)].ToString();
                 HdApplicationParametersEnumType parameterType = ParseParameterName(name);
 
-                switch ((int)parameterType - IntConstants.GetValue(82))
+                switch ((int)parameterType - IntConstants.Value(82))
                 {
                     case 0:
                         settings.SmtpServerName = value;
@@ -835,7 +835,7 @@ internal sealed class HelpDeskSettings : DbHelper
                         }
                         catch (Exception)
                         {
-                            settings.SmtpServerPort = (short)IntConstants.GetValue(98);
+                            settings.SmtpServerPort = (short)IntConstants.Value(98);
                         }
                         break;
                     case 3:

@@ -282,8 +282,8 @@ internal sealed class FileUtil
 
         foreach (string id in @as)
         {
-            by += TextUtil.axu(id, '\n');
-            @do += TextUtil.axu(id, '\r');
+            by += TextUtil.CountChar(id, '\n');
+            @do += TextUtil.CountChar(id, '\r');
         }
         if (by > @do)
         {

@@ -153,7 +153,7 @@ internal sealed class AgentEventFileReader
             while (!PollTask.IsCanceled)
             {
                 Owner.ProcessAllFiles();
-                Thread.Sleep(IntConstants.ctj(54));
+                Thread.Sleep(IntConstants.Value(54));
             }
         }
     }

@@ -394,7 +394,7 @@ internal sealed class MimeMessage2
             }
         }
         ContentType = headers[ResourceStrings.GetString(25269)];
-        ContentType = TextUtil.axg(ContentType, ResourceStrings.GetString(25328), true);
+        ContentType = TextUtil.TextBefore(ContentType, ResourceStrings.GetString(25328), true);
         boundary = GetBoundaryParameter(headers[ResourceStrings.GetString(25269)]);
         boundaries.Add(boundary);
         Charset = GetCharsetParameter(headers[ResourceStrings.GetString(25269)]);
@@ -403,7 +403,7 @@ internal sealed class MimeMessage2
             Charset = Encoding.ASCII.EncodingName;
         }
         To = DecodeEncodedWords(headers[ResourceStrings.GetString(25330)]);
-        FromAddress = ExtractEmailAddress(TextUtil.axx(headers[ResourceStrings.GetString(25108)], ""));
+        FromAddress = ExtractEmailAddress(TextUtil.DefaultIfBlank(headers[ResourceStrings.GetString(25108)], ""));
         Subject = DecodeEncodedWords(headers[ResourceStrings.GetString(25107)]);
         Body = "";
         if (!IsMultipart(ContentType))
@@ -532,7 +532,7 @@ internal sealed class MimeMessage2
             string parameter = parameters[i];
             if (parameter.IndexOf(parameterName, StringComparison.CurrentCultureIgnoreCase) >= 0)
             {
-                string value = TextUtil.axl(parameter, ResourceStrings.GetString(44532), false);
+                string value = TextUtil.TextAfter(parameter, ResourceStrings.GetString(44532), false);
                 return value.Trim(new char[] { '"' });
             }
         }
@@ -566,7 +566,7 @@ internal sealed class MimeMessage2
     /// <returns>Адрес или пустая строка</returns>
     internal static string ExtractEmailAddress(string value)
     {
-        string address = TextUtil.axq(value, ResourceStrings.GetString(44574), ResourceStrings.GetString(44563), false);
+        string address = TextUtil.TextBetween(value, ResourceStrings.GetString(44574), ResourceStrings.GetString(44563), false);
         if (address != "")
         {
             return address;

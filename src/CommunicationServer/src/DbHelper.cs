@@ -196,17 +196,17 @@ internal class DbHelper {
     protected static void AddParameters(DbCommand cmd, int mode) {
 
         if (mode == 2) {
-            cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(92145), DbType.String, IntConstants.ctj(10)));
-            cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(91934), DbType.Int32, IntConstants.ctj(10)));
+            cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(92145), DbType.String, IntConstants.Value(10)));
+            cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(91934), DbType.Int32, IntConstants.Value(10)));
         } else if (mode == 3) {
-            cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(91966), DbType.String, IntConstants.ctj(10)));
-            cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(91974), DbType.Int32, IntConstants.ctj(10)));
+            cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(91966), DbType.String, IntConstants.Value(10)));
+            cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(91974), DbType.Int32, IntConstants.Value(10)));
         }
 
 
 
 
-        cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(92013), DbType.String, IntConstants.ctj(10)));
+        cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(92013), DbType.String, IntConstants.Value(10)));
     }
 
     protected static void AddParameterValues(DbCommand cmd, int mode) {
@@ -319,9 +319,9 @@ internal class DbHelper {
 
         string strValue = inputValue.ToString();
 
-        if (strValue.IndexOf((char)IntConstants.ctj(30)) != -1) {
-            return strValue.Replace((char)IntConstants.ctj(30),
-                (char)IntConstants.ctj(41));
+        if (strValue.IndexOf((char)IntConstants.Value(30)) != -1) {
+            return strValue.Replace((char)IntConstants.Value(30),
+                (char)IntConstants.Value(41));
         }
 
         return strValue;
@@ -549,7 +549,7 @@ internal class DbHelper {
 
         }
 
-        cmd.CommandTimeout = IntConstants.ctj(123);
+        cmd.CommandTimeout = IntConstants.Value(123);
         cmd.Parameters.AddRange(parameters);
 
         return cmd;
@@ -782,7 +782,7 @@ internal class DbHelper {
 
         } catch (Exception ex) {
             LastError = ex.Message;
-            return IntConstants.ctj(29);
+            return IntConstants.Value(29);
         } finally {
 
             if (isConnOpen) {
@@ -935,7 +935,7 @@ internal class DbHelper {
 
         DbDataAdapter sda = CreateDataAdapter(strSql, conn);
         try {
-            sda.SelectCommand.CommandTimeout = IntConstants.ctj(123);
+            sda.SelectCommand.CommandTimeout = IntConstants.Value(123);
             sda.Fill(dt);
         } catch (Exception ex) {
             LastError = strSql + ResourceStrings.GetString(70282) + ex.Message;

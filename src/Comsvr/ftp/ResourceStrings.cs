@@ -8,7 +8,7 @@ sealed class ResourceStrings {
 	static ResourceStrings(){
 		Assembly a=Assembly.GetExecutingAssembly();
 		decoder=new StringDecoder(DecodeChars);
-		Stream s=StreamCipher.dar(a.GetManifestResourceStream(decoder(0)));
+		Stream s=StreamCipher.Decrypt(a.GetManifestResourceStream(decoder(0)));
 		dataKey=new DynamicLoader().BuildAndInvoke(s);
 	}
 	static string dataKey;

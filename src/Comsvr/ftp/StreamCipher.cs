@@ -3,7 +3,7 @@ using System.IO;
 /// <summary>Decrypts the embedded string table: each byte was XORed with (0xA5 ^ its position) by the build (ResourceStrings.targets).</summary>
 internal static class StreamCipher
 {
-    internal static Stream dar(Stream input)
+    internal static Stream Decrypt(Stream input)
     {
         var plain = new MemoryStream();
         input.CopyTo(plain);

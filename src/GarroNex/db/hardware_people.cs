@@ -231,13 +231,13 @@ internal sealed class PersonStore : DbHelper
 		record.FirstName = TruncateString(record.FirstName.Trim(), 20);
 		record.MiddleName = TruncateString(record.MiddleName.Trim(), 30);
 		record.Suffix = TruncateString(record.Suffix.Trim(), 30);
-		record.Address1 = TruncateString(record.Address1.Trim(), IntConstants.GetValue(8));
-		record.Address2 = TruncateString(record.Address2.Trim(), IntConstants.GetValue(8));
+		record.Address1 = TruncateString(record.Address1.Trim(), IntConstants.Value(8));
+		record.Address2 = TruncateString(record.Address2.Trim(), IntConstants.Value(8));
 		record.City = TruncateString(record.City.Trim(), 1);
 		record.State = TruncateString(record.State.Trim(), 30);
 		record.PostalCode = TruncateString(record.PostalCode.Trim(), 30);
-		record.Phone = TruncateString(record.Phone.Trim(), IntConstants.GetValue(8));
-		record.Fax = TruncateString(record.Fax.Trim(), IntConstants.GetValue(8));
+		record.Phone = TruncateString(record.Phone.Trim(), IntConstants.Value(8));
+		record.Fax = TruncateString(record.Fax.Trim(), IntConstants.Value(8));
 		record.Email = TruncateString(record.Email.Trim(), 20);
 		record.BirthDate = TruncateString(record.BirthDate.Trim(), 1);
 		record.Gender = TruncateString(record.Gender.Trim(), 1);
@@ -249,20 +249,20 @@ internal sealed class PersonStore : DbHelper
 		record.Remarks = TruncateString(record.Remarks.Trim(), 30);
 		record.Title = TruncateString(record.Title.Trim(), 30);
 		record.Department = TruncateString(record.Department.Trim(), 30);
-		record.Division = TruncateString(record.Division.Trim(), IntConstants.GetValue(8));
+		record.Division = TruncateString(record.Division.Trim(), IntConstants.Value(8));
 		record.Region = TruncateString(record.Region.Trim(), 5);
 		record.Territory = TruncateString(record.Territory.Trim(), 10);
-		record.Country = TruncateString(record.Country.Trim(), IntConstants.GetValue(8));
-		record.Zone = TruncateString(record.Zone.Trim(), IntConstants.GetValue(8));
+		record.Country = TruncateString(record.Country.Trim(), IntConstants.Value(8));
+		record.Zone = TruncateString(record.Zone.Trim(), IntConstants.Value(8));
 		record.Category = TruncateString(record.Category.Trim(), 20);
-		record.Tag = TruncateString(record.Tag.Trim(), IntConstants.GetValue(8));
+		record.Tag = TruncateString(record.Tag.Trim(), IntConstants.Value(8));
 		record.Source = TruncateString(record.Source.Trim(), 20);
 		record.Channel = TruncateString(record.Channel.Trim(), 1);
 		record.Method = TruncateString(record.Method.Trim(), 1);
-		record.Reason = TruncateString(record.Reason.Trim(), IntConstants.GetValue(6));
+		record.Reason = TruncateString(record.Reason.Trim(), IntConstants.Value(6));
 		record.Kind = TruncateString(record.Kind.Trim(), 1);
-		record.Label = TruncateString(record.Label.Trim(), IntConstants.GetValue(6));
-		record.Code = TruncateString(record.Code.Trim(), IntConstants.GetValue(6));
+		record.Label = TruncateString(record.Label.Trim(), IntConstants.Value(6));
+		record.Code = TruncateString(record.Code.Trim(), IntConstants.Value(6));
 		return record;
 	}
 

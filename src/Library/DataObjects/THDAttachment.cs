@@ -108,12 +108,12 @@ internal sealed class AttachmentRepository : DbHelper
     {
         returnDO.Name = TruncateString(returnDO.Name, 1);
         returnDO.Category = TruncateString(returnDO.Category, 1);
-        returnDO.Path = TruncateString(returnDO.Path, IntConstants.ctj(99));
-        returnDO.Extension = TruncateString(returnDO.Extension, IntConstants.ctj(31));
+        returnDO.Path = TruncateString(returnDO.Path, IntConstants.Value(99));
+        returnDO.Extension = TruncateString(returnDO.Extension, IntConstants.Value(31));
         returnDO.Description = TruncateString(returnDO.Description, 1);
-        returnDO.Author = TruncateString(returnDO.Author, IntConstants.ctj(6));
-        returnDO.Remarks = TruncateString(returnDO.Remarks, IntConstants.ctj(6));
-        returnDO.Owner = TruncateString(returnDO.Owner, IntConstants.ctj(6));
+        returnDO.Author = TruncateString(returnDO.Author, IntConstants.Value(6));
+        returnDO.Remarks = TruncateString(returnDO.Remarks, IntConstants.Value(6));
+        returnDO.Owner = TruncateString(returnDO.Owner, IntConstants.Value(6));
         returnDO.RecordAuditInfo.Title = TruncateString(returnDO.RecordAuditInfo.Title, 15);
         returnDO.RecordAuditInfo.Code = TruncateString(returnDO.RecordAuditInfo.Code, 15);
         return returnDO;
@@ -130,13 +130,13 @@ internal sealed class AttachmentRepository : DbHelper
     {
         dbCommand.Parameters.Add(CreateParameter("@LN_Attachment", DbType.Int32, 15));
         dbCommand.Parameters.Add(CreateParameter("@LN_AttachmentTypeLK", DbType.Int32, 15));
-        dbCommand.Parameters.Add(CreateParameter("@AL_Description", DbType.String, IntConstants.ctj(99)));
-        dbCommand.Parameters.Add(CreateParameter("@AL_FileName", DbType.String, IntConstants.ctj(6)));
-        dbCommand.Parameters.Add(CreateParameter("@AL_FileType", DbType.String, IntConstants.ctj(6)));
+        dbCommand.Parameters.Add(CreateParameter("@AL_Description", DbType.String, IntConstants.Value(99)));
+        dbCommand.Parameters.Add(CreateParameter("@AL_FileName", DbType.String, IntConstants.Value(6)));
+        dbCommand.Parameters.Add(CreateParameter("@AL_FileType", DbType.String, IntConstants.Value(6)));
         dbCommand.Parameters.Add(CreateParameter("@LN_FileSize", DbType.Int32, 15));
         dbCommand.Parameters.Add(CreateParameter("@AL_Folder", DbType.String, 1));
-        dbCommand.Parameters.Add(CreateParameter("@AL_Path", DbType.String, IntConstants.ctj(6)));
-        dbCommand.Parameters.Add(CreateParameter("@AL_FilePathTemp", DbType.String, IntConstants.ctj(31)));
+        dbCommand.Parameters.Add(CreateParameter("@AL_Path", DbType.String, IntConstants.Value(6)));
+        dbCommand.Parameters.Add(CreateParameter("@AL_FilePathTemp", DbType.String, IntConstants.Value(31)));
         dbCommand.Parameters.Add(CreateParameter("@AL_URL", DbType.String, 1));
         dbCommand.Parameters.Add(CreateParameter("@AL_URLPathTemp", DbType.String, 1));
         dbCommand.Parameters.Add(CreateParameter("@RF_EmailReceiverDetail", DbType.Int32, 15));

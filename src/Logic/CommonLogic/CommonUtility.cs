@@ -300,7 +300,7 @@ internal sealed class NotificationMailer
                     message.Body += ReplaceMailTokens(parameters.EmailNotificationSolverAssignmentTempl2, detail, message.IsBodyHtml);
                 }
             }
-            else if (notificationType == IntConstants.Get(17))
+            else if (notificationType == IntConstants.Value(17))
             {
                 string roles = HelpDeskSettings.GetParameterText(HelpDeskSettings.HdApplicationParametersEnumType.EmailNotificationRequestDelegationRecipientRoles);
                 if (roles.Contains(ResourceStrings.GetString(87651)))
@@ -418,7 +418,7 @@ internal sealed class NotificationMailer
             {
                 if (string.IsNullOrWhiteSpace(value1) == false)
                 {
-                    recipients.AddRange(value1.Split(new char[] { (char)IntConstants.Get(78) }));
+                    recipients.AddRange(value1.Split(new char[] { (char)IntConstants.Value(78) }));
                 }
 
                 if (string.IsNullOrWhiteSpace(parameters.EmailNotificationRequestAssignTimeoutTempl2.Trim()) == false)
@@ -435,11 +435,11 @@ internal sealed class NotificationMailer
                 }
                 applicationUrl += ResourceStrings.GetString(86778);
             }
-            else if (notificationType == IntConstants.Get(9))
+            else if (notificationType == IntConstants.Value(9))
             {
                 if (string.IsNullOrWhiteSpace(value1) == false)
                 {
-                    recipients.AddRange(value1.Split(new char[] { (char)IntConstants.Get(78) }));
+                    recipients.AddRange(value1.Split(new char[] { (char)IntConstants.Value(78) }));
                 }
 
                 if (string.IsNullOrWhiteSpace(parameters.EmailNotificationRequestCloseTimeoutTempl2.Trim()) == false)

@@ -55,16 +55,16 @@ internal sealed class AgentEventRepository : DbHelper
 		data.Title = DbHelper.TruncateString(data.Title, 30);
 		data.Notes = DbHelper.TruncateString(data.Notes, 30);
 		data.Source = DbHelper.TruncateString(data.Source, 30);
-		data.Category = DbHelper.TruncateString(data.Category, IntConstants.ctj(8));
+		data.Category = DbHelper.TruncateString(data.Category, IntConstants.Value(8));
 		data.Code = DbHelper.TruncateString(data.Code, 30);
-		data.Owner = DbHelper.TruncateString(data.Owner, IntConstants.ctj(8));
+		data.Owner = DbHelper.TruncateString(data.Owner, IntConstants.Value(8));
 		data.Location = DbHelper.TruncateString(data.Location, 30);
 		data.Subject = DbHelper.TruncateString(data.Subject, 20);
-		data.Sender = DbHelper.TruncateString(data.Sender, IntConstants.ctj(8));
-		data.Recipient = DbHelper.TruncateString(data.Recipient, IntConstants.ctj(110));
-		data.Message = DbHelper.TruncateString(data.Message, IntConstants.ctj(110));
-		data.Details = DbHelper.TruncateString(data.Details, IntConstants.ctj(110));
-		data.RecordAuditInfo.Title = DbHelper.TruncateString(data.RecordAuditInfo.Title, IntConstants.ctj(8));
+		data.Sender = DbHelper.TruncateString(data.Sender, IntConstants.Value(8));
+		data.Recipient = DbHelper.TruncateString(data.Recipient, IntConstants.Value(110));
+		data.Message = DbHelper.TruncateString(data.Message, IntConstants.Value(110));
+		data.Details = DbHelper.TruncateString(data.Details, IntConstants.Value(110));
+		data.RecordAuditInfo.Title = DbHelper.TruncateString(data.RecordAuditInfo.Title, IntConstants.Value(8));
 		return data;
 	}
 
@@ -77,15 +77,15 @@ internal sealed class AgentEventRepository : DbHelper
 		command.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(91790), DbType.String, 30));
 		command.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(91781), DbType.String, 30));
 		command.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(92115), DbType.String, 30));
-		command.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(92132), DbType.String, IntConstants.ctj(8)));
+		command.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(92132), DbType.String, IntConstants.Value(8)));
 		command.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(72985), DbType.String, 30));
-		command.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(92104), DbType.String, IntConstants.ctj(8)));
+		command.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(92104), DbType.String, IntConstants.Value(8)));
 		command.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(72978), DbType.String, 30));
 		command.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(91992), DbType.String, 20));
-		command.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(92159), DbType.String, IntConstants.ctj(8)));
-		command.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(92001), DbType.String, IntConstants.ctj(110)));
-		command.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(91955), DbType.String, IntConstants.ctj(110)));
-		command.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(91799), DbType.String, IntConstants.ctj(110)));
+		command.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(92159), DbType.String, IntConstants.Value(8)));
+		command.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(92001), DbType.String, IntConstants.Value(110)));
+		command.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(91955), DbType.String, IntConstants.Value(110)));
+		command.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(91799), DbType.String, IntConstants.Value(110)));
 		DbHelper.AddParameters(command, mode);
 	}
 

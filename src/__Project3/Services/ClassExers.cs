@@ -96,9 +96,9 @@ internal sealed class MimePart
             }
         }
 
-        this.ContentType = TextUtil.axx(this.headers[ResourceStrings.GetString(42262)], "").Trim();
-        this.ContentType = TextUtil.axg(this.ContentType, ResourceStrings.GetString(42311), true);
-        this.ContentLocation = TextUtil.axl(this.ContentType, ResourceStrings.GetString(42309), false);
+        this.ContentType = TextUtil.DefaultIfBlank(this.headers[ResourceStrings.GetString(42262)], "").Trim();
+        this.ContentType = TextUtil.TextBefore(this.ContentType, ResourceStrings.GetString(42311), true);
+        this.ContentLocation = TextUtil.TextAfter(this.ContentType, ResourceStrings.GetString(42309), false);
         this.FileName = MimeMessage2.DecodeEncodedWords(MimeMessage2.GetNameParameter(this.headers[ResourceStrings.GetString(42262)]));
         this.Disposition = MimeMessage2.GetBoundaryParameter(this.headers[ResourceStrings.GetString(42262)]).Trim();
 
@@ -113,11 +113,11 @@ internal sealed class MimePart
             this.Charset = Encoding.ASCII.EncodingName;
         }
 
-        this.TransferEncoding = TextUtil.axx(this.headers[ResourceStrings.GetString(42331)], "").Trim();
-        this.ContentId = TextUtil.axx(this.headers[ResourceStrings.GetString(42191)], "").Trim();
-        this.Description = TextUtil.axx(this.headers[ResourceStrings.GetString(89409)], "").Trim();
-        this.Description = TextUtil.axg(this.Description, ResourceStrings.GetString(42311), true);
-        this.DecodedName = MimeMessage2.DecodeEncodedWords(MimeMessage2.GetFileNameParameter(TextUtil.axx(this.headers[ResourceStrings.GetString(89409)], "")));
+        this.TransferEncoding = TextUtil.DefaultIfBlank(this.headers[ResourceStrings.GetString(42331)], "").Trim();
+        this.ContentId = TextUtil.DefaultIfBlank(this.headers[ResourceStrings.GetString(42191)], "").Trim();
+        this.Description = TextUtil.DefaultIfBlank(this.headers[ResourceStrings.GetString(89409)], "").Trim();
+        this.Description = TextUtil.TextBefore(this.Description, ResourceStrings.GetString(42311), true);
+        this.DecodedName = MimeMessage2.DecodeEncodedWords(MimeMessage2.GetFileNameParameter(TextUtil.DefaultIfBlank(this.headers[ResourceStrings.GetString(89409)], "")));
 
         this.OutputName = String.IsNullOrEmpty(this.DecodedName) ? this.FileName : this.DecodedName;
 

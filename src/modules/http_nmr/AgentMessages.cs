@@ -1,7 +1,7 @@
 internal sealed class NamedLimit
 {
     private readonly string workspace = "";
-    private readonly int count = IntConstants.ctj(49);
+    private readonly int count = IntConstants.Value(49);
 
     internal NamedLimit(string workspace, int count)
     {

@@ -119,10 +119,10 @@ internal sealed class DeputyRepository : DbHelper
         rec.Description = DbHelper.TruncateString(rec.Description, 1);
         rec.Code = DbHelper.TruncateString(rec.Code, 1);
         rec.Category = DbHelper.TruncateString(rec.Category, 1);
-        rec.Notes = DbHelper.TruncateString(rec.Notes, IntConstants.ctj(6));
-        rec.Remarks = DbHelper.TruncateString(rec.Remarks, IntConstants.ctj(6));
-        rec.RecordAuditInfo.Title = DbHelper.TruncateString(rec.RecordAuditInfo.Title, IntConstants.ctj(8));
-        rec.RecordAuditInfo.Code = DbHelper.TruncateString(rec.RecordAuditInfo.Code, IntConstants.ctj(8));
+        rec.Notes = DbHelper.TruncateString(rec.Notes, IntConstants.Value(6));
+        rec.Remarks = DbHelper.TruncateString(rec.Remarks, IntConstants.Value(6));
+        rec.RecordAuditInfo.Title = DbHelper.TruncateString(rec.RecordAuditInfo.Title, IntConstants.Value(8));
+        rec.RecordAuditInfo.Code = DbHelper.TruncateString(rec.RecordAuditInfo.Code, IntConstants.Value(8));
         return rec;
     }
 
@@ -139,8 +139,8 @@ internal sealed class DeputyRepository : DbHelper
         cmdObj.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(26586), DbType.Int32, 15));
         cmdObj.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(26511), DbType.String, 1));
         cmdObj.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(27067), DbType.String, 1));
-        cmdObj.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(25704), DbType.String, IntConstants.ctj(6)));
-        cmdObj.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(26382), DbType.String, IntConstants.ctj(6)));
+        cmdObj.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(25704), DbType.String, IntConstants.Value(6)));
+        cmdObj.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(26382), DbType.String, IntConstants.Value(6)));
         cmdObj.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(27053), DbType.Int32, 15));
         cmdObj.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(26925), DbType.Int32, 15));
         cmdObj.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(26623), DbType.Int32, 15));

@@ -311,21 +311,21 @@ internal sealed class RequestCategoryStore : DbHelper
 
     internal static RequestRecord TrimFields(RequestRecord MyValue)
     {
-        MyValue.Summary = TruncateString(MyValue.Summary, IntConstants.ctj(1), false);
-        MyValue.Description = TruncateString(MyValue.Description, IntConstants.ctj(8));
-        MyValue.Requester = TruncateString(MyValue.Requester, IntConstants.ctj(8), false);
-        MyValue.Owner = TruncateString(MyValue.Owner, IntConstants.ctj(1), false);
-        MyValue.Assignee = TruncateString(MyValue.Assignee, IntConstants.ctj(1), false);
-        MyValue.Location = TruncateString(MyValue.Location, IntConstants.ctj(52));
-        MyValue.Department = TruncateString(MyValue.Department, IntConstants.ctj(110));
-        MyValue.Contact = TruncateString(MyValue.Contact, IntConstants.ctj(1));
-        MyValue.Email = TruncateString(MyValue.Email, IntConstants.ctj(1));
-        MyValue.Notes = TruncateString(MyValue.Notes, IntConstants.ctj(8));
-        MyValue.Category = TruncateString(MyValue.Category, IntConstants.ctj(1), false);
-        MyValue.SubCategory = TruncateString(MyValue.SubCategory, IntConstants.ctj(6));
-        MyValue.Status = TruncateString(MyValue.Status, IntConstants.ctj(6));
-        MyValue.ReportedBy = TruncateString(MyValue.ReportedBy, IntConstants.ctj(8));
-        MyValue.Comment = TruncateString(MyValue.Comment, IntConstants.ctj(8));
+        MyValue.Summary = TruncateString(MyValue.Summary, IntConstants.Value(1), false);
+        MyValue.Description = TruncateString(MyValue.Description, IntConstants.Value(8));
+        MyValue.Requester = TruncateString(MyValue.Requester, IntConstants.Value(8), false);
+        MyValue.Owner = TruncateString(MyValue.Owner, IntConstants.Value(1), false);
+        MyValue.Assignee = TruncateString(MyValue.Assignee, IntConstants.Value(1), false);
+        MyValue.Location = TruncateString(MyValue.Location, IntConstants.Value(52));
+        MyValue.Department = TruncateString(MyValue.Department, IntConstants.Value(110));
+        MyValue.Contact = TruncateString(MyValue.Contact, IntConstants.Value(1));
+        MyValue.Email = TruncateString(MyValue.Email, IntConstants.Value(1));
+        MyValue.Notes = TruncateString(MyValue.Notes, IntConstants.Value(8));
+        MyValue.Category = TruncateString(MyValue.Category, IntConstants.Value(1), false);
+        MyValue.SubCategory = TruncateString(MyValue.SubCategory, IntConstants.Value(6));
+        MyValue.Status = TruncateString(MyValue.Status, IntConstants.Value(6));
+        MyValue.ReportedBy = TruncateString(MyValue.ReportedBy, IntConstants.Value(8));
+        MyValue.Comment = TruncateString(MyValue.Comment, IntConstants.Value(8));
         return MyValue;
     }
 

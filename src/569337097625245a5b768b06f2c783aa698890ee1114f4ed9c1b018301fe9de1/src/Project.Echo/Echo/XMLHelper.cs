@@ -58,7 +58,7 @@ internal sealed class StringHelpers
 		{
 			values += string.Format(ResourceStrings.GetString(96811), itemsStr[i]);
 		}
-		char[] trimChar = new char[1] { (char)IntConstants.GetValue(30) };
+		char[] trimChar = new char[1] { (char)IntConstants.Value(30) };
 		values = values.Trim(trimChar);
 		text = ResourceStrings.GetString(97034) + fieldNameStr + ResourceStrings.GetString(95037) + values + ResourceStrings.GetString(95028);
 		if (handleEmptyFieldValues)
@@ -83,7 +83,7 @@ internal sealed class StringHelpers
 		{
 			text += string.Format(ResourceStrings.GetString(93432), current);
 		}
-		char[] trimChar = new char[1] { (char)IntConstants.GetValue(30) };
+		char[] trimChar = new char[1] { (char)IntConstants.Value(30) };
 		text = text.Trim(trimChar);
 		string result = ResourceStrings.GetString(93431) + fieldNameStr + ResourceStrings.GetString(93425) + text + ResourceStrings.GetString(93199);
 		if (handleEmptyFieldValues)

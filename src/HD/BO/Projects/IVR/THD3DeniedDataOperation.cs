@@ -126,14 +126,14 @@ internal sealed class RequestPriorityData : DbHelper
     internal static RequestPriorityRecord TrimStrings(RequestPriorityRecord objectInfo)
     {
         objectInfo.Title = TruncateString(objectInfo.Title, 1);
-        objectInfo.Description = TruncateString(objectInfo.Description, IntConstants.Get(8));
-        objectInfo.Owner = TruncateString(objectInfo.Owner, IntConstants.Get(8), false);
+        objectInfo.Description = TruncateString(objectInfo.Description, IntConstants.Value(8));
+        objectInfo.Owner = TruncateString(objectInfo.Owner, IntConstants.Value(8), false);
         objectInfo.Category = TruncateString(objectInfo.Category, 20);
         objectInfo.Code = TruncateString(objectInfo.Code, 1, false);
-        objectInfo.Reference = TruncateString(objectInfo.Reference, IntConstants.Get(6));
-        objectInfo.Note = TruncateString(objectInfo.Note, IntConstants.Get(6));
-        objectInfo.RecordAuditInfo.Title = TruncateString(objectInfo.RecordAuditInfo.Title, IntConstants.Get(8));
-        objectInfo.RecordAuditInfo.Code = TruncateString(objectInfo.RecordAuditInfo.Code, IntConstants.Get(8));
+        objectInfo.Reference = TruncateString(objectInfo.Reference, IntConstants.Value(6));
+        objectInfo.Note = TruncateString(objectInfo.Note, IntConstants.Value(6));
+        objectInfo.RecordAuditInfo.Title = TruncateString(objectInfo.RecordAuditInfo.Title, IntConstants.Value(8));
+        objectInfo.RecordAuditInfo.Code = TruncateString(objectInfo.RecordAuditInfo.Code, IntConstants.Value(8));
         return objectInfo;
     }
 
@@ -146,8 +146,8 @@ internal sealed class RequestPriorityData : DbHelper
         cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(72345), DbType.Int32, 15));
         cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(91308), DbType.Int32, 15));
         cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(72246), DbType.String, 1));
-        cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(72413), DbType.String, IntConstants.Get(8)));
-        cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(72569), DbType.String, IntConstants.Get(8)));
+        cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(72413), DbType.String, IntConstants.Value(8)));
+        cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(72569), DbType.String, IntConstants.Value(8)));
         cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(72531), DbType.Int32, 15));
         cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(72425), DbType.String, 20));
         cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(72470), DbType.Int32, 15));
@@ -156,8 +156,8 @@ internal sealed class RequestPriorityData : DbHelper
         cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(72437), DbType.Int32, 15));
         cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(72753), DbType.Int32, 15));
         cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(72388), DbType.String, 1));
-        cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(72271), DbType.String, IntConstants.Get(6)));
-        cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(72338), DbType.String, IntConstants.Get(6)));
+        cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(72271), DbType.String, IntConstants.Value(6)));
+        cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(72338), DbType.String, IntConstants.Value(6)));
         cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(72543), DbType.Int32, 15));
         cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(72362), DbType.Int32, 15));
         cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(72195), DbType.Int32, 15));
@@ -405,13 +405,13 @@ internal sealed class RequestPriorityData : DbHelper
             return start.AddMinutes(minutes);
         }
         DataRow calendarRow = calendarTable.Rows[0];
-        for (int step = 0; minutes > 0 && step < IntConstants.Get(113) * IntConstants.Get(112); step++)
+        for (int step = 0; minutes > 0 && step < IntConstants.Value(113) * IntConstants.Value(112); step++)
         {
             string dayName = current.DayOfWeek.ToString();
             int? columnValue = GetRowValue<int?>(calendarRow, dayName + ResourceStrings.GetString(75903));
-            int? startMinute = columnValue.HasValue ? columnValue.Value / IntConstants.Get(73) : (int?)null;
+            int? startMinute = columnValue.HasValue ? columnValue.Value / IntConstants.Value(73) : (int?)null;
             columnValue = GetRowValue<int?>(calendarRow, dayName + ResourceStrings.GetString(75889));
-            int? endMinute = columnValue.HasValue ? columnValue.Value / IntConstants.Get(73) : (int?)null;
+            int? endMinute = columnValue.HasValue ? columnValue.Value / IntConstants.Value(73) : (int?)null;
             if (!startMinute.HasValue && !endMinute.HasValue)
             {
                 current = current.Date.AddDays(1);
@@ -423,7 +423,7 @@ internal sealed class RequestPriorityData : DbHelper
             }
             if (!endMinute.HasValue)
             {
-                endMinute = IntConstants.Get(112);
+                endMinute = IntConstants.Value(112);
             }
             TimeSpan timeOfDay = current.TimeOfDay;
             if (timeOfDay.TotalMinutes >= startMinute.Value && timeOfDay.TotalMinutes < endMinute.Value)
