@@ -80,9 +80,9 @@ internal sealed class SettingsForm : Form
     private void SettingsForm_Load(object sender, EventArgs e)
     {
         LoadSettings();
-        imageList1.Images.Add(ResourceStrings.GetString(22424), Resources.LocalizedBitmap7);
-        imageList1.Images.Add(ResourceStrings.GetString(22429), Resources.LocalizedBitmap21);
-        imageList1.Images.Add(ResourceStrings.GetString(22284), Resources.LocalizedBitmap18);
+        imageList1.Images.Add(ResourceStrings.GetString(22424), Resources.DatabaseTabImage);
+        imageList1.Images.Add(ResourceStrings.GetString(22429), Resources.MailTabImage);
+        imageList1.Images.Add(ResourceStrings.GetString(22284), Resources.FolderTabImage);
         tabControl1.ImageList = imageList1;
         tabPage1.ImageKey = ResourceStrings.GetString(22424);
         tabPage2.ImageKey = ResourceStrings.GetString(22429);
@@ -238,12 +238,12 @@ internal sealed class SettingsForm : Form
             string message;
             if (success)
             {
-                message = Resources.LocalizedString5;
+                message = Resources.DatabaseTestSucceeded;
                 message = message.Replace(ResourceStrings.GetString(19849), txtConnectionString.Text.Trim());
             }
             else
             {
-                message = Resources.LocalizedString4;
+                message = Resources.DatabaseTestFailed;
                 message = message.Replace(ResourceStrings.GetString(19849), txtConnectionString.Text.Trim());
                 message = message.Replace(ResourceStrings.GetString(17431), error);
             }
@@ -299,12 +299,12 @@ internal sealed class SettingsForm : Form
             string message;
             if (success)
             {
-                message = Resources.LocalizedString12;
+                message = Resources.MailboxTestSucceeded;
                 message = message.Replace(ResourceStrings.GetString(17498), server);
             }
             else
             {
-                message = Resources.LocalizedString11;
+                message = Resources.MailboxTestFailed;
                 message = message.Replace(ResourceStrings.GetString(17498), server);
                 message = message.Replace(ResourceStrings.GetString(17524), error);
             }
@@ -333,12 +333,12 @@ internal sealed class SettingsForm : Form
         string message;
         if (success)
         {
-            message = Resources.LocalizedString14;
+            message = Resources.FolderTestSucceeded;
             message = message.Replace(ResourceStrings.GetString(18419), txtFolder.Text.Trim());
         }
         else
         {
-            message = Resources.LocalizedString13;
+            message = Resources.FolderTestFailed;
             message = message.Replace(ResourceStrings.GetString(18419), txtFolder.Text.Trim());
             message = message.Replace(ResourceStrings.GetString(27987), error);
         }
@@ -358,13 +358,13 @@ internal sealed class SettingsForm : Form
     private void rbPop3_CheckedChanged(object sender, EventArgs e)
     {
         UpdateDefaultPort();
-        lblProtocolInfo.Text = Resources.LocalizedString3 + ResourceStrings.GetString(27850) + rbPop3.Text + ResourceStrings.GetString(27861);
+        lblProtocolInfo.Text = Resources.MailProtocolInfoPrefix + ResourceStrings.GetString(27850) + rbPop3.Text + ResourceStrings.GetString(27861);
     }
 
     private void rbImap_CheckedChanged(object sender, EventArgs e)
     {
         UpdateDefaultPort();
-        lblProtocolInfo.Text = Resources.LocalizedString3 + ResourceStrings.GetString(27856) + rbImap.Text + ResourceStrings.GetString(27037);
+        lblProtocolInfo.Text = Resources.MailProtocolInfoPrefix + ResourceStrings.GetString(27856) + rbImap.Text + ResourceStrings.GetString(27037);
     }
 
     private void chkRequireAuthentication_CheckedChanged(object sender, EventArgs e)
@@ -481,7 +481,7 @@ internal sealed class SettingsForm : Form
         // 
         // btnTestDatabase
         // 
-        btnTestDatabase.Image = Resources.LocalizedBitmap6;
+        btnTestDatabase.Image = Resources.OkButtonImage;
         resources.ApplyResources(btnTestDatabase, ResourceStrings.GetString(32915));
         btnTestDatabase.Name = ResourceStrings.GetString(32915);
         btnTestDatabase.UseVisualStyleBackColor = true;
@@ -539,7 +539,7 @@ internal sealed class SettingsForm : Form
         // 
         // btnTestMail
         // 
-        btnTestMail.Image = Resources.LocalizedBitmap6;
+        btnTestMail.Image = Resources.OkButtonImage;
         resources.ApplyResources(btnTestMail, ResourceStrings.GetString(25085));
         btnTestMail.Name = ResourceStrings.GetString(25085);
         btnTestMail.UseVisualStyleBackColor = true;
@@ -548,7 +548,7 @@ internal sealed class SettingsForm : Form
         // btnOk
         // 
         resources.ApplyResources(btnOk, ResourceStrings.GetString(24955));
-        btnOk.Image = Resources.LocalizedBitmap6;
+        btnOk.Image = Resources.OkButtonImage;
         btnOk.Name = ResourceStrings.GetString(24955);
         btnOk.UseVisualStyleBackColor = true;
         btnOk.Click += new EventHandler(btnOk_Click);
@@ -556,7 +556,7 @@ internal sealed class SettingsForm : Form
         // btnCancel
         // 
         resources.ApplyResources(btnCancel, ResourceStrings.GetString(44128));
-        btnCancel.Image = Resources.LocalizedBitmap4;
+        btnCancel.Image = Resources.CancelButtonImage;
         btnCancel.Name = ResourceStrings.GetString(44128);
         btnCancel.UseVisualStyleBackColor = true;
         btnCancel.Click += new EventHandler(btnCancel_Click);
@@ -740,7 +740,7 @@ internal sealed class SettingsForm : Form
         // 
         // btnTestFolder
         // 
-        btnTestFolder.Image = Resources.LocalizedBitmap6;
+        btnTestFolder.Image = Resources.OkButtonImage;
         resources.ApplyResources(btnTestFolder, ResourceStrings.GetString(26447));
         btnTestFolder.Name = ResourceStrings.GetString(26447);
         btnTestFolder.UseVisualStyleBackColor = true;
@@ -778,7 +778,7 @@ internal sealed class SettingsForm : Form
         // 
         // btnBrowseFolder
         // 
-        btnBrowseFolder.Image = Resources.LocalizedBitmap14;
+        btnBrowseFolder.Image = Resources.BrowseFolderImage;
         resources.ApplyResources(btnBrowseFolder, ResourceStrings.GetString(27107));
         btnBrowseFolder.Name = ResourceStrings.GetString(27107);
         btnBrowseFolder.UseVisualStyleBackColor = true;

@@ -104,7 +104,7 @@ internal sealed class RequestNote : DbHelper
 		parts[IntConstants.Value(34)] = ResourceStrings.GetString(24307);
 		parts[IntConstants.Value(35)] = DbHelper.NullableIntToString(record.Sequence);
 		parts[IntConstants.Value(36)] = ResourceStrings.GetString(24125);
-		if (DbHelper.ExecuteNonQuery2(string.Concat(parts), connection, transaction) == IntConstants.Value(1))
+		if (DbHelper.ExecuteNonQuery(string.Concat(parts), connection, transaction) == IntConstants.Value(1))
 		{
 			return record.RequestId;
 		}

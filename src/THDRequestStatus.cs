@@ -50,7 +50,7 @@ internal sealed class RequestStatusData :
 
 		try
 		{
-			cursor = ExecuteReader2( 
+			cursor = ExecuteReader( 
 					BuildErrorMessage( ResourceStrings.GetString( 76453 ), id ),
 					con,
 					null,
@@ -123,7 +123,7 @@ internal sealed class RequestStatusData :
 		return dao;
 	}
 
-	internal static void AddParameters6( 
+	internal static void AddColumnParameters( 
 				System.Data.Common.DbCommand command, 
 				int doStatus )
 	{
@@ -277,7 +277,7 @@ internal sealed class RequestStatusData :
 				NullableIntToString( dao.ParentId ),
 				ResourceStrings.GetString( 73968 ),
 			};
-		int insertResult = ExecuteNonQuery2( string.Concat( dbConcatString ), existingConn, existingTran );
+		int insertResult = ExecuteNonQuery( string.Concat( dbConcatString ), existingConn, existingTran );
 		if ( insertResult == 1 )
 			return dao.RequestId;
 		else
@@ -292,7 +292,7 @@ internal sealed class RequestStatusData :
 				ResourceStrings.GetString( 74746 ),
 				existingConnect );
 
-		AddParameters6( insertCommand, 2 );
+		AddColumnParameters( insertCommand, 2 );
 
 		existingConnect.Open();
 		insertCommand.Prepare();
@@ -344,7 +344,7 @@ internal sealed class RequestStatusData :
 				string.Format( ResourceStrings.GetString( 121259 ), GetRetryLimit() ),
 			};
 
-		int updateResult = ExecuteNonQuery2( string.Concat( dbConcatString ), existingConn, existingTran );
+		int updateResult = ExecuteNonQuery( string.Concat( dbConcatString ), existingConn, existingTran );
 		return updateResult == 1;
 	}
 
@@ -354,7 +354,7 @@ internal sealed class RequestStatusData :
 		DbCommand updateCommand = 
 			CreateCommand( ResourceStrings.GetString( 121280 ), existingConnection );
 
-		AddParameters6( updateCommand, 3 );
+		AddColumnParameters( updateCommand, 3 );
 
 		existingConnection.Open();
 		updateCommand.Prepare();

@@ -77,7 +77,7 @@ internal sealed class UserRequestDao : DbHelper
         UserRequest record = CreateRecord(false);
         try
         {
-            reader = ExecuteReader2(BuildErrorMessage(TableName, id), connection, null, true);
+            reader = ExecuteReader(BuildErrorMessage(TableName, id), connection, null, true);
             if (reader.Read())
             {
                 record.Id = GetInt32Value(reader, "ID");
@@ -152,7 +152,7 @@ internal sealed class UserRequestDao : DbHelper
             string.Join(", ", Columns), record.Id, GetRetryLimit(), string.Join(", ", ColumnValues(record)), UnixTime.UnixSecondsNow(),
             GetNullText());
 
-        if (ExecuteNonQuery2(sql, null, null) == 1)
+        if (ExecuteNonQuery(sql, null, null) == 1)
             return record.Id;
         return -1;
     }
@@ -166,7 +166,7 @@ internal sealed class UserRequestDao : DbHelper
             string.Join(", ", Columns.Zip(ColumnValues(record), (column, value) => column + " = " + value)), UnixTime.UnixSecondsNow(),
             GetNullText(), record.Id, GetRetryLimit());
 
-        return ExecuteNonQuery2(sql, null, null) == 1;
+        return ExecuteNonQuery(sql, null, null) == 1;
     }
 
     /// <summary>
@@ -232,7 +232,7 @@ WHERE R.ID = {0} AND R.OpyId = {1}", requestId, GetRetryLimit()), null, null);
 ChangedAt = {4}, ChangedBy = {5} WHERE ID = {6} AND OpyId = {7}", NullableIntToString(solverId), NullableIntToString(level),
             NullableIntToString(previousSolverId), NullableIntToString(deputyId), UnixTime.UnixSecondsNow(), GetNullText(), requestId,
             GetRetryLimit());
-        if (ExecuteNonQuery2(sql, null, null) != 1)
+        if (ExecuteNonQuery(sql, null, null) != 1)
             return false;
 
         RequestNote.NoteRecord note = RequestNote.CreateRecord(false);

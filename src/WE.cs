@@ -73,7 +73,7 @@ internal sealed class InboundMailProcessor
   {
     if (!this.processingEnabled)
       return false;
-    var message = Project.Properties.Resources.LocalizedString17;
+    var message = Project.Properties.Resources.ReadingMailbox;
     message = message.Replace(ResourceStrings.GetString(33321), ConfigStore.settings.Mail.Host);
     message = message.Replace(ResourceStrings.GetString(33317), ConfigStore.settings.Mail.Port.ToString());
     message = message.Replace(ResourceStrings.GetString(33337), ConfigStore.settings.Mail.UserName);
@@ -106,7 +106,7 @@ internal sealed class InboundMailProcessor
     {
       if (!this.mailRetriever.Connect())
       {
-        message = Project.Properties.Resources.LocalizedString18;
+        message = Project.Properties.Resources.MailServerConnectionFailed;
         message = message.Replace(ResourceStrings.GetString(33321), string.Format(ResourceStrings.GetString(33353), (object)settings.Host, (object)settings.Port, (object)this.mailRetriever.LastError));
         this.statusCallback?.Invoke(message);
         return false;
@@ -151,7 +151,7 @@ internal sealed class InboundMailProcessor
       ConnectionFactory.SetConnectionString(ConfigStore.settings.Database.ConnectionString);
       if (!ConnectionFactory.TestConnection(out errorText))
       {
-        message = Project.Properties.Resources.LocalizedString16;
+        message = Project.Properties.Resources.DatabaseConnectionFailed;
         message = message.Replace(ResourceStrings.GetString(33321), ConnectionFactory.GetConnectionString());
         message = message.Replace(ResourceStrings.GetString(33317), errorText);
         this.statusCallback?.Invoke(message);
@@ -188,7 +188,7 @@ internal sealed class InboundMailProcessor
 
       List<Email> emails = this.mailRetriever.GetEmails();
       long totalSize = emails.Sum(mail => (long)mail.Size);
-      message = Project.Properties.Resources.LocalizedString19;
+      message = Project.Properties.Resources.MailboxCountAndSize;
       message = message.Replace(ResourceStrings.GetString(33321), emails.Count.ToString());
       message = message.Replace(ResourceStrings.GetString(33317), totalSize.ToString());
       this.statusCallback?.Invoke(message);
@@ -439,7 +439,7 @@ internal sealed class InboundMailProcessor
                   }
                   catch (Exception ex)
                   {
-                    message = Project.Properties.Resources.LocalizedString24;
+                    message = Project.Properties.Resources.AttachmentCopyFailed;
                     message = message.Replace(ResourceStrings.GetString(33321), localPath);
                     message = message.Replace(ResourceStrings.GetString(33317), sharedPath);
                     message = message.Replace(ResourceStrings.GetString(33337), ex.Message);
@@ -470,7 +470,7 @@ internal sealed class InboundMailProcessor
     }
     finally
     {
-      this.statusCallback?.Invoke(Project.Properties.Resources.LocalizedString21);
+      this.statusCallback?.Invoke(Project.Properties.Resources.MailboxRead);
       this.mailRetriever.Disconnect();
     }
   }

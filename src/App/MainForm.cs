@@ -21,11 +21,11 @@ internal sealed class MainForm : Form
     internal MainForm()
     {
         Text = "Communication Server";
-        Icon = Resources.LocalizedIcon1;
+        Icon = Resources.MainFormIcon;
         ClientSize = new Size(760, 460);
-        btnStart = CreateButton("Start", Resources.LocalizedBitmap12, 8, (s, e) => SetServicesEnabled(true));
-        btnStop = CreateButton("Stop", Resources.LocalizedBitmap10, 106, (s, e) => SetServicesEnabled(false));
-        btnSettings = CreateButton("Settings", Resources.LocalizedBitmap17, 204, (s, e) => ShowSettings());
+        btnStart = CreateButton("Start", Resources.StartImage, 8, (s, e) => SetServicesEnabled(true));
+        btnStop = CreateButton("Stop", Resources.StopImage, 106, (s, e) => SetServicesEnabled(false));
+        btnSettings = CreateButton("Settings", Resources.SettingsImage, 204, (s, e) => ShowSettings());
         btnStop.Enabled = false;
         txtLog = new TextBox
         {

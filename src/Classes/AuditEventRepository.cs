@@ -66,7 +66,7 @@ internal sealed class AuditEventRepository : DbHelper
 	internal static AuditEventRepository.AuditEventRecord APEVEventIDGetRecord(int lID)
 	{
 		DbConnection dbConnection = ConnectionFactory.CreateDefaultConnection();
-		DbDataReader dbDataReader = DbHelper.ExecuteReader2(DbHelper.BuildErrorMessage(ResourceStrings.GetString(87371), lID), dbConnection, null, IntConstants.Value(1) != 0);
+		DbDataReader dbDataReader = DbHelper.ExecuteReader(DbHelper.BuildErrorMessage(ResourceStrings.GetString(87371), lID), dbConnection, null, IntConstants.Value(1) != 0);
 		AuditEventRepository.AuditEventRecord result = AuditEventRepository.emptyTApplicationEvent(IntConstants.Value(0) != 0);
 		try
 		{
@@ -157,7 +157,7 @@ internal sealed class AuditEventRepository : DbHelper
 		array[IntConstants.Value(26)] = UnixTime.UnixSecondsNow();
 		array[IntConstants.Value(7)] = DbHelper.GetNullText();
 		array[IntConstants.Value(27)] = DbHelper.FormatNullableDouble(new double?((double)m.RecordAuditInfo.CategoryId));
-		if (DbHelper.ExecuteNonQuery2(string.Format(format, array), null, null) == IntConstants.Value(1))
+		if (DbHelper.ExecuteNonQuery(string.Format(format, array), null, null) == IntConstants.Value(1))
 		{
 			return m.Id;
 		}
@@ -177,7 +177,7 @@ internal sealed class AuditEventRepository : DbHelper
 		{
 			text += string.Format(ResourceStrings.GetString(86728), piRowVersion);
 		}
-		return DbHelper.ExecuteNonQuery2(text, null, null) == IntConstants.Value(1);
+		return DbHelper.ExecuteNonQuery(text, null, null) == IntConstants.Value(1);
 	}
 
 	internal static string APEVGetEventTypeMessage(string psStatus)

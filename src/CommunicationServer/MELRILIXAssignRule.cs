@@ -57,7 +57,7 @@ internal sealed class AssignRuleData : DbHelper
 
         try
         {
-            reader = DbHelper.ExecuteReader2(DbHelper.BuildErrorMessage("MELRILIXAssignRule", id), connection, null, true);
+            reader = DbHelper.ExecuteReader(DbHelper.BuildErrorMessage("MELRILIXAssignRule", id), connection, null, true);
             if (reader.Read())
             {
                 record.Id = DbHelper.GetValueOrNull<int>(reader, "ID");
@@ -100,7 +100,7 @@ internal sealed class AssignRuleData : DbHelper
 
         try
         {
-            reader = DbHelper.ExecuteReader2(DbHelper.BuildQuery("MELRILIXAssignRule", filter), connection, null, true);
+            reader = DbHelper.ExecuteReader(DbHelper.BuildQuery("MELRILIXAssignRule", filter), connection, null, true);
 
             while (reader.Read())
             {
@@ -154,7 +154,7 @@ internal sealed class AssignRuleData : DbHelper
         return record;
     }
 
-    internal static void AddParameters2(DbCommand command, int mode)
+    internal static void AddColumnParameters(DbCommand command, int mode)
     {
         command.Parameters.Add(DbHelper.CreateParameter("@CntId", DbType.Decimal, 15));
         command.Parameters.Add(DbHelper.CreateParameter("@ValueCode", DbType.String, IntConstants.Value(6)));
@@ -227,7 +227,7 @@ internal sealed class AssignRuleData : DbHelper
         string sql = "EXEC spMELRILIXRecordInsertUpdate 'MELRILIXAssignRule', {0}, {1}, {2}, {3}, '{4}', {5}, {6}, '{7}', {8}, '{9}', {10}, {11}, {12}, {13}, {14}, {15}, {16}, {17}, {18}, {19}, {20}, {21}, {22}";
         object[] values = {record.Id, record.Revision, record.Priority, DbHelper.QuoteOrNull(record.Code), EscapeQuotes(record.Kind), DbHelper.QuoteOrNull(record.Label), DbHelper.QuoteOrNull(record.Description), EscapeQuotes(record.Group), DbHelper.NullableIntToString(record.LimitValue), EscapeQuotes(record.Remarks), DbHelper.QuoteOrNull(record.Owner), DbHelper.QuoteOrNull(record.Category), UnixTime.UnixSecondsNow(), DbHelper.GetNullText(), DbHelper.NullableIntToString(record.ExpiryDays), DbHelper.NullableIntToString(record.Rank), DbHelper.NullableIntToString(record.Score), DbHelper.NullableIntToString(record.Threshold), DbHelper.NullableIntToString(record.Weight), DbHelper.NullableIntToString(record.MaxValue), DbHelper.NullableIntToString(record.Offset), DbHelper.NullableIntToString(record.Span), DbHelper.NullableIntToString(record.Cap)};
 
-        if (DbHelper.ExecuteNonQuery2(string.Format(sql, values), connection, transaction) == 1)
+        if (DbHelper.ExecuteNonQuery(string.Format(sql, values), connection, transaction) == 1)
             return record.Id;
         return -1;
     }
@@ -236,7 +236,7 @@ internal sealed class AssignRuleData : DbHelper
     {
         DbCommand command = DbHelper.CreateCommand("EXEC spMELRILIXRecordInsertUpdate 'MELRILIXAssignRule', @ID output, @OpyId, @CntId, @DfnId, @Name, @Descr, @WfName, @TableCode, @ItemCode, @ValueCode, @DOMID, @SesID, @LastModified_UserSerNum, @LastActionTaken, @SecondaryFlow, @T_ACL_Group, @T_ACL_User, @T_Group_Cert_Group_or_Individual, @SecondaryFlowID, @T_Group_Cert_Group_or_User, @FlowStatus, @T_Group_Cert_User_Level, @UserReturnStep", connection);
 
-        AddParameters2(command, 2);
+        AddColumnParameters(command, 2);
 
         connection.Open();
         command.Prepare();
@@ -259,14 +259,14 @@ DOMID = {8}, SesID = {9}, OpyId = {11}
 WHERE ID = {10}";
         object[] values = {DbHelper.QuoteOrNull(record.Code), EscapeQuotes(record.Kind), DbHelper.QuoteOrNull(record.Label), DbHelper.QuoteOrNull(record.Description), EscapeQuotes(record.Group), EscapeQuotes(record.Remarks), DbHelper.QuoteOrNull(record.Owner), DbHelper.QuoteOrNull(record.Category), UnixTime.UnixSecondsNow(), DbHelper.GetNullText(), record.Id, DbHelper.GetRetryLimit()};
 
-        return (DbHelper.ExecuteNonQuery2(string.Format(sql, values), connection, transaction) == 1);
+        return (DbHelper.ExecuteNonQuery(string.Format(sql, values), connection, transaction) == 1);
     }
 
     internal static DbCommand PrepareUpdateCommand(DbConnection connection)
     {
         DbCommand command = DbHelper.CreateCommand("UPDATE MELRILIXAssignRule  SET DfnId = @DfnId, Name = @Name, Descr = @Descr, WfName = @WfName, OpyId = @OpyId, CntId = @CntId, TableCode = @TableCode, ItemCode = @ItemCode, ValueCode = @ValueCode, FlowStatus = @FlowStatus, UserReturnStep = @UserReturnStep, LastActionTaken = @LastActionTaken, SecondaryFlow = @SecondaryFlow, T_ACL_Group = @T_ACL_Group, T_ACL_User = @T_ACL_User, T_Group_Cert_Group_or_Individual = @T_Group_Cert_Group_or_Individual, SecondaryFlowID = @SecondaryFlowID, T_Group_Cert_Group_or_User = @T_Group_Cert_Group_or_User, T_Group_Cert_User_Level = @T_Group_Cert_User_Level, LastModified_UserSerNum = @LastModified_UserSerNum, LastModified = @LastModified WHERE ID = @ID", connection);
 
-        AddParameters2(command, 3);
+        AddColumnParameters(command, 3);
 
         connection.Open();
         command.Prepare();
@@ -276,7 +276,7 @@ WHERE ID = {10}";
 
     internal static bool IsFlagged(int id)
     {
-        return DbHelper.ExecuteNonQuery2(string.Format(@"DELETE FROM MELRILIXAssignRule 
+        return DbHelper.ExecuteNonQuery(string.Format(@"DELETE FROM MELRILIXAssignRule 
  WHERE ID={0}", id), null, null) != IntConstants.Value(29);
     }
 
@@ -287,7 +287,7 @@ WHERE ID = {10}";
 
         try
         {
-            reader = DbHelper.ExecuteReader2(string.Format(@"SELECT cnt.DfnId, cnt.CntId FROM MELRILIXAssignRule tar
+            reader = DbHelper.ExecuteReader(string.Format(@"SELECT cnt.DfnId, cnt.CntId FROM MELRILIXAssignRule tar
                                                 INNER JOIN MELRILIXContent cnt ON cnt.CntID = tar.CntID
                                                 WHERE tar.WfName = '{2}'
                                                 AND tar.FlowStatus IN('S', 'M', 'A') 
@@ -308,7 +308,7 @@ WHERE ID = {10}";
 
         try
         {
-            reader = DbHelper.ExecuteReader2(string.Format(@"SELECT cnt.DfnId, cnt.CntId, tar.FlowStatus FROM MELRILIXAssignRule tar
+            reader = DbHelper.ExecuteReader(string.Format(@"SELECT cnt.DfnId, cnt.CntId, tar.FlowStatus FROM MELRILIXAssignRule tar
                                                 INNER JOIN MELRILIXContent cnt ON cnt.CntID = tar.CntID
                                                 WHERE tar.WfName = '{1}'
                                                 AND tar.FlowStatus IN('S', 'M', 'A') 
@@ -339,7 +339,7 @@ WHERE ID = {10}";
 
         try
         {
-            reader = DbHelper.ExecuteReader2(string.Format(@"SELECT tar.ID FROM MELRILIXAssignRule tar
+            reader = DbHelper.ExecuteReader(string.Format(@"SELECT tar.ID FROM MELRILIXAssignRule tar
                                                 INNER JOIN MELRILIXContent cnt ON cnt.CntID = tar.CntID
                                                 WHERE tar.WfName = '{1}'
                                                 AND tar.FlowStatus IN('S', 'M', 'A') 

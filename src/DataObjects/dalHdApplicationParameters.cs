@@ -237,26 +237,26 @@ internal sealed class HelpDeskSettings : DbHelper
         System.Data.Common.DbConnection sqlConn = ConnectionFactory.CreateDefaultConnection();
         System.Data.Common.DbDataReader    sqlReadCmd = null;
 
-        SettingsRecord d = CreateSettings(false);
+        SettingsRecord record = CreateSettings(false);
 
         try
         {
-            sqlReadCmd = DbHelper.ExecuteReader2(DbHelper.BuildErrorMessage(ResourceStrings.GetString(87165), id), sqlConn, null, true);
+            sqlReadCmd = DbHelper.ExecuteReader(DbHelper.BuildErrorMessage(ResourceStrings.GetString(87165), id), sqlConn, null, true);
             if (sqlReadCmd.Read())
             {
-                d.Id = DbHelper.GetValueOrNull<int>(sqlReadCmd, ResourceStrings.GetString(88003));
-                d.ParentId = DbHelper.GetValueOrNull<int>(sqlReadCmd, ResourceStrings.GetString(84102));
-                d.CategoryId = DbHelper.GetValueOrNull<int>(sqlReadCmd, ResourceStrings.GetString(84467));
-                d.Subject = sqlReadCmd[ResourceStrings.GetString(84155)].ToString();
-                d.Description = sqlReadCmd[ResourceStrings.GetString(84252)].ToString();
-                d.Summary = sqlReadCmd[ResourceStrings.GetString(84273)].ToString();
-                d.Remarks = sqlReadCmd[ResourceStrings.GetString(84270)].ToString();
-                d.Notes = sqlReadCmd[ResourceStrings.GetString(84343)].ToString();
-                d.Location = sqlReadCmd[ResourceStrings.GetString(84146)].ToString();
-                d.Reference = sqlReadCmd[ResourceStrings.GetString(84424)].ToString();
-                d.Owner = sqlReadCmd[ResourceStrings.GetString(84285)].ToString();
-                d.Contact = sqlReadCmd[ResourceStrings.GetString(84457)].ToString();
-                d.RecordAuditInfo = DbHelper.ReadRecordFromReader(sqlReadCmd);	// mapped to Set of fields Type common audit fields
+                record.Id = DbHelper.GetValueOrNull<int>(sqlReadCmd, ResourceStrings.GetString(88003));
+                record.ParentId = DbHelper.GetValueOrNull<int>(sqlReadCmd, ResourceStrings.GetString(84102));
+                record.CategoryId = DbHelper.GetValueOrNull<int>(sqlReadCmd, ResourceStrings.GetString(84467));
+                record.Subject = sqlReadCmd[ResourceStrings.GetString(84155)].ToString();
+                record.Description = sqlReadCmd[ResourceStrings.GetString(84252)].ToString();
+                record.Summary = sqlReadCmd[ResourceStrings.GetString(84273)].ToString();
+                record.Remarks = sqlReadCmd[ResourceStrings.GetString(84270)].ToString();
+                record.Notes = sqlReadCmd[ResourceStrings.GetString(84343)].ToString();
+                record.Location = sqlReadCmd[ResourceStrings.GetString(84146)].ToString();
+                record.Reference = sqlReadCmd[ResourceStrings.GetString(84424)].ToString();
+                record.Owner = sqlReadCmd[ResourceStrings.GetString(84285)].ToString();
+                record.Contact = sqlReadCmd[ResourceStrings.GetString(84457)].ToString();
+                record.RecordAuditInfo = DbHelper.ReadRecordFromReader(sqlReadCmd);	// mapped to Set of fields Type common audit fields
             }
         }
         finally
@@ -264,7 +264,7 @@ internal sealed class HelpDeskSettings : DbHelper
             DbHelper.CloseReaderAndConnection(sqlConn, sqlReadCmd);
         }
 
-        return d;
+        return record;
     }
 
     // Method to cut fields to their column lengths
@@ -295,7 +295,7 @@ internal sealed class HelpDeskSettings : DbHelper
     /// </summary>
     /// <param name="dbcmd">  Existing DbCommand object  </param>
     /// <param name="kind">  Command kind  </param>
-    internal static void AddParameters3(System.Data.Common.DbCommand dbcmd, int kind)
+    internal static void AddColumnParameters(System.Data.Common.DbCommand dbcmd, int kind)
     {
         dbcmd.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(84044), DbType.Int32, 15));
         dbcmd.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(84074), DbType.String, IntConstants.Value(6)));
@@ -387,7 +387,7 @@ internal sealed class HelpDeskSettings : DbHelper
                                   ResourceStrings.GetString(97053)
                               };
 
-        if (DbHelper.ExecuteNonQuery2(String.Concat(sqlCommand), connection, transaction) == 1)
+        if (DbHelper.ExecuteNonQuery(String.Concat(sqlCommand), connection, transaction) == 1)
         {
             return record.Id;
         }
@@ -403,7 +403,7 @@ internal sealed class HelpDeskSettings : DbHelper
     internal static System.Data.Common.DbCommand CreateInsertCommand(System.Data.Common.DbConnection connection)
     {
         System.Data.Common.DbCommand dbcmd = DbHelper.CreateCommand(ResourceStrings.GetString(97063) + Environment.NewLine + ResourceStrings.GetString(96800), connection);
-        AddParameters3(dbcmd, (int)ParameterKind.Kind2);
+        AddColumnParameters(dbcmd, (int)ParameterKind.Kind2);
 
         connection.Open();
 
@@ -452,7 +452,7 @@ internal sealed class HelpDeskSettings : DbHelper
                                   string.Format(ResourceStrings.GetString(96142), DbHelper.GetRetryLimit())
                               };
 
-        return (DbHelper.ExecuteNonQuery2(String.Concat(sqlCommand), connection, transaction) == 1);
+        return (DbHelper.ExecuteNonQuery(String.Concat(sqlCommand), connection, transaction) == 1);
     }
 
     /// <summary>
@@ -463,7 +463,7 @@ internal sealed class HelpDeskSettings : DbHelper
     internal static System.Data.Common.DbCommand CreateUpdateCommand(System.Data.Common.DbConnection connection)
     {
         System.Data.Common.DbCommand dbcmd = DbHelper.CreateCommand(ResourceStrings.GetString(96150), connection);
-        AddParameters3(dbcmd, (int)ParameterKind.Kind3);
+        AddColumnParameters(dbcmd, (int)ParameterKind.Kind3);
 
         connection.Open();
 
@@ -635,7 +635,7 @@ internal sealed class HelpDeskSettings : DbHelper
 
         try
         {
-            sqlReadCmd = DbHelper.ExecuteReader2(BuildFilterClause(ResourceStrings.GetString(94267), ""), sqlConn, null, true);
+            sqlReadCmd = DbHelper.ExecuteReader(BuildFilterClause(ResourceStrings.GetString(94267), ""), sqlConn, null, true);
             while (sqlReadCmd.Read())
             {
                 string name = sqlReadCmd[ResourceStrings.GetString(94258)].ToString();
@@ -816,7 +816,7 @@ internal sealed class HelpDeskSettings : DbHelper
 
         try
         {
-            sqlReadCmd = DbHelper.ExecuteReader2(BuildFilterClause(ResourceStrings.GetString(94008), ""), sqlConn, null, true);
+            sqlReadCmd = DbHelper.ExecuteReader(BuildFilterClause(ResourceStrings.GetString(94008), ""), sqlConn, null, true);
             while (sqlReadCmd.Read())
             {
                 string name = sqlReadCmd[ResourceStrings.GetString(94025)].ToString();

@@ -132,12 +132,12 @@ internal sealed class FileUtil
     }
 
     //  テキストファイルを読込む
-    internal static string ReadFileText(string @as)
+    internal static string ReadFileText(string path)
     {
         try
         {
             Encoding encoding = Encoding.GetEncoding("utf-8");
-            return System.IO.File.ReadAllText(@as, encoding);
+            return System.IO.File.ReadAllText(path, encoding);
         }
         catch
         {
@@ -168,27 +168,27 @@ internal sealed class FileUtil
     }
 
     //  テキストファイルを保存する
-    internal static bool WriteFileLines(string @as, List<string> by)
+    internal static bool WriteFileLines(string path, List<string> lines)
     {
         try
         {
-            File.WriteAllLines(@as, by, new UTF8Encoding(false)); // UTF-8
+            File.WriteAllLines(path, lines, new UTF8Encoding(false)); // UTF-8
 
             return true;
         }
-        catch (Exception @if)
+        catch (Exception ex)
         {
-            MessageBoxHelper.ShowErrorMessage(Project.Properties.Resources.LocalizedString23.Replace("%s", @as) + Environment.NewLine + Environment.NewLine + @if.Message);
+            MessageBoxHelper.ShowErrorMessage(Project.Properties.Resources.FileCannotBeWritten.Replace("%s", path) + Environment.NewLine + Environment.NewLine + ex.Message);
             return false;
         }
     }
 
     //  指定したファイルを削除する
-    internal static bool DeleteFile(string @as)
+    internal static bool DeleteFile(string path)
     {
         try
         {
-            File.Delete(@as);
+            File.Delete(path);
             return true;
         }
         catch
@@ -275,17 +275,17 @@ internal sealed class FileUtil
     }
 
     //  CRLFを自動判別するぜ
-    internal static string DescribeLineEndings(List<string> @as)
+    internal static string DescribeLineEndings(List<string> lines)
     {
-        int by = 0; //　LF
-        int @do = 0; //　CRLF
+        int lineFeeds = 0; //　LF
+        int carriageReturns = 0; //　CRLF
 
-        foreach (string id in @as)
+        foreach (string line in lines)
         {
-            by += TextUtil.CountChar(id, '\n');
-            @do += TextUtil.CountChar(id, '\r');
+            lineFeeds += TextUtil.CountChar(line, '\n');
+            carriageReturns += TextUtil.CountChar(line, '\r');
         }
-        if (by > @do)
+        if (lineFeeds > carriageReturns)
         {
             return "LF";
         }
@@ -293,9 +293,9 @@ internal sealed class FileUtil
     }
 
     //  CRLFを自動判別するぜ - 指定ファイル版
-    internal static string DescribeFileLineEndings(string @as)
+    internal static string DescribeFileLineEndings(string path)
     {
-        return FileUtil.DescribeLineEndings(new List<string> { FileUtil.ReadFileText(@as) });
+        return FileUtil.DescribeLineEndings(new List<string> { FileUtil.ReadFileText(path) });
     }
 
     //  拡張子取得関数
@@ -335,27 +335,27 @@ internal sealed class FileUtil
     }
 
     //  拡張子からファイルタイプを返す
-    internal static string GetFileTypeDescription(string @as)
+    internal static string GetFileTypeDescription(string path)
     {
-        if ((@as != "") && (System.IO.Path.GetExtension(@as) != ""))
+        if ((path != "") && (System.IO.Path.GetExtension(path) != ""))
         {
-            RegistryKey @do = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(System.IO.Path.GetExtension(@as));
-            if (@do == null)
+            RegistryKey extensionKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(System.IO.Path.GetExtension(path));
+            if (extensionKey == null)
             {
                 return ""; //　登録項目がありません
             }
 
             try
             {
-                string by = @do.GetValue("").ToString();
-                if (by != "")
+                string typeName = extensionKey.GetValue("").ToString();
+                if (typeName != "")
                 {
-                    RegistryKey @in = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(by);
-                    if (@in != null)
+                    RegistryKey typeKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(typeName);
+                    if (typeKey != null)
                     {
-                        using (@in)
+                        using (typeKey)
                         {
-                            return @in.GetValue("").ToString();
+                            return typeKey.GetValue("").ToString();
                         }
                     }
                 }
@@ -366,7 +366,7 @@ internal sealed class FileUtil
             }
             finally
             {
-                @do.Close();
+                extensionKey.Close();
             }
         }
         return "";

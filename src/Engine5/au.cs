@@ -100,39 +100,39 @@ internal static class DirectoryUtil
     }
 
     //  指定のフォルダの書込権限を確認する
-    internal static bool CanWriteToDirectory(string @as)
+    internal static bool CanWriteToDirectory(string folder)
     {
-        string by;
-        return TryWriteTestFile(@as, out by);
+        string error;
+        return TryWriteTestFile(folder, out error);
     }
 
     //  指定のフォルダの書込権限を確認する
     //  エラーメッセージ返し版
-    internal static bool TryWriteTestFile(string @as, out string by)
+    internal static bool TryWriteTestFile(string folder, out string error)
     {
-        by = "";
-        StreamWriter @do = null;
+        error = "";
+        StreamWriter writer = null;
         try
         {
-            string @in = Path.Combine(@as, "com_test_file_\x4e42\x64fc\x4fc6.tmp");
-            @do = File.CreateText(@in);
-            @do.WriteLine("test");
-            @do.Flush();
-            @do.Close();
-            @do = null;
-            File.Delete(@in);
+            string testFile = Path.Combine(folder, "com_test_file_\x4e42\x64fc\x4fc6.tmp");
+            writer = File.CreateText(testFile);
+            writer.WriteLine("test");
+            writer.Flush();
+            writer.Close();
+            writer = null;
+            File.Delete(testFile);
             return true;
         }
-        catch (Exception @if)
+        catch (Exception ex)
         {
-            by = @if.Message;
+            error = ex.Message;
             return false;
         }
         finally
         {
-            if (@do != null)
+            if (writer != null)
             {
-                @do.Close();
+                writer.Close();
             }
         }
     }

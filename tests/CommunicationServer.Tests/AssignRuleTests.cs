@@ -10,7 +10,7 @@ public class AssignRuleTests
         ConnectionFactory.SetConnectionString(TestDatabase.ConnectionString);
         int id = UserRequestDaoTests.NewId(), content = UserRequestDaoTests.NewId();
         string workflow = "wf" + id;
-        Assert.Equal(1, DbHelper.ExecuteNonQuery2(string.Format("INSERT INTO MELRILIXContent (ID, OpyId, CntId, DfnId) VALUES ({0}, 1, {0}, 'D')", content)));
+        Assert.Equal(1, DbHelper.ExecuteNonQuery(string.Format("INSERT INTO MELRILIXContent (ID, OpyId, CntId, DfnId) VALUES ({0}, 1, {0}, 'D')", content)));
 
         AssignRuleData.AssignRuleRecord rule = AssignRuleData.CreateRecord(false);
         rule.Id = id;

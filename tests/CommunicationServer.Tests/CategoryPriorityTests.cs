@@ -82,7 +82,7 @@ public class CategoryPriorityTests
     {
         int id = n + 1;
         string workday = "28800, 61200, ";
-        Assert.Equal(1, DbHelper.ExecuteNonQuery2("INSERT INTO THDCalendar (ID, OpyId, Name, SundayStartTime, SundayEndTime, MondayStartTime, MondayEndTime, TuesdayStartTime, TuesdayEndTime, WednesdayStartTime, WednesdayEndTime, ThursdayStartTime, ThursdayEndTime, FridayStartTime, FridayEndTime, SaturdayStartTime, SaturdayEndTime) VALUES ("
+        Assert.Equal(1, DbHelper.ExecuteNonQuery("INSERT INTO THDCalendar (ID, OpyId, Name, SundayStartTime, SundayEndTime, MondayStartTime, MondayEndTime, TuesdayStartTime, TuesdayEndTime, WednesdayStartTime, WednesdayEndTime, ThursdayStartTime, ThursdayEndTime, FridayStartTime, FridayEndTime, SaturdayStartTime, SaturdayEndTime) VALUES ("
             + id + ", 1, 'Office', NULL, NULL, " + workday + workday + workday + workday + workday + "NULL, NULL)"));
         Assert.Equal(id, SaveCategory(id, "CAL" + id, id, null));
         Assert.Equal(n + 2, SaveCategory(n + 2, "NOCAL" + id, null, null));

@@ -12,14 +12,14 @@ public class DbHelperTests
         int n = new Random().Next(100000, 900000000);
         string code = "K" + n;
 
-        Assert.Equal(1, DbHelper.ExecuteNonQuery2("INSERT INTO TKeyCounter (ID, OpyId, TableName, LastKey) VALUES (" + n + ", 1, '" + code + "', 40)"));
-        Assert.Equal(1, DbHelper.ExecuteNonQuery2("UPDATE TKeyCounter SET LastKey = LastKey + 2 WHERE TableName = '" + code + "'"));
+        Assert.Equal(1, DbHelper.ExecuteNonQuery("INSERT INTO TKeyCounter (ID, OpyId, TableName, LastKey) VALUES (" + n + ", 1, '" + code + "', 40)"));
+        Assert.Equal(1, DbHelper.ExecuteNonQuery("UPDATE TKeyCounter SET LastKey = LastKey + 2 WHERE TableName = '" + code + "'"));
         Assert.Equal(84, DbHelper.ExecuteScalarInt("SELECT LastKey * 2 FROM TKeyCounter WHERE TableName = '" + code + "'"));
         Assert.Equal(-1, DbHelper.ExecuteScalarInt("SELECT LastKey FROM TKeyCounter WHERE TableName = 'none" + code + "'"));
 
         Assert.Equal(-1, DbHelper.ExecuteScalarInt("SELECT NoSuchColumn FROM TKeyCounter"));
         Assert.Contains("NoSuchColumn", DbHelper.LastError);
-        Assert.Equal(1, DbHelper.ExecuteNonQuery2("DELETE FROM TKeyCounter WHERE TableName = '" + code + "'"));
+        Assert.Equal(1, DbHelper.ExecuteNonQuery("DELETE FROM TKeyCounter WHERE TableName = '" + code + "'"));
     }
 
 #pragma warning disable CS0649
@@ -46,7 +46,7 @@ public class DbHelperTests
             Assert.Equal(5L, Convert.ToInt64(DbHelper.ExecuteReaderValue("SELECT 5 AS Five", 0, conn, null)));
             Assert.Equal(6L, Convert.ToInt64(DbHelper.ExecuteReaderValue("SELECT 6 AS Six", 0, conn, null)));
 
-            using (DbDataReader reader = DbHelper.ExecuteReader2("SELECT NULL AS Locked", conn))
+            using (DbDataReader reader = DbHelper.ExecuteReader("SELECT NULL AS Locked", conn))
             {
                 Assert.True(reader.Read());
                 Assert.Null(DbHelper.GetReaderValue<string>(reader, "Locked"));

@@ -36,7 +36,7 @@ public class InboundMailTests : IDisposable
         ConfigStore.logger.LineWritten -= log.Add;
         ConfigStore.settings = saved;
         if (parameters.Count > 0)
-            DbHelper.ExecuteNonQuery2("DELETE FROM TApplicationParam WHERE ID IN (" + string.Join(", ", parameters) + ")");
+            DbHelper.ExecuteNonQuery("DELETE FROM TApplicationParam WHERE ID IN (" + string.Join(", ", parameters) + ")");
         Directory.Delete(work, true);
     }
 
@@ -110,7 +110,7 @@ public class InboundMailTests : IDisposable
     static int Person(string mail, string kind = "U", int? category = null)
     {
         int id = UserRequestDaoTests.NewId();
-        Assert.Equal(1, DbHelper.ExecuteNonQuery2("INSERT INTO TPerson (ID, OpyId, Email, Kind, CategoryId) VALUES (" + id + ", 1, '" + mail + "', '"
+        Assert.Equal(1, DbHelper.ExecuteNonQuery("INSERT INTO TPerson (ID, OpyId, Email, Kind, CategoryId) VALUES (" + id + ", 1, '" + mail + "', '"
             + kind + "', " + (category?.ToString() ?? "NULL") + ")"));
         return id;
     }

@@ -69,7 +69,7 @@ public class PersonDataTests
         int solver7 = Save("S" + n, "s7" + n + "@localhost", "S", 7);
         int solver8 = Save("S" + n, "s8" + n + "@localhost", "S", 8);
         int manager = Save("M" + n, "m" + n + "@localhost", "M", 7);
-        DbHelper.ExecuteNonQuery2("UPDATE TPerson SET CategoryId = " + category + " WHERE ID IN (" + solver7 + ", " + solver8 + ", " + manager + ")");
+        DbHelper.ExecuteNonQuery("UPDATE TPerson SET CategoryId = " + category + " WHERE ID IN (" + solver7 + ", " + solver8 + ", " + manager + ")");
 
         Assert.Equal(new[] { "s7" + n + "@localhost" }, PersonStore.ListByCode(category, 7));
         Assert.Equal(new[] { "s7" + n + "@localhost", "s8" + n + "@localhost" }, PersonStore.ListByCode(category, null).OrderBy(m => m));

@@ -32,12 +32,12 @@ public class ServiceTimersTests
     }
 
     static void Delete(string table, IEnumerable<int> ids) =>
-        DbHelper.ExecuteNonQuery2("DELETE FROM " + table + " WHERE ID IN (" + string.Join(", ", ids) + ")");
+        DbHelper.ExecuteNonQuery("DELETE FROM " + table + " WHERE ID IN (" + string.Join(", ", ids) + ")");
 
     static int NewPerson(string email, int category, string kind)
     {
         int id = UserRequestDaoTests.NewId();
-        Assert.Equal(1, DbHelper.ExecuteNonQuery2(string.Format(
+        Assert.Equal(1, DbHelper.ExecuteNonQuery(string.Format(
             "INSERT INTO TPerson (ID, OpyId, LastName, Email, CategoryId, Kind) VALUES ({0}, 1, 'P{0}', '{1}', {2}, '{3}')", id, email, category, kind)));
         return id;
     }
@@ -92,10 +92,10 @@ public class ServiceTimersTests
             UserRequestDao.UserRequest taken = UserRequestDao.LoadRecord(open);
             Assert.Equal(new object[] { deputy, solver, 5 }, new object[] { taken.Quantity, taken.Minimum, taken.Weight });
             Assert.Equal(1, DbHelper.ExecuteScalarInt("SELECT COUNT(*) FROM THDRequestNote WHERE RequestId = " + open + " AND NoteText = '"
-                + Project.Properties.Resources.LocalizedString40 + "'"));
+                + Project.Properties.Resources.SolverAbsentNote + "'"));
             string mail = MailsTo("deputy" + n + "@localhost").Single();
             Assert.StartsWith("Deputy " + n + " " + open + "\n", mail);
-            Assert.Contains(Project.Properties.Resources.LocalizedString40, mail);
+            Assert.Contains(Project.Properties.Resources.SolverAbsentNote, mail);
             Assert.True(DbHelper.ExecuteScalarInt("SELECT COUNT(*) FROM MELRILIXAssignRule WHERE T_Group_Cert_User_Level = " + record.Id) > 0);
 
             record.Ticks = today - 86400;                           // the period has ended: the request goes back
@@ -105,7 +105,7 @@ public class ServiceTimersTests
             Assert.Empty(UserRequestDao.ListIds(record.Id));
             mail = MailsTo("solver" + n + "@localhost").Single();
             Assert.StartsWith("Deputy " + n + " " + open + "\n", mail);
-            Assert.Contains(Project.Properties.Resources.LocalizedString38, mail);
+            Assert.Contains(Project.Properties.Resources.DeputyPeriodOverNote, mail);
             Assert.Equal(0, DbHelper.ExecuteScalarInt("SELECT COUNT(*) FROM MELRILIXAssignRule WHERE T_Group_Cert_User_Level = " + record.Id));
             Assert.Equal(1, DbHelper.ExecuteScalarInt("SELECT COUNT(*) FROM MELRILIXAssignRule WHERE ID = " + record.Id));   // the other rule stays
         }

@@ -51,7 +51,7 @@ public class SettingsDataTests
         }
         finally
         {
-            DbHelper.ExecuteNonQuery2("DELETE FROM TApplicationParam WHERE ID IN (" + string.Join(", ", ids) + ")");
+            DbHelper.ExecuteNonQuery("DELETE FROM TApplicationParam WHERE ID IN (" + string.Join(", ", ids) + ")");
         }
     }
 }

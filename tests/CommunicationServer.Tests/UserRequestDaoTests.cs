@@ -60,7 +60,7 @@ public class UserRequestDaoTests
         Assert.Equal(1700000200L, updated.EndTicks);
 
         int person = NewId();
-        Assert.Equal(1, DbHelper.ExecuteNonQuery2("INSERT INTO TPerson (ID, OpyId, Email) VALUES (" + person + ", 1, 'P" + person + "@Example.org')"));
+        Assert.Equal(1, DbHelper.ExecuteNonQuery("INSERT INTO TPerson (ID, OpyId, Email) VALUES (" + person + ", 1, 'P" + person + "@Example.org')"));
         Assert.Equal(person, UserRequestDao.FindIdByName("p" + person + "@example.org"));
         Assert.Equal(-1, UserRequestDao.FindIdByName("nobody" + person + "@example.org"));
 
@@ -74,7 +74,7 @@ public class UserRequestDaoTests
     {
         ConnectionFactory.SetConnectionString(TestDatabase.ConnectionString);
         int priority = NewId();
-        Assert.Equal(1, DbHelper.ExecuteNonQuery2("INSERT INTO THDRequestPriority (ID, OpyId, ResolveMinutes) VALUES (" + priority + ", 1, 90)"));
+        Assert.Equal(1, DbHelper.ExecuteNonQuery("INSERT INTO THDRequestPriority (ID, OpyId, ResolveMinutes) VALUES (" + priority + ", 1, 90)"));
         DateTime before = DateTime.Now;
         DateTime? due = UserRequestDao.CalculateDueDate(NewId(), priority);    // a category without calendar: every minute counts
         Assert.InRange(due.Value, before.AddMinutes(90), DateTime.Now.AddMinutes(90));

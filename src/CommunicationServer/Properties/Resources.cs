@@ -40,7 +40,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static global::System.Drawing.Icon LocalizedIcon1
+            internal static global::System.Drawing.Icon MainFormIcon
             {
                 get
                 {
@@ -56,7 +56,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static global::System.Drawing.Bitmap LocalizedBitmap1
+            internal static global::System.Drawing.Bitmap CheckSucceededImage
             {
                 get
                 {
@@ -83,7 +83,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static global::System.Drawing.Bitmap LocalizedBitmap4
+            internal static global::System.Drawing.Bitmap CancelButtonImage
             {
                 get
                 {
@@ -92,7 +92,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static global::System.Drawing.Bitmap LocalizedBitmap5
+            internal static global::System.Drawing.Bitmap CheckFailedImage
             {
                 get
                 {
@@ -101,7 +101,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static global::System.Drawing.Bitmap LocalizedBitmap6
+            internal static global::System.Drawing.Bitmap OkButtonImage
             {
                 get
                 {
@@ -118,7 +118,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString2
+            internal static string DetailsLabel
             {
                 get
                 {
@@ -126,7 +126,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString3
+            internal static string MailProtocolInfoPrefix
             {
                 get
                 {
@@ -134,7 +134,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString4
+            internal static string DatabaseTestFailed
             {
                 get
                 {
@@ -142,7 +142,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString5
+            internal static string DatabaseTestSucceeded
             {
                 get
                 {
@@ -190,7 +190,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString11
+            internal static string MailboxTestFailed
             {
                 get
                 {
@@ -198,7 +198,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString12
+            internal static string MailboxTestSucceeded
             {
                 get
                 {
@@ -206,7 +206,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString13
+            internal static string FolderTestFailed
             {
                 get
                 {
@@ -214,7 +214,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString14
+            internal static string FolderTestSucceeded
             {
                 get
                 {
@@ -230,7 +230,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static global::System.Drawing.Bitmap LocalizedBitmap7
+            internal static global::System.Drawing.Bitmap DatabaseTabImage
             {
                 get
                 {
@@ -239,7 +239,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString16
+            internal static string DatabaseConnectionFailed
             {
                 get
                 {
@@ -247,7 +247,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString17
+            internal static string ReadingMailbox
             {
                 get
                 {
@@ -255,7 +255,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString18
+            internal static string MailServerConnectionFailed
             {
                 get
                 {
@@ -263,7 +263,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString19
+            internal static string MailboxCountAndSize
             {
                 get
                 {
@@ -279,7 +279,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString21
+            internal static string MailboxRead
             {
                 get
                 {
@@ -313,7 +313,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString23
+            internal static string FileCannotBeWritten
             {
                 get
                 {
@@ -321,7 +321,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString24
+            internal static string AttachmentCopyFailed
             {
                 get
                 {
@@ -329,7 +329,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static global::System.Drawing.Bitmap LocalizedBitmap10
+            internal static global::System.Drawing.Bitmap StopImage
             {
                 get
                 {
@@ -347,7 +347,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static global::System.Drawing.Bitmap LocalizedBitmap12
+            internal static global::System.Drawing.Bitmap StartImage
             {
                 get
                 {
@@ -365,7 +365,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static global::System.Drawing.Bitmap LocalizedBitmap14
+            internal static global::System.Drawing.Bitmap BrowseFolderImage
             {
                 get
                 {
@@ -408,7 +408,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static global::System.Drawing.Bitmap LocalizedBitmap17
+            internal static global::System.Drawing.Bitmap SettingsImage
             {
                 get
                 {
@@ -417,7 +417,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static global::System.Drawing.Bitmap LocalizedBitmap18
+            internal static global::System.Drawing.Bitmap FolderTabImage
             {
                 get
                 {
@@ -444,7 +444,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static global::System.Drawing.Bitmap LocalizedBitmap21
+            internal static global::System.Drawing.Bitmap MailTabImage
             {
                 get
                 {
@@ -551,7 +551,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString37
+            internal static string SendingReminders
             {
                 get
                 {
@@ -568,7 +568,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString38
+            internal static string DeputyPeriodOverNote
             {
                 get
                 {
@@ -576,7 +576,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString39
+            internal static string CheckingDeputies
             {
                 get
                 {
@@ -584,7 +584,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString40
+            internal static string SolverAbsentNote
             {
                 get
                 {
@@ -625,7 +625,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString44
+            internal static string CannotProcessItem
             {
                 get
                 {
@@ -633,7 +633,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString45
+            internal static string ItemFailed
             {
                 get
                 {
@@ -641,7 +641,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString46
+            internal static string PleaseCheckItem
             {
                 get
                 {
@@ -649,7 +649,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString47
+            internal static string ItemMayBeWrong
             {
                 get
                 {
@@ -657,7 +657,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString48
+            internal static string FinishedWithWarnings
             {
                 get
                 {
@@ -665,7 +665,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString49
+            internal static string ErrorTitle
             {
                 get
                 {
@@ -673,7 +673,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString50
+            internal static string ErrorCodeLabel
             {
                 get
                 {
@@ -681,7 +681,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString51
+            internal static string ErrorTextLabel
             {
                 get
                 {
@@ -689,7 +689,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString52
+            internal static string ErrorWithItem
             {
                 get
                 {
@@ -697,7 +697,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString53
+            internal static string NoticeTitle
             {
                 get
                 {
@@ -705,7 +705,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString54
+            internal static string CannotCopyItem
             {
                 get
                 {
@@ -713,7 +713,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString55
+            internal static string CannotWriteItem
             {
                 get
                 {
@@ -721,7 +721,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString56
+            internal static string CannotSaveItem
             {
                 get
                 {
@@ -729,7 +729,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString57
+            internal static string ItemMissing
             {
                 get
                 {
@@ -737,7 +737,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString58
+            internal static string ItemExistsOverwrite
             {
                 get
                 {
@@ -745,7 +745,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString59
+            internal static string CannotDeleteItem
             {
                 get
                 {
@@ -753,7 +753,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString60
+            internal static string CannotReadItem
             {
                 get
                 {
@@ -761,7 +761,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString61
+            internal static string CannotMoveItem
             {
                 get
                 {
@@ -769,7 +769,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString62
+            internal static string InvalidPath
             {
                 get
                 {
@@ -777,7 +777,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString63
+            internal static string InformationTitle
             {
                 get
                 {
@@ -785,7 +785,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString64
+            internal static string AlertTitle
             {
                 get
                 {
@@ -793,7 +793,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString65
+            internal static string SystemErrorOccurred
             {
                 get
                 {
@@ -801,7 +801,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString66
+            internal static string ConfirmTitle
             {
                 get
                 {
@@ -809,7 +809,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString67
+            internal static string ValuesDoNotMatch
             {
                 get
                 {
@@ -817,7 +817,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString68
+            internal static string ErrorDetailsTitle
             {
                 get
                 {
@@ -825,7 +825,7 @@ namespace Project.Properties
                 }
             }
 
-            internal static string LocalizedString69
+            internal static string WarningTitle
             {
                 get
                 {

@@ -43,14 +43,14 @@ internal sealed class PacketCodec
   /// <summary>
   /// Преобразовать структуру в байты
   /// </summary>
-  /// <param name="s">Структура</param>
+  /// <param name="response">Структура</param>
   /// <returns>Массив байт</returns>
-  internal static byte[] MarshalResponse(ResponsePacket s)
+  internal static byte[] MarshalResponse(ResponsePacket response)
   {
     int size = Marshal.SizeOf(typeof(ResponsePacket));
     IntPtr buff = Marshal.AllocHGlobal(size);
     byte[] retVal = new byte[size];
-    Marshal.StructureToPtr(s, buff, false);
+    Marshal.StructureToPtr(response, buff, false);
     Marshal.Copy(buff, retVal, 0, size);
     Marshal.FreeHGlobal(buff);
     return retVal;
@@ -59,14 +59,14 @@ internal sealed class PacketCodec
   /// <summary>
   /// Преобразовать структуру в байты
   /// </summary>
-  /// <param name="s">Структура</param>
+  /// <param name="request">Структура</param>
   /// <returns>Массив байт</returns>
-  internal static byte[] MarshalRequest(CommandPacket s)
+  internal static byte[] MarshalRequest(CommandPacket request)
   {
     int size = Marshal.SizeOf(typeof(CommandPacket));
     IntPtr buff = Marshal.AllocHGlobal(size);
     byte[] retVal = new byte[size];
-    Marshal.StructureToPtr(s, buff, false);
+    Marshal.StructureToPtr(request, buff, false);
     Marshal.Copy(buff, retVal, 0, size);
     Marshal.FreeHGlobal(buff);
     return retVal;

@@ -25,12 +25,12 @@ namespace Project.UserControls
         {
             if (isOk)
             {
-                resultPicture.Image = Properties.Resources.LocalizedBitmap1;
+                resultPicture.Image = Properties.Resources.CheckSucceededImage;
                 resultLabel.ForeColor = Color.Green;
             }
             else
             {
-                resultPicture.Image = Properties.Resources.LocalizedBitmap5;
+                resultPicture.Image = Properties.Resources.CheckFailedImage;
                 resultLabel.ForeColor = Color.Red;
             }
             resultLabel.Text = message;

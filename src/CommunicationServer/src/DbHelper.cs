@@ -88,23 +88,23 @@ internal class DbHelper {
         T data = new T();
         int count = 1;
 
-        Type t = typeof(T);
-        FieldInfo[] org_f = t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+        Type type = typeof(T);
+        FieldInfo[] fields = type.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 
-        for (int i = 0; i < org_f.Length; i++) {
-            FieldInfo fi = org_f[i];
+        for (int i = 0; i < fields.Length; i++) {
+            FieldInfo fi = fields[i];
 
             if (fi.Name == ResourceStrings.GetString(92932)) {
 
 
                 OptionsRecord tdata;
                 ResetOptions(out tdata);
-                t.GetField(fi.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValueDirect(__makeref(data), tdata);
+                type.GetField(fi.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValueDirect(__makeref(data), tdata);
 
             } else if (fi.Name == ResourceStrings.GetString(92960)) {
                 EmailRecord tdata;
                 ResetRecord(out tdata);
-                t.GetField(fi.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValueDirect(__makeref(data), tdata);
+                type.GetField(fi.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValueDirect(__makeref(data), tdata);
 
 
             } else if (fi.FieldType.UnderlyingSystemType == typeof(short)
@@ -127,7 +127,7 @@ internal class DbHelper {
                     count++;
                 }
 
-                t.GetField(fi.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValueDirect(__makeref(data), Convert.ChangeType(tdata, fi.FieldType));
+                type.GetField(fi.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValueDirect(__makeref(data), Convert.ChangeType(tdata, fi.FieldType));
 
             } else if (fi.FieldType.UnderlyingSystemType == typeof(short?)
                 || fi.FieldType.UnderlyingSystemType == typeof(int?)
@@ -151,7 +151,7 @@ internal class DbHelper {
 
 
 
-                if (tdata.HasValue) t.GetField(fi.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValueDirect(__makeref(data), Convert.ChangeType(tdata.Value, Nullable.GetUnderlyingType(fi.FieldType)));
+                if (tdata.HasValue) type.GetField(fi.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValueDirect(__makeref(data), Convert.ChangeType(tdata.Value, Nullable.GetUnderlyingType(fi.FieldType)));
 
             } else if (fi.FieldType.UnderlyingSystemType == typeof(string)) {
 
@@ -162,14 +162,14 @@ internal class DbHelper {
                 }
 
 
-                t.GetField(fi.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValueDirect(__makeref(data), tdata);
+                type.GetField(fi.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValueDirect(__makeref(data), tdata);
 
             } else if (fi.FieldType.UnderlyingSystemType == typeof(bool)) {
-                t.GetField(fi.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValueDirect(__makeref(data), false);
+                type.GetField(fi.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValueDirect(__makeref(data), false);
 
             } else if (fi.FieldType.UnderlyingSystemType == typeof(DateTime)) {
 
-                t.GetField(fi.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValueDirect(__makeref(data), DateTime.Now);
+                type.GetField(fi.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValueDirect(__makeref(data), DateTime.Now);
 
             } else if (fi.FieldType.UnderlyingSystemType == typeof(DateTime?)) {
 
@@ -467,7 +467,7 @@ internal class DbHelper {
 
 
     internal static bool RecordExists(string nameValue, int countValue) {
-        return ExecuteNonQuery2(ResourceStrings.GetString(73284) + nameValue + ResourceStrings.GetString(73333) + string.Format(ResourceStrings.GetString(71818), nameValue, countValue), null, null) >= 0;
+        return ExecuteNonQuery(ResourceStrings.GetString(73284) + nameValue + ResourceStrings.GetString(73333) + string.Format(ResourceStrings.GetString(71818), nameValue, countValue), null, null) >= 0;
     }
 
     internal static void CloseReader(DbDataReader sdr) {
@@ -713,7 +713,7 @@ internal class DbHelper {
 
 
 
-    internal static DbDataReader ExecuteReader2(string strSql, DbConnection conn, DbTransaction trans = null, bool AutoCloseConnection = true, params DbParameter[] parameters) {
+    internal static DbDataReader ExecuteReader(string strSql, DbConnection conn, DbTransaction trans = null, bool AutoCloseConnection = true, params DbParameter[] parameters) {
 
         if (strSql.Trim().Length == 0) {
             throw new Exception(ResourceStrings.GetString(70487));
@@ -745,7 +745,7 @@ internal class DbHelper {
     /// <param name="strSql"></param>
     /// <param name="conn"></param>
     /// <returns></returns>
-    internal static int ExecuteNonQuery2(string strSql, DbConnection conn = null, DbTransaction trans = null, params DbParameter[] parameters) {
+    internal static int ExecuteNonQuery(string strSql, DbConnection conn = null, DbTransaction trans = null, params DbParameter[] parameters) {
 
         string notifyMessage;
         return ExecuteNonQueryWithError(strSql, conn, trans, true, out notifyMessage, parameters);
@@ -813,7 +813,7 @@ internal class DbHelper {
         DbConnection conn = ConnectionFactory.OpenDefaultConnection();
         try {
             List<string> ListData = new List<string>();
-            DbDataReader sdr = ExecuteReader2(strSql, conn, null, true);
+            DbDataReader sdr = ExecuteReader(strSql, conn, null, true);
             while (sdr.Read()) {
                 ListData.Add(sdr[By].ToString());
             }
@@ -889,7 +889,7 @@ internal class DbHelper {
 
         try {
 
-            sdr = ExecuteReader2(strSql, conn, trans, true);
+            sdr = ExecuteReader(strSql, conn, trans, true);
             while (sdr.Read()) {
                 ListData.Add(new KeyValuePair<T0, T1>(GetValueOrNull<T0>(sdr, By), GetValueOrNull<T1>(sdr, By2)));
             }

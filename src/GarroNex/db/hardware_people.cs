@@ -103,7 +103,7 @@ internal sealed class PersonStore : DbHelper
 	internal static PersonRecord LoadPerson(int personId)
 	{
 		DbConnection connection = ConnectionFactory.CreateDefaultConnection();
-		DbDataReader reader = ExecuteReader2(BuildErrorMessage(ResourceStrings.GetString(72857), personId), connection, null, true);
+		DbDataReader reader = ExecuteReader(BuildErrorMessage(ResourceStrings.GetString(72857), personId), connection, null, true);
 		PersonRecord record;
 		InitializeRecord(out record);
 		try
@@ -218,7 +218,7 @@ internal sealed class PersonStore : DbHelper
 		values[41] = record.RecordAuditInfo.CategoryId;
 		values[42] = record.Flags;
 		values[43] = record.Level;
-		if (ExecuteNonQuery2(string.Format(sqlFormat, values), null, null, CreateParameter("PersNo", record.ReferenceNumber), CreateParameter("UserGroup", record.Group)) == 1)
+		if (ExecuteNonQuery(string.Format(sqlFormat, values), null, null, CreateParameter("PersNo", record.ReferenceNumber), CreateParameter("UserGroup", record.Group)) == 1)
 		{
 			return record.RecordId;
 		}
@@ -314,7 +314,7 @@ internal sealed class PersonStore : DbHelper
 		values[40] = record.Flags;
 		values[41] = record.Level;
 		values[42] = record.RecordId;
-		return ExecuteNonQuery2(string.Format(sqlFormat, values) + BuildRetryMessage(""), null, null, CreateParameter("PersNo", record.ReferenceNumber), CreateParameter("UserGroup", record.Group)) >= 0;
+		return ExecuteNonQuery(string.Format(sqlFormat, values) + BuildRetryMessage(""), null, null, CreateParameter("PersNo", record.ReferenceNumber), CreateParameter("UserGroup", record.Group)) >= 0;
 	}
 
 	internal static int WriteLogEntry(int mode, int parentId, string filterValue, string nameValue, string keyValue)
@@ -410,7 +410,7 @@ internal sealed class PersonStore : DbHelper
 		string sql = string.Format(ResourceStrings.GetString(77398), personId);
 		string displayName = "";
 		DbConnection connection = ConnectionFactory.CreateDefaultConnection();
-		DbDataReader reader = ExecuteReader2(sql, connection, null, true);
+		DbDataReader reader = ExecuteReader(sql, connection, null, true);
 		try
 		{
 			if (reader.Read())

@@ -74,7 +74,7 @@ internal sealed class AttachmentRepository : DbHelper
 
             #region Setup dbReader
 
-            dbReader = ExecuteReader2( BuildErrorMessage(ResourceStrings.GetString(85536), id), dbConnection, null, true);
+            dbReader = ExecuteReader( BuildErrorMessage(ResourceStrings.GetString(85536), id), dbConnection, null, true);
             #endregion
 
             if(dbReader.Read() == true)
@@ -126,7 +126,7 @@ internal sealed class AttachmentRepository : DbHelper
 	#endregion
 
 	#region Save
-    internal static void AddParameters4(System.Data.Common.DbCommand dbCommand, int iSaveType)
+    internal static void AddColumnParameters(System.Data.Common.DbCommand dbCommand, int iSaveType)
     {
         dbCommand.Parameters.Add(CreateParameter("@LN_Attachment", DbType.Int32, 15));
         dbCommand.Parameters.Add(CreateParameter("@LN_AttachmentTypeLK", DbType.Int32, 15));
@@ -196,7 +196,7 @@ internal sealed class AttachmentRepository : DbHelper
         CmdStr += string.Format(ResourceStrings.GetString(94057), UnixTime.UnixSecondsNow(), GetNullText(), FormatNullableDouble((double)returnDO.RecordAuditInfo.CategoryId));
         CmdStr += string.Format(ResourceStrings.GetString(94069), returnDO.Version);
         CmdStr += ResourceStrings.GetString(93839);
-        if (ExecuteNonQuery2(CmdStr, DbConnection, DbTransaction) == 1)
+        if (ExecuteNonQuery(CmdStr, DbConnection, DbTransaction) == 1)
         {
             return returnDO.Id;
         }
@@ -207,7 +207,7 @@ internal sealed class AttachmentRepository : DbHelper
     {
         System.Data.Common.DbCommand dbCommand = CreateCommand("INSERT INTO THDAttachment (" + Environment.NewLine + "LN_Attachment,LN_AttachmentTypeLK,AL_Description,AL_FileName,AL_FileType,LN_FileSize,AL_Folder,AL_Path,AL_FilePathTemp,AL_URL,AL_URLPathTemp,RF_EmailReceiverDetail,CD_UserWriting,CD_UserResponsible,DR_RecordAudit) VALUES (@LN_Attachment,@LN_AttachmentTypeLK,@AL_Description,@AL_FileName,@AL_FileType,@LN_FileSize,@AL_Folder,@AL_Path,@AL_FilePathTemp,@AL_URL,@AL_URLPathTemp,@RF_EmailReceiverDetail,@CD_UserWriting,@CD_UserResponsible,@DR_RecordAudit)",dbConnection);
 
-        AddParameters4(dbCommand, 2);
+        AddColumnParameters(dbCommand, 2);
         dbConnection.Open();
         dbCommand.Prepare();
         return dbCommand;
@@ -240,7 +240,7 @@ internal sealed class AttachmentRepository : DbHelper
         CmdStr += string.Format(ResourceStrings.GetString(90586), GetRetryLimit());
 
 
-        return (ExecuteNonQuery2(CmdStr, DbConnection, DbTransaction) < 1) == true ? false : true;
+        return (ExecuteNonQuery(CmdStr, DbConnection, DbTransaction) < 1) == true ? false : true;
     }
 
     internal static System.Data.Common.DbCommand CreateUpdateCommand(System.Data.Common.DbConnection dbConnection)
@@ -248,7 +248,7 @@ internal sealed class AttachmentRepository : DbHelper
         System.Data.Common.DbCommand dbCommand = CreateCommand("UPDATE THDAttachment SET  THDAttachment.AL_Description=@AL_Description ,THDAttachment.AL_FileName=@AL_FileName ,THDAttachment.AL_FileType=@AL_FileType ,THDAttachment.LN_FileSize=@LN_FileSize ,THDAttachment.AL_Folder=@AL_Folder ,THDAttachment.AL_Path=@AL_Path ,THDAttachment.AL_FilePathTemp=@AL_FilePathTemp ,THDAttachment.AL_URL=@AL_URL ,THDAttachment.AL_URLPathTemp=@AL_URLPathTemp ,THDAttachment.CD_UserWriting=@CD_UserWriting ,THDAttachment.CD_UserResponsible=@CD_UserResponsible ,THDAttachment.DR_RecordAudit=@DR_RecordAudit WHERE THDAttachment.LN_Attachment=@LN_Attachment;",dbConnection);
 
 
-        AddParameters4(dbCommand, 3);
+        AddColumnParameters(dbCommand, 3);
         dbConnection.Open();
         dbCommand.Prepare();
         return dbCommand;

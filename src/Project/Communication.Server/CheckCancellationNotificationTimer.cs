@@ -36,7 +36,7 @@ internal sealed class ResourceMonitor
             ConnectionFactory.SetConnectionString(ConfigStore.settings.Database.ConnectionString);
 
             if (notifyAction != null)
-                notifyAction(Project.Properties.Resources.LocalizedString39);
+                notifyAction(Project.Properties.Resources.CheckingDeputies);
 
             List<DeputyRepository.Record> records = DeputyRepository.LoadToday();
 
@@ -69,7 +69,7 @@ internal sealed class ResourceMonitor
 
                     if (matches.Count > 0)
                     {
-                        UserRequestDao.ApplyStatusChange(requestId, record.Status, record.Level, record.Rank, record.Id, Project.Properties.Resources.LocalizedString40);
+                        UserRequestDao.ApplyStatusChange(requestId, record.Status, record.Level, record.Rank, record.Id, Project.Properties.Resources.SolverAbsentNote);
                     }
                 }
             }
@@ -79,7 +79,7 @@ internal sealed class ResourceMonitor
                 foreach (int requestId in UserRequestDao.ListIds(record.Id))
                 {
                     UserRequestDao.UserRequest request = UserRequestDao.LoadRecord(requestId);
-                    UserRequestDao.ApplyStatusChange(requestId, request.Minimum, record.Level, request.Minimum, null, Project.Properties.Resources.LocalizedString38);
+                    UserRequestDao.ApplyStatusChange(requestId, request.Minimum, record.Level, request.Minimum, null, Project.Properties.Resources.DeputyPeriodOverNote);
                 }
 
                 foreach (int ruleId in DbHelper.GetKeyList("SELECT ID FROM MELRILIXAssignRule WHERE T_Group_Cert_User_Level = " + record.Id + DbHelper.BuildRetryMessage(""), "ID"))

@@ -36,7 +36,7 @@ internal sealed class ResourceLoader
         try
         {
             if (notifyAction != null)
-                notifyAction(Project.Properties.Resources.LocalizedString37);
+                notifyAction(Project.Properties.Resources.SendingReminders);
 
             WatcherTimer.Enabled = false;
 

@@ -20,7 +20,7 @@ internal sealed class AgentEventRepository : DbHelper
 		AgentEventData data = DbHelper.FillStructFields<AgentEventData>(false);
 		try
 		{
-			reader = DbHelper.ExecuteReader2(DbHelper.BuildErrorMessage(ResourceStrings.GetString(91405), id), connection, null, true);
+			reader = DbHelper.ExecuteReader(DbHelper.BuildErrorMessage(ResourceStrings.GetString(91405), id), connection, null, true);
 			if (reader.Read())
 			{
 				data.Id = DbHelper.GetInt32Value(reader, ResourceStrings.GetString(91393));
@@ -68,7 +68,7 @@ internal sealed class AgentEventRepository : DbHelper
 		return data;
 	}
 
-	internal static void AddParameters8(DbCommand command, int mode)
+	internal static void AddColumnParameters(DbCommand command, int mode)
 	{
 		command.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(92065), DbType.Int32, 15));
 		command.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(91941), DbType.Int32, 15));
@@ -161,7 +161,7 @@ internal sealed class AgentEventRepository : DbHelper
 			string.Format(ResourceStrings.GetString(70184), UnixTime.UnixSecondsNow(), DbHelper.GetNullText(), DbHelper.FormatNullableDouble(data.RecordAuditInfo.CategoryId)),
 			ResourceStrings.GetString(70260)
 		});
-		if (DbHelper.ExecuteNonQuery2(sql, connection, transaction, DbHelper.CreateParameter("Name", data.Name)) == 1)
+		if (DbHelper.ExecuteNonQuery(sql, connection, transaction, DbHelper.CreateParameter("Name", data.Name)) == 1)
 		{
 			return data.Id;
 		}
@@ -180,7 +180,7 @@ internal sealed class AgentEventRepository : DbHelper
 	internal static DbCommand CreateCommand(DbConnection connection)
 	{
 		DbCommand command = DbHelper.CreateCommand(ResourceStrings.GetString(69039) + Environment.NewLine + ResourceStrings.GetString(68859), connection);
-		AddParameters8(command, 2);
+		AddColumnParameters(command, 2);
 		connection.Open();
 		command.Prepare();
 		return command;

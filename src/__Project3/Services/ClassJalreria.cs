@@ -5,10 +5,10 @@ using System.Runtime.InteropServices;
 internal sealed class OperatingSystemInfo
 {
     [DllImport("kernel32.dll", EntryPoint = "GetVersionEx")]
-    private static extern bool GetVersionEx(ref OsVersionInfo p0);
+    private static extern bool GetVersionEx(ref OsVersionInfo versionInfo);
 
     [DllImport("ntdll.dll", EntryPoint = "RtlGetVersion")]
-    private static extern bool RtlGetVersion(ref OsVersionInfo p0);
+    private static extern bool RtlGetVersion(ref OsVersionInfo versionInfo);
 
     /// <summary>
     /// Working System tipini döndürür.

@@ -45,7 +45,7 @@ internal sealed class DeputyRepository : DbHelper
         Record ret = DbHelper.FillStructFields<Record>(false);
         try
         {
-            rdr = DbHelper.ExecuteReader2(DbHelper.BuildErrorMessage(ResourceStrings.GetString(24234), ID), conn, null, true);
+            rdr = DbHelper.ExecuteReader(DbHelper.BuildErrorMessage(ResourceStrings.GetString(24234), ID), conn, null, true);
             if (rdr.Read() == true)
             {
                 ret.Id = GetValueOrNull<int>(rdr, ResourceStrings.GetString(24264));
@@ -82,7 +82,7 @@ internal sealed class DeputyRepository : DbHelper
         Record rec;
         try
         {
-            rdr = DbHelper.ExecuteReader2(DbHelper.BuildQuery(ResourceStrings.GetString(22227), condition), conn, null, true);
+            rdr = DbHelper.ExecuteReader(DbHelper.BuildQuery(ResourceStrings.GetString(22227), condition), conn, null, true);
             while (rdr.Read())
             {
                 rec = DbHelper.FillStructFields<Record>(false);
@@ -128,7 +128,7 @@ internal sealed class DeputyRepository : DbHelper
 
     #region Helper Functions
 
-    internal static void AddParameters9(DbCommand cmdObj, int Case)
+    internal static void AddColumnParameters(DbCommand cmdObj, int Case)
     {
         cmdObj.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(27038), DbType.Int32, 15));
         cmdObj.Parameters.Add(DbHelper.CreateParameter(ResourceStrings.GetString(27097), DbType.Int32, 15));
@@ -213,7 +213,7 @@ internal sealed class DeputyRepository : DbHelper
         pt[15] = rec.Rank;
         pt[16] = rec.Status;
         pt[17] = rec.Level;
-        if (ExecuteNonQuery2(string.Format(SQLCommand, pt), conn, trans) == 1)
+        if (ExecuteNonQuery(string.Format(SQLCommand, pt), conn, trans) == 1)
         {
             return rec.Id;
         }
@@ -224,7 +224,7 @@ internal sealed class DeputyRepository : DbHelper
     internal static DbCommand PrepareInsertCommand(DbConnection connection)
     {
         DbCommand cmdObj = DbHelper.CreateCommand(ResourceStrings.GetString(47306), connection);
-        AddParameters9(cmdObj, 2);
+        AddColumnParameters(cmdObj, 2);
         connection.Open();
         // Prepare the command
         cmdObj.Prepare();
@@ -261,13 +261,13 @@ internal sealed class DeputyRepository : DbHelper
         pt[15] = rec.Level;
         pt[16] = rec.Id;
         pt[17] = DbHelper.GetRetryLimit();
-        return ExecuteNonQuery2(string.Format(SQLCommand, pt), conn, trans) == 1;
+        return ExecuteNonQuery(string.Format(SQLCommand, pt), conn, trans) == 1;
     }
 
     internal static DbCommand PrepareUpdateCommand(DbConnection connection)
     {
         DbCommand cmdObj = DbHelper.CreateCommand(ResourceStrings.GetString(46194), connection);
-        AddParameters9(cmdObj, 3);
+        AddColumnParameters(cmdObj, 3);
         connection.Open();
         // Prepare the command
         cmdObj.Prepare();
@@ -277,7 +277,7 @@ internal sealed class DeputyRepository : DbHelper
 
     internal static bool IsDatabaseEmpty()
     {
-        return ExecuteNonQuery2(ResourceStrings.GetString(45321), null, null) >= 0;
+        return ExecuteNonQuery(ResourceStrings.GetString(45321), null, null) >= 0;
     }
 
     internal static List<Record> LoadToday()

@@ -119,7 +119,7 @@ internal sealed class RequestCategoryStore : DbHelper
                 MySql = MySql + ResourceStrings.GetString(73105) + MyWhere + ResourceStrings.GetString(73135);
             }
 
-            myDr = ExecuteReader2(MySql, myDB, null, true);
+            myDr = ExecuteReader(MySql, myDB, null, true);
             while (myDr.Read())
             {
                 RequestRecord myValue = new RequestRecord();
@@ -169,7 +169,7 @@ internal sealed class RequestCategoryStore : DbHelper
         return SaveInTransaction(MyValue, null, null);
     }
 
-    internal static int SaveInTransaction(RequestRecord MyValue, DbConnection MyDB1, DbTransaction MyTran1)
+    internal static int SaveInTransaction(RequestRecord MyValue, DbConnection connection, DbTransaction transaction)
     {
         MyValue = TrimFields(MyValue);
         if (MyValue.RequestId <= 0)
@@ -231,7 +231,7 @@ internal sealed class RequestCategoryStore : DbHelper
         MySql = MySql + ResourceStrings.GetString(70068);
         MySql = MySql + NullableIntToString(MyValue.ReminderCount);
         MySql = MySql + ResourceStrings.GetString(69884);
-        if (ExecuteNonQuery2(MySql, MyDB1, MyTran1, CreateParameter("Summary", MyValue.Summary), CreateParameter("Requester", MyValue.Requester), CreateParameter("Owner", MyValue.Owner), CreateParameter("Assignee", MyValue.Assignee), CreateParameter("Category", MyValue.Category)) == 1)
+        if (ExecuteNonQuery(MySql, connection, transaction, CreateParameter("Summary", MyValue.Summary), CreateParameter("Requester", MyValue.Requester), CreateParameter("Owner", MyValue.Owner), CreateParameter("Assignee", MyValue.Assignee), CreateParameter("Category", MyValue.Category)) == 1)
         {
             return MyValue.RequestId;
         }
@@ -244,7 +244,7 @@ internal sealed class RequestCategoryStore : DbHelper
         return VerifyInTransaction(MyValue, null, null);
     }
 
-    internal static bool VerifyInTransaction(RequestRecord MyValue, DbConnection MyDB1, DbTransaction MyTran1)
+    internal static bool VerifyInTransaction(RequestRecord MyValue, DbConnection connection, DbTransaction transaction)
     {
         MyValue = TrimFields(MyValue);
         string MySql = "";
@@ -301,7 +301,7 @@ internal sealed class RequestCategoryStore : DbHelper
         MySql = MySql + ResourceStrings.GetString(65860);
         MySql = MySql + string.Format(ResourceStrings.GetString(65862), MyValue.RequestId);
         MySql = MySql + string.Format(ResourceStrings.GetString(65891), GetRetryLimit());
-        if (ExecuteNonQuery2(MySql, MyDB1, MyTran1, CreateParameter("Summary", MyValue.Summary), CreateParameter("Requester", MyValue.Requester), CreateParameter("Owner", MyValue.Owner), CreateParameter("Assignee", MyValue.Assignee), CreateParameter("Category", MyValue.Category)) < 0)
+        if (ExecuteNonQuery(MySql, connection, transaction, CreateParameter("Summary", MyValue.Summary), CreateParameter("Requester", MyValue.Requester), CreateParameter("Owner", MyValue.Owner), CreateParameter("Assignee", MyValue.Assignee), CreateParameter("Category", MyValue.Category)) < 0)
         {
             return false;
         }

@@ -86,7 +86,7 @@ internal sealed class DatabaseContext
 				}
 				dbTransaction = connection.BeginTransaction();
 
-				reader = DbHelper.ExecuteReader2(
+				reader = DbHelper.ExecuteReader(
 					ResourceStrings.GetString(82863)
 					, dbTransaction.Connection, dbTransaction, true, DbHelper.CreateParameter("TableName", ip)
 					);
@@ -101,7 +101,7 @@ internal sealed class DatabaseContext
 						return num;
 					}
 					reader.Close();
-					DbHelper.ExecuteNonQuery2(
+					DbHelper.ExecuteNonQuery(
 						string.Format(
 							ResourceStrings.GetString(97409),
 							(num < 1) ? 1 : num,
@@ -116,7 +116,7 @@ internal sealed class DatabaseContext
 					ResourceStrings.GetString(97389)
 					, dbTransaction.Connection, dbTransaction, null);
 				int newKey = (lastKey + 1) ?? 1;
-				DbHelper.ExecuteNonQuery2(
+				DbHelper.ExecuteNonQuery(
 					string.Format(
 						ResourceStrings.GetString(98248),
 						newKey,
@@ -154,7 +154,7 @@ internal sealed class DatabaseContext
 
 	internal bool RunCommand(string ip, int last_key)
 	{
-		DbHelper.ExecuteNonQuery2(string.Format(ResourceStrings.GetString(96637), last_key), connection, null, DbHelper.CreateParameter("TableName", ip));
+		DbHelper.ExecuteNonQuery(string.Format(ResourceStrings.GetString(96637), last_key), connection, null, DbHelper.CreateParameter("TableName", ip));
 		return true;
 	}
 }

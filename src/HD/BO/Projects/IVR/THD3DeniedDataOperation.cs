@@ -34,7 +34,7 @@ internal sealed class RequestPriorityData : DbHelper
         RequestPriorityRecord objectInfo = FillStructFields<RequestPriorityRecord>(false);
         try
         {
-            dataReader = ExecuteReader2(
+            dataReader = ExecuteReader(
                 BuildErrorMessage(ResourceStrings.GetString(83596), id),
                 dbConnection, null, true);
             if (dataReader.Read())
@@ -80,7 +80,7 @@ internal sealed class RequestPriorityData : DbHelper
         List<RequestPriorityRecord> objectsInfoList = new List<RequestPriorityRecord>();
         try
         {
-            dataReader = ExecuteReader2(
+            dataReader = ExecuteReader(
                 BuildQuery(ResourceStrings.GetString(98036), condition),
                 dbConnection, null, true);
             while (dataReader.Read())
@@ -140,7 +140,7 @@ internal sealed class RequestPriorityData : DbHelper
     /// <summary>
     /// Adds the command parameters
     /// </summary>
-    internal static void AddParameters5(DbCommand cmd, int opcode)
+    internal static void AddColumnParameters(DbCommand cmd, int opcode)
     {
         cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(91497), DbType.Int32, 15));
         cmd.Parameters.Add(CreateParameter(ResourceStrings.GetString(72345), DbType.Int32, 15));
@@ -254,7 +254,7 @@ internal sealed class RequestPriorityData : DbHelper
             NullableIntToString(objectInfo.Rank),
             ResourceStrings.GetString(80954)
         });
-        if (ExecuteNonQuery2(opStatementSQl, dbConn, dbTrn, CreateParameter("Owner", objectInfo.Owner), CreateParameter("Code", objectInfo.Code)) == 1)
+        if (ExecuteNonQuery(opStatementSQl, dbConn, dbTrn, CreateParameter("Owner", objectInfo.Owner), CreateParameter("Code", objectInfo.Code)) == 1)
         {
             return objectInfo.Id;
         }
@@ -267,7 +267,7 @@ internal sealed class RequestPriorityData : DbHelper
     internal static DbCommand PrepareInsertCommand(DbConnection conn)
     {
         DbCommand cmd = CreateCommand(ResourceStrings.GetString(80950) + Environment.NewLine + ResourceStrings.GetString(81499), conn);
-        AddParameters5(cmd, 2);
+        AddColumnParameters(cmd, 2);
         conn.Open();
         cmd.Prepare();
         return cmd;
@@ -328,7 +328,7 @@ internal sealed class RequestPriorityData : DbHelper
             string.Format(ResourceStrings.GetString(80506), objectInfo.Id),
             string.Format(ResourceStrings.GetString(79255), GetRetryLimit())
         });
-        return ExecuteNonQuery2(opStatementSQl, dbConn, dbTrn, CreateParameter("Owner", objectInfo.Owner), CreateParameter("Code", objectInfo.Code)) >= 0;
+        return ExecuteNonQuery(opStatementSQl, dbConn, dbTrn, CreateParameter("Owner", objectInfo.Owner), CreateParameter("Code", objectInfo.Code)) >= 0;
     }
 
     /// <summary>
@@ -337,7 +337,7 @@ internal sealed class RequestPriorityData : DbHelper
     internal static DbCommand PrepareUpdateCommand(DbConnection conn)
     {
         DbCommand cmd = CreateCommand(ResourceStrings.GetString(79295), conn);
-        AddParameters5(cmd, 3);
+        AddColumnParameters(cmd, 3);
         conn.Open();
         cmd.Prepare();
         return cmd;
