@@ -4,7 +4,7 @@ using System;
 
 internal sealed class RequestNote : DbHelper
 {
-	internal const string NoteTypeName = "THDRequestNote";
+	internal const string TableName = "THDRequestNote";
 	internal const string TypeCodeP = "P";
 	internal const string TypeCodeC = "C";
 
@@ -56,7 +56,7 @@ internal sealed class RequestNote : DbHelper
 
 	internal static bool Submit(NoteRecord record)
 	{
-		if (UserRequestDao.FormatDescription(record.AccountId) == ResourceStrings.GetString(23681))
+		if (UserRequestDao.GetClosedFlag(record.AccountId) == ResourceStrings.GetString(23681))
 		{
 			NotificationMailer.BuildAndSendNotification(record.AccountId, IntConstants.Value(15), record.Quantity, record.Category.ToString(), "", "", "");
 		}
@@ -77,7 +77,7 @@ internal sealed class RequestNote : DbHelper
 		}
 		string[] parts = new string[IntConstants.Value(32)];
 		parts[IntConstants.Value(0)] = ResourceStrings.GetString(23729);
-		parts[IntConstants.Value(1)] = string.Format(ResourceStrings.GetString(24340), record.RequestId, DbHelper.GetRetryLimit());
+		parts[IntConstants.Value(1)] = string.Format(ResourceStrings.GetString(24340), record.RequestId, DbHelper.GetTenantId());
 		parts[IntConstants.Value(4)] = ResourceStrings.GetString(24393);
 		parts[IntConstants.Value(13)] = EscapeSqlLiteral(record.Title);
 		parts[IntConstants.Value(14)] = ResourceStrings.GetString(24413);
@@ -111,7 +111,7 @@ internal sealed class RequestNote : DbHelper
 		return -1;
 	}
 
-	internal static string BuildMessage(string accountNumber, int requestId, bool includeAll)
+	internal static string BuildSelectQuery(string accountNumber, int requestId, bool includeAll)
 	{
 		string sql = ResourceStrings.GetString(24152) + string.Format(ResourceStrings.GetString(21507), requestId);
 		if (!string.IsNullOrEmpty(accountNumber))

@@ -51,7 +51,7 @@ internal sealed class RequestStatusData :
 		try
 		{
 			cursor = ExecuteReader( 
-					BuildErrorMessage( ResourceStrings.GetString( 76453 ), id ),
+					BuildSelectById( ResourceStrings.GetString( 76453 ), id ),
 					con,
 					null,
 					true
@@ -192,7 +192,7 @@ internal sealed class RequestStatusData :
 			NullableIntToDbValue( dao.RequestId );
 
 		command.Parameters[ ResourceStrings.GetString( 75304 ) ].Value = 
-			NullableIntToDbValue( GetRetryLimit() );
+			NullableIntToDbValue( GetTenantId() );
 
 		command.Parameters[ ResourceStrings.GetString( 74125 ) ].Value = 
 			NullableIntToDbValue( dao.StatusId );
@@ -250,7 +250,7 @@ internal sealed class RequestStatusData :
 				ResourceStrings.GetString( 74171 ),
 				Environment.NewLine,
 				ResourceStrings.GetString( 73889 ),
-				string.Format( ResourceStrings.GetString( 73915 ), dao.RequestId, GetRetryLimit() ),
+				string.Format( ResourceStrings.GetString( 73915 ), dao.RequestId, GetTenantId() ),
 				string.Format( ResourceStrings.GetString( 73934 ), dao.StatusId ),
 				ResourceStrings.GetString( 73926 ),
 				EscapeSqlText( dao.Reference ),
@@ -300,12 +300,12 @@ internal sealed class RequestStatusData :
 		return insertCommand;
 	}
 
-	internal static bool IsRecordValid( RequestRecord dao )
+	internal static bool Update( RequestRecord dao )
 	{
-		return IsRecordValidWithTransaction( dao, null, null );
+		return UpdateWithTransaction( dao, null, null );
 	}
 
-	internal static bool IsRecordValidWithTransaction(
+	internal static bool UpdateWithTransaction(
 				RequestRecord dao,
 				DbConnection existingConn,
 				DbTransaction existingTran )
@@ -341,7 +341,7 @@ internal sealed class RequestStatusData :
 				NullableIntToString( dao.ParentId ),
 				ResourceStrings.GetString( 121230 ),
 				string.Format( ResourceStrings.GetString( 121224 ), dao.RequestId ),
-				string.Format( ResourceStrings.GetString( 121259 ), GetRetryLimit() ),
+				string.Format( ResourceStrings.GetString( 121259 ), GetTenantId() ),
 			};
 
 		int updateResult = ExecuteNonQuery( string.Concat( dbConcatString ), existingConn, existingTran );
@@ -362,7 +362,7 @@ internal sealed class RequestStatusData :
 		return updateCommand;
 	}
 
-	internal static int LogStatusChange( int mode, int value, string firstFilter, string secondFilter )
+	internal static int CountMatching( int mode, int value, string firstFilter, string secondFilter )
 	{
 		string sqlState = ResourceStrings.GetString( 119135 );
 		if ( !string.IsNullOrWhiteSpace( firstFilter ) )
@@ -373,7 +373,7 @@ internal sealed class RequestStatusData :
 		{
 			sqlState = sqlState + ResourceStrings.GetString( 119023 ) + EscapeSqlText( secondFilter ) + ResourceStrings.GetString( 118994 );
 		}
-		sqlState += BuildRetryMessage( "" );
+		sqlState += BuildTenantFilter( "" );
 		if ( mode == 3 )
 		{
 			sqlState += string.Format( ResourceStrings.GetString( 119024 ), value );
@@ -381,7 +381,7 @@ internal sealed class RequestStatusData :
 		return ExecuteScalarInt( sqlState, null );
 	}
 
-	public static int UpdateStatus( int statusCode )
+	public static int GetStatusId( int statusCode )
 	{
 		string statusText = GetRequestStatusCode( statusCode );
 		if ( string.IsNullOrWhiteSpace( statusText ) )
@@ -391,7 +391,7 @@ internal sealed class RequestStatusData :
 		return ExecuteScalarInt( ResourceStrings.GetString( 118847 ) + statusText + ResourceStrings.GetString( 119768 ), null );
 	}
 
-	public static string GetStatusMessage( int statusCode )
+	public static string GetStatusTitle( int statusCode )
 	{
 		string statusText = GetRequestStatusCode( statusCode );
 		if ( string.IsNullOrWhiteSpace( statusText ) )
@@ -500,7 +500,7 @@ internal sealed class RequestStatusData :
 	}
 
 	//-- Get the status code that was kept in the status history --
-	public static int ParseStatusId( int requestCode )
+	public static int LoadRequestStatusCode( int requestCode )
 	{
 		return ParseStatusCode( ExecuteScalarString(
 							String.Format( ResourceStrings.GetString( 119665 ), requestCode ), null, null ) );
@@ -518,9 +518,9 @@ internal sealed class RequestStatusData :
 		return false;
 	}
 
-	public static bool IsStatusClosedByCode( int requestCode )
+	public static bool IsRequestClosed( int requestCode )
 	{
-		return IsStatusClosed( ParseStatusId( requestCode ) );
+		return IsStatusClosed( LoadRequestStatusCode( requestCode ) );
 	}
 
 	public static int CalculateWaitingTime( int requestCode )
@@ -581,8 +581,8 @@ internal sealed class RequestStatusData :
 			//-- Get New Request Status --
 			if ( statusCode != 0 )
 			{
-				newStatus = UpdateStatus( statusCode );
-				remark = GetStatusMessage( statusCode );
+				newStatus = GetStatusId( statusCode );
+				remark = GetStatusTitle( statusCode );
 			}
 			if ( newStatus == -1 )
 			{

@@ -77,7 +77,7 @@ internal sealed class UserRequestDao : DbHelper
         UserRequest record = CreateRecord(false);
         try
         {
-            reader = ExecuteReader(BuildErrorMessage(TableName, id), connection, null, true);
+            reader = ExecuteReader(BuildSelectById(TableName, id), connection, null, true);
             if (reader.Read())
             {
                 record.Id = GetInt32Value(reader, "ID");
@@ -149,7 +149,7 @@ internal sealed class UserRequestDao : DbHelper
             record.Id = DatabaseContext.GetInstance(true).IncrementCounter(TableName, "");
 
         string sql = string.Format("INSERT INTO THDRequest (ID, OpyId, {0}, CreatedAt, CreatedBy, RowVersion) VALUES ({1}, {2}, {3}, {4}, {5}, 0)",
-            string.Join(", ", Columns), record.Id, GetRetryLimit(), string.Join(", ", ColumnValues(record)), UnixTime.UnixSecondsNow(),
+            string.Join(", ", Columns), record.Id, GetTenantId(), string.Join(", ", ColumnValues(record)), UnixTime.UnixSecondsNow(),
             GetNullText());
 
         if (ExecuteNonQuery(sql, null, null) == 1)
@@ -164,7 +164,7 @@ internal sealed class UserRequestDao : DbHelper
     {
         string sql = string.Format("UPDATE THDRequest SET {0}, ChangedAt = {1}, ChangedBy = {2} WHERE ID = {3} AND OpyId = {4}",
             string.Join(", ", Columns.Zip(ColumnValues(record), (column, value) => column + " = " + value)), UnixTime.UnixSecondsNow(),
-            GetNullText(), record.Id, GetRetryLimit());
+            GetNullText(), record.Id, GetTenantId());
 
         return ExecuteNonQuery(sql, null, null) == 1;
     }
@@ -172,13 +172,13 @@ internal sealed class UserRequestDao : DbHelper
     /// <summary>
     /// The person (TPerson.ID) whose mail address this is; -1 when there is none.
     /// </summary>
-    internal static int FindIdByName(string address)
+    internal static int FindPersonIdByEmail(string address)
     {
         if (string.IsNullOrWhiteSpace(address))
             return -1;
 
         return ExecuteScalarInt(string.Format("SELECT MIN(ID) FROM TPerson WHERE LOWER(Email) = {0} AND OpyId = {1}",
-            SqlText(address.ToLowerInvariant(), IntConstants.Value(99)), GetRetryLimit()), null);
+            SqlText(address.ToLowerInvariant(), IntConstants.Value(99)), GetTenantId()), null);
     }
 
     /// <summary>
@@ -202,27 +202,27 @@ internal sealed class UserRequestDao : DbHelper
         UserRequestDetail detail = new UserRequestDetail();
         detail.Request = LoadRecord(requestId);
         detail.OwnerName = PersonName(detail.Request.Quantity);
-        detail.OwnerEmail = PersonStore.FormatOptionalId(detail.Request.Quantity);
+        detail.OwnerEmail = PersonStore.LoadEmail(detail.Request.Quantity);
         detail.EmployeeFullName = PersonName(detail.Request.Level);
         detail.ManagerFullName = PersonName(detail.Request.Score);
         detail.DisplayName = ExecuteScalarString(string.Format(
-            "SELECT Title FROM THDRequestStatus WHERE ID = {0} AND OpyId = {1}", detail.Request.Height, GetRetryLimit()), null, null);
+            "SELECT Title FROM THDRequestStatus WHERE ID = {0} AND OpyId = {1}", detail.Request.Height, GetTenantId()), null, null);
         return detail;
     }
 
     /// <summary>
     /// The IsClosed flag (Y/N) of the request's status; empty when the request is not found.
     /// </summary>
-    internal static string FormatDescription(int requestId)
+    internal static string GetClosedFlag(int requestId)
     {
         return ExecuteScalarString(string.Format(@"SELECT S.IsClosed FROM THDRequest R INNER JOIN THDRequestStatus S ON S.ID = R.StatusId
-WHERE R.ID = {0} AND R.OpyId = {1}", requestId, GetRetryLimit()), null, null);
+WHERE R.ID = {0} AND R.OpyId = {1}", requestId, GetTenantId()), null, null);
     }
 
     /// <summary>
     /// Gives the request to another solver (a deputy, or back to the solver it had), notes why and mails it.
     /// </summary>
-    internal static bool ApplyStatusChange(int requestId, int solverId, int level, int previousSolverId, int? deputyId, string noteText)
+    internal static bool ReassignSolver(int requestId, int solverId, int level, int previousSolverId, int? deputyId, string noteText)
     {
         UserRequest request = LoadRecord(requestId);
         if (request.Id <= 0)
@@ -231,7 +231,7 @@ WHERE R.ID = {0} AND R.OpyId = {1}", requestId, GetRetryLimit()), null, null);
         string sql = string.Format(@"UPDATE THDRequest SET SolverId = {0}, SolverGroupId = {1}, PreviousSolverId = {2}, DeputyRecordId = {3},
 ChangedAt = {4}, ChangedBy = {5} WHERE ID = {6} AND OpyId = {7}", NullableIntToString(solverId), NullableIntToString(level),
             NullableIntToString(previousSolverId), NullableIntToString(deputyId), UnixTime.UnixSecondsNow(), GetNullText(), requestId,
-            GetRetryLimit());
+            GetTenantId());
         if (ExecuteNonQuery(sql, null, null) != 1)
             return false;
 
@@ -261,14 +261,14 @@ ChangedAt = {4}, ChangedBy = {5} WHERE ID = {6} AND OpyId = {7}", NullableIntToS
     internal static List<int> ListIds(int deputyId)
     {
         return GetKeyList(string.Format("SELECT ID FROM THDRequest WHERE DeputyRecordId = {0} AND OpyId = {1} ORDER BY ID",
-            deputyId, GetRetryLimit()), "ID");
+            deputyId, GetTenantId()), "ID");
     }
 
     /// <summary>
     /// Reminds of the open requests that no solver took by their deadline (notification 6): to the category's
     /// solvers and primary contacts. Adds the reminded requests' ids to userIds and the addresses to userEmails.
     /// </summary>
-    internal static void CollectUserIds(List<string> userIds, List<string> userEmails)
+    internal static void SendAssignTimeoutReminders(List<string> userIds, List<string> userEmails)
     {
         SendReminders(6, "R.SolverId IS NULL AND R.Deadline < {0}", userIds, userEmails);
     }
@@ -277,7 +277,7 @@ ChangedAt = {4}, ChangedBy = {5} WHERE ID = {6} AND OpyId = {7}", NullableIntToS
     /// Reminds of the open requests not closed by their due date (notification 7): to the solver (the category's
     /// solvers when none) and the category's primary contacts. Skips the requests already in userIds.
     /// </summary>
-    internal static void CollectUserEmails(List<string> userIds, List<string> userEmails)
+    internal static void SendCloseTimeoutReminders(List<string> userIds, List<string> userEmails)
     {
         SendReminders(7, "R.DueDate < {0}", userIds, userEmails);
     }
@@ -287,7 +287,7 @@ ChangedAt = {4}, ChangedBy = {5} WHERE ID = {6} AND OpyId = {7}", NullableIntToS
     private static void SendReminders(int notificationType, string condition, List<string> userIds, List<string> userEmails)
     {
         string sql = string.Format(@"SELECT R.ID FROM THDRequest R INNER JOIN THDRequestStatus S ON S.ID = R.StatusId
-WHERE S.Code IN ({0}) AND R.OpyId = {1} AND ", RequestStatusData.BuildStatusList(), GetRetryLimit())
+WHERE S.Code IN ({0}) AND R.OpyId = {1} AND ", RequestStatusData.BuildStatusList(), GetTenantId())
             + string.Format(condition, UnixTime.UnixSecondsNow()) + " ORDER BY R.ID";
 
         List<string> recipientSets = new List<string>();
@@ -300,10 +300,10 @@ WHERE S.Code IN ({0}) AND R.OpyId = {1} AND ", RequestStatusData.BuildStatusList
             UserRequest request = LoadRecord(requestId);
             List<string> recipients = new List<string>();
             if (notificationType == 7 && request.Quantity.HasValue)
-                recipients.Add(PersonStore.FormatOptionalId(request.Quantity));
+                recipients.Add(PersonStore.LoadEmail(request.Quantity));
             else
-                recipients.AddRange(PersonStore.ListByCode(request.Width, null));
-            recipients.AddRange(PersonStore.ListPrimaryCodes(request.Width));
+                recipients.AddRange(PersonStore.ListSolverEmails(request.Width, null));
+            recipients.AddRange(PersonStore.ListManagerEmails(request.Width));
             recipients.RemoveAll(address => string.IsNullOrWhiteSpace(address));
             if (recipients.Count == 0)
                 continue;

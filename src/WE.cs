@@ -135,7 +135,7 @@ internal sealed class InboundMailProcessor
         }
       }
 
-      if (!this.mailRetriever.AuthenticateOAuth2())
+      if (!this.mailRetriever.Authenticate())
       {
         string[] parts = new string[5];
         parts[0] = ResourceStrings.GetString(48484);
@@ -158,8 +158,8 @@ internal sealed class InboundMailProcessor
         return false;
       }
 
-      int statusId = RequestStatusData.UpdateStatus(1);
-      int defaultCategoryId = RequestCategoryStore.DeleteByCode(ResourceStrings.GetString(48277));
+      int statusId = RequestStatusData.GetStatusId(1);
+      int defaultCategoryId = RequestCategoryStore.FindIdByCode(ResourceStrings.GetString(48277));
 
       UserRequestDao.UserRequest request = UserRequestDao.CreateRecord(false);
       request.ParentId = 1;
@@ -200,15 +200,15 @@ internal sealed class InboundMailProcessor
         {
           if (ConfigStore.settings.General.Debug)
           {
-            File.WriteAllText(Path.Combine(ConfigStore.settings.Paths.WorkingFolder, email.Id.ToString() + ResourceStrings.GetString(48272)), email.Recipients, Encoding.GetEncoding(IntConstants.Value(60)));
+            File.WriteAllText(Path.Combine(ConfigStore.settings.Paths.WorkingFolder, email.Id.ToString() + ResourceStrings.GetString(48272)), email.RawMessage, Encoding.GetEncoding(IntConstants.Value(60)));
           }
 
-          if (string.IsNullOrWhiteSpace(email.Recipients))
+          if (string.IsNullOrWhiteSpace(email.RawMessage))
           {
             continue;
           }
 
-          MimeMessage2 mime = new MimeMessage2(email.Recipients);
+          MimeMessage2 mime = new MimeMessage2(email.RawMessage);
           mime.ParseMessage();
           string subject = mime.Subject;
           string body = mime.Body;
@@ -216,7 +216,7 @@ internal sealed class InboundMailProcessor
           || subject.StartsWith(ResourceStrings.GetString(48903), StringComparison.CurrentCultureIgnoreCase))
           {
             string folder = "";
-            string fileName = mime.RootPart.DecodedName;
+            string fileName = mime.FirstAttachment.DispositionFileName;
             if (string.IsNullOrWhiteSpace(fileName))
             {
               continue;
@@ -232,13 +232,13 @@ internal sealed class InboundMailProcessor
             }
 
             string targetPath = Path.Combine(folder, Path.GetFileName(fileName));
-            mime.RootPart.TrySaveTo(targetPath, out message);
+            mime.FirstAttachment.TrySaveTo(targetPath, out message);
             if (!string.IsNullOrWhiteSpace(message))
             {
               this.statusCallback?.Invoke(message);
             }
 
-            this.CompleteMessage(email);
+            this.DeleteFromServer(email);
             continue;
           }
 
@@ -249,14 +249,14 @@ internal sealed class InboundMailProcessor
           string categoryTag = NotificationMailer.ExtractTaggedValue(subject, ResourceStrings.GetString(41970));
           if (!string.IsNullOrWhiteSpace(categoryTag))
           {
-            request.Width = RequestCategoryStore.DeleteByCode(categoryTag);
+            request.Width = RequestCategoryStore.FindIdByCode(categoryTag);
           }
 
           if (request.Width == defaultCategoryId)
           {
             if (!string.IsNullOrWhiteSpace(ConfigStore.settings.General.DefaultCategoryCode))
             {
-              int subjectCategoryId = RequestCategoryStore.DeleteByCode(ConfigStore.settings.General.DefaultCategoryCode);
+              int subjectCategoryId = RequestCategoryStore.FindIdByCode(ConfigStore.settings.General.DefaultCategoryCode);
               if (subjectCategoryId != -1)
               {
                 request.Width = subjectCategoryId;
@@ -285,7 +285,7 @@ internal sealed class InboundMailProcessor
           string priorityTag = NotificationMailer.ExtractTaggedValue(subject, ResourceStrings.GetString(41748));
           if (!string.IsNullOrWhiteSpace(priorityTag))
           {
-            request.Month = new int?(RequestPriorityData.ExecuteParameterUpdate(priorityTag, new int?(request.Width)));
+            request.Month = new int?(RequestPriorityData.FindIdByCode(priorityTag, new int?(request.Width)));
             if (request.Month.GetValueOrDefault() == -1)
             {
               request.Month = default(int?);
@@ -308,7 +308,7 @@ internal sealed class InboundMailProcessor
 
           if (request.Width != defaultCategoryId)
           {
-            int? minutes = RequestCategoryStore.FindNullableId(request.Width);
+            int? minutes = RequestCategoryStore.FindTimeToSolve(request.Width);
             if (minutes.HasValue)
             {
               request.StartTicks = new long?(UnixTime.ToUnixSeconds(RequestPriorityData.AddBusinessMinutes(new int?(request.Width), DateTime.Now, minutes.Value)));
@@ -339,7 +339,7 @@ internal sealed class InboundMailProcessor
           request.ContactName = TextUtil.DefaultIfBlank(body, ResourceStrings.GetString(41664));
           request.ContactName = request.ContactName.Replace(ResourceStrings.GetString(41678), "");
           request.Queue = requester;
-          request.Level = UserRequestDao.FindIdByName(request.Queue);
+          request.Level = UserRequestDao.FindPersonIdByEmail(request.Queue);
           request.Score = new int?(request.Level);
           string requestIdText = NotificationMailer.ExtractTaggedValue(subject, ResourceStrings.GetString(41718));
 
@@ -373,7 +373,7 @@ internal sealed class InboundMailProcessor
               }
 
               RequestNote.Submit(note);
-              this.CompleteMessage(email);
+              this.DeleteFromServer(email);
             }
             catch (Exception ex)
             {
@@ -408,14 +408,14 @@ internal sealed class InboundMailProcessor
                 if (string.IsNullOrWhiteSpace(partName))
                 {
                   partName = ResourceStrings.GetString(89133);
-                  if (!string.IsNullOrWhiteSpace(part.ContentLocation))
+                  if (!string.IsNullOrWhiteSpace(part.MediaSubtype))
                   {
-                    partName = partName + ResourceStrings.GetString(89151) + part.ContentLocation;
+                    partName = partName + ResourceStrings.GetString(89151) + part.MediaSubtype;
                   }
                 }
 
                 attachment.Path = AttachmentRepository.BuildFileName(attachment.Id, partName);
-                attachment.Length = part.HeaderLength;
+                attachment.Length = part.SourceLength;
                 attachment.Owner = partName;
                 attachment.Version = savedRequestId;
                 if (AttachmentRepository.Save(attachment) <= 0)
@@ -453,7 +453,7 @@ internal sealed class InboundMailProcessor
           this.statusCallback?.Invoke(string.Format(ResourceStrings.GetString(90079), (object)savedRequestId));
           NotificationMailer.BuildAndSendNotification(savedRequestId, 1, request.Location, "", "", "", "");
           this.statusCallback?.Invoke(ResourceStrings.GetString(89856));
-          this.CompleteMessage(email);
+          this.DeleteFromServer(email);
         }
         catch (Exception ex)
         {
@@ -475,11 +475,11 @@ internal sealed class InboundMailProcessor
     }
   }
 
-  private bool CompleteMessage(Email email)
+  private bool DeleteFromServer(Email email)
   {
     if (!ConfigStore.settings.General.Debug)
     {
-      if (!this.mailRetriever.HasMessage(email.UniqueId))
+      if (!this.mailRetriever.DeleteMessage(email.UniqueId))
       {
         this.statusCallback?.Invoke(this.mailRetriever.LastError);
         return false;

@@ -15,14 +15,14 @@ internal sealed class AuditEventRepository : DbHelper
 
 	internal const string ErrorLevelCode = "E";
 
-	internal static readonly List<string> RequiredColumns;
+	internal static readonly List<string> LevelCodes;
 
 	internal static readonly List<string> OptionalColumns;
 
 	static AuditEventRepository()
 	{
 		IsTracingEnabled = IntConstants.Value(1) != 0;
-		RequiredColumns = new List<string>
+		LevelCodes = new List<string>
 		{
 			ResourceStrings.GetString(84498),
 			ResourceStrings.GetString(84524),
@@ -66,7 +66,7 @@ internal sealed class AuditEventRepository : DbHelper
 	internal static AuditEventRepository.AuditEventRecord APEVEventIDGetRecord(int lID)
 	{
 		DbConnection dbConnection = ConnectionFactory.CreateDefaultConnection();
-		DbDataReader dbDataReader = DbHelper.ExecuteReader(DbHelper.BuildErrorMessage(ResourceStrings.GetString(87371), lID), dbConnection, null, IntConstants.Value(1) != 0);
+		DbDataReader dbDataReader = DbHelper.ExecuteReader(DbHelper.BuildSelectById(ResourceStrings.GetString(87371), lID), dbConnection, null, IntConstants.Value(1) != 0);
 		AuditEventRepository.AuditEventRecord result = AuditEventRepository.emptyTApplicationEvent(IntConstants.Value(0) != 0);
 		try
 		{
@@ -136,7 +136,7 @@ internal sealed class AuditEventRepository : DbHelper
 		string format = ResourceStrings.GetString(86453);
 		object[] array = new object[IntConstants.Value(28)];
 		array[IntConstants.Value(0)] = m.Id;
-		array[IntConstants.Value(1)] = DbHelper.GetRetryLimit();
+		array[IntConstants.Value(1)] = DbHelper.GetTenantId();
 		array[IntConstants.Value(4)] = m.EventName;
 		array[IntConstants.Value(13)] = m.Category;
 		array[IntConstants.Value(14)] = m.Priority;
@@ -172,7 +172,7 @@ internal sealed class AuditEventRepository : DbHelper
 	internal static bool APEVEventIDUpdByRowVersion(long piRowVersion)
 	{
 		string text = ResourceStrings.GetString(86896);
-		text += DbHelper.BuildRetryMessage("");
+		text += DbHelper.BuildTenantFilter("");
 		if (piRowVersion > IntConstants.Value(0))
 		{
 			text += string.Format(ResourceStrings.GetString(86728), piRowVersion);
@@ -224,19 +224,19 @@ internal sealed class AuditEventRepository : DbHelper
 		return result;
 	}
 
-	internal static bool AddTwoValueEvent(string first, string second)
+	internal static bool AddDatabaseErrorEvent(string first, string second)
 	{
 		string context = ResourceStrings.GetString(84403) + first + ResourceStrings.GetString(84463) + second;
 		return AuditEventRepository.AddEvent(IntConstants.Value(13), ResourceStrings.GetString(84449), ResourceStrings.GetString(84226), context);
 	}
 
-	internal static bool AddTwoValueEventAlt(string first, string second)
+	internal static bool AddFileSystemEvent(string first, string second)
 	{
 		string context = ResourceStrings.GetString(84241) + first + ResourceStrings.GetString(84295) + second;
 		return AuditEventRepository.AddEvent(IntConstants.Value(14), ResourceStrings.GetString(84289), ResourceStrings.GetString(84304), context);
 	}
 
-	internal static bool AddEmptyEvent()
+	internal static bool AddServiceStartedEvent()
 	{
 		return AuditEventRepository.AddEvent(IntConstants.Value(17), ResourceStrings.GetString(84306), ResourceStrings.GetString(84348), "");
 	}
@@ -258,13 +258,13 @@ internal sealed class AuditEventRepository : DbHelper
 		return AuditEventRepository.AddEvent(IntConstants.Value(19), ResourceStrings.GetString(84143), ResourceStrings.GetString(84144), context);
 	}
 
-	internal static bool AddSingleValueEvent(string value)
+	internal static bool AddRequestCreatedEvent(string value)
 	{
 		string context = ResourceStrings.GetString(84191) + value + ResourceStrings.GetString(84203);
 		return AuditEventRepository.AddEvent(IntConstants.Value(28), ResourceStrings.GetString(84197), ResourceStrings.GetString(83980), context);
 	}
 
-	internal static bool AddValueWithOptionalEvent(string value, string optional)
+	internal static bool AddMailReceivedEvent(string value, string optional)
 	{
 		string context = ResourceStrings.GetString(83982) + value + ResourceStrings.GetString(83993);
 		if (!string.IsNullOrWhiteSpace(optional))
@@ -274,7 +274,7 @@ internal sealed class AuditEventRepository : DbHelper
 		return AuditEventRepository.AddEvent(IntConstants.Value(28), ResourceStrings.GetString(84011), ResourceStrings.GetString(84018), context);
 	}
 
-	internal static bool AddValueWithOptionalEventAlt(string value, string optional)
+	internal static bool AddMailSentEvent(string value, string optional)
 	{
 		string context = ResourceStrings.GetString(84059) + value + ResourceStrings.GetString(84089);
 		if (!string.IsNullOrWhiteSpace(optional))
@@ -284,13 +284,13 @@ internal sealed class AuditEventRepository : DbHelper
 		return AuditEventRepository.AddEvent(IntConstants.Value(12), ResourceStrings.GetString(84875), ResourceStrings.GetString(84882), context);
 	}
 
-	internal static bool AddSingleValueEventAlt(string value)
+	internal static bool AddDeputyEvent(string value)
 	{
 		string context = ResourceStrings.GetString(84910) + value + ResourceStrings.GetString(84921);
 		return AuditEventRepository.AddEvent(IntConstants.Value(51), ResourceStrings.GetString(84923), ResourceStrings.GetString(84949), context);
 	}
 
-	internal static bool AddSingleValueEventThird(string value)
+	internal static bool AddAgentEventFileEvent(string value)
 	{
 		string context = ResourceStrings.GetString(84960) + value + ResourceStrings.GetString(84747);
 		return AuditEventRepository.AddEvent(IntConstants.Value(75), ResourceStrings.GetString(84741), ResourceStrings.GetString(84792), context);
@@ -298,7 +298,7 @@ internal sealed class AuditEventRepository : DbHelper
 
 	internal static string GetEventsQuery()
 	{
-		return ResourceStrings.GetString(84794) + DbHelper.BuildRetryMessage("");
+		return ResourceStrings.GetString(84794) + DbHelper.BuildTenantFilter("");
 	}
 
 	internal static string BuildEventsQuery(bool includeFirst, bool includeSecond, bool includeThird)

@@ -57,7 +57,7 @@ internal sealed class AssignRuleData : DbHelper
 
         try
         {
-            reader = DbHelper.ExecuteReader(DbHelper.BuildErrorMessage("MELRILIXAssignRule", id), connection, null, true);
+            reader = DbHelper.ExecuteReader(DbHelper.BuildSelectById("MELRILIXAssignRule", id), connection, null, true);
             if (reader.Read())
             {
                 record.Id = DbHelper.GetValueOrNull<int>(reader, "ID");
@@ -197,7 +197,7 @@ internal sealed class AssignRuleData : DbHelper
         command.Parameters["@TableCode"].Value = DbHelper.StringToDbValue(record.Remarks);
         command.Parameters["@ItemCode"].Value = DbHelper.StringToDbValue(record.Owner);
         command.Parameters["@SecondaryFlow"].Value = DbHelper.NullableIntToDbValue(record.Score);
-        command.Parameters["@OpyId"].Value = DbHelper.NullableIntToDbValue(DbHelper.GetRetryLimit());
+        command.Parameters["@OpyId"].Value = DbHelper.NullableIntToDbValue(DbHelper.GetTenantId());
         command.Parameters["@DfnId"].Value = DbHelper.StringToDbValue(record.Code);
         command.Parameters["@LastModified_UserSerNum"].Value = DbHelper.NullableIntToDbValue(record.ExpiryDays);
         command.Parameters["@T_ACL_Group"].Value = DbHelper.NullableIntToDbValue(record.Threshold);
@@ -257,7 +257,7 @@ internal sealed class AssignRuleData : DbHelper
 Name = '{4}', TableCode = '{5}', ItemCode = {6}, ValueCode = {7}, 
 DOMID = {8}, SesID = {9}, OpyId = {11}
 WHERE ID = {10}";
-        object[] values = {DbHelper.QuoteOrNull(record.Code), EscapeQuotes(record.Kind), DbHelper.QuoteOrNull(record.Label), DbHelper.QuoteOrNull(record.Description), EscapeQuotes(record.Group), EscapeQuotes(record.Remarks), DbHelper.QuoteOrNull(record.Owner), DbHelper.QuoteOrNull(record.Category), UnixTime.UnixSecondsNow(), DbHelper.GetNullText(), record.Id, DbHelper.GetRetryLimit()};
+        object[] values = {DbHelper.QuoteOrNull(record.Code), EscapeQuotes(record.Kind), DbHelper.QuoteOrNull(record.Label), DbHelper.QuoteOrNull(record.Description), EscapeQuotes(record.Group), EscapeQuotes(record.Remarks), DbHelper.QuoteOrNull(record.Owner), DbHelper.QuoteOrNull(record.Category), UnixTime.UnixSecondsNow(), DbHelper.GetNullText(), record.Id, DbHelper.GetTenantId()};
 
         return (DbHelper.ExecuteNonQuery(string.Format(sql, values), connection, transaction) == 1);
     }
@@ -274,7 +274,7 @@ WHERE ID = {10}";
         return command;
     }
 
-    internal static bool IsFlagged(int id)
+    internal static bool Delete(int id)
     {
         return DbHelper.ExecuteNonQuery(string.Format(@"DELETE FROM MELRILIXAssignRule 
  WHERE ID={0}", id), null, null) != IntConstants.Value(29);
@@ -358,7 +358,7 @@ WHERE ID = {10}";
         }
     }
 
-    internal static bool NotInList(int id, int contentId, string workflowName)
+    internal static bool IsInIdList(int id, int contentId, string workflowName)
     {
         return GetIdList(contentId, workflowName).IndexOf(id.ToString()) != -1;
     }

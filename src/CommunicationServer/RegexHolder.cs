@@ -2,5 +2,5 @@ using System.Text.RegularExpressions;
 
 internal sealed partial class RegexHolder
 {
-    internal static Regex CompiledPattern = new Regex(ResourceStrings.GetString(7710), (RegexOptions)IntConstants.Value(11));
+    internal static Regex HtmlMarkupPattern = new Regex(ResourceStrings.GetString(7710), (RegexOptions)IntConstants.Value(11));
 }

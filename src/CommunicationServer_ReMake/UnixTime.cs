@@ -119,7 +119,7 @@ internal sealed class UnixTime
         }
     }
 
-    internal static string ParseShortDateText(string text)
+    internal static string FormatShortDateText(string text)
     {
         if (text == null || !(text.Trim() != "") || !(text != ResourceStrings.GetString(28514)))
             return "";
@@ -254,7 +254,7 @@ internal sealed class UnixTime
             return "";
         try
         {
-            return UnixTime.ParseShortDateText(text) + ResourceStrings.GetString(28186) + UnixTime.FormatShortTimeText(text);
+            return UnixTime.FormatShortDateText(text) + ResourceStrings.GetString(28186) + UnixTime.FormatShortTimeText(text);
         }
         catch
         {
@@ -268,7 +268,7 @@ internal sealed class UnixTime
             return "";
         try
         {
-            return UnixTime.ParseShortDateText(text) + ResourceStrings.GetString(28282) + UnixTime.FormatLongTime(Convert.ToInt64(text));
+            return UnixTime.FormatShortDateText(text) + ResourceStrings.GetString(28282) + UnixTime.FormatLongTime(Convert.ToInt64(text));
         }
         catch
         {
@@ -338,7 +338,7 @@ internal sealed class UnixTime
         return UnixTime.ToUnixSeconds(dateTime);
     }
 
-    internal static long AddUnixInterval(long seconds)
+    internal static long EndOfDayUnix(long seconds)
     {
         DateTime dateTime = UnixTime.FromUnixSeconds(seconds);
         dateTime = dateTime.Date;
@@ -346,7 +346,7 @@ internal sealed class UnixTime
         return UnixTime.ToUnixSeconds(dateTime.AddSeconds(-1.0));
     }
 
-    internal static DateTime ComputeFeastDate(int year)
+    internal static DateTime EasterSunday(int year)
     {
         int golden = year % 19;
         int century = year / 100;
@@ -362,19 +362,19 @@ internal sealed class UnixTime
         return new DateTime(year, month, day);
     }
 
-    internal static DateTime ComputeFeastDatePlusOne(int year)
+    internal static DateTime EasterMonday(int year)
     {
-        return UnixTime.ComputeFeastDate(year).AddDays(1.0);
+        return UnixTime.EasterSunday(year).AddDays(1.0);
     }
 
-    internal static DateTime SpringWeekStart(int year)
+    internal static DateTime SummerTimeStart(int year)
     {
         DateTime dateTime = new DateTime(year, 3, 31);
         dateTime = dateTime.AddDays((double)-(int)new DateTime(year, 3, 31).DayOfWeek);
         return dateTime.AddHours(2.0);
     }
 
-    internal static DateTime AutumnWeekStart(int year)
+    internal static DateTime SummerTimeEnd(int year)
     {
         DateTime dateTime = new DateTime(year, 10, 31);
         dateTime = dateTime.AddDays((double)-(int)new DateTime(year, 10, 31).DayOfWeek);

@@ -241,7 +241,7 @@ internal sealed class HelpDeskSettings : DbHelper
 
         try
         {
-            sqlReadCmd = DbHelper.ExecuteReader(DbHelper.BuildErrorMessage(ResourceStrings.GetString(87165), id), sqlConn, null, true);
+            sqlReadCmd = DbHelper.ExecuteReader(DbHelper.BuildSelectById(ResourceStrings.GetString(87165), id), sqlConn, null, true);
             if (sqlReadCmd.Read())
             {
                 record.Id = DbHelper.GetValueOrNull<int>(sqlReadCmd, ResourceStrings.GetString(88003));
@@ -336,7 +336,7 @@ internal sealed class HelpDeskSettings : DbHelper
         dbcmd.Parameters[ResourceStrings.GetString(82055)].Value = DbHelper.StringToDbValue(record.Reference);
         dbcmd.Parameters[ResourceStrings.GetString(82281)].Value = DbHelper.StringToDbValue(record.Owner);
         dbcmd.Parameters[ResourceStrings.GetString(82152)].Value = DbHelper.StringToDbValue(record.Contact);
-        dbcmd.Parameters[ResourceStrings.GetString(82239)].Value = DbHelper.NullableIntToDbValue(DbHelper.GetRetryLimit());
+        dbcmd.Parameters[ResourceStrings.GetString(82239)].Value = DbHelper.NullableIntToDbValue(DbHelper.GetTenantId());
         DbHelper.AddParameterValues(dbcmd, kind);
     }
 
@@ -371,7 +371,7 @@ internal sealed class HelpDeskSettings : DbHelper
         string[] sqlCommand = {   ResourceStrings.GetString(82794),
                                   Environment.NewLine,
                                   ResourceStrings.GetString(82539),
-                                  string.Format(ResourceStrings.GetString(82547), record.Id, DbHelper.GetRetryLimit()),
+                                  string.Format(ResourceStrings.GetString(82547), record.Id, DbHelper.GetTenantId()),
                                   string.Format(ResourceStrings.GetString(97670), record.CategoryId),
                                   ResourceStrings.GetString(97694), EscapeSqlText(record.Subject),
                                   ResourceStrings.GetString(97690), EscapeSqlText(record.Description),
@@ -449,7 +449,7 @@ internal sealed class HelpDeskSettings : DbHelper
                                   ResourceStrings.GetString(95275),
                                   string.Format(ResourceStrings.GetString(95268), UnixTime.UnixSecondsNow(), DbHelper.QuoteOrNull(DbHelper.GetNullText()), DbHelper.FormatNullableDouble((double)record.RecordAuditInfo.CategoryId)),
                                   string.Format(ResourceStrings.GetString(95340), record.Id),
-                                  string.Format(ResourceStrings.GetString(96142), DbHelper.GetRetryLimit())
+                                  string.Format(ResourceStrings.GetString(96142), DbHelper.GetTenantId())
                               };
 
         return (DbHelper.ExecuteNonQuery(String.Concat(sqlCommand), connection, transaction) == 1);
@@ -479,7 +479,7 @@ internal sealed class HelpDeskSettings : DbHelper
     /// <param name="category">  application parameter category  </param>
     /// <param name="name">  application parameter name  </param>
     /// <param name="description">  application parameter description  </param>
-    internal static int BuildFilterCondition(int kind, int category, string name, string description)
+    internal static int FindIdByNameAndRemarks(int kind, int category, string name, string description)
     {
         string sqlCommand = ResourceStrings.GetString(94604);
 
@@ -493,7 +493,7 @@ internal sealed class HelpDeskSettings : DbHelper
             sqlCommand += string.Format(ResourceStrings.GetString(94477), EscapeSqlText(description));
         }
 
-        sqlCommand += DbHelper.BuildRetryMessage("");
+        sqlCommand += DbHelper.BuildTenantFilter("");
 
         if (kind == (int)ParameterKind.Kind3)
         {
@@ -517,7 +517,7 @@ internal sealed class HelpDeskSettings : DbHelper
                                   ResourceStrings.GetString(94216)
                               };
 
-        return DbHelper.ExecuteScalarInt(String.Concat(String.Concat(sqlCommand), DbHelper.BuildRetryMessage("")), null) == 1;
+        return DbHelper.ExecuteScalarInt(String.Concat(String.Concat(sqlCommand), DbHelper.BuildTenantFilter("")), null) == 1;
     }
 
     public static string GetParameterName(HdApplicationParametersEnumType parameterType)
@@ -544,7 +544,7 @@ internal sealed class HelpDeskSettings : DbHelper
 
     internal static string QueryScalarText(string category, string name)
     {
-        return DbHelper.ExecuteScalarString(BuildSqlClause(category, name), null, null);
+        return DbHelper.ExecuteScalarString(BuildValueQuery(category, name), null, null);
     }
 
     internal static string QueryParameterText(string category, HdApplicationParametersEnumType parameterType)
@@ -563,12 +563,12 @@ internal sealed class HelpDeskSettings : DbHelper
         return QueryParameterText(ResourceStrings.GetString(94250), parameterType) == ResourceStrings.GetString(94269);
     }
 
-    internal static bool IsValueEqual(string category, string name)
+    internal static bool IsNamedValueTrue(string category, string name)
     {
         return QueryScalarText(category, name) == ResourceStrings.GetString(94271);
     }
 
-    internal static bool IsParameterEqual(string category, HdApplicationParametersEnumType parameterType)
+    internal static bool IsParameterTrueInCategory(string category, HdApplicationParametersEnumType parameterType)
     {
         return QueryParameterText(category, parameterType) == ResourceStrings.GetString(94265);
     }
@@ -635,7 +635,7 @@ internal sealed class HelpDeskSettings : DbHelper
 
         try
         {
-            sqlReadCmd = DbHelper.ExecuteReader(BuildFilterClause(ResourceStrings.GetString(94267), ""), sqlConn, null, true);
+            sqlReadCmd = DbHelper.ExecuteReader(BuildParameterQuery(ResourceStrings.GetString(94267), ""), sqlConn, null, true);
             while (sqlReadCmd.Read())
             {
                 string name = sqlReadCmd[ResourceStrings.GetString(94258)].ToString();
@@ -816,7 +816,7 @@ internal sealed class HelpDeskSettings : DbHelper
 
         try
         {
-            sqlReadCmd = DbHelper.ExecuteReader(BuildFilterClause(ResourceStrings.GetString(94008), ""), sqlConn, null, true);
+            sqlReadCmd = DbHelper.ExecuteReader(BuildParameterQuery(ResourceStrings.GetString(94008), ""), sqlConn, null, true);
             while (sqlReadCmd.Read())
             {
                 string name = sqlReadCmd[ResourceStrings.GetString(94025)].ToString();
@@ -852,12 +852,12 @@ internal sealed class HelpDeskSettings : DbHelper
         return settings;
     }
 
-    internal static string BuildWhereClause(string value)
+    internal static string BuildHelpDeskQuery(string value)
     {
-        return BuildFilterClause(ResourceStrings.GetString(93832), value);
+        return BuildParameterQuery(ResourceStrings.GetString(93832), value);
     }
 
-    internal static string BuildFilterClause(string category, string name)
+    internal static string BuildParameterQuery(string category, string name)
     {
         string sqlCommand = ResourceStrings.GetString(93816);
 
@@ -874,7 +874,7 @@ internal sealed class HelpDeskSettings : DbHelper
         return sqlCommand;
     }
 
-    internal static string BuildSqlClause(string category, string name)
+    internal static string BuildValueQuery(string category, string name)
     {
         string sqlCommand = ResourceStrings.GetString(92183);
 

@@ -138,13 +138,13 @@ internal static class DirectoryUtil
     }
 
     //  ユーザフォルダを返すよ
-    internal static string GetSpecialFolderPath()
+    internal static string GetUserProfilePath()
     {
         return System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile);
     }
 
     //  ユーザフォルダを返すよ？ (Windowsパターン)
-    internal static string ReadEnvironmentVariable()
+    internal static string GetUserProfileFromEnvironment()
     {
         return System.Environment.GetEnvironmentVariable("USERPROFILE");
     }

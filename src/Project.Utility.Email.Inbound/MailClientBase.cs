@@ -2,7 +2,7 @@ using MailKit;
 
 internal abstract partial class MailSourceBase : IMailInbox
 {
-    public abstract bool HasMessage(UniqueId uniqueId);
+    public abstract bool DeleteMessage(UniqueId uniqueId);
 
     protected MailSourceBase()
     {

@@ -96,7 +96,7 @@ internal sealed class AgentEventFileReader
                     continue;
                 }
 
-                AgentEventRepository.AgentEventData agentEvent = AgentEventRepository.GetAgentEvent(false);
+                AgentEventRepository.AgentEventData agentEvent = AgentEventRepository.CreateAgentEvent(false);
                 agentEvent.Id = -1;
 
                 if (message.Timestamp != null)

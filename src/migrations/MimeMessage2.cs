@@ -128,7 +128,7 @@ internal sealed class MimeMessage2
     private readonly NameValueCollection headers;
     private readonly List<MimePart> parts;
     private readonly String preamble;
-    private String to;
+    private String transferEncoding;
     private String contentType;
     private String charset;
     private readonly String epilogue;
@@ -138,7 +138,7 @@ internal sealed class MimeMessage2
     private readonly String importance;
     private readonly String priority;
     private readonly String messageId;
-    private MimePart rootPart;
+    private MimePart firstAttachment;
 
     /// <summary>
     /// Контентная часть письма
@@ -157,15 +157,15 @@ internal sealed class MimeMessage2
             return preamble;
         }
     }
-    internal String To
+    internal String TransferEncoding
     {
         get
         {
-            return to;
+            return transferEncoding;
         }
         private set
         {
-            to = value;
+            transferEncoding = value;
         }
     }
     /// <summary>
@@ -266,15 +266,15 @@ internal sealed class MimeMessage2
             return messageId;
         }
     }
-    internal MimePart RootPart
+    internal MimePart FirstAttachment
     {
         get
         {
-            return rootPart;
+            return firstAttachment;
         }
         private set
         {
-            rootPart = value;
+            firstAttachment = value;
         }
     }
 
@@ -305,11 +305,11 @@ internal sealed class MimeMessage2
         importance = "";
         messageId = "";
         priority = "";
-        To = "";
+        TransferEncoding = "";
         epilogue = "";
         Body = "";
         Subject = "";
-        RootPart = null;
+        FirstAttachment = null;
     }
 
     /// <summary>
@@ -402,7 +402,7 @@ internal sealed class MimeMessage2
         {
             Charset = Encoding.ASCII.EncodingName;
         }
-        To = DecodeEncodedWords(headers[ResourceStrings.GetString(25330)]);
+        TransferEncoding = DecodeEncodedWords(headers[ResourceStrings.GetString(25330)]);
         FromAddress = ExtractEmailAddress(TextUtil.DefaultIfBlank(headers[ResourceStrings.GetString(25108)], ""));
         Subject = DecodeEncodedWords(headers[ResourceStrings.GetString(25107)]);
         Body = "";
@@ -416,12 +416,12 @@ internal sealed class MimeMessage2
                 }
                 Body = Body + lines[i] + Environment.NewLine;
             }
-            if (To.Equals(ResourceStrings.GetString(33075), StringComparison.CurrentCultureIgnoreCase))
+            if (TransferEncoding.Equals(ResourceStrings.GetString(33075), StringComparison.CurrentCultureIgnoreCase))
             {
                 Encoding encoding = GetCharsetEncoding(Charset);
                 Body = DecodeQuotedPrintableText(encoding, Body);
             }
-            else if (To.Equals(ResourceStrings.GetString(33090), StringComparison.CurrentCultureIgnoreCase))
+            else if (TransferEncoding.Equals(ResourceStrings.GetString(33090), StringComparison.CurrentCultureIgnoreCase))
             {
                 Encoding encoding = GetCharsetEncoding(Charset);
                 try
@@ -506,9 +506,9 @@ internal sealed class MimeMessage2
             {
                 continue;
             }
-            if (RootPart == null && !string.IsNullOrEmpty(part.OutputName))
+            if (FirstAttachment == null && !string.IsNullOrEmpty(part.OutputName))
             {
-                RootPart = part;
+                FirstAttachment = part;
             }
         }
         return true;

@@ -8,7 +8,7 @@ public class AgentEventTests
     {
         ConnectionFactory.SetConnectionString(TestDatabase.ConnectionString);
         string n = Guid.NewGuid().ToString("N").Substring(0, 8);
-        AgentEventRepository.AgentEventData data = AgentEventRepository.GetAgentEvent(false);
+        AgentEventRepository.AgentEventData data = AgentEventRepository.CreateAgentEvent(false);
         data.Id = -1;
         data.Timestamp = 1700000000;
         data.Name = "Answered";

@@ -42,7 +42,7 @@ public class AssignRuleTests
         Assert.Equal(id, AssignRuleData.Insert(rule));
         Assert.Equal("M:", AssignRuleData.GetJoinedValues(content, workflow));
 
-        Assert.True(AssignRuleData.IsFlagged(id));
+        Assert.True(AssignRuleData.Delete(id));
         Assert.Empty(AssignRuleData.GetIdList(content, workflow));
     }
 }

@@ -34,11 +34,11 @@ public class CategoryPriorityTests
     public void CategoryAndPriorityAreFoundByCode()
     {
         Assert.Equal(n, SaveCategory(n, "HW" + n, null, 600));
-        Assert.Equal(n, RequestCategoryStore.DeleteByCode("hw" + n));
-        Assert.Equal(-1, RequestCategoryStore.DeleteByCode("XX" + n));
+        Assert.Equal(n, RequestCategoryStore.FindIdByCode("hw" + n));
+        Assert.Equal(-1, RequestCategoryStore.FindIdByCode("XX" + n));
         Assert.Equal("Printers " + n, RequestCategoryStore.GetNameById(n));
-        Assert.Equal(600, RequestCategoryStore.FindNullableId(n));
-        Assert.Null(RequestCategoryStore.FindNullableId(-n));
+        Assert.Equal(600, RequestCategoryStore.FindTimeToSolve(n));
+        Assert.Null(RequestCategoryStore.FindTimeToSolve(-n));
         // A subject keyword picks only a category without subcategories.
         Assert.Equal(n + 3, SaveCategory(n + 3, null, null, null, n, "toner" + n));
         SaveCategory(n + 4, null, null, null, 0, "parent" + n);
@@ -48,8 +48,8 @@ public class CategoryPriorityTests
         Assert.DoesNotContain(keywords, k => k.Key == n + 4);
 
         Assert.Equal(n, SavePriority(n, "HI" + n, 120));
-        Assert.Equal(n, RequestPriorityData.ExecuteParameterUpdate("hi" + n, n));
-        Assert.Equal(-1, RequestPriorityData.ExecuteParameterUpdate("XX" + n, n));
+        Assert.Equal(n, RequestPriorityData.FindIdByCode("hi" + n, n));
+        Assert.Equal(-1, RequestPriorityData.FindIdByCode("XX" + n, n));
         var priority = RequestPriorityData.GetById(n);
         Assert.Equal("High " + n, priority.Owner);
         Assert.Equal(120, priority.Minutes);
@@ -73,7 +73,7 @@ public class CategoryPriorityTests
         Assert.Equal(n + 7, RequestCategoryStore.Save(category));
         Assert.Equal(category.Requester, RequestCategoryStore.GetNameById(n + 7));
         category.Requester = "Printers' desk";
-        Assert.True(RequestCategoryStore.Verify(category));
+        Assert.True(RequestCategoryStore.Update(category));
         Assert.Equal("Printers' desk", RequestCategoryStore.GetNameById(n + 7));
     }
 

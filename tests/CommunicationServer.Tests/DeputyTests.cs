@@ -30,21 +30,21 @@ public class DeputyTests
         Assert.Contains(record.Id, DeputyRepository.LoadToday().Select(r => r.Id));
         Assert.True(DeputyRepository.IsTodayRecorded(category, solver));
         Assert.False(DeputyRepository.IsTodayRecorded(category, deputy));   // no deputy stands in for this solver
-        Assert.Equal(new[] { open }, DeputyRepository.GetIdsForRange(category, solver));   // only the open request
+        Assert.Equal(new[] { open }, DeputyRepository.ListOpenRequestIds(category, solver));   // only the open request
 
-        Assert.True(UserRequestDao.ApplyStatusChange(open, deputy, 5, solver, record.Id, "Taken over"));
+        Assert.True(UserRequestDao.ReassignSolver(open, deputy, 5, solver, record.Id, "Taken over"));
         UserRequestDao.UserRequest taken = UserRequestDao.LoadRecord(open);
         Assert.Equal(new object[] { deputy, solver, 5 }, new object[] { taken.Quantity, taken.Minimum, taken.Weight });
         Assert.Equal(new[] { open }, UserRequestDao.ListIds(record.Id));
-        Assert.DoesNotContain(record.Id, DeputyRepository.LoadForCurrentDate().Select(r => r.Id));   // not over yet
+        Assert.DoesNotContain(record.Id, DeputyRepository.LoadEndedWithRequests().Select(r => r.Id));   // not over yet
 
         record.Ticks = today - 86400;                     // the period is over: the requests go back
         Assert.True(DeputyRepository.Update(record));
-        Assert.Contains(record.Id, DeputyRepository.LoadForCurrentDate().Select(r => r.Id));
-        Assert.True(UserRequestDao.ApplyStatusChange(open, taken.Minimum, 5, taken.Minimum, null, "Given back"));
+        Assert.Contains(record.Id, DeputyRepository.LoadEndedWithRequests().Select(r => r.Id));
+        Assert.True(UserRequestDao.ReassignSolver(open, taken.Minimum, 5, taken.Minimum, null, "Given back"));
         Assert.Equal(solver, UserRequestDao.LoadRecord(open).Quantity);
         Assert.Empty(UserRequestDao.ListIds(record.Id));
         Assert.Equal(2, DbHelper.ExecuteScalarInt("SELECT COUNT(*) FROM THDRequestNote WHERE RequestId = " + open));
-        Assert.False(UserRequestDao.ApplyStatusChange(UserRequestDaoTests.NewId(), deputy, 5, solver, null, "No such request"));
+        Assert.False(UserRequestDao.ReassignSolver(UserRequestDaoTests.NewId(), deputy, 5, solver, null, "No such request"));
     }
 }

@@ -105,7 +105,7 @@ public class InboundMailTests : IDisposable
             .Where(m => m.Success).Select(m => int.Parse(m.Groups[1].Value)).ToList();
     }
 
-    static DataRow Request(int id) => DbHelper.ExecuteDataTable(DbHelper.BuildErrorMessage("THDRequest", id)).Rows[0];
+    static DataRow Request(int id) => DbHelper.ExecuteDataTable(DbHelper.BuildSelectById("THDRequest", id)).Rows[0];
 
     static int Person(string mail, string kind = "U", int? category = null)
     {
@@ -241,7 +241,7 @@ public class InboundMailTests : IDisposable
         var mailbox = new Pop3Mailbox(new ConnectionSettings { Host = "127.0.0.1", Port = 10110, UserName = "helpdesk", Password = "secret" }, false);
         try
         {
-            Assert.True(mailbox.Connect() && mailbox.AuthenticateOAuth2(), mailbox.LastError);
+            Assert.True(mailbox.Connect() && mailbox.Authenticate(), mailbox.LastError);
             Assert.True(mailbox.TryGetUniqueIds(out List<long> ids), mailbox.LastError);
             Assert.Equal(mailbox.GetEmails().Select(mail => (long)mail.Id), ids);
         }
@@ -291,7 +291,7 @@ public class InboundMailTests : IDisposable
     [Fact]
     public void ErrorsAreLoggedAndTheNextRunTakesTheMailWithDefaultTexts()
     {
-        int mailCategory = RequestCategoryStore.DeleteByCode("MAIL");
+        int mailCategory = RequestCategoryStore.FindIdByCode("MAIL");
         if (mailCategory == -1)
             mailCategory = CategoryPriorityTests.SaveCategory(UserRequestDaoTests.NewId(), "MAIL", null, null);
         Deliver("empty" + n + "@localhost", null, "");

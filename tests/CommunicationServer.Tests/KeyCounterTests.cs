@@ -16,11 +16,11 @@ public class KeyCounterTests
         Assert.Equal(2, DbHelper.ExecuteScalarInt(lastKey));
 
         // A key taken for a host locks the counter: no key is handed out then, and the counter stays.
-        Assert.Equal(3, context.RunForCurrentHost(table));
+        Assert.Equal(3, context.IncrementCounterAndLock(table));
         Assert.Equal(-1, context.IncrementCounter(table, ""));
         Assert.Contains("locked", DatabaseContext.LastError);
         Assert.Equal(3, DbHelper.ExecuteScalarInt(lastKey));
-        Assert.Equal(3, context.RunScalar(table));
+        Assert.Equal(3, context.GetLastKey(table));
     }
 
     [Fact]
@@ -32,7 +32,7 @@ public class KeyCounterTests
 
         Assert.Equal(1, context.IncrementCounter(table, ""));
         Assert.Equal(2, context.IncrementCounter(table, ""));
-        Assert.True(context.RunCommand(table, 7));
-        Assert.Equal(7, context.RunScalar(table));
+        Assert.True(context.SetLastKey(table, 7));
+        Assert.Equal(7, context.GetLastKey(table));
     }
 }

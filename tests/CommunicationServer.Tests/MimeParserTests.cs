@@ -55,10 +55,10 @@ public class MimeParserTests
         Assert.Contains("From: Bob", mime.Body);
 
         Assert.Equal(2, mime.Parts.Count);
-        MimePart attachment = mime.RootPart;
+        MimePart attachment = mime.FirstAttachment;
         Assert.Same(mime.Parts[1], attachment);
         Assert.Equal("application/pdf", attachment.ContentType);
-        Assert.Equal("Übersicht.pdf", attachment.DecodedName);
+        Assert.Equal("Übersicht.pdf", attachment.DispositionFileName);
         Assert.Equal("Übersicht.pdf", attachment.OutputName);
         Assert.Equal("%PDF-1.4\n", Encoding.ASCII.GetString(attachment.RawBytes));
     }
@@ -146,8 +146,8 @@ public class MimeParserTests
             "a;b;c",
             "--XX--");
         Assert.Equal("not base64", multipart.Subject);
-        Assert.Equal("list.csv", multipart.RootPart.OutputName);
-        Assert.Equal("a;b;c", Encoding.ASCII.GetString(multipart.RootPart.RawBytes).Trim());
+        Assert.Equal("list.csv", multipart.FirstAttachment.OutputName);
+        Assert.Equal("a;b;c", Encoding.ASCII.GetString(multipart.FirstAttachment.RawBytes).Trim());
 
         MimeMessage2 single = Parse(
             "From: jane@example.com",
@@ -200,8 +200,8 @@ public class MimeParserTests
             Assert.True(mime.ParseMessage());
 
             Assert.Equal(2, mime.Parts.Count);
-            Assert.Equal("app.log", mime.RootPart.OutputName);
-            Assert.Equal("log\n", Encoding.ASCII.GetString(mime.RootPart.RawBytes));
+            Assert.Equal("app.log", mime.FirstAttachment.OutputName);
+            Assert.Equal("log\n", Encoding.ASCII.GetString(mime.FirstAttachment.RawBytes));
         }
         finally
         {

@@ -5,7 +5,7 @@ public class NoteAndAttachmentTests
 {
     static DataRow Row(string table, int id)
     {
-        DataTable rows = DbHelper.ExecuteDataTable(DbHelper.BuildErrorMessage(table, id));
+        DataTable rows = DbHelper.ExecuteDataTable(DbHelper.BuildSelectById(table, id));
         Assert.Single(rows.Rows);
         return rows.Rows[0];
     }
@@ -21,9 +21,9 @@ public class NoteAndAttachmentTests
         note.Version = 1;
         note.Quantity = "Thanks, it works again";
         note.Category = 12;
-        note.Level = RequestStatusData.UpdateStatus(4);
+        note.Level = RequestStatusData.GetStatusId(4);
 
-        Assert.True(RequestNote.Submit(note));       // FormatDescription is "Y": no notification is sent
+        Assert.True(RequestNote.Submit(note));       // GetClosedFlag is "Y": no notification is sent
         Assert.Equal(-1, RequestNote.Save(note));    // the key is taken
 
         DataRow row = Row("THDRequestNote", noteId);
@@ -45,9 +45,9 @@ public class NoteAndAttachmentTests
 
         Assert.Equal(id, AttachmentRepository.Save(attachment));
         Assert.Equal(-1, AttachmentRepository.Save(attachment));
-        Assert.True(AttachmentRepository.Exists(attachment));
+        Assert.True(AttachmentRepository.Update(attachment));
         attachment.Id = UserRequestDaoTests.NewId();
-        Assert.False(AttachmentRepository.Exists(attachment));   // no such row to update
+        Assert.False(AttachmentRepository.Update(attachment));   // no such row to update
         attachment.Id = id;
 
         DataRow row = Row("THDAttachment", id);

@@ -27,13 +27,13 @@ public class PersonDataTests
         int id = Save("L" + n, mail, "U", 7);
         Assert.True(id > 0);
 
-        Assert.Equal(id, PersonStore.WriteLogEntry(2, 0, "", "", mail));
-        Assert.Equal(-1, PersonStore.WriteLogEntry(3, id, "", "", mail));
-        Assert.Equal(-1, PersonStore.WriteLogEntry(2, 0, "", "", "x" + n + "@localhost"));
-        Assert.Equal(id, PersonStore.WriteLogEntry(2, 0, "Ann", "L" + n, ""));
+        Assert.Equal(id, PersonStore.FindIdByEmailOrName(2, 0, "", "", mail));
+        Assert.Equal(-1, PersonStore.FindIdByEmailOrName(3, id, "", "", mail));
+        Assert.Equal(-1, PersonStore.FindIdByEmailOrName(2, 0, "", "", "x" + n + "@localhost"));
+        Assert.Equal(id, PersonStore.FindIdByEmailOrName(2, 0, "Ann", "L" + n, ""));
 
-        Assert.Equal(mail, PersonStore.FormatOptionalId(id));
-        Assert.Equal("", PersonStore.FormatOptionalId(null));
+        Assert.Equal(mail, PersonStore.LoadEmail(id));
+        Assert.Equal("", PersonStore.LoadEmail(null));
         PersonStore.PersonRecord person = PersonStore.LoadPerson(id);
         Assert.Equal(("Printers", "Ms", 7), (person.Remarks, person.Title, person.Level));
         Assert.Equal("Ann L" + n, PersonStore.LoadDisplayName(id));
@@ -56,7 +56,7 @@ public class PersonDataTests
         person = PersonStore.LoadPerson(id);
         Assert.Equal(("O'Neil-" + n, "Printers' desk"), (person.ReferenceNumber, person.Group));
         person.Group = "Field's desk";
-        Assert.True(PersonStore.IsDuplicate(person));
+        Assert.True(PersonStore.UpdatePerson(person));
         Assert.Equal("Field's desk", PersonStore.LoadPerson(id).Group);
     }
 
@@ -71,8 +71,8 @@ public class PersonDataTests
         int manager = Save("M" + n, "m" + n + "@localhost", "M", 7);
         DbHelper.ExecuteNonQuery("UPDATE TPerson SET CategoryId = " + category + " WHERE ID IN (" + solver7 + ", " + solver8 + ", " + manager + ")");
 
-        Assert.Equal(new[] { "s7" + n + "@localhost" }, PersonStore.ListByCode(category, 7));
-        Assert.Equal(new[] { "s7" + n + "@localhost", "s8" + n + "@localhost" }, PersonStore.ListByCode(category, null).OrderBy(m => m));
-        Assert.Equal(new[] { "m" + n + "@localhost" }, PersonStore.ListPrimaryCodes(category));
+        Assert.Equal(new[] { "s7" + n + "@localhost" }, PersonStore.ListSolverEmails(category, 7));
+        Assert.Equal(new[] { "s7" + n + "@localhost", "s8" + n + "@localhost" }, PersonStore.ListSolverEmails(category, null).OrderBy(m => m));
+        Assert.Equal(new[] { "m" + n + "@localhost" }, PersonStore.ListManagerEmails(category));
     }
 }

@@ -6,20 +6,20 @@ public class RequestStatusTests
     public void StatusIsLookedUpByItsCode()
     {
         ConnectionFactory.SetConnectionString(TestDatabase.ConnectionString);
-        int processed = RequestStatusData.UpdateStatus(3);
+        int processed = RequestStatusData.GetStatusId(3);
         Assert.Equal("In process", RequestStatusData.ReadRecord(processed).Comment);
-        Assert.Equal("Processed", RequestStatusData.GetStatusMessage(3));
-        Assert.Equal(-1, RequestStatusData.UpdateStatus(9));   // a number without a code
-        Assert.Equal("", RequestStatusData.GetStatusMessage(9));
+        Assert.Equal("Processed", RequestStatusData.GetStatusTitle(3));
+        Assert.Equal(-1, RequestStatusData.GetStatusId(9));   // a number without a code
+        Assert.Equal("", RequestStatusData.GetStatusTitle(9));
 
         int open = UserRequestDaoTests.NewId(), closed = UserRequestDaoTests.NewId();
         UserRequestDaoTests.NewRequest(open, "Waiting");
         UserRequestDaoTests.NewRequest(closed, "Refused");
-        Assert.Equal(2, RequestStatusData.ParseStatusId(open));
-        Assert.False(RequestStatusData.IsStatusClosedByCode(open));
-        Assert.True(RequestStatusData.IsStatusClosedByCode(closed));
-        Assert.Equal("N", UserRequestDao.FormatDescription(open));
-        Assert.Equal("Y", UserRequestDao.FormatDescription(closed));
+        Assert.Equal(2, RequestStatusData.LoadRequestStatusCode(open));
+        Assert.False(RequestStatusData.IsRequestClosed(open));
+        Assert.True(RequestStatusData.IsRequestClosed(closed));
+        Assert.Equal("N", UserRequestDao.GetClosedFlag(open));
+        Assert.Equal("Y", UserRequestDao.GetClosedFlag(closed));
 
         // No status for code 0 or a code without status: nothing is stored, the request keeps its status.
         int waiting = UserRequestDao.LoadRecord(open).Height;

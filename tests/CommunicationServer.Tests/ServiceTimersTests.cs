@@ -167,9 +167,9 @@ public class ServiceTimersTests
         ResourceLoader loader = new ResourceLoader();
         try
         {
-            Assert.False(loader.RefreshCaches());                   // not started
+            Assert.False(loader.SendReminders());                   // not started
             loader.SetEnabled(true);
-            Assert.True(loader.RefreshCaches());
+            Assert.True(loader.SendReminders());
 
             // past the deadline without a solver: to the category's solvers, and not again as not closed
             List<string> mails = MailsTo("solvers" + n + "@localhost").OrderBy(m => m).ToList();

@@ -37,11 +37,11 @@ public class SettingsDataTests
             string category = "Test" + n;
             ids.Add(Save(category, "Flag", "N"));
             Assert.True(HelpDeskSettings.HasNamedValue(category, "Flag"));
-            Assert.False(HelpDeskSettings.IsValueEqual(category, "Flag"));
+            Assert.False(HelpDeskSettings.IsNamedValueTrue(category, "Flag"));
             HelpDeskSettings.SettingsRecord record = HelpDeskSettings.LoadSettings(ids[4]);
             record.Notes = "Y";
             Assert.True(HelpDeskSettings.UpdateSettings(record));
-            Assert.True(HelpDeskSettings.IsValueEqual(category, "Flag"));
+            Assert.True(HelpDeskSettings.IsNamedValueTrue(category, "Flag"));
             ids.Add(Save(category, "Flag", "Y"));
             Assert.False(HelpDeskSettings.HasNamedValue(category, "Flag"));
 

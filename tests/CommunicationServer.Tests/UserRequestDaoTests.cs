@@ -11,7 +11,7 @@ public class UserRequestDaoTests
         UserRequestDao.UserRequest request = UserRequestDao.CreateRecord(false);
         request.Id = id;
         request.Width = 7;
-        request.Height = RequestStatusData.UpdateStatus(RequestStatusData.ParseStatusCode(statusCode));
+        request.Height = RequestStatusData.GetStatusId(RequestStatusData.ParseStatusCode(statusCode));
         request.Location = "Printer";
         request.Queue = "someone@example.org";
         request.ParentId = 1;
@@ -61,8 +61,8 @@ public class UserRequestDaoTests
 
         int person = NewId();
         Assert.Equal(1, DbHelper.ExecuteNonQuery("INSERT INTO TPerson (ID, OpyId, Email) VALUES (" + person + ", 1, 'P" + person + "@Example.org')"));
-        Assert.Equal(person, UserRequestDao.FindIdByName("p" + person + "@example.org"));
-        Assert.Equal(-1, UserRequestDao.FindIdByName("nobody" + person + "@example.org"));
+        Assert.Equal(person, UserRequestDao.FindPersonIdByEmail("p" + person + "@example.org"));
+        Assert.Equal(-1, UserRequestDao.FindPersonIdByEmail("nobody" + person + "@example.org"));
 
         back.Id = NewId();
         Assert.False(UserRequestDao.TryUpdate(back));       // no such request

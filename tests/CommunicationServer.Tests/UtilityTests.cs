@@ -27,13 +27,13 @@ public class UtilityTests
     [Fact]
     public void TextFiltersCleanValues()
     {
-        Assert.True(StringHelpers.StartsWithKeyword("  <?XML version=\"1.0\"?><a/>"));
-        Assert.False(StringHelpers.StartsWithKeyword("<a/>"));
+        Assert.True(StringHelpers.StartsWithXmlDeclaration("  <?XML version=\"1.0\"?><a/>"));
+        Assert.False(StringHelpers.StartsWithXmlDeclaration("<a/>"));
         Assert.Equal("a\r\nb\r\nc\r\nd\r\ne\r\nf", StringHelpers.NormalizeLineBreaks("a\nb\rc&#13;&#10;d&#10;e\r\nf"));
-        Assert.Equal("123456", StringHelpers.RemoveMatches(" 12 34\t56\r\n"));
-        Assert.Equal("SELECT COUNT(*) FROM T where a = 1", StringHelpers.ExtractAfterMarker("SELECT * FROM T where a = 1", "SELECT COUNT(*) FROM T"));
-        Assert.Equal("a = 1", StringHelpers.ExtractAfterMarker("a = 1", "X"));
-        Assert.Equal("Hi there", RegexHolder.CompiledPattern.Replace("<html><style>p{\n}</style><p>Hi <b>there</b></p><!--x\ny--></html>", ""));
+        Assert.Equal("123456", StringHelpers.RemoveWhitespace(" 12 34\t56\r\n"));
+        Assert.Equal("SELECT COUNT(*) FROM T where a = 1", StringHelpers.ReplaceSelectClause("SELECT * FROM T where a = 1", "SELECT COUNT(*) FROM T"));
+        Assert.Equal("a = 1", StringHelpers.ReplaceSelectClause("a = 1", "X"));
+        Assert.Equal("Hi there", RegexHolder.HtmlMarkupPattern.Replace("<html><style>p{\n}</style><p>Hi <b>there</b></p><!--x\ny--></html>", ""));
     }
 
     [Fact]

@@ -222,7 +222,7 @@ internal class DbHelper {
 
     }
 
-    internal static int GetRetryLimit() {
+    internal static int GetTenantId() {
         return 1;
     }
 
@@ -253,28 +253,28 @@ internal class DbHelper {
             strSQL += ResourceStrings.GetString(90517) + whereValue + ResourceStrings.GetString(90545);
         }
 
-        if (GetRetryLimit() > 0) {
-            strSQL += string.Format(ResourceStrings.GetString(90573), GetRetryLimit());
+        if (GetTenantId() > 0) {
+            strSQL += string.Format(ResourceStrings.GetString(90573), GetTenantId());
         }
 
         return strSQL;
     }
 
-    internal static string BuildRetryMessage(string whereValue = "") {
+    internal static string BuildTenantFilter(string whereValue = "") {
 
         string strSing = "";
 
 
 
-        if (GetRetryLimit() > 0) {
+        if (GetTenantId() > 0) {
 
 
 
 
             if (String.IsNullOrWhiteSpace(whereValue)) {
-                strSing = string.Format(ResourceStrings.GetString(90594), GetRetryLimit());
+                strSing = string.Format(ResourceStrings.GetString(90594), GetTenantId());
             } else {
-                strSing = string.Format(ResourceStrings.GetString(91088), whereValue, GetRetryLimit());
+                strSing = string.Format(ResourceStrings.GetString(91088), whereValue, GetTenantId());
             }
 
 
@@ -447,7 +447,7 @@ internal class DbHelper {
         return 0;
     }
 
-    internal static string BuildErrorMessage(string strTemp, int intTemp) {
+    internal static string BuildSelectById(string strTemp, int intTemp) {
 
         string strSQL = ResourceStrings.GetString(72740) + strTemp
             + ResourceStrings.GetString(73387)
@@ -458,8 +458,8 @@ internal class DbHelper {
             + string.Format(ResourceStrings.GetString(73245), strTemp, intTemp);
 
 
-        if (GetRetryLimit() > 0) {
-            strSQL += string.Format(ResourceStrings.GetString(73279), GetRetryLimit());
+        if (GetTenantId() > 0) {
+            strSQL += string.Format(ResourceStrings.GetString(73279), GetTenantId());
         }
 
         return strSQL;
@@ -694,7 +694,7 @@ internal class DbHelper {
         } catch (Exception ex) {
 
 
-            AuditEventRepository.AddTwoValueEvent(strSql, ex.Message);
+            AuditEventRepository.AddDatabaseErrorEvent(strSql, ex.Message);
             if (IsLoggingEnabled) {
                 MessageBoxHelper.ShowTwoPartMessage(strSql, ex.Message);
             } else {

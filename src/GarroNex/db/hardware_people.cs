@@ -55,7 +55,7 @@ internal sealed class PersonStore : DbHelper
 	{
 		ResetOptions(out record.DOStatus);
 		record.RecordId = -1;
-		record.SequenceNumber = GetRetryLimit();
+		record.SequenceNumber = GetTenantId();
 		record.ReferenceNumber = "";
 		record.LastName = "";
 		record.FirstName = "";
@@ -103,7 +103,7 @@ internal sealed class PersonStore : DbHelper
 	internal static PersonRecord LoadPerson(int personId)
 	{
 		DbConnection connection = ConnectionFactory.CreateDefaultConnection();
-		DbDataReader reader = ExecuteReader(BuildErrorMessage(ResourceStrings.GetString(72857), personId), connection, null, true);
+		DbDataReader reader = ExecuteReader(BuildSelectById(ResourceStrings.GetString(72857), personId), connection, null, true);
 		PersonRecord record;
 		InitializeRecord(out record);
 		try
@@ -175,7 +175,7 @@ internal sealed class PersonStore : DbHelper
 		string sqlFormat = string.Concat(ResourceStrings.GetString(68365), Environment.NewLine, ResourceStrings.GetString(67216));
 		object[] values = new object[44];
 		values[0] = record.RecordId;
-		values[1] = GetRetryLimit();
+		values[1] = GetTenantId();
 		values[2] = "@PersNo";
 		values[3] = QuoteOrNull(record.LastName);
 		values[4] = QuoteOrNull(record.FirstName);
@@ -266,7 +266,7 @@ internal sealed class PersonStore : DbHelper
 		return record;
 	}
 
-	internal static bool IsDuplicate(PersonRecord record)
+	internal static bool UpdatePerson(PersonRecord record)
 	{
 		record = TrimFields(record);
 		string sqlFormat = ResourceStrings.GetString(65720);
@@ -314,10 +314,10 @@ internal sealed class PersonStore : DbHelper
 		values[40] = record.Flags;
 		values[41] = record.Level;
 		values[42] = record.RecordId;
-		return ExecuteNonQuery(string.Format(sqlFormat, values) + BuildRetryMessage(""), null, null, CreateParameter("PersNo", record.ReferenceNumber), CreateParameter("UserGroup", record.Group)) >= 0;
+		return ExecuteNonQuery(string.Format(sqlFormat, values) + BuildTenantFilter(""), null, null, CreateParameter("PersNo", record.ReferenceNumber), CreateParameter("UserGroup", record.Group)) >= 0;
 	}
 
-	internal static int WriteLogEntry(int mode, int parentId, string filterValue, string nameValue, string keyValue)
+	internal static int FindIdByEmailOrName(int mode, int parentId, string filterValue, string nameValue, string keyValue)
 	{
 		int result = -1;
 		string sql = "";
@@ -328,7 +328,7 @@ internal sealed class PersonStore : DbHelper
 			{
 				sql += string.Format(ResourceStrings.GetString(81619), parentId);
 			}
-			sql += BuildRetryMessage("");
+			sql += BuildTenantFilter("");
 			result = ExecuteScalarIntOrDefault(sql, null, null, -1);
 			if (result != -1)
 			{
@@ -348,12 +348,12 @@ internal sealed class PersonStore : DbHelper
 		{
 			sql += string.Format(ResourceStrings.GetString(81619), parentId);
 		}
-		sql += BuildRetryMessage("");
+		sql += BuildTenantFilter("");
 		result = ExecuteScalarIntOrDefault(sql, null, null, -1);
 		return result;
 	}
 
-	internal static string FormatOptionalId(int? id)
+	internal static string LoadEmail(int? id)
 	{
 		if (!id.HasValue)
 		{
@@ -362,22 +362,22 @@ internal sealed class PersonStore : DbHelper
 		return ExecuteScalarString(ResourceStrings.GetString(76997) + string.Format(ResourceStrings.GetString(76812), id), null, null);
 	}
 
-	public static List<string> ListByCode(int personId, int? filterId)
+	public static List<string> ListSolverEmails(int personId, int? filterId)
 	{
-		return ListCodes(personId, Convert.ToChar(ResourceStrings.GetString(76877)), filterId);
+		return ListEmailsByKind(personId, Convert.ToChar(ResourceStrings.GetString(76877)), filterId);
 	}
 
-	public static List<string> ListPrimaryCodes(int personId)
+	public static List<string> ListManagerEmails(int personId)
 	{
-		return ListCodes(personId, Convert.ToChar(ResourceStrings.GetString(76872)), null);
+		return ListEmailsByKind(personId, Convert.ToChar(ResourceStrings.GetString(76872)), null);
 	}
 
-	public static List<string> ListSecondaryCodes(int personId)
+	public static List<string> ListUserEmails(int personId)
 	{
-		return ListCodes(personId, Convert.ToChar(ResourceStrings.GetString(76880)), null);
+		return ListEmailsByKind(personId, Convert.ToChar(ResourceStrings.GetString(76880)), null);
 	}
 
-	private static List<string> ListCodes(int personId, char kind, int? filterId = null)
+	private static List<string> ListEmailsByKind(int personId, char kind, int? filterId = null)
 	{
 		string column = "";
 		if (kind.ToString() == ResourceStrings.GetString(76882) || kind.ToString() == ResourceStrings.GetString(76908))

@@ -41,7 +41,7 @@ internal sealed class ImapInbox : MailRetriever
                 Subject = message.Subject,
                 TextBody = message.GetTextBody(MimeKit.Text.TextFormat.Plain),
                 HtmlBody = message.GetTextBody(MimeKit.Text.TextFormat.Html),
-                Recipients = MimeToString(message),
+                RawMessage = MimeToString(message),
                 FromAddress = message.From.Mailboxes.Select(d => d.Address).FirstOrDefault(),
                 Size = totalSize,
             };
@@ -78,7 +78,7 @@ internal sealed class ImapInbox : MailRetriever
         return false;
     }
 
-    public override bool HasMessage(UniqueId emailId)
+    public override bool DeleteMessage(UniqueId emailId)
     {
         try
         {

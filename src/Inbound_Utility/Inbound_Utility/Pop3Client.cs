@@ -35,7 +35,7 @@ internal sealed class Pop3Mailbox : MailRetriever
                 Subject = message.Subject,
                 TextBody = message.GetTextBody(MimeKit.Text.TextFormat.Plain),
                 HtmlBody = message.GetTextBody(MimeKit.Text.TextFormat.Html),
-                Recipients = MimeToString(message),
+                RawMessage = MimeToString(message),
                 FromAddress = message.From.Mailboxes.Select(d => d.Address).FirstOrDefault(),
                 Size = messageSize,
             };
@@ -73,7 +73,7 @@ internal sealed class Pop3Mailbox : MailRetriever
         return false;
     }
 
-    public override bool HasMessage(UniqueId emailId)
+    public override bool DeleteMessage(UniqueId emailId)
     {
         try
         {

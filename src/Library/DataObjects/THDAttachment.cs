@@ -74,7 +74,7 @@ internal sealed class AttachmentRepository : DbHelper
 
             #region Setup dbReader
 
-            dbReader = ExecuteReader( BuildErrorMessage(ResourceStrings.GetString(85536), id), dbConnection, null, true);
+            dbReader = ExecuteReader( BuildSelectById(ResourceStrings.GetString(85536), id), dbConnection, null, true);
             #endregion
 
             if(dbReader.Read() == true)
@@ -149,7 +149,7 @@ internal sealed class AttachmentRepository : DbHelper
             returnDO.Id = DatabaseContext.GetInstance(true).IncrementCounter(ResourceStrings.GetString(94795), "");
 
         dcmd.Parameters["@LN_Attachment"].Value = NullableIntToDbValue(returnDO.Id);
-        dcmd.Parameters["@LN_AttachmentTypeLK"].Value = NullableIntToDbValue(GetRetryLimit());
+        dcmd.Parameters["@LN_AttachmentTypeLK"].Value = NullableIntToDbValue(GetTenantId());
         dcmd.Parameters["@AL_Description"].Value = StringToDbValue(returnDO.Path);
         dcmd.Parameters["@AL_FileName"].Value = StringToDbValue(returnDO.Owner);
         dcmd.Parameters["@AL_FileType"].Value = StringToDbValue(returnDO.Author);
@@ -182,7 +182,7 @@ internal sealed class AttachmentRepository : DbHelper
         //Build the SQL statement
         string CmdStr = ResourceStrings.GetString(93205) + Environment.NewLine;
         CmdStr += ResourceStrings.GetString(93957);
-        CmdStr += string.Format(ResourceStrings.GetString(93983), returnDO.Id, GetRetryLimit());
+        CmdStr += string.Format(ResourceStrings.GetString(93983), returnDO.Id, GetTenantId());
         CmdStr += ResourceStrings.GetString(93970) + EscapeSqlText(returnDO.Name);
         CmdStr += ResourceStrings.GetString(93992) + EscapeSqlText(returnDO.Category);
         CmdStr += ResourceStrings.GetString(94012);
@@ -215,12 +215,12 @@ internal sealed class AttachmentRepository : DbHelper
 	#endregion
 
 	#region Update
-    internal static bool Exists(AttachmentRecord DO)
+    internal static bool Update(AttachmentRecord DO)
     {
-        return ExistsInTransaction( DO, null, null);
+        return UpdateInTransaction( DO, null, null);
     }
 
-    internal static bool ExistsInTransaction(AttachmentRecord returnDO, System.Data.Common.DbConnection DbConnection, System.Data.Common.DbTransaction DbTransaction)
+    internal static bool UpdateInTransaction(AttachmentRecord returnDO, System.Data.Common.DbConnection DbConnection, System.Data.Common.DbTransaction DbTransaction)
     {
         returnDO = TrimFields(returnDO);
 
@@ -237,7 +237,7 @@ internal sealed class AttachmentRepository : DbHelper
         CmdStr += string.Format(ResourceStrings.GetString(91721), UnixTime.UnixSecondsNow(), QuoteOrNull(GetNullText()), FormatNullableDouble((double)returnDO.RecordAuditInfo.CategoryId));
         CmdStr += string.Format(ResourceStrings.GetString(91760), returnDO.Version);
         CmdStr += string.Format(ResourceStrings.GetString(90515), returnDO.Id);
-        CmdStr += string.Format(ResourceStrings.GetString(90586), GetRetryLimit());
+        CmdStr += string.Format(ResourceStrings.GetString(90586), GetTenantId());
 
 
         return (ExecuteNonQuery(CmdStr, DbConnection, DbTransaction) < 1) == true ? false : true;
@@ -257,14 +257,14 @@ internal sealed class AttachmentRepository : DbHelper
 
 	#region Query
 
-    internal static int ExecuteQuery(int iJournalNumber, int iImportanceLevelType, string sAlternateSystemName, string sSystemIdentifier)
+    internal static int CountByFileNameAndPath(int iJournalNumber, int iImportanceLevelType, string sAlternateSystemName, string sSystemIdentifier)
     {
         string strSqlCommand = ResourceStrings.GetString(90914);
         if (sAlternateSystemName != "")
             strSqlCommand += string.Format(ResourceStrings.GetString(90760), EscapeSqlText(sAlternateSystemName));
         if (sSystemIdentifier != "")
             strSqlCommand += string.Format(ResourceStrings.GetString(90800), EscapeSqlText(sSystemIdentifier));
-        strSqlCommand += BuildRetryMessage("");
+        strSqlCommand += BuildTenantFilter("");
         if (iJournalNumber == 3)
             strSqlCommand += string.Format(ResourceStrings.GetString(90841), iImportanceLevelType);
         return ExecuteScalarInt(strSqlCommand, null);

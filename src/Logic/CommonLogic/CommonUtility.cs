@@ -78,7 +78,7 @@ internal sealed class NotificationMailer
     /// <returns>The email address, or an empty string if it is not valid.</returns>
     internal static string ResolveRecipientEmail(UserRequestDao.UserRequest request)
     {
-        string email = (request.Level == request.Score) ? request.Queue : PersonStore.FormatOptionalId(request.Score);
+        string email = (request.Level == request.Score) ? request.Queue : PersonStore.LoadEmail(request.Score);
         if (IsValidEmailAddress(email) == false)
         {
             return "";
@@ -160,7 +160,7 @@ internal sealed class NotificationMailer
         generatedBody = generatedBody.Replace(ResourceStrings.GetString(88048), EncodeValue(detail.ManagerFullName, html));
         generatedBody = generatedBody.Replace(ResourceStrings.GetString(87902), EncodeValue(detail.EmployeeFullName, html));
         generatedBody = generatedBody.Replace(ResourceStrings.GetString(88061), EncodeValue(detail.Request.Queue, html));
-        generatedBody = generatedBody.Replace(ResourceStrings.GetString(87871), EncodeValue(PersonStore.FormatOptionalId(detail.Request.Score), html));
+        generatedBody = generatedBody.Replace(ResourceStrings.GetString(87871), EncodeValue(PersonStore.LoadEmail(detail.Request.Score), html));
         generatedBody = generatedBody.Replace(ResourceStrings.GetString(87844), EncodeValue(detail.DisplayName, html));
         generatedBody = generatedBody.Replace(ResourceStrings.GetString(87828), ownerName);
         generatedBody = generatedBody.Replace(ResourceStrings.GetString(87886), EncodeValue(detail.OwnerEmail, html));
@@ -256,12 +256,12 @@ internal sealed class NotificationMailer
                     {
                         group = HelpDeskSettings.IsParameterTrue(HelpDeskSettings.HdApplicationParametersEnumType.EmailNotificationNewRequestSolverGroupOnly2) ? detail.Request.Weight : null;
                     }
-                    recipients.AddRange(PersonStore.ListByCode(detail.Request.Width, group));
+                    recipients.AddRange(PersonStore.ListSolverEmails(detail.Request.Width, group));
                 }
 
                 if (roles.Contains(ResourceStrings.GetString(87679)))
                 {
-                    recipients.AddRange(PersonStore.ListPrimaryCodes(detail.Request.Width));
+                    recipients.AddRange(PersonStore.ListManagerEmails(detail.Request.Width));
                 }
 
                 if (string.IsNullOrWhiteSpace(parameters.EmailNotificationNewRequestTempl2) == false)
@@ -283,12 +283,12 @@ internal sealed class NotificationMailer
 
                 if (roles.Contains(ResourceStrings.GetString(87677)))
                 {
-                    recipients.Add(PersonStore.FormatOptionalId(detail.Request.Quantity));
+                    recipients.Add(PersonStore.LoadEmail(detail.Request.Quantity));
                 }
 
                 if (roles.Contains(ResourceStrings.GetString(87679)))
                 {
-                    recipients.AddRange(PersonStore.ListPrimaryCodes(detail.Request.Width));
+                    recipients.AddRange(PersonStore.ListManagerEmails(detail.Request.Width));
                 }
 
                 if (string.IsNullOrWhiteSpace(parameters.EmailNotificationSolverAssignmentTempl2) == false)
@@ -312,17 +312,17 @@ internal sealed class NotificationMailer
                 {
                     if (detail.Request.Quantity.HasValue)
                     {
-                        recipients.Add(PersonStore.FormatOptionalId(detail.Request.Quantity));
+                        recipients.Add(PersonStore.LoadEmail(detail.Request.Quantity));
                     }
                     else
                     {
-                        recipients.AddRange(PersonStore.ListByCode(detail.Request.Width, null));
+                        recipients.AddRange(PersonStore.ListSolverEmails(detail.Request.Width, null));
                     }
                 }
 
                 if (roles.Contains(ResourceStrings.GetString(87679)))
                 {
-                    recipients.AddRange(PersonStore.ListPrimaryCodes(detail.Request.Width));
+                    recipients.AddRange(PersonStore.ListManagerEmails(detail.Request.Width));
                 }
 
                 if (string.IsNullOrWhiteSpace(parameters.EmailNotificationRequestDelegationTempl2) == false)
@@ -350,12 +350,12 @@ internal sealed class NotificationMailer
 
                 if (roles.Contains(ResourceStrings.GetString(87677)))
                 {
-                    recipients.Add(PersonStore.FormatOptionalId(detail.Request.Quantity));
+                    recipients.Add(PersonStore.LoadEmail(detail.Request.Quantity));
                 }
 
                 if (roles.Contains(ResourceStrings.GetString(87679)))
                 {
-                    recipients.AddRange(PersonStore.ListPrimaryCodes(detail.Request.Width));
+                    recipients.AddRange(PersonStore.ListManagerEmails(detail.Request.Width));
                 }
 
                 if (string.IsNullOrWhiteSpace(parameters.EmailNotificationRequestDeputyDelegationTempl2) == false)
@@ -376,7 +376,7 @@ internal sealed class NotificationMailer
                 {
                     if (string.IsNullOrWhiteSpace(value2) == false)
                     {
-                        recipients.Add(PersonStore.FormatOptionalId(TextUtil.ParseInt(value2, -1)));
+                        recipients.Add(PersonStore.LoadEmail(TextUtil.ParseInt(value2, -1)));
                     }
                 }
 
@@ -394,13 +394,13 @@ internal sealed class NotificationMailer
                     }
                     else if (authorId == detail.Request.Level || authorId == detail.Request.Score)
                     {
-                        recipients.Add(PersonStore.FormatOptionalId(detail.Request.Quantity));
+                        recipients.Add(PersonStore.LoadEmail(detail.Request.Quantity));
                     }
                 }
 
                 if (roles.Contains(ResourceStrings.GetString(87679)))
                 {
-                    recipients.AddRange(PersonStore.ListPrimaryCodes(detail.Request.Width));
+                    recipients.AddRange(PersonStore.ListManagerEmails(detail.Request.Width));
                 }
 
                 if (string.IsNullOrWhiteSpace(parameters.EmailNotificationNoteAdditionTempl2.Trim()) == false)

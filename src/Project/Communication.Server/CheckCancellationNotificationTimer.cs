@@ -47,7 +47,7 @@ internal sealed class ResourceMonitor
                     AssignRuleData.AssignRuleRecord rule = AssignRuleData.CreateRecord(false);
                     rule.Group = ResourceStrings.GetString(85972);
                     rule.Cap = record.Id;
-                    rule.Revision = DbHelper.GetRetryLimit();
+                    rule.Revision = DbHelper.GetTenantId();
                     rule.Offset = record.Status;
                     rule.Kind = ResourceStrings.GetString(87416);
                     rule.ExpiryDays = record.Quantity;
@@ -59,7 +59,7 @@ internal sealed class ResourceMonitor
 
             foreach (DeputyRepository.Record record in records)
             {
-                foreach (int requestId in DeputyRepository.GetIdsForRange(record.Quantity, record.Rank))
+                foreach (int requestId in DeputyRepository.ListOpenRequestIds(record.Quantity, record.Rank))
                 {
                     UserRequestDao.UserRequest request = UserRequestDao.LoadRecord(requestId);
                     List<int> matches = records
@@ -69,21 +69,21 @@ internal sealed class ResourceMonitor
 
                     if (matches.Count > 0)
                     {
-                        UserRequestDao.ApplyStatusChange(requestId, record.Status, record.Level, record.Rank, record.Id, Project.Properties.Resources.SolverAbsentNote);
+                        UserRequestDao.ReassignSolver(requestId, record.Status, record.Level, record.Rank, record.Id, Project.Properties.Resources.SolverAbsentNote);
                     }
                 }
             }
 
-            foreach (DeputyRepository.Record record in DeputyRepository.LoadForCurrentDate())
+            foreach (DeputyRepository.Record record in DeputyRepository.LoadEndedWithRequests())
             {
                 foreach (int requestId in UserRequestDao.ListIds(record.Id))
                 {
                     UserRequestDao.UserRequest request = UserRequestDao.LoadRecord(requestId);
-                    UserRequestDao.ApplyStatusChange(requestId, request.Minimum, record.Level, request.Minimum, null, Project.Properties.Resources.DeputyPeriodOverNote);
+                    UserRequestDao.ReassignSolver(requestId, request.Minimum, record.Level, request.Minimum, null, Project.Properties.Resources.DeputyPeriodOverNote);
                 }
 
-                foreach (int ruleId in DbHelper.GetKeyList("SELECT ID FROM MELRILIXAssignRule WHERE T_Group_Cert_User_Level = " + record.Id + DbHelper.BuildRetryMessage(""), "ID"))
-                    AssignRuleData.IsFlagged(ruleId);
+                foreach (int ruleId in DbHelper.GetKeyList("SELECT ID FROM MELRILIXAssignRule WHERE T_Group_Cert_User_Level = " + record.Id + DbHelper.BuildTenantFilter(""), "ID"))
+                    AssignRuleData.Delete(ruleId);
             }
 
             DeputyRepository.IsDatabaseEmpty();

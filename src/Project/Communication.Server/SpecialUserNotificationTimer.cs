@@ -24,7 +24,7 @@ internal sealed class ResourceLoader
         WatcherTimer.Enabled = timerActive;
     }
 
-    internal bool RefreshCaches()
+    internal bool SendReminders()
     {
         ConfigStore.logger.WriteLog(ResourceStrings.GetString(87525));
 
@@ -45,8 +45,8 @@ internal sealed class ResourceLoader
                 ConnectionFactory.SetConnectionString(ConfigStore.settings.Database.ConnectionString);
                 List<string> userIds = new List<string>();
                 List<string> userEmails = new List<string>();
-                UserRequestDao.CollectUserIds(userIds, userEmails);
-                UserRequestDao.CollectUserEmails(userIds, userEmails);
+                UserRequestDao.SendAssignTimeoutReminders(userIds, userEmails);
+                UserRequestDao.SendCloseTimeoutReminders(userIds, userEmails);
             }
             finally
             {
@@ -66,7 +66,7 @@ internal sealed class ResourceLoader
     {
         try
         {
-            RefreshCaches();
+            SendReminders();
         }
         catch
         {

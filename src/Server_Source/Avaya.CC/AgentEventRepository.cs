@@ -8,7 +8,7 @@ internal sealed class AgentEventRepository : DbHelper
 
 	internal static bool IsEnabled = true;
 
-	internal static AgentEventData GetAgentEvent(bool useDefaults = false)
+	internal static AgentEventData CreateAgentEvent(bool useDefaults = false)
 	{
 		return DbHelper.FillStructFields<AgentEventData>(useDefaults);
 	}
@@ -20,7 +20,7 @@ internal sealed class AgentEventRepository : DbHelper
 		AgentEventData data = DbHelper.FillStructFields<AgentEventData>(false);
 		try
 		{
-			reader = DbHelper.ExecuteReader(DbHelper.BuildErrorMessage(ResourceStrings.GetString(91405), id), connection, null, true);
+			reader = DbHelper.ExecuteReader(DbHelper.BuildSelectById(ResourceStrings.GetString(91405), id), connection, null, true);
 			if (reader.Read())
 			{
 				data.Id = DbHelper.GetInt32Value(reader, ResourceStrings.GetString(91393));
@@ -96,7 +96,7 @@ internal sealed class AgentEventRepository : DbHelper
 			data.Id = DatabaseContext.GetInstance(true).IncrementCounter(ResourceStrings.GetString(73021), "");
 		}
 		command.Parameters[ResourceStrings.GetString(73009)].Value = DbHelper.NullableIntToDbValue(data.Id);
-		command.Parameters[ResourceStrings.GetString(73367)].Value = DbHelper.NullableIntToDbValue(DbHelper.GetRetryLimit());
+		command.Parameters[ResourceStrings.GetString(73367)].Value = DbHelper.NullableIntToDbValue(DbHelper.GetTenantId());
 		command.Parameters[ResourceStrings.GetString(73228)].Value = DbHelper.StringToDbValue(data.Name);
 		command.Parameters[ResourceStrings.GetString(73693)].Value = DbHelper.NullableLongToDbValue(data.Timestamp);
 		command.Parameters[ResourceStrings.GetString(73050)].Value = DbHelper.StringToDbValue(data.Title);
@@ -116,10 +116,10 @@ internal sealed class AgentEventRepository : DbHelper
 
 	internal static int Save(AgentEventData data)
 	{
-		return SendNotification(data, null, null);
+		return SaveInTransaction(data, null, null);
 	}
 
-	internal static int SendNotification(AgentEventData data, DbConnection connection, DbTransaction transaction)
+	internal static int SaveInTransaction(AgentEventData data, DbConnection connection, DbTransaction transaction)
 	{
 		data = NormalizeFields(data);
 		if (data.Id == -1)
@@ -131,7 +131,7 @@ internal sealed class AgentEventRepository : DbHelper
 			ResourceStrings.GetString(73335),
 			Environment.NewLine,
 			ResourceStrings.GetString(71830),
-			string.Format(ResourceStrings.GetString(71215), data.Id, DbHelper.GetRetryLimit()),
+			string.Format(ResourceStrings.GetString(71215), data.Id, DbHelper.GetTenantId()),
 			string.Format(ResourceStrings.GetString(70382), "@Name", data.Timestamp),
 			ResourceStrings.GetString(70147),
 			EscapeQuotes(data.Title),
@@ -186,10 +186,10 @@ internal sealed class AgentEventRepository : DbHelper
 		return command;
 	}
 
-	internal static int BuildMessage(int mode, int value)
+	internal static int CountAgentEvents(int mode, int value)
 	{
 		string sql = ResourceStrings.GetString(69384);
-		sql += DbHelper.BuildRetryMessage("");
+		sql += DbHelper.BuildTenantFilter("");
 		if (mode == 3)
 		{
 			sql += string.Format(ResourceStrings.GetString(69470), value);

@@ -14,15 +14,15 @@ internal sealed class MimePart
     internal String Boundary { get; }
     internal String ContentType { get; private set; }
     internal String FileName { get; private set; }
-    internal String ContentLocation { get; private set; }
+    internal String MediaSubtype { get; private set; }
     internal String Charset { get; private set; }
-    internal String Disposition { get; private set; }
+    internal String InnerBoundary { get; private set; }
     internal String TransferEncoding { get; private set; }
     internal String ContentId { get; private set; }
-    internal String Description { get; private set; }
+    internal String DispositionType { get; private set; }
     internal String Text { get; private set; }
-    internal String DecodedName { get; private set; }
-    internal Int64 HeaderLength { get; }
+    internal String DispositionFileName { get; private set; }
+    internal Int64 SourceLength { get; }
     internal Byte[] RawBytes { get; private set; }
     internal String OutputName { get; private set; }
 
@@ -35,12 +35,12 @@ internal sealed class MimePart
         this.headers = new NameValueCollection();
         this.ContentType = "";
         this.FileName = "";
-        this.ContentLocation = "";
+        this.MediaSubtype = "";
         this.TransferEncoding = "";
         this.ContentId = "";
-        this.Description = "";
-        this.DecodedName = "";
-        this.HeaderLength = String.Join("", lines).Trim().Length;
+        this.DispositionType = "";
+        this.DispositionFileName = "";
+        this.SourceLength = String.Join("", lines).Trim().Length;
         this.RawBytes = null;
     }
 
@@ -98,9 +98,9 @@ internal sealed class MimePart
 
         this.ContentType = TextUtil.DefaultIfBlank(this.headers[ResourceStrings.GetString(42262)], "").Trim();
         this.ContentType = TextUtil.TextBefore(this.ContentType, ResourceStrings.GetString(42311), true);
-        this.ContentLocation = TextUtil.TextAfter(this.ContentType, ResourceStrings.GetString(42309), false);
+        this.MediaSubtype = TextUtil.TextAfter(this.ContentType, ResourceStrings.GetString(42309), false);
         this.FileName = MimeMessage2.DecodeEncodedWords(MimeMessage2.GetNameParameter(this.headers[ResourceStrings.GetString(42262)]));
-        this.Disposition = MimeMessage2.GetBoundaryParameter(this.headers[ResourceStrings.GetString(42262)]).Trim();
+        this.InnerBoundary = MimeMessage2.GetBoundaryParameter(this.headers[ResourceStrings.GetString(42262)]).Trim();
 
         if (this.ContentType != null && this.ContentType.StartsWith(ResourceStrings.GetString(42305), StringComparison.CurrentCultureIgnoreCase))
         {
@@ -115,11 +115,11 @@ internal sealed class MimePart
 
         this.TransferEncoding = TextUtil.DefaultIfBlank(this.headers[ResourceStrings.GetString(42331)], "").Trim();
         this.ContentId = TextUtil.DefaultIfBlank(this.headers[ResourceStrings.GetString(42191)], "").Trim();
-        this.Description = TextUtil.DefaultIfBlank(this.headers[ResourceStrings.GetString(89409)], "").Trim();
-        this.Description = TextUtil.TextBefore(this.Description, ResourceStrings.GetString(42311), true);
-        this.DecodedName = MimeMessage2.DecodeEncodedWords(MimeMessage2.GetFileNameParameter(TextUtil.DefaultIfBlank(this.headers[ResourceStrings.GetString(89409)], "")));
+        this.DispositionType = TextUtil.DefaultIfBlank(this.headers[ResourceStrings.GetString(89409)], "").Trim();
+        this.DispositionType = TextUtil.TextBefore(this.DispositionType, ResourceStrings.GetString(42311), true);
+        this.DispositionFileName = MimeMessage2.DecodeEncodedWords(MimeMessage2.GetFileNameParameter(TextUtil.DefaultIfBlank(this.headers[ResourceStrings.GetString(89409)], "")));
 
-        this.OutputName = String.IsNullOrEmpty(this.DecodedName) ? this.FileName : this.DecodedName;
+        this.OutputName = String.IsNullOrEmpty(this.DispositionFileName) ? this.FileName : this.DispositionFileName;
 
         Encoding encoding = MimeMessage2.GetCharsetEncoding(this.Charset);
         this.Text = String.Join(Environment.NewLine, this.BodyLines);
@@ -178,7 +178,7 @@ internal sealed class MimePart
         }
     }
 
-    internal static Boolean IsConfigured()
+    internal static Boolean CanParseTestMail()
     {
         MimeMessage2 message = new MimeMessage2(File.ReadAllText(ResourceStrings.GetString(88514)));
         message.ParseMessage();

@@ -45,7 +45,7 @@ internal sealed class DeputyRepository : DbHelper
         Record ret = DbHelper.FillStructFields<Record>(false);
         try
         {
-            rdr = DbHelper.ExecuteReader(DbHelper.BuildErrorMessage(ResourceStrings.GetString(24234), ID), conn, null, true);
+            rdr = DbHelper.ExecuteReader(DbHelper.BuildSelectById(ResourceStrings.GetString(24234), ID), conn, null, true);
             if (rdr.Read() == true)
             {
                 ret.Id = GetValueOrNull<int>(rdr, ResourceStrings.GetString(24264));
@@ -156,7 +156,7 @@ internal sealed class DeputyRepository : DbHelper
         }
 
         cmdObj.Parameters[ResourceStrings.GetString(26367)].Value = NullableIntToDbValue(rec.Id);
-        cmdObj.Parameters[ResourceStrings.GetString(26136)].Value = NullableIntToDbValue(DbHelper.GetRetryLimit());
+        cmdObj.Parameters[ResourceStrings.GetString(26136)].Value = NullableIntToDbValue(DbHelper.GetTenantId());
         cmdObj.Parameters[ResourceStrings.GetString(26188)].Value = StringToDbValue(rec.Title);
         cmdObj.Parameters[ResourceStrings.GetString(26355)].Value = StringToDbValue(rec.Name);
         cmdObj.Parameters[ResourceStrings.GetString(48946)].Value = StringToDbValue(rec.Description);
@@ -196,7 +196,7 @@ internal sealed class DeputyRepository : DbHelper
         string SQLCommand = ResourceStrings.GetString(49002);
         object[] pt = new object[18];
         pt[0] = rec.Id;
-        pt[1] = DbHelper.GetRetryLimit();
+        pt[1] = DbHelper.GetTenantId();
         pt[2] = EscapeText(rec.Title);
         pt[3] = EscapeText(rec.Name);
         pt[4] = EscapeText(rec.Description);
@@ -260,7 +260,7 @@ internal sealed class DeputyRepository : DbHelper
         pt[14] = rec.Status;
         pt[15] = rec.Level;
         pt[16] = rec.Id;
-        pt[17] = DbHelper.GetRetryLimit();
+        pt[17] = DbHelper.GetTenantId();
         return ExecuteNonQuery(string.Format(SQLCommand, pt), conn, trans) == 1;
     }
 
@@ -292,7 +292,7 @@ internal sealed class DeputyRepository : DbHelper
         return recordInfo;
     }
 
-    internal static List<Record> LoadForCurrentDate()
+    internal static List<Record> LoadEndedWithRequests()
     {
         DateTime now = DateTime.Now;
         long today = UnixTime.ToUnixSeconds(now.Date);
@@ -312,7 +312,7 @@ internal sealed class DeputyRepository : DbHelper
         return (DbHelper.ExecuteScalarInt(string.Format(ResourceStrings.GetString(45985), today, today, deputyID, buildingID), null) == 1);
     }
 
-    internal static List<int> GetIdsForRange(int deputyID, int buildingID)
+    internal static List<int> ListOpenRequestIds(int deputyID, int buildingID)
     {
         return DbHelper.GetKeyList(string.Format(ResourceStrings.GetString(45907), deputyID, buildingID, RequestStatusData.BuildStatusList()), ResourceStrings.GetString(44534));
     }
@@ -336,7 +336,7 @@ internal sealed class DeputyRepository : DbHelper
             sql += string.Format(ResourceStrings.GetString(45054), eventID);
         }
 
-        sql += DbHelper.BuildRetryMessage("");
+        sql += DbHelper.BuildTenantFilter("");
 
         if (mode == 3)
         {

@@ -8,7 +8,7 @@ interface IMailInbox
         void SetPort(short port);
         System.Collections.Generic.List<Project.Utility.Email.Inbound.DataObjects.Email> GetEmails();
         bool TryGetOAuth2Mechanism(out MailKit.Security.SaslMechanismOAuth2 mechanism);
-        bool HasMessage(MailKit.UniqueId uniqueId);
+        bool DeleteMessage(MailKit.UniqueId uniqueId);
         Project.Utility.Email.Inbound.DataObjects.Email GetEmail(int index);
         bool TryGetUniqueIds(out System.Collections.Generic.List<long> uniqueIds);
 }

@@ -4,7 +4,7 @@ using System.Data.Common;
 
 internal sealed class RequestCategoryStore : DbHelper
 {
-    internal const string category = "THDRequestCategory";
+    internal const string TableName = "THDRequestCategory";
     internal static bool IsInitialized = true;
 
     internal const string CategoryNone = "None";
@@ -15,7 +15,7 @@ internal sealed class RequestCategoryStore : DbHelper
     internal const string StatusCodeOpen = "O";
     internal const string StatusCodeActive = "A";
 
-    internal static readonly List<string> CategoryNames = new List<string>()
+    internal static readonly List<string> StatusCodes = new List<string>()
     {
         ResourceStrings.GetString(76414), ResourceStrings.GetString(76403), ResourceStrings.GetString(75149)
     };
@@ -181,7 +181,7 @@ internal sealed class RequestCategoryStore : DbHelper
         MySql = MySql + ResourceStrings.GetString(71049);
         MySql = MySql + Environment.NewLine;
         MySql = MySql + ResourceStrings.GetString(71575);
-        MySql = MySql + string.Format(ResourceStrings.GetString(71627), MyValue.RequestId, GetRetryLimit(), MyValue.Priority);
+        MySql = MySql + string.Format(ResourceStrings.GetString(71627), MyValue.RequestId, GetTenantId(), MyValue.Priority);
         MySql = MySql + ResourceStrings.GetString(71233);
         MySql = MySql + "@Summary";
         MySql = MySql + ResourceStrings.GetString(70023);
@@ -239,12 +239,12 @@ internal sealed class RequestCategoryStore : DbHelper
         return -1;
     }
 
-    internal static bool Verify(RequestRecord MyValue)
+    internal static bool Update(RequestRecord MyValue)
     {
-        return VerifyInTransaction(MyValue, null, null);
+        return UpdateInTransaction(MyValue, null, null);
     }
 
-    internal static bool VerifyInTransaction(RequestRecord MyValue, DbConnection connection, DbTransaction transaction)
+    internal static bool UpdateInTransaction(RequestRecord MyValue, DbConnection connection, DbTransaction transaction)
     {
         MyValue = TrimFields(MyValue);
         string MySql = "";
@@ -300,7 +300,7 @@ internal sealed class RequestCategoryStore : DbHelper
         MySql = MySql + NullableIntToString(MyValue.ReminderCount);
         MySql = MySql + ResourceStrings.GetString(65860);
         MySql = MySql + string.Format(ResourceStrings.GetString(65862), MyValue.RequestId);
-        MySql = MySql + string.Format(ResourceStrings.GetString(65891), GetRetryLimit());
+        MySql = MySql + string.Format(ResourceStrings.GetString(65891), GetTenantId());
         if (ExecuteNonQuery(MySql, connection, transaction, CreateParameter("Summary", MyValue.Summary), CreateParameter("Requester", MyValue.Requester), CreateParameter("Owner", MyValue.Owner), CreateParameter("Assignee", MyValue.Assignee), CreateParameter("Category", MyValue.Category)) < 0)
         {
             return false;
@@ -329,7 +329,7 @@ internal sealed class RequestCategoryStore : DbHelper
         return MyValue;
     }
 
-    internal static string GetStatusLabel(int CodeType)
+    internal static string GetCategoryTypeName(int CodeType)
     {
         switch (CodeType)
         {
@@ -346,7 +346,7 @@ internal sealed class RequestCategoryStore : DbHelper
         }
     }
 
-    internal static int ParseCode(string CodeType)
+    internal static int ParseCategoryType(string CodeType)
     {
         if (CodeType == ResourceStrings.GetString(81085))
         {
@@ -372,10 +372,10 @@ internal sealed class RequestCategoryStore : DbHelper
         return "";
     }
 
-    internal static List<KeyValuePair<string, string>> GetCategoryPairs()
+    internal static List<KeyValuePair<string, string>> GetStatusPairs()
     {
         List<KeyValuePair<string, string>> myBackValue = new List<KeyValuePair<string, string>>();
-        foreach (var data in CategoryNames)
+        foreach (var data in StatusCodes)
         {
             myBackValue.Add(new KeyValuePair<string, string>(data, GetDisplayText(data)));
         }
@@ -383,7 +383,7 @@ internal sealed class RequestCategoryStore : DbHelper
         return myBackValue;
     }
 
-    internal static int ExecuteFilteredCommand(int CodeType, int RecordId, string Filter, string Extra)
+    internal static int CountByNameAndCode(int CodeType, int RecordId, string Filter, string Extra)
     {
         string MySql = ResourceStrings.GetString(80818);
         if (Filter != "")
@@ -394,7 +394,7 @@ internal sealed class RequestCategoryStore : DbHelper
         {
             MySql = MySql + string.Format(ResourceStrings.GetString(78258), Extra);
         }
-        MySql = MySql + BuildRetryMessage("");
+        MySql = MySql + BuildTenantFilter("");
         if (CodeType == 3)
         {
             MySql = MySql + string.Format(ResourceStrings.GetString(78316), RecordId);
@@ -402,7 +402,7 @@ internal sealed class RequestCategoryStore : DbHelper
         return ExecuteScalarInt(MySql, null);
     }
 
-    internal static int DeleteByCode(string Code)
+    internal static int FindIdByCode(string Code)
     {
         return ExecuteScalarInt(string.Format(ResourceStrings.GetString(78200), Code), null);
     }
@@ -427,7 +427,7 @@ internal sealed class RequestCategoryStore : DbHelper
         return myBackValue;
     }
 
-    public static System.Nullable<int> FindNullableId(int CaseType)
+    public static System.Nullable<int> FindTimeToSolve(int CaseType)
     {
         return TryExecuteScalarInt(ResourceStrings.GetString(76480) + string.Format(ResourceStrings.GetString(76342), CaseType), null, null, default(System.Nullable<int>));
     }

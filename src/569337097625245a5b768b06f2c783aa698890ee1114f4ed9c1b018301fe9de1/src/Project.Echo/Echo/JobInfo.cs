@@ -53,7 +53,7 @@ internal sealed class DatabaseContext
 		}
 	}
 
-	internal int RunScalar(string filter)
+	internal int GetLastKey(string filter)
 	{
 		try
 		{
@@ -67,7 +67,7 @@ internal sealed class DatabaseContext
 		}
 	}
 
-	internal int RunForCurrentHost(string ip)
+	internal int IncrementCounterAndLock(string ip)
 	{
 		return IncrementCounter(ip, System.Net.Dns.GetHostName());
 	}
@@ -152,7 +152,7 @@ internal sealed class DatabaseContext
 		}
 	}
 
-	internal bool RunCommand(string ip, int last_key)
+	internal bool SetLastKey(string ip, int last_key)
 	{
 		DbHelper.ExecuteNonQuery(string.Format(ResourceStrings.GetString(96637), last_key), connection, null, DbHelper.CreateParameter("TableName", ip));
 		return true;

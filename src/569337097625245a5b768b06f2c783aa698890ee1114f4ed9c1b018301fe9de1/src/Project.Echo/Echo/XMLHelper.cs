@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 
 internal sealed class StringHelpers
 {
-	internal static bool StartsWithKeyword(string xml)
+	internal static bool StartsWithXmlDeclaration(string xml)
 	{
 		return xml.Trim().StartsWith(ResourceStrings.GetString(96301), StringComparison.OrdinalIgnoreCase);
 	}
@@ -17,12 +17,12 @@ internal sealed class StringHelpers
 			.Replace(ResourceStrings.GetString(97244), ResourceStrings.GetString(97263));
 	}
 
-	internal static string RemoveMatches(string str)
+	internal static string RemoveWhitespace(string str)
 	{
 		return Regex.Replace(str, ResourceStrings.GetString(97258), ResourceStrings.GetString(97255));
 	}
 
-	internal static string ExtractAfterMarker(string itemsStr, string listNodeName)
+	internal static string ReplaceSelectClause(string itemsStr, string listNodeName)
 	{
 		string text = itemsStr;
 		int num = itemsStr.IndexOf(ResourceStrings.GetString(97249), StringComparison.OrdinalIgnoreCase);

@@ -35,11 +35,11 @@ internal partial class MailRetriever : MailSourceBase
     /// </summary>
     private readonly bool _protocolLog;
 
-    private FileStream _fsProtocolLogger;
+    private FileStream _protocolLogStream;
 
     private readonly ProtocolTypeEnum _protocolType = ProtocolTypeEnum.IMAP;
 
-    private readonly string _logFileFullUrl = "";
+    private readonly string _logFolder = "";
 
     /// <summary>
     /// Constructor
@@ -53,8 +53,8 @@ internal partial class MailRetriever : MailSourceBase
         this._protocolType = pProtocolType;
         this._connect = pConnectOption;
         this._protocolLog = pProtocolLog;
-        this._fsProtocolLogger = null; //lazy initialize
-        this._logFileFullUrl = pLogFileFullUrl;
+        this._protocolLogStream = null; //lazy initialize
+        this._logFolder = pLogFileFullUrl;
         this.mailClient = CreateMailService(_protocolType);
         this.LastError = "";
     }
@@ -67,11 +67,11 @@ internal partial class MailRetriever : MailSourceBase
     {
         if (_protocolType == ProtocolTypeEnum.IMAP)
         {
-            return (System.IO.Path.Combine(_logFileFullUrl, "imap.log"));
+            return (System.IO.Path.Combine(_logFolder, "imap.log"));
         }
         else if (_protocolType == ProtocolTypeEnum.Pop3)
         {
-            return (System.IO.Path.Combine(_logFileFullUrl, "pop3.log"));
+            return (System.IO.Path.Combine(_logFolder, "pop3.log"));
         }
 
         return "";
@@ -88,15 +88,15 @@ internal partial class MailRetriever : MailSourceBase
         if (_protocolLog)
         {
             //lazy initial log file stream object
-            _fsProtocolLogger = new FileStream(CreateFullFilePath(), FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);
+            _protocolLogStream = new FileStream(CreateFullFilePath(), FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);
 
             if (pProtocolType == ProtocolTypeEnum.IMAP)
             {
-                mailClient = new ImapClient(new ProtocolLogger(_fsProtocolLogger, false));
+                mailClient = new ImapClient(new ProtocolLogger(_protocolLogStream, false));
             }
             else if (pProtocolType == ProtocolTypeEnum.Pop3)
             {
-                mailClient = new Pop3Client(new ProtocolLogger(_fsProtocolLogger, false));
+                mailClient = new Pop3Client(new ProtocolLogger(_protocolLogStream, false));
             }
         }
         else
@@ -170,7 +170,7 @@ internal partial class MailRetriever : MailSourceBase
             mailClient.Dispose();
 
             //MailKit.Log File Stream close
-            _fsProtocolLogger?.Close();
+            _protocolLogStream?.Close();
 
             isSuccess = true;
         }
@@ -186,7 +186,7 @@ internal partial class MailRetriever : MailSourceBase
     /// 登入
     /// </summary>
     /// <returns></returns>
-    public bool AuthenticateOAuth2()
+    public bool Authenticate()
     {
         return AuthenticateRealize();
     }
@@ -359,7 +359,7 @@ internal partial class MailRetriever : MailSourceBase
                 }
             }
 
-            if (!myMailHelper.AuthenticateOAuth2())
+            if (!myMailHelper.Authenticate())
             {
                 psErrMsg = "Authcate With UserName[" + pConnect.UserName + "] Have Error." +
                     Environment.NewLine + myMailHelper.LastError;

@@ -35,7 +35,7 @@ internal sealed class RequestPriorityData : DbHelper
         try
         {
             dataReader = ExecuteReader(
-                BuildErrorMessage(ResourceStrings.GetString(83596), id),
+                BuildSelectById(ResourceStrings.GetString(83596), id),
                 dbConnection, null, true);
             if (dataReader.Read())
             {
@@ -174,7 +174,7 @@ internal sealed class RequestPriorityData : DbHelper
             objectInfo.Id = DatabaseContext.GetInstance(true).IncrementCounter(ResourceStrings.GetString(71593), "");
         }
         cmd.Parameters[ResourceStrings.GetString(71637)].Value = NullableIntToDbValue(objectInfo.Id);
-        cmd.Parameters[ResourceStrings.GetString(67936)].Value = NullableIntToDbValue(GetRetryLimit());
+        cmd.Parameters[ResourceStrings.GetString(67936)].Value = NullableIntToDbValue(GetTenantId());
         cmd.Parameters[ResourceStrings.GetString(71429)].Value = NullableIntToDbValue(objectInfo.Number);
         cmd.Parameters[ResourceStrings.GetString(71493)].Value = StringToDbValue(objectInfo.Title);
         cmd.Parameters[ResourceStrings.GetString(71543)].Value = StringToDbValue(objectInfo.Description);
@@ -217,7 +217,7 @@ internal sealed class RequestPriorityData : DbHelper
             ResourceStrings.GetString(66807),
             Environment.NewLine,
             ResourceStrings.GetString(66005),
-            string.Format(ResourceStrings.GetString(65670), objectInfo.Id, GetRetryLimit(), objectInfo.Number),
+            string.Format(ResourceStrings.GetString(65670), objectInfo.Id, GetTenantId(), objectInfo.Number),
             ResourceStrings.GetString(81056),
             QuoteOrNull(objectInfo.Title),
             ResourceStrings.GetString(81080),
@@ -326,7 +326,7 @@ internal sealed class RequestPriorityData : DbHelper
             NullableIntToString(objectInfo.Rank),
             ResourceStrings.GetString(80504),
             string.Format(ResourceStrings.GetString(80506), objectInfo.Id),
-            string.Format(ResourceStrings.GetString(79255), GetRetryLimit())
+            string.Format(ResourceStrings.GetString(79255), GetTenantId())
         });
         return ExecuteNonQuery(opStatementSQl, dbConn, dbTrn, CreateParameter("Owner", objectInfo.Owner), CreateParameter("Code", objectInfo.Code)) >= 0;
     }
@@ -345,7 +345,7 @@ internal sealed class RequestPriorityData : DbHelper
     #endregion
 
     #region queries
-    internal static int WriteLogEntry(int kind, int value, string firstFilter, string secondFilter)
+    internal static int CountByNameAndCode(int kind, int value, string firstFilter, string secondFilter)
     {
         string opStatementSQl = ResourceStrings.GetString(79390);
         if (!string.IsNullOrEmpty(firstFilter))
@@ -356,7 +356,7 @@ internal sealed class RequestPriorityData : DbHelper
         {
             opStatementSQl += string.Format(ResourceStrings.GetString(78103), EscapeSqlText(secondFilter));
         }
-        opStatementSQl += BuildRetryMessage("");
+        opStatementSQl += BuildTenantFilter("");
         if (kind == 3)
         {
             opStatementSQl += string.Format(ResourceStrings.GetString(78129), value);
@@ -364,7 +364,7 @@ internal sealed class RequestPriorityData : DbHelper
         return ExecuteScalarInt(opStatementSQl, null);
     }
 
-    internal static int ExecuteParameterUpdate(string name, int? value)
+    internal static int FindIdByCode(string name, int? value)
     {
         string opStatementSQl = string.Format(ResourceStrings.GetString(78661), EscapeSqlText(name));
         string parameterText = HelpDeskSettings.GetParameterText(HelpDeskSettings.HdApplicationParametersEnumType.DatabaseType);
