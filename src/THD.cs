@@ -111,12 +111,12 @@ internal sealed class RequestNote : DbHelper
 		return -1;
 	}
 
-	internal static string BuildSelectQuery(string accountNumber, int requestId, bool includeAll)
+	internal static string BuildSelectQuery(string reference, int requestId, bool includeAll)
 	{
 		string sql = ResourceStrings.GetString(24152) + string.Format(ResourceStrings.GetString(21507), requestId);
-		if (!string.IsNullOrEmpty(accountNumber))
+		if (!string.IsNullOrEmpty(reference))
 		{
-			sql = sql + ResourceStrings.GetString(21555) + EscapeSqlLiteral(accountNumber) + ResourceStrings.GetString(21612);
+			sql = sql + ResourceStrings.GetString(21555) + EscapeSqlLiteral(reference) + ResourceStrings.GetString(21612);
 		}
 		if (!includeAll)
 		{

@@ -39,8 +39,8 @@ internal sealed class RequestStatusData :
 		internal DbHelper.EmailRecord RecordAuditInfo;
 	}
 
-	internal static RequestRecord CreateEmptyRecord( bool reset = false )
-	{ return FillStructFields<RequestRecord>( reset ); }
+	internal static RequestRecord CreateEmptyRecord( bool fillSampleValues = false )
+	{ return FillStructFields<RequestRecord>( fillSampleValues ); }
 
 	internal static RequestRecord ReadRecord( int id )
 	{
@@ -362,21 +362,21 @@ internal sealed class RequestStatusData :
 		return updateCommand;
 	}
 
-	internal static int CountMatching( int mode, int value, string firstFilter, string secondFilter )
+	internal static int CountMatching( int mode, int excludedId, string code, string title )
 	{
 		string sqlState = ResourceStrings.GetString( 119135 );
-		if ( !string.IsNullOrWhiteSpace( firstFilter ) )
+		if ( !string.IsNullOrWhiteSpace( code ) )
 		{
-			sqlState = sqlState + ResourceStrings.GetString( 118985 ) + EscapeSqlText( firstFilter ) + ResourceStrings.GetString( 118994 );
+			sqlState = sqlState + ResourceStrings.GetString( 118985 ) + EscapeSqlText( code ) + ResourceStrings.GetString( 118994 );
 		}
-		if ( !string.IsNullOrWhiteSpace( secondFilter ) )
+		if ( !string.IsNullOrWhiteSpace( title ) )
 		{
-			sqlState = sqlState + ResourceStrings.GetString( 119023 ) + EscapeSqlText( secondFilter ) + ResourceStrings.GetString( 118994 );
+			sqlState = sqlState + ResourceStrings.GetString( 119023 ) + EscapeSqlText( title ) + ResourceStrings.GetString( 118994 );
 		}
 		sqlState += BuildTenantFilter( "" );
 		if ( mode == 3 )
 		{
-			sqlState += string.Format( ResourceStrings.GetString( 119024 ), value );
+			sqlState += string.Format( ResourceStrings.GetString( 119024 ), excludedId );
 		}
 		return ExecuteScalarInt( sqlState, null );
 	}
@@ -500,10 +500,10 @@ internal sealed class RequestStatusData :
 	}
 
 	//-- Get the status code that was kept in the status history --
-	public static int LoadRequestStatusCode( int requestCode )
+	public static int LoadRequestStatusCode( int requestId )
 	{
 		return ParseStatusCode( ExecuteScalarString(
-							String.Format( ResourceStrings.GetString( 119665 ), requestCode ), null, null ) );
+							String.Format( ResourceStrings.GetString( 119665 ), requestId ), null, null ) );
 	}
 	
 	public static bool IsStatusClosed( int statusCode )
@@ -518,18 +518,18 @@ internal sealed class RequestStatusData :
 		return false;
 	}
 
-	public static bool IsRequestClosed( int requestCode )
+	public static bool IsRequestClosed( int requestId )
 	{
-		return IsStatusClosed( LoadRequestStatusCode( requestCode ) );
+		return IsStatusClosed( LoadRequestStatusCode( requestId ) );
 	}
 
-	public static int CalculateWaitingTime( int requestCode )
+	public static int CalculateWaitingTime( int requestId )
 	{
 		DataTable requestStatusHistory;
 		long waitingTime = 0;
 
         requestStatusHistory = ExecuteDataTable(
-            string.Format( ResourceStrings.GetString( 119343 ), requestCode ), null );
+            string.Format( ResourceStrings.GetString( 119343 ), requestId ), null );
         for( int index = 0; index < requestStatusHistory.Rows.Count; index++ )
 		{
 			long currentStatusTime = Convert.ToInt64( requestStatusHistory.Rows[ index ][ ResourceStrings.GetString( 118013 ) ] );
@@ -564,15 +564,15 @@ internal sealed class RequestStatusData :
 	}
 
 	//-- Update the request status, add a note and send the notification e-mail --
-	public static bool TryProcessRequest( int requestCode, int statusCode, int category, string mailAddress, out int outNewStatusCode )
+	public static bool TryProcessRequest( int requestId, int statusCode, int authorId, string mailAddress, out int outNewStatusCode )
 	{
 		outNewStatusCode = 0;
 		
 		try
 		{
-			UserRequestDao.UserRequest request = UserRequestDao.LoadRecord( requestCode );
+			UserRequestDao.UserRequest request = UserRequestDao.LoadRecord( requestId );
 
-			RequestRecord dao = ReadRecord( request.Height );
+			RequestRecord previousStatus = ReadRecord( request.Height );
 
 			//-- Init Data --
 			int newStatus = -1;
@@ -595,7 +595,7 @@ internal sealed class RequestStatusData :
 			{
 				request.OpenedTicks = UnixTime.UnixSecondsNow();
 			}
-			request.Rank = CalculateWaitingTime( requestCode );
+			request.Rank = CalculateWaitingTime( requestId );
 			if ( !request.EndTicks.HasValue )
 			{
 				request.EndTicks = request.OpenedTicks;
@@ -608,18 +608,18 @@ internal sealed class RequestStatusData :
 			note.Quantity = string.Concat( new string[] {
 					mailAddress,
 					ResourceStrings.GetString( 116491 ),
-					dao.Title,
+					previousStatus.Title,
 					ResourceStrings.GetString( 116487 ),
 					remark,
 					ResourceStrings.GetString( 116508 )
 				} );
-			note.AccountId = requestCode;
-			note.Category = category;
+			note.AccountId = requestId;
+			note.Category = authorId;
 			note.Level = newStatus;
 			RequestNote.Save( note );
 
 			//-- Send Notification --
-			NotificationMailer.BuildAndSendNotification( requestCode, 4, dao.Title, remark, "", "", "" );
+			NotificationMailer.BuildAndSendNotification( requestId, 4, previousStatus.Title, remark, "", "", "" );
 
 			return true;
 		}

@@ -222,15 +222,15 @@ WHERE R.ID = {0} AND R.OpyId = {1}", requestId, GetTenantId()), null, null);
     /// <summary>
     /// Gives the request to another solver (a deputy, or back to the solver it had), notes why and mails it.
     /// </summary>
-    internal static bool ReassignSolver(int requestId, int solverId, int level, int previousSolverId, int? deputyId, string noteText)
+    internal static bool ReassignSolver(int requestId, int solverId, int solverGroupId, int previousSolverId, int? deputyRecordId, string noteText)
     {
         UserRequest request = LoadRecord(requestId);
         if (request.Id <= 0)
             return false;
 
         string sql = string.Format(@"UPDATE THDRequest SET SolverId = {0}, SolverGroupId = {1}, PreviousSolverId = {2}, DeputyRecordId = {3},
-ChangedAt = {4}, ChangedBy = {5} WHERE ID = {6} AND OpyId = {7}", NullableIntToString(solverId), NullableIntToString(level),
-            NullableIntToString(previousSolverId), NullableIntToString(deputyId), UnixTime.UnixSecondsNow(), GetNullText(), requestId,
+ChangedAt = {4}, ChangedBy = {5} WHERE ID = {6} AND OpyId = {7}", NullableIntToString(solverId), NullableIntToString(solverGroupId),
+            NullableIntToString(previousSolverId), NullableIntToString(deputyRecordId), UnixTime.UnixSecondsNow(), GetNullText(), requestId,
             GetTenantId());
         if (ExecuteNonQuery(sql, null, null) != 1)
             return false;
@@ -258,33 +258,33 @@ ChangedAt = {4}, ChangedBy = {5} WHERE ID = {6} AND OpyId = {7}", NullableIntToS
     /// <summary>
     /// The requests that the deputy record (TDeputy.ID) has taken over.
     /// </summary>
-    internal static List<int> ListIds(int deputyId)
+    internal static List<int> ListIds(int deputyRecordId)
     {
         return GetKeyList(string.Format("SELECT ID FROM THDRequest WHERE DeputyRecordId = {0} AND OpyId = {1} ORDER BY ID",
-            deputyId, GetTenantId()), "ID");
+            deputyRecordId, GetTenantId()), "ID");
     }
 
     /// <summary>
     /// Reminds of the open requests that no solver took by their deadline (notification 6): to the category's
     /// solvers and primary contacts. Adds the reminded requests' ids to userIds and the addresses to userEmails.
     /// </summary>
-    internal static void SendAssignTimeoutReminders(List<string> userIds, List<string> userEmails)
+    internal static void SendAssignTimeoutReminders(List<string> remindedRequestIds, List<string> remindedAddresses)
     {
-        SendReminders(6, "R.SolverId IS NULL AND R.Deadline < {0}", userIds, userEmails);
+        SendReminders(6, "R.SolverId IS NULL AND R.Deadline < {0}", remindedRequestIds, remindedAddresses);
     }
 
     /// <summary>
     /// Reminds of the open requests not closed by their due date (notification 7): to the solver (the category's
     /// solvers when none) and the category's primary contacts. Skips the requests already in userIds.
     /// </summary>
-    internal static void SendCloseTimeoutReminders(List<string> userIds, List<string> userEmails)
+    internal static void SendCloseTimeoutReminders(List<string> remindedRequestIds, List<string> remindedAddresses)
     {
-        SendReminders(7, "R.DueDate < {0}", userIds, userEmails);
+        SendReminders(7, "R.DueDate < {0}", remindedRequestIds, remindedAddresses);
     }
 
     // Mails one reminder to each set of recipients of the open requests that the condition picks (the ones not yet in
     // userIds): the ';'-separated recipients, the number of requests and their list (one "id - subject (time limit)" a line).
-    private static void SendReminders(int notificationType, string condition, List<string> userIds, List<string> userEmails)
+    private static void SendReminders(int notificationType, string condition, List<string> remindedRequestIds, List<string> remindedAddresses)
     {
         string sql = string.Format(@"SELECT R.ID FROM THDRequest R INNER JOIN THDRequestStatus S ON S.ID = R.StatusId
 WHERE S.Code IN ({0}) AND R.OpyId = {1} AND ", RequestStatusData.BuildStatusList(), GetTenantId())
@@ -294,7 +294,7 @@ WHERE S.Code IN ({0}) AND R.OpyId = {1} AND ", RequestStatusData.BuildStatusList
         List<List<UserRequest>> requestSets = new List<List<UserRequest>>();
         foreach (int requestId in GetKeyList(sql, "ID"))
         {
-            if (userIds.Contains(requestId.ToString()))
+            if (remindedRequestIds.Contains(requestId.ToString()))
                 continue;
 
             UserRequest request = LoadRecord(requestId);
@@ -332,11 +332,11 @@ WHERE S.Code IN ({0}) AND R.OpyId = {1} AND ", RequestStatusData.BuildStatusList
             if (NotificationMailer.BuildAndSendNotification(-1, notificationType, recipientSets[i], lines.Count.ToString(), string.Join("\n", lines)))
             {
                 foreach (UserRequest request in requestSets[i])
-                    userIds.Add(request.Id.ToString());
+                    remindedRequestIds.Add(request.Id.ToString());
                 foreach (string address in recipientSets[i].Split(';'))
                 {
-                    if (!userEmails.Contains(address))
-                        userEmails.Add(address);
+                    if (!remindedAddresses.Contains(address))
+                        remindedAddresses.Add(address);
                 }
             }
         }

@@ -256,10 +256,10 @@ internal sealed class InboundMailProcessor
           {
             if (!string.IsNullOrWhiteSpace(ConfigStore.settings.General.DefaultCategoryCode))
             {
-              int subjectCategoryId = RequestCategoryStore.FindIdByCode(ConfigStore.settings.General.DefaultCategoryCode);
-              if (subjectCategoryId != -1)
+              int configuredCategoryId = RequestCategoryStore.FindIdByCode(ConfigStore.settings.General.DefaultCategoryCode);
+              if (configuredCategoryId != -1)
               {
-                request.Width = subjectCategoryId;
+                request.Width = configuredCategoryId;
               }
             }
           }

@@ -180,17 +180,17 @@ internal sealed class AuditEventRepository : DbHelper
 		return DbHelper.ExecuteNonQuery(text, null, null) == IntConstants.Value(1);
 	}
 
-	internal static string APEVGetEventTypeMessage(string psStatus)
+	internal static string APEVGetEventTypeMessage(string levelCode)
 	{
-		if (psStatus == ResourceStrings.GetString(86560))
+		if (levelCode == ResourceStrings.GetString(86560))
 		{
 			return ResourceStrings.GetString(85625);
 		}
-		if (psStatus == ResourceStrings.GetString(85629))
+		if (levelCode == ResourceStrings.GetString(85629))
 		{
 			return ResourceStrings.GetString(84365);
 		}
-		if (psStatus == ResourceStrings.GetString(85631))
+		if (levelCode == ResourceStrings.GetString(85631))
 		{
 			return ResourceStrings.GetString(84357);
 		}
@@ -224,9 +224,9 @@ internal sealed class AuditEventRepository : DbHelper
 		return result;
 	}
 
-	internal static bool AddDatabaseErrorEvent(string first, string second)
+	internal static bool AddDatabaseErrorEvent(string sql, string errorMessage)
 	{
-		string context = ResourceStrings.GetString(84403) + first + ResourceStrings.GetString(84463) + second;
+		string context = ResourceStrings.GetString(84403) + sql + ResourceStrings.GetString(84463) + errorMessage;
 		return AuditEventRepository.AddEvent(IntConstants.Value(13), ResourceStrings.GetString(84449), ResourceStrings.GetString(84226), context);
 	}
 
@@ -264,22 +264,22 @@ internal sealed class AuditEventRepository : DbHelper
 		return AuditEventRepository.AddEvent(IntConstants.Value(28), ResourceStrings.GetString(84197), ResourceStrings.GetString(83980), context);
 	}
 
-	internal static bool AddMailReceivedEvent(string value, string optional)
+	internal static bool AddMailReceivedEvent(string value, string attachment)
 	{
 		string context = ResourceStrings.GetString(83982) + value + ResourceStrings.GetString(83993);
-		if (!string.IsNullOrWhiteSpace(optional))
+		if (!string.IsNullOrWhiteSpace(attachment))
 		{
-			context = context + ResourceStrings.GetString(83995) + optional + ResourceStrings.GetString(83993);
+			context = context + ResourceStrings.GetString(83995) + attachment + ResourceStrings.GetString(83993);
 		}
 		return AuditEventRepository.AddEvent(IntConstants.Value(28), ResourceStrings.GetString(84011), ResourceStrings.GetString(84018), context);
 	}
 
-	internal static bool AddMailSentEvent(string value, string optional)
+	internal static bool AddMailSentEvent(string recipient, string subject)
 	{
-		string context = ResourceStrings.GetString(84059) + value + ResourceStrings.GetString(84089);
-		if (!string.IsNullOrWhiteSpace(optional))
+		string context = ResourceStrings.GetString(84059) + recipient + ResourceStrings.GetString(84089);
+		if (!string.IsNullOrWhiteSpace(subject))
 		{
-			context = context + ResourceStrings.GetString(84091) + optional + ResourceStrings.GetString(84089);
+			context = context + ResourceStrings.GetString(84091) + subject + ResourceStrings.GetString(84089);
 		}
 		return AuditEventRepository.AddEvent(IntConstants.Value(12), ResourceStrings.GetString(84875), ResourceStrings.GetString(84882), context);
 	}
@@ -301,19 +301,19 @@ internal sealed class AuditEventRepository : DbHelper
 		return ResourceStrings.GetString(84794) + DbHelper.BuildTenantFilter("");
 	}
 
-	internal static string BuildEventsQuery(bool includeFirst, bool includeSecond, bool includeThird)
+	internal static string BuildEventsQuery(bool includeInformation, bool includeWarnings, bool includeErrors)
 	{
 		List<string> conditions = new List<string>();
 		string query = AuditEventRepository.GetEventsQuery();
-		if (includeFirst)
+		if (includeInformation)
 		{
 			conditions.Add(ResourceStrings.GetString(84720));
 		}
-		if (includeSecond)
+		if (includeWarnings)
 		{
 			conditions.Add(ResourceStrings.GetString(84722));
 		}
-		if (includeThird)
+		if (includeErrors)
 		{
 			conditions.Add(ResourceStrings.GetString(84492));
 		}

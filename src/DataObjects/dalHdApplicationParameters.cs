@@ -478,8 +478,8 @@ internal sealed class HelpDeskSettings : DbHelper
     /// <param name="kind">  Command kind  </param>
     /// <param name="category">  application parameter category  </param>
     /// <param name="name">  application parameter name  </param>
-    /// <param name="description">  application parameter description  </param>
-    internal static int FindIdByNameAndRemarks(int kind, int category, string name, string description)
+    /// <param name="remarks">  application parameter remarks  </param>
+    internal static int FindIdByNameAndRemarks(int kind, int category, string name, string remarks)
     {
         string sqlCommand = ResourceStrings.GetString(94604);
 
@@ -488,9 +488,9 @@ internal sealed class HelpDeskSettings : DbHelper
             sqlCommand += string.Format(ResourceStrings.GetString(94698), EscapeSqlText(name));
         }
 
-        if (description != "")
+        if (remarks != "")
         {
-            sqlCommand += string.Format(ResourceStrings.GetString(94477), EscapeSqlText(description));
+            sqlCommand += string.Format(ResourceStrings.GetString(94477), EscapeSqlText(remarks));
         }
 
         sqlCommand += DbHelper.BuildTenantFilter("");

@@ -260,9 +260,9 @@ internal class DbHelper {
         return strSQL;
     }
 
-    internal static string BuildTenantFilter(string whereValue = "") {
+    internal static string BuildTenantFilter(string tableAlias = "") {
 
-        string strSing = "";
+        string filter = "";
 
 
 
@@ -271,16 +271,16 @@ internal class DbHelper {
 
 
 
-            if (String.IsNullOrWhiteSpace(whereValue)) {
-                strSing = string.Format(ResourceStrings.GetString(90594), GetTenantId());
+            if (String.IsNullOrWhiteSpace(tableAlias)) {
+                filter = string.Format(ResourceStrings.GetString(90594), GetTenantId());
             } else {
-                strSing = string.Format(ResourceStrings.GetString(91088), whereValue, GetTenantId());
+                filter = string.Format(ResourceStrings.GetString(91088), tableAlias, GetTenantId());
             }
 
 
         }
 
-        return strSing;
+        return filter;
 
     }
 
@@ -447,15 +447,15 @@ internal class DbHelper {
         return 0;
     }
 
-    internal static string BuildSelectById(string strTemp, int intTemp) {
+    internal static string BuildSelectById(string tableName, int id) {
 
-        string strSQL = ResourceStrings.GetString(72740) + strTemp
+        string strSQL = ResourceStrings.GetString(72740) + tableName
             + ResourceStrings.GetString(73387)
 
-            + strTemp
+            + tableName
             + ResourceStrings.GetString(73219)
 
-            + string.Format(ResourceStrings.GetString(73245), strTemp, intTemp);
+            + string.Format(ResourceStrings.GetString(73245), tableName, id);
 
 
         if (GetTenantId() > 0) {
@@ -466,8 +466,8 @@ internal class DbHelper {
     }
 
 
-    internal static bool RecordExists(string nameValue, int countValue) {
-        return ExecuteNonQuery(ResourceStrings.GetString(73284) + nameValue + ResourceStrings.GetString(73333) + string.Format(ResourceStrings.GetString(71818), nameValue, countValue), null, null) >= 0;
+    internal static bool RecordExists(string tableName, int id) {
+        return ExecuteNonQuery(ResourceStrings.GetString(73284) + tableName + ResourceStrings.GetString(73333) + string.Format(ResourceStrings.GetString(71818), tableName, id), null, null) >= 0;
     }
 
     internal static void CloseReader(DbDataReader sdr) {
@@ -657,7 +657,7 @@ internal class DbHelper {
 
     }
 
-    internal static object ExecuteReaderValue(string strSql, int swidth, DbConnection conn, DbTransaction trans) {
+    internal static object ExecuteReaderValue(string strSql, int columnIndex, DbConnection conn, DbTransaction trans) {
 
 
         if (strSql.Trim().Length == 0) {
@@ -682,7 +682,7 @@ internal class DbHelper {
             using (DbCommand cmd = CreateCommandWithTransaction(strSql, conn, trans))
             using (DbDataReader dr = cmd.ExecuteReader()) {
                 if (dr.Read()) {
-                    return dr.GetValue(swidth);
+                    return dr.GetValue(columnIndex);
                 } else {
                     return null;
                 }

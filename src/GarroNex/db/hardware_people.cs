@@ -317,16 +317,16 @@ internal sealed class PersonStore : DbHelper
 		return ExecuteNonQuery(string.Format(sqlFormat, values) + BuildTenantFilter(""), null, null, CreateParameter("PersNo", record.ReferenceNumber), CreateParameter("UserGroup", record.Group)) >= 0;
 	}
 
-	internal static int FindIdByEmailOrName(int mode, int parentId, string filterValue, string nameValue, string keyValue)
+	internal static int FindIdByEmailOrName(int mode, int excludedId, string firstName, string lastName, string email)
 	{
 		int result = -1;
 		string sql = "";
-		if (!string.IsNullOrWhiteSpace(keyValue))
+		if (!string.IsNullOrWhiteSpace(email))
 		{
-			sql = ResourceStrings.GetString(81079) + TrimAndEscapeQuotes(keyValue) + ResourceStrings.GetString(80922);
+			sql = ResourceStrings.GetString(81079) + TrimAndEscapeQuotes(email) + ResourceStrings.GetString(80922);
 			if (mode == 3)
 			{
-				sql += string.Format(ResourceStrings.GetString(81619), parentId);
+				sql += string.Format(ResourceStrings.GetString(81619), excludedId);
 			}
 			sql += BuildTenantFilter("");
 			result = ExecuteScalarIntOrDefault(sql, null, null, -1);
@@ -335,18 +335,18 @@ internal sealed class PersonStore : DbHelper
 				return result;
 			}
 		}
-		sql = ResourceStrings.GetString(81420) + TrimAndEscapeQuotes(nameValue) + ResourceStrings.GetString(80922);
-		if (!string.IsNullOrWhiteSpace(filterValue))
+		sql = ResourceStrings.GetString(81420) + TrimAndEscapeQuotes(lastName) + ResourceStrings.GetString(80922);
+		if (!string.IsNullOrWhiteSpace(firstName))
 		{
-			sql = sql + ResourceStrings.GetString(77213) + TrimAndEscapeQuotes(filterValue) + ResourceStrings.GetString(80922);
+			sql = sql + ResourceStrings.GetString(77213) + TrimAndEscapeQuotes(firstName) + ResourceStrings.GetString(80922);
 		}
-		if (!string.IsNullOrWhiteSpace(keyValue))
+		if (!string.IsNullOrWhiteSpace(email))
 		{
-			sql = sql + ResourceStrings.GetString(77245) + TrimAndEscapeQuotes(keyValue) + ResourceStrings.GetString(80922);
+			sql = sql + ResourceStrings.GetString(77245) + TrimAndEscapeQuotes(email) + ResourceStrings.GetString(80922);
 		}
 		if (mode == 3)
 		{
-			sql += string.Format(ResourceStrings.GetString(81619), parentId);
+			sql += string.Format(ResourceStrings.GetString(81619), excludedId);
 		}
 		sql += BuildTenantFilter("");
 		result = ExecuteScalarIntOrDefault(sql, null, null, -1);
@@ -362,47 +362,47 @@ internal sealed class PersonStore : DbHelper
 		return ExecuteScalarString(ResourceStrings.GetString(76997) + string.Format(ResourceStrings.GetString(76812), id), null, null);
 	}
 
-	public static List<string> ListSolverEmails(int personId, int? filterId)
+	public static List<string> ListSolverEmails(int categoryId, int? solverGroupId)
 	{
-		return ListEmailsByKind(personId, Convert.ToChar(ResourceStrings.GetString(76877)), filterId);
+		return ListEmailsByKind(categoryId, Convert.ToChar(ResourceStrings.GetString(76877)), solverGroupId);
 	}
 
-	public static List<string> ListManagerEmails(int personId)
+	public static List<string> ListManagerEmails(int categoryId)
 	{
-		return ListEmailsByKind(personId, Convert.ToChar(ResourceStrings.GetString(76872)), null);
+		return ListEmailsByKind(categoryId, Convert.ToChar(ResourceStrings.GetString(76872)), null);
 	}
 
-	public static List<string> ListUserEmails(int personId)
+	public static List<string> ListUserEmails(int categoryId)
 	{
-		return ListEmailsByKind(personId, Convert.ToChar(ResourceStrings.GetString(76880)), null);
+		return ListEmailsByKind(categoryId, Convert.ToChar(ResourceStrings.GetString(76880)), null);
 	}
 
-	private static List<string> ListEmailsByKind(int personId, char kind, int? filterId = null)
+	private static List<string> ListEmailsByKind(int categoryId, char kind, int? solverGroupId = null)
 	{
-		string column = "";
+		string roleCode = "";
 		if (kind.ToString() == ResourceStrings.GetString(76882) || kind.ToString() == ResourceStrings.GetString(76908))
 		{
-			column = ResourceStrings.GetString(76882);
+			roleCode = ResourceStrings.GetString(76882);
 		}
 		else if (kind.ToString() == ResourceStrings.GetString(76910))
 		{
-			column = ResourceStrings.GetString(76906);
+			roleCode = ResourceStrings.GetString(76906);
 		}
 		string sql = string.Concat(new string[] {
 			ResourceStrings.GetString(76900),
-			column,
+			roleCode,
 			ResourceStrings.GetString(77600),
-			string.Format(ResourceStrings.GetString(77629), personId),
+			string.Format(ResourceStrings.GetString(77629), categoryId),
 			ResourceStrings.GetString(77678),
 			kind.ToString(),
 			ResourceStrings.GetString(77506)});
-		if (filterId.HasValue)
+		if (solverGroupId.HasValue)
 		{
-			sql += string.Format(ResourceStrings.GetString(77534), filterId.Value);
+			sql += string.Format(ResourceStrings.GetString(77534), solverGroupId.Value);
 		}
-		List<string> codes = GetColumnValues(sql, ResourceStrings.GetString(77563));
-		codes.RemoveAll(value => string.IsNullOrEmpty(value));
-		return codes;
+		List<string> emails = GetColumnValues(sql, ResourceStrings.GetString(77563));
+		emails.RemoveAll(value => string.IsNullOrEmpty(value));
+		return emails;
 	}
 
 	internal static string LoadDisplayName(int personId)

@@ -10,7 +10,7 @@ using System.Linq;
 
 internal sealed class ImapInbox : MailRetriever
 {
-    internal ImapInbox(ConnectionSettings paramConn, bool isValidationOnly) : base(ProtocolTypeEnum.Imap, paramConn, AppDomain.CurrentDomain.BaseDirectory, isValidationOnly) { }
+    internal ImapInbox(ConnectionSettings paramConn, bool protocolLog) : base(ProtocolTypeEnum.Imap, paramConn, AppDomain.CurrentDomain.BaseDirectory, protocolLog) { }
 
     public override List<Email> GetEmails()
     {

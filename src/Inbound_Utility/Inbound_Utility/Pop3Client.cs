@@ -10,7 +10,7 @@ using System.Linq;
 
 internal sealed class Pop3Mailbox : MailRetriever
 {
-    internal Pop3Mailbox(ConnectionSettings paramConn, bool isValidationOnly) : base(ProtocolTypeEnum.Pop3, paramConn, AppDomain.CurrentDomain.BaseDirectory, isValidationOnly) { }
+    internal Pop3Mailbox(ConnectionSettings paramConn, bool protocolLog) : base(ProtocolTypeEnum.Pop3, paramConn, AppDomain.CurrentDomain.BaseDirectory, protocolLog) { }
 
     public override List<Email> GetEmails()
     {

@@ -257,16 +257,16 @@ internal sealed class AttachmentRepository : DbHelper
 
 	#region Query
 
-    internal static int CountByFileNameAndPath(int iJournalNumber, int iImportanceLevelType, string sAlternateSystemName, string sSystemIdentifier)
+    internal static int CountByFileNameAndPath(int kind, int excludedId, string fileName, string path)
     {
         string strSqlCommand = ResourceStrings.GetString(90914);
-        if (sAlternateSystemName != "")
-            strSqlCommand += string.Format(ResourceStrings.GetString(90760), EscapeSqlText(sAlternateSystemName));
-        if (sSystemIdentifier != "")
-            strSqlCommand += string.Format(ResourceStrings.GetString(90800), EscapeSqlText(sSystemIdentifier));
+        if (fileName != "")
+            strSqlCommand += string.Format(ResourceStrings.GetString(90760), EscapeSqlText(fileName));
+        if (path != "")
+            strSqlCommand += string.Format(ResourceStrings.GetString(90800), EscapeSqlText(path));
         strSqlCommand += BuildTenantFilter("");
-        if (iJournalNumber == 3)
-            strSqlCommand += string.Format(ResourceStrings.GetString(90841), iImportanceLevelType);
+        if (kind == 3)
+            strSqlCommand += string.Format(ResourceStrings.GetString(90841), excludedId);
         return ExecuteScalarInt(strSqlCommand, null);
     }
 	#endregion

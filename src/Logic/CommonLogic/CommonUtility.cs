@@ -90,14 +90,14 @@ internal sealed class NotificationMailer
     }
 
     /// <summary>
-    /// Gets the value of a tagged parameter in the body.
+    /// Gets the value of a tagged parameter in the text.
     /// </summary>
-    /// <param name="body">Email Body</param>
-    /// <param name="param">Body's parameter</param>
+    /// <param name="text">The text searched, a mail subject</param>
+    /// <param name="tagName">The tag's name</param>
     /// <returns>The parameter's value, or an empty string if it is not found.</returns>
-    internal static string ExtractTaggedValue(string body, string param)
+    internal static string ExtractTaggedValue(string text, string tagName)
     {
-        if (string.IsNullOrWhiteSpace(body) || string.IsNullOrWhiteSpace(param))
+        if (string.IsNullOrWhiteSpace(text) || string.IsNullOrWhiteSpace(tagName))
         {
             return "";
         }
@@ -105,25 +105,25 @@ internal sealed class NotificationMailer
         string tag = ResourceStrings.GetString(87122);
         string valueMarker = ResourceStrings.GetString(87139);
 
-        int paramStart = body.IndexOf(tag + param, StringComparison.OrdinalIgnoreCase);
+        int paramStart = text.IndexOf(tag + tagName, StringComparison.OrdinalIgnoreCase);
         if (paramStart < 0)
         {
             return "";
         }
 
-        int paramEnd = body.IndexOf(tag, paramStart + tag.Length, StringComparison.OrdinalIgnoreCase);
+        int paramEnd = text.IndexOf(tag, paramStart + tag.Length, StringComparison.OrdinalIgnoreCase);
         if (paramEnd <= 0)
         {
             return "";
         }
 
-        int valueStart = body.IndexOf(valueMarker, paramStart, StringComparison.OrdinalIgnoreCase);
+        int valueStart = text.IndexOf(valueMarker, paramStart, StringComparison.OrdinalIgnoreCase);
         if (valueStart <= 0 || valueStart >= paramEnd)
         {
             return "";
         }
 
-        return body.Substring(valueStart + valueMarker.Length, paramEnd - valueStart - valueMarker.Length);
+        return text.Substring(valueStart + valueMarker.Length, paramEnd - valueStart - valueMarker.Length);
     }
 
     /// <summary>
@@ -167,13 +167,13 @@ internal sealed class NotificationMailer
 
         if (detail.Request.StartTicks.HasValue)
         {
-            DateTime startDate = UnixTime.FromUnixSeconds(detail.Request.StartTicks.Value);
-            generatedBody = generatedBody.Replace(ResourceStrings.GetString(87891), EncodeValue(startDate.ToString(ResourceStrings.GetString(87933), DateTimeFormatInfo.CurrentInfo), html));
+            DateTime deadline = UnixTime.FromUnixSeconds(detail.Request.StartTicks.Value);
+            generatedBody = generatedBody.Replace(ResourceStrings.GetString(87891), EncodeValue(deadline.ToString(ResourceStrings.GetString(87933), DateTimeFormatInfo.CurrentInfo), html));
         }
         if (detail.Request.Amount.HasValue)
         {
-            DateTime amountDate = UnixTime.FromUnixSeconds(detail.Request.Amount.Value);
-            generatedBody = generatedBody.Replace(ResourceStrings.GetString(87935), EncodeValue(amountDate.ToString(ResourceStrings.GetString(87933), DateTimeFormatInfo.CurrentInfo), html));
+            DateTime dueDate = UnixTime.FromUnixSeconds(detail.Request.Amount.Value);
+            generatedBody = generatedBody.Replace(ResourceStrings.GetString(87935), EncodeValue(dueDate.ToString(ResourceStrings.GetString(87933), DateTimeFormatInfo.CurrentInfo), html));
         }
 
         generatedBody = generatedBody.Replace(ResourceStrings.GetString(87689), EncodeValue(detail.Request.Location, html));

@@ -43,10 +43,10 @@ internal sealed class ResourceLoader
             try
             {
                 ConnectionFactory.SetConnectionString(ConfigStore.settings.Database.ConnectionString);
-                List<string> userIds = new List<string>();
-                List<string> userEmails = new List<string>();
-                UserRequestDao.SendAssignTimeoutReminders(userIds, userEmails);
-                UserRequestDao.SendCloseTimeoutReminders(userIds, userEmails);
+                List<string> remindedRequestIds = new List<string>();
+                List<string> remindedAddresses = new List<string>();
+                UserRequestDao.SendAssignTimeoutReminders(remindedRequestIds, remindedAddresses);
+                UserRequestDao.SendCloseTimeoutReminders(remindedRequestIds, remindedAddresses);
             }
             finally
             {

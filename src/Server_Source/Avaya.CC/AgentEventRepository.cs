@@ -8,9 +8,9 @@ internal sealed class AgentEventRepository : DbHelper
 
 	internal static bool IsEnabled = true;
 
-	internal static AgentEventData CreateAgentEvent(bool useDefaults = false)
+	internal static AgentEventData CreateAgentEvent(bool fillSampleValues = false)
 	{
-		return DbHelper.FillStructFields<AgentEventData>(useDefaults);
+		return DbHelper.FillStructFields<AgentEventData>(fillSampleValues);
 	}
 
 	internal static AgentEventData LoadAgentEvent(int id)
@@ -186,13 +186,13 @@ internal sealed class AgentEventRepository : DbHelper
 		return command;
 	}
 
-	internal static int CountAgentEvents(int mode, int value)
+	internal static int CountAgentEvents(int mode, int excludedId)
 	{
 		string sql = ResourceStrings.GetString(69384);
 		sql += DbHelper.BuildTenantFilter("");
 		if (mode == 3)
 		{
-			sql += string.Format(ResourceStrings.GetString(69470), value);
+			sql += string.Format(ResourceStrings.GetString(69470), excludedId);
 		}
 		return DbHelper.ExecuteScalarInt(sql, null);
 	}

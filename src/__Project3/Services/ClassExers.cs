@@ -85,10 +85,10 @@ internal sealed class MimePart
                 {
                     continue;
                 }
-                String strTaskName = strLine.Substring(0, colonIndex);
-                String strTaskValue = strLine.Substring(colonIndex + 1);
-                this.headers.Add(strTaskName, strTaskValue);
-                lastHeaderName = strTaskName;
+                String headerName = strLine.Substring(0, colonIndex);
+                String headerValue = strLine.Substring(colonIndex + 1);
+                this.headers.Add(headerName, headerValue);
+                lastHeaderName = headerName;
             }
             else
             {

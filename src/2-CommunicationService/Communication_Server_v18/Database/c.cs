@@ -30,9 +30,9 @@ internal sealed class DeputyRepository : DbHelper
         internal DbHelper.EmailRecord RecordAuditInfo;
     }
 
-    internal static Record NewRecord(bool Load = false)
+    internal static Record NewRecord(bool fillSampleValues = false)
     {
-        Record ret = DbHelper.FillStructFields<Record>(Load);
+        Record ret = DbHelper.FillStructFields<Record>(fillSampleValues);
         ret.Title = ResourceStrings.GetString(23687);
         ret.Category = ResourceStrings.GetString(23687);
         return ret;
@@ -306,41 +306,41 @@ internal sealed class DeputyRepository : DbHelper
         return recordInfo;
     }
 
-    internal static bool IsTodayRecorded(int deputyID, int buildingID)
+    internal static bool IsTodayRecorded(int categoryId, int solverId)
     {
         long today = UnixTime.ToUnixSeconds(DateTime.Now.Date);
-        return (DbHelper.ExecuteScalarInt(string.Format(ResourceStrings.GetString(45985), today, today, deputyID, buildingID), null) == 1);
+        return (DbHelper.ExecuteScalarInt(string.Format(ResourceStrings.GetString(45985), today, today, categoryId, solverId), null) == 1);
     }
 
-    internal static List<int> ListOpenRequestIds(int deputyID, int buildingID)
+    internal static List<int> ListOpenRequestIds(int categoryId, int solverId)
     {
-        return DbHelper.GetKeyList(string.Format(ResourceStrings.GetString(45907), deputyID, buildingID, RequestStatusData.BuildStatusList()), ResourceStrings.GetString(44534));
+        return DbHelper.GetKeyList(string.Format(ResourceStrings.GetString(45907), categoryId, solverId, RequestStatusData.BuildStatusList()), ResourceStrings.GetString(44534));
     }
 
-    internal static int CountMatching(int mode, int buildingID, long checkinTime, long checkoutTime, int eventID)
+    internal static int CountMatching(int mode, int excludedId, long validFrom, long validTo, int deputyId)
     {
         string sql = ResourceStrings.GetString(44317);
 
-        if (checkinTime != -1)
+        if (validFrom != -1)
         {
-            sql += string.Format(ResourceStrings.GetString(44410), checkinTime);
+            sql += string.Format(ResourceStrings.GetString(44410), validFrom);
         }
 
-        if (checkoutTime != -1)
+        if (validTo != -1)
         {
-            sql += string.Format(ResourceStrings.GetString(45012), checkoutTime);
+            sql += string.Format(ResourceStrings.GetString(45012), validTo);
         }
 
-        if (eventID != -1)
+        if (deputyId != -1)
         {
-            sql += string.Format(ResourceStrings.GetString(45054), eventID);
+            sql += string.Format(ResourceStrings.GetString(45054), deputyId);
         }
 
         sql += DbHelper.BuildTenantFilter("");
 
         if (mode == 3)
         {
-            sql += string.Format(ResourceStrings.GetString(44852), buildingID);
+            sql += string.Format(ResourceStrings.GetString(44852), excludedId);
         }
 
         return DbHelper.ExecuteScalarInt(sql, null);

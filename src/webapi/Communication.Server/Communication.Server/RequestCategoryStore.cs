@@ -83,16 +83,16 @@ internal sealed class RequestCategoryStore : DbHelper
         internal System.Nullable<int> DisplayOrder;
     }
 
-    internal static RequestRecord NewRecord(bool GetAll = false)
+    internal static RequestRecord NewRecord(bool initialize = false)
     {
-        var temp = FillStructFields<RequestRecord>(GetAll);
+        var temp = FillStructFields<RequestRecord>(initialize);
         temp.Category = ResourceStrings.GetString(90728);
         return temp;
     }
 
-    internal static RequestRecord FindById(int RequestId)
+    internal static RequestRecord FindById(int id)
     {
-        List<RequestRecord> ls = QueryRecords(AppendSuffix(ResourceStrings.GetString(90730)) + ResourceStrings.GetString(73098) + RequestId.ToString());
+        List<RequestRecord> ls = QueryRecords(AppendSuffix(ResourceStrings.GetString(90730)) + ResourceStrings.GetString(73098) + id.ToString());
         if (ls.Count > 0)
         {
             return ls[0];
@@ -329,9 +329,9 @@ internal sealed class RequestCategoryStore : DbHelper
         return MyValue;
     }
 
-    internal static string GetCategoryTypeName(int CodeType)
+    internal static string GetCategoryTypeName(int categoryType)
     {
-        switch (CodeType)
+        switch (categoryType)
         {
             case 0:
                 return ResourceStrings.GetString(65675);
@@ -346,28 +346,28 @@ internal sealed class RequestCategoryStore : DbHelper
         }
     }
 
-    internal static int ParseCategoryType(string CodeType)
+    internal static int ParseCategoryType(string categoryTypeName)
     {
-        if (CodeType == ResourceStrings.GetString(81085))
+        if (categoryTypeName == ResourceStrings.GetString(81085))
         {
             return 0;
         }
-        if (CodeType == ResourceStrings.GetString(79999))
+        if (categoryTypeName == ResourceStrings.GetString(79999))
         {
             return 1;
         }
-        if (CodeType == ResourceStrings.GetString(79990))
+        if (categoryTypeName == ResourceStrings.GetString(79990))
         {
             return 2;
         }
-        if (CodeType == ResourceStrings.GetString(80777))
+        if (categoryTypeName == ResourceStrings.GetString(80777))
         {
             return 3;
         }
         return 0;
     }
 
-    internal static string GetDisplayText(string PriorityType)
+    internal static string GetDisplayText(string statusCode)
     {
         return "";
     }
@@ -383,21 +383,21 @@ internal sealed class RequestCategoryStore : DbHelper
         return myBackValue;
     }
 
-    internal static int CountByNameAndCode(int CodeType, int RecordId, string Filter, string Extra)
+    internal static int CountByNameAndCode(int kind, int excludedId, string name, string code)
     {
         string MySql = ResourceStrings.GetString(80818);
-        if (Filter != "")
+        if (name != "")
         {
-            MySql = MySql + ResourceStrings.GetString(78226) + Filter + ResourceStrings.GetString(78257);
+            MySql = MySql + ResourceStrings.GetString(78226) + name + ResourceStrings.GetString(78257);
         }
-        if (Extra != "")
+        if (code != "")
         {
-            MySql = MySql + string.Format(ResourceStrings.GetString(78258), Extra);
+            MySql = MySql + string.Format(ResourceStrings.GetString(78258), code);
         }
         MySql = MySql + BuildTenantFilter("");
-        if (CodeType == 3)
+        if (kind == 3)
         {
-            MySql = MySql + string.Format(ResourceStrings.GetString(78316), RecordId);
+            MySql = MySql + string.Format(ResourceStrings.GetString(78316), excludedId);
         }
         return ExecuteScalarInt(MySql, null);
     }
@@ -407,9 +407,9 @@ internal sealed class RequestCategoryStore : DbHelper
         return ExecuteScalarInt(string.Format(ResourceStrings.GetString(78200), Code), null);
     }
 
-    internal static string GetNameById(int CodeType)
+    internal static string GetNameById(int categoryId)
     {
-        return ExecuteScalarString(string.Format(ResourceStrings.GetString(77824), CodeType), null, null);
+        return ExecuteScalarString(string.Format(ResourceStrings.GetString(77824), categoryId), null, null);
     }
 
     internal static List<KeyValuePair<int, string>> LoadLookupPairs()
@@ -427,8 +427,8 @@ internal sealed class RequestCategoryStore : DbHelper
         return myBackValue;
     }
 
-    public static System.Nullable<int> FindTimeToSolve(int CaseType)
+    public static System.Nullable<int> FindTimeToSolve(int categoryId)
     {
-        return TryExecuteScalarInt(ResourceStrings.GetString(76480) + string.Format(ResourceStrings.GetString(76342), CaseType), null, null, default(System.Nullable<int>));
+        return TryExecuteScalarInt(ResourceStrings.GetString(76480) + string.Format(ResourceStrings.GetString(76342), categoryId), null, null, default(System.Nullable<int>));
     }
 }

@@ -42,9 +42,9 @@ internal static class ConnectionFactory
 		return dbConnection;
 	}
 
-	internal static bool TestConnection(out string box)
+	internal static bool TestConnection(out string errorMessage)
 	{
-		box = string.Empty;
+		errorMessage = string.Empty;
 		DbConnection dbConnection = CreateDefaultConnection();
 		_ = dbConnection.ConnectionTimeout;
 		try
@@ -65,7 +65,7 @@ internal static class ConnectionFactory
 		}
 		catch (Exception ex)
 		{
-			box = dbConnection.ConnectionString + Environment.NewLine + Environment.NewLine + ex.Message;
+			errorMessage = dbConnection.ConnectionString + Environment.NewLine + Environment.NewLine + ex.Message;
 		}
 		finally
 		{
@@ -74,11 +74,11 @@ internal static class ConnectionFactory
 		return false;
 	}
 
-	internal static void CloseConnection(DbConnection tc)
+	internal static void CloseConnection(DbConnection connection)
 	{
-		if (tc != null)
+		if (connection != null)
 		{
-			tc.Close();
+			connection.Close();
 		}
 	}
 }

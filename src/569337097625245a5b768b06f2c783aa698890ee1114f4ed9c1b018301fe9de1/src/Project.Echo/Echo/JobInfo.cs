@@ -12,21 +12,21 @@ internal sealed class DatabaseContext
 
 	internal static string LastError = "";
 
-	private DatabaseContext(bool async = true)
+	private DatabaseContext(bool openConnection = true)
 	{
-		if (async)
+		if (openConnection)
 		{
 			connection = ConnectionFactory.OpenDefaultConnection();
 		}
 	}
 
-	internal static DatabaseContext GetInstance(bool async = true)
+	internal static DatabaseContext GetInstance(bool openConnection = true)
 	{
 		lock (syncRoot)
 		{
 			if (instance == null)
 			{
-				instance = new DatabaseContext(async);
+				instance = new DatabaseContext(openConnection);
 			}
 		}
 		return instance;
@@ -53,12 +53,12 @@ internal sealed class DatabaseContext
 		}
 	}
 
-	internal int GetLastKey(string filter)
+	internal int GetLastKey(string tableName)
 	{
 		try
 		{
 			string sql = ResourceStrings.GetString(82160) + ResourceStrings.GetString(82034);
-			return DbHelper.TryExecuteScalarInt(sql, connection, null, null, DbHelper.CreateParameter("TableName", filter)).GetValueOrDefault(-1);
+			return DbHelper.TryExecuteScalarInt(sql, connection, null, null, DbHelper.CreateParameter("TableName", tableName)).GetValueOrDefault(-1);
 		}
 		catch (Exception ex)
 		{
@@ -67,12 +67,12 @@ internal sealed class DatabaseContext
 		}
 	}
 
-	internal int IncrementCounterAndLock(string ip)
+	internal int IncrementCounterAndLock(string tableName)
 	{
-		return IncrementCounter(ip, System.Net.Dns.GetHostName());
+		return IncrementCounter(tableName, System.Net.Dns.GetHostName());
 	}
 
-	internal int IncrementCounter(string ip, string hostname = "")
+	internal int IncrementCounter(string tableName, string hostname = "")
 	{
 		lock (syncRoot)
 		{
@@ -88,7 +88,7 @@ internal sealed class DatabaseContext
 
 				reader = DbHelper.ExecuteReader(
 					ResourceStrings.GetString(82863)
-					, dbTransaction.Connection, dbTransaction, true, DbHelper.CreateParameter("TableName", ip)
+					, dbTransaction.Connection, dbTransaction, true, DbHelper.CreateParameter("TableName", tableName)
 					);
 
 				if (reader.Read() && !reader.IsDBNull(0))
@@ -107,7 +107,7 @@ internal sealed class DatabaseContext
 							(num < 1) ? 1 : num,
 							(hostname == "") ? ResourceStrings.GetString(97354) : ResourceStrings.GetString(97636),
 							DbHelper.QuoteOrNull(hostname)
-							), dbTransaction.Connection, dbTransaction, DbHelper.CreateParameter("TableName", ip)
+							), dbTransaction.Connection, dbTransaction, DbHelper.CreateParameter("TableName", tableName)
 						);
 					return num;
 				}
@@ -122,7 +122,7 @@ internal sealed class DatabaseContext
 						newKey,
 						(hostname == "") ? ResourceStrings.GetString(97354) : ResourceStrings.GetString(97636),
 						DbHelper.QuoteOrNull(hostname)
-						), dbTransaction.Connection, dbTransaction, DbHelper.CreateParameter("TableName", ip)
+						), dbTransaction.Connection, dbTransaction, DbHelper.CreateParameter("TableName", tableName)
 					);
 				num = 1;
 				return num;
@@ -152,9 +152,9 @@ internal sealed class DatabaseContext
 		}
 	}
 
-	internal bool SetLastKey(string ip, int last_key)
+	internal bool SetLastKey(string tableName, int lastKey)
 	{
-		DbHelper.ExecuteNonQuery(string.Format(ResourceStrings.GetString(96637), last_key), connection, null, DbHelper.CreateParameter("TableName", ip));
+		DbHelper.ExecuteNonQuery(string.Format(ResourceStrings.GetString(96637), lastKey), connection, null, DbHelper.CreateParameter("TableName", tableName));
 		return true;
 	}
 }

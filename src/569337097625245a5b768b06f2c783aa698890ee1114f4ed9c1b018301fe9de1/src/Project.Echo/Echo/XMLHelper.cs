@@ -22,14 +22,14 @@ internal sealed class StringHelpers
 		return Regex.Replace(str, ResourceStrings.GetString(97258), ResourceStrings.GetString(97255));
 	}
 
-	internal static string ReplaceSelectClause(string itemsStr, string listNodeName)
+	internal static string ReplaceSelectClause(string sql, string selectClause)
 	{
-		string text = itemsStr;
-		int num = itemsStr.IndexOf(ResourceStrings.GetString(97249), StringComparison.OrdinalIgnoreCase);
-		if (num > 0)
+		string text = sql;
+		int whereIndex = sql.IndexOf(ResourceStrings.GetString(97249), StringComparison.OrdinalIgnoreCase);
+		if (whereIndex > 0)
 		{
-			text = itemsStr.Substring(num);
-			text = listNodeName + ResourceStrings.GetString(97279) + text;
+			text = sql.Substring(whereIndex);
+			text = selectClause + ResourceStrings.GetString(97279) + text;
 		}
 		return text;
 	}

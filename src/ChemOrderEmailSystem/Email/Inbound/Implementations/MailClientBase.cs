@@ -46,15 +46,15 @@ internal partial class MailRetriever : MailSourceBase
     /// </summary>
     /// <param name="pProtocolType">ProtocolType (Pop3 or IMAP)</param>
     /// <param name="pConnectOption">Mail Connection Information Objcect</param>
-    /// <param name="pLogFileFullUrl">the log of POP3/IMAP file path</param>
+    /// <param name="pLogFolder">the folder of the POP3/IMAP log file</param>
     /// <param name="pProtocolLog">Save the log of POP3/IMAP was or not</param>
-    internal MailRetriever(ProtocolTypeEnum pProtocolType, ConnectionSettings pConnectOption, string pLogFileFullUrl, bool pProtocolLog)
+    internal MailRetriever(ProtocolTypeEnum pProtocolType, ConnectionSettings pConnectOption, string pLogFolder, bool pProtocolLog)
     {
         this._protocolType = pProtocolType;
         this._connect = pConnectOption;
         this._protocolLog = pProtocolLog;
         this._protocolLogStream = null; //lazy initialize
-        this._logFolder = pLogFileFullUrl;
+        this._logFolder = pLogFolder;
         this.mailClient = CreateMailService(_protocolType);
         this.LastError = "";
     }
@@ -306,13 +306,13 @@ internal partial class MailRetriever : MailSourceBase
     /// </summary>
     /// <param name="pProtocolType"></param>
     /// <param name="pConnect"></param>
-    /// <param name="pTimeoutSecond"></param>
+    /// <param name="pTimeoutMilliseconds"></param>
     /// <param name="psErrMsg"></param>
     /// <returns></returns>
     internal static bool TestConnection(
         ProtocolTypeEnum pProtocolType,
         ConnectionSettings pConnect,
-        short pTimeoutSecond,
+        short pTimeoutMilliseconds,
         out string psErrMsg
     )
     {
@@ -335,7 +335,7 @@ internal partial class MailRetriever : MailSourceBase
                 return false;
             }
 
-            myMailHelper.SetTimeout(pTimeoutSecond);
+            myMailHelper.SetTimeout(pTimeoutMilliseconds);
 
             if (!myMailHelper.Connect())
             {
@@ -405,11 +405,11 @@ internal partial class MailRetriever : MailSourceBase
     /// <summary>
     /// Set a time value for connection timeout
     /// </summary>
-    /// <param name="second"></param>
-    public void SetTimeout(short second)
+    /// <param name="milliseconds"></param>
+    public void SetTimeout(short milliseconds)
     {
         #pragma warning disable S2259
-        mailClient.Timeout = second;
+        mailClient.Timeout = milliseconds;
     }
 
     /// <summary>

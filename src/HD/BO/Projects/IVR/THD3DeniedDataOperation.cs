@@ -14,9 +14,9 @@ internal sealed class RequestPriorityData : DbHelper
     /// <summary>
     /// Allocates an empty RequestPriorityRecord and sets its default code
     /// </summary>
-    internal static RequestPriorityRecord CreateRequestPriority(bool initializeRecordAuditInfo = false)
+    internal static RequestPriorityRecord CreateRequestPriority(bool initialize = false)
     {
-        RequestPriorityRecord objectInfo = FillStructFields<RequestPriorityRecord>(initializeRecordAuditInfo);
+        RequestPriorityRecord objectInfo = FillStructFields<RequestPriorityRecord>(initialize);
         objectInfo.Code = ResourceStrings.GetString(84908);
         return objectInfo;
     }
@@ -345,36 +345,36 @@ internal sealed class RequestPriorityData : DbHelper
     #endregion
 
     #region queries
-    internal static int CountByNameAndCode(int kind, int value, string firstFilter, string secondFilter)
+    internal static int CountByNameAndCode(int kind, int excludedId, string name, string code)
     {
         string opStatementSQl = ResourceStrings.GetString(79390);
-        if (!string.IsNullOrEmpty(firstFilter))
+        if (!string.IsNullOrEmpty(name))
         {
-            opStatementSQl += string.Format(ResourceStrings.GetString(79472), EscapeSqlText(firstFilter));
+            opStatementSQl += string.Format(ResourceStrings.GetString(79472), EscapeSqlText(name));
         }
-        if (!string.IsNullOrEmpty(secondFilter))
+        if (!string.IsNullOrEmpty(code))
         {
-            opStatementSQl += string.Format(ResourceStrings.GetString(78103), EscapeSqlText(secondFilter));
+            opStatementSQl += string.Format(ResourceStrings.GetString(78103), EscapeSqlText(code));
         }
         opStatementSQl += BuildTenantFilter("");
         if (kind == 3)
         {
-            opStatementSQl += string.Format(ResourceStrings.GetString(78129), value);
+            opStatementSQl += string.Format(ResourceStrings.GetString(78129), excludedId);
         }
         return ExecuteScalarInt(opStatementSQl, null);
     }
 
-    internal static int FindIdByCode(string name, int? value)
+    internal static int FindIdByCode(string code, int? categoryId)
     {
-        string opStatementSQl = string.Format(ResourceStrings.GetString(78661), EscapeSqlText(name));
+        string opStatementSQl = string.Format(ResourceStrings.GetString(78661), EscapeSqlText(code));
         string parameterText = HelpDeskSettings.GetParameterText(HelpDeskSettings.HdApplicationParametersEnumType.DatabaseType);
         if (parameterText == ResourceStrings.GetString(77219))
         {
-            if (!value.HasValue)
+            if (!categoryId.HasValue)
             {
                 return -1;
             }
-            opStatementSQl += string.Format(ResourceStrings.GetString(77276), value);
+            opStatementSQl += string.Format(ResourceStrings.GetString(77276), categoryId);
         }
         else if (parameterText == ResourceStrings.GetString(76904))
         {
