@@ -14,19 +14,19 @@ internal sealed class RequestNote : DbHelper
 	{
 		internal DbHelper.OptionsRecord DOStatus;
 
-		internal int RequestId;
+		internal int Id;
 		internal int SecondaryId;
 		internal string Title;
-		internal string Owner;
-		internal string Quantity;
+		internal string NoteType;
+		internal string NoteText;
 		internal string Rate;
 		internal string Reference;
 		internal string Count;
 		internal string Total;
 		internal int Version;
-		internal int AccountId;
-		internal System.Nullable<int> Category;
-		internal System.Nullable<int> Level;
+		internal int RequestId;
+		internal System.Nullable<int> AuthorId;
+		internal System.Nullable<int> StatusId;
 		internal System.Nullable<int> Phase;
 		internal System.Nullable<int> Region;
 		internal System.Nullable<int> Sequence;
@@ -37,28 +37,28 @@ internal sealed class RequestNote : DbHelper
 	{
 		NoteRecord record = FillStructFields<NoteRecord>(initialize);
 		record.Title = ResourceStrings.GetString(24031);
-		record.Owner = ResourceStrings.GetString(23893);
+		record.NoteType = ResourceStrings.GetString(23893);
 		return record;
 	}
 
 	internal static NoteRecord NormalizeRecord(NoteRecord record)
 	{
 		record.Title = DbHelper.TruncateString(record.Title, IntConstants.Value(1));
-		record.RecordAuditInfo.Title = DbHelper.TruncateString(record.RecordAuditInfo.Title, IntConstants.Value(10));
-		record.Quantity = DbHelper.TruncateString(record.Quantity, IntConstants.Value(31));
+		record.RecordAuditInfo.CreatedBy = DbHelper.TruncateString(record.RecordAuditInfo.CreatedBy, IntConstants.Value(10));
+		record.NoteText = DbHelper.TruncateString(record.NoteText, IntConstants.Value(31));
 		record.Count = DbHelper.TruncateString(record.Count, IntConstants.Value(6));
 		record.Total = DbHelper.TruncateString(record.Total, IntConstants.Value(6));
-		record.RecordAuditInfo.Code = DbHelper.TruncateString(record.RecordAuditInfo.Code, IntConstants.Value(10));
-		record.Owner = DbHelper.TruncateString(record.Owner, IntConstants.Value(1));
+		record.RecordAuditInfo.ChangedBy = DbHelper.TruncateString(record.RecordAuditInfo.ChangedBy, IntConstants.Value(10));
+		record.NoteType = DbHelper.TruncateString(record.NoteType, IntConstants.Value(1));
 		record.Reference = DbHelper.TruncateString(record.Reference, IntConstants.Value(1));
 		return record;
 	}
 
 	internal static bool Submit(NoteRecord record)
 	{
-		if (UserRequestDao.GetClosedFlag(record.AccountId) == ResourceStrings.GetString(23681))
+		if (UserRequestDao.GetClosedFlag(record.RequestId) == ResourceStrings.GetString(23681))
 		{
-			NotificationMailer.BuildAndSendNotification(record.AccountId, IntConstants.Value(15), record.Quantity, record.Category.ToString(), "", "", "");
+			NotificationMailer.BuildAndSendNotification(record.RequestId, IntConstants.Value(15), record.NoteText, record.AuthorId.ToString(), "", "", "");
 		}
 		return (Save(record) == -1 ? 1 : 0) == IntConstants.Value(0);
 	}
@@ -71,19 +71,19 @@ internal sealed class RequestNote : DbHelper
 	internal static int SaveWithConnection(NoteRecord record, System.Data.Common.DbConnection connection, System.Data.Common.DbTransaction transaction)
 	{
 		record = NormalizeRecord(record);
-		if (record.RequestId == -1)
+		if (record.Id == -1)
 		{
-			record.RequestId = DatabaseContext.GetInstance(IntConstants.Value(1) != 0).IncrementCounter(ResourceStrings.GetString(23697), "");
+			record.Id = DatabaseContext.GetInstance(IntConstants.Value(1) != 0).IncrementCounter(ResourceStrings.GetString(23697), "");
 		}
 		string[] parts = new string[IntConstants.Value(32)];
 		parts[IntConstants.Value(0)] = ResourceStrings.GetString(23729);
-		parts[IntConstants.Value(1)] = string.Format(ResourceStrings.GetString(24340), record.RequestId, DbHelper.GetTenantId());
+		parts[IntConstants.Value(1)] = string.Format(ResourceStrings.GetString(24340), record.Id, DbHelper.GetTenantId());
 		parts[IntConstants.Value(4)] = ResourceStrings.GetString(24393);
 		parts[IntConstants.Value(13)] = EscapeSqlLiteral(record.Title);
 		parts[IntConstants.Value(14)] = ResourceStrings.GetString(24413);
-		parts[IntConstants.Value(15)] = EscapeSqlLiteral(record.Owner);
+		parts[IntConstants.Value(15)] = EscapeSqlLiteral(record.NoteType);
 		parts[IntConstants.Value(16)] = ResourceStrings.GetString(24308);
-		parts[IntConstants.Value(9)] = DbHelper.QuoteOrNull(record.Quantity);
+		parts[IntConstants.Value(9)] = DbHelper.QuoteOrNull(record.NoteText);
 		parts[IntConstants.Value(17)] = ResourceStrings.GetString(24307);
 		parts[IntConstants.Value(18)] = DbHelper.QuoteOrNull(record.Rate);
 		parts[IntConstants.Value(19)] = ResourceStrings.GetString(24076);
@@ -93,10 +93,10 @@ internal sealed class RequestNote : DbHelper
 		parts[IntConstants.Value(23)] = ResourceStrings.GetString(24307);
 		parts[IntConstants.Value(10)] = DbHelper.QuoteOrNull(record.Total);
 		parts[IntConstants.Value(11)] = ResourceStrings.GetString(24307);
-		parts[IntConstants.Value(24)] = string.Format(ResourceStrings.GetString(24071), UnixTime.UnixSecondsNow(), EscapeSqlLiteral(record.RecordAuditInfo.Title), DbHelper.FormatNullableDouble((double)record.RecordAuditInfo.CategoryId));
-		parts[IntConstants.Value(25)] = string.Format(ResourceStrings.GetString(24080), record.Version, record.AccountId, DbHelper.NullableIntToString(record.Category));
+		parts[IntConstants.Value(24)] = string.Format(ResourceStrings.GetString(24071), UnixTime.UnixSecondsNow(), EscapeSqlLiteral(record.RecordAuditInfo.CreatedBy), DbHelper.FormatNullableDouble((double)record.RecordAuditInfo.RowVersion));
+		parts[IntConstants.Value(25)] = string.Format(ResourceStrings.GetString(24080), record.Version, record.RequestId, DbHelper.NullableIntToString(record.AuthorId));
 		parts[IntConstants.Value(26)] = ResourceStrings.GetString(24099);
-		parts[IntConstants.Value(7)] = DbHelper.NullableIntToString(record.Level);
+		parts[IntConstants.Value(7)] = DbHelper.NullableIntToString(record.StatusId);
 		parts[IntConstants.Value(27)] = ResourceStrings.GetString(24307);
 		parts[IntConstants.Value(28)] = DbHelper.NullableIntToString(record.Phase);
 		parts[IntConstants.Value(12)] = ResourceStrings.GetString(24307);
@@ -106,7 +106,7 @@ internal sealed class RequestNote : DbHelper
 		parts[IntConstants.Value(36)] = ResourceStrings.GetString(24125);
 		if (DbHelper.ExecuteNonQuery(string.Concat(parts), connection, transaction) == IntConstants.Value(1))
 		{
-			return record.RequestId;
+			return record.Id;
 		}
 		return -1;
 	}

@@ -115,10 +115,10 @@ internal sealed class RequestStatusData :
 		dao.Owner = TruncateString( dao.Owner, IntConstants.Value( 6 ) );
 		dao.Department = TruncateString( dao.Department, IntConstants.Value( 6 ) );
 
-		dao.RecordAuditInfo.Title = 
-				TruncateString( dao.RecordAuditInfo.Title, 15 );
-		dao.RecordAuditInfo.Code = 
-				TruncateString( dao.RecordAuditInfo.Code, 15 );
+		dao.RecordAuditInfo.CreatedBy = 
+				TruncateString( dao.RecordAuditInfo.CreatedBy, 15 );
+		dao.RecordAuditInfo.ChangedBy = 
+				TruncateString( dao.RecordAuditInfo.ChangedBy, 15 );
 		
 		return dao;
 	}
@@ -270,7 +270,7 @@ internal sealed class RequestStatusData :
 				string.Format( ResourceStrings.GetString( 73963 ), 
 						UnixTime.UnixSecondsNow(),
 						GetNullText(),
-						FormatNullableDouble( (double) dao.RecordAuditInfo.CategoryId ) ),
+						FormatNullableDouble( (double) dao.RecordAuditInfo.RowVersion ) ),
 				ResourceStrings.GetString( 73975 ),
 				NullableIntToString( dao.ClosedBy ),
 				ResourceStrings.GetString( 73966 ),
@@ -334,7 +334,7 @@ internal sealed class RequestStatusData :
 				string.Format( ResourceStrings.GetString( 122836 ),
 						UnixTime.UnixSecondsNow(),
 						QuoteOrNull( GetNullText() ),
-						FormatNullableDouble( (double) dao.RecordAuditInfo.CategoryId ) ),
+						FormatNullableDouble( (double) dao.RecordAuditInfo.RowVersion ) ),
 				ResourceStrings.GetString( 122479 ),
 				NullableIntToString( dao.ClosedBy ),
 				ResourceStrings.GetString( 122495 ),
@@ -572,7 +572,7 @@ internal sealed class RequestStatusData :
 		{
 			UserRequestDao.UserRequest request = UserRequestDao.LoadRecord( requestId );
 
-			RequestRecord previousStatus = ReadRecord( request.Height );
+			RequestRecord previousStatus = ReadRecord( request.StatusId );
 
 			//-- Init Data --
 			int newStatus = -1;
@@ -590,22 +590,22 @@ internal sealed class RequestStatusData :
 			}
 
 			//-- Update Request --
-			request.Height = newStatus;
+			request.StatusId = newStatus;
 			if ( statusCode == 3 || statusCode == 2 )
 			{
-				request.OpenedTicks = UnixTime.UnixSecondsNow();
+				request.ProcessedAt = UnixTime.UnixSecondsNow();
 			}
-			request.Rank = CalculateWaitingTime( requestId );
-			if ( !request.EndTicks.HasValue )
+			request.WaitingMinutes = CalculateWaitingTime( requestId );
+			if ( !request.FirstProcessedAt.HasValue )
 			{
-				request.EndTicks = request.OpenedTicks;
+				request.FirstProcessedAt = request.ProcessedAt;
 			}
 			UserRequestDao.TryUpdate( request );
 
 			//-- Create Request Note --
 			RequestNote.NoteRecord note = FillStructFields<RequestNote.NoteRecord>( false );
-			note.Owner = ResourceStrings.GetString( 116489 );
-			note.Quantity = string.Concat( new string[] {
+			note.NoteType = ResourceStrings.GetString( 116489 );
+			note.NoteText = string.Concat( new string[] {
 					mailAddress,
 					ResourceStrings.GetString( 116491 ),
 					previousStatus.Title,
@@ -613,9 +613,9 @@ internal sealed class RequestStatusData :
 					remark,
 					ResourceStrings.GetString( 116508 )
 				} );
-			note.AccountId = requestId;
-			note.Category = authorId;
-			note.Level = newStatus;
+			note.RequestId = requestId;
+			note.AuthorId = authorId;
+			note.StatusId = newStatus;
 			RequestNote.Save( note );
 
 			//-- Send Notification --

@@ -18,28 +18,28 @@ internal sealed class UserRequestDao : DbHelper
     {
         internal DbHelper.OptionsRecord DOStatus;
         internal int Id;
-        internal int Width;             // CategoryId
-        internal int Height;            // StatusId
-        internal int? Month;            // PriorityId
-        internal long? Amount;          // DueDate
-        internal long? StartTicks;      // Deadline (to be assigned by)
-        internal string Location;       // Subject
-        internal string ContactName;    // Description (the mail body)
+        internal int CategoryId;
+        internal int StatusId;
+        internal int? PriorityId;
+        internal long? DueDate;
+        internal long? Deadline;  // to be assigned by
+        internal string Subject;
+        internal string Description;  // the mail body
         internal string ContactEmail;
-        internal string Queue;          // RequesterEmail
-        internal int Level;             // RequesterId
-        internal int? Score;            // CustomerId: the person the request is for
-        internal string SubCategory;    // RequesterRemarks
-        internal string Assignee;       // RequesterTitle
-        internal int? Weight;           // SolverGroupId
-        internal int? Quantity;         // SolverId
-        internal int Minimum;           // PreviousSolverId: the solver before a deputy took over
-        internal int Rank;              // WaitingMinutes
-        internal long OpenedTicks;      // ProcessedAt
-        internal long? EndTicks;        // FirstProcessedAt
+        internal string RequesterEmail;
+        internal int RequesterId;
+        internal int? CustomerId;  // the person the request is for
+        internal string RequesterRemarks;
+        internal string RequesterTitle;
+        internal int? SolverGroupId;
+        internal int? SolverId;
+        internal int PreviousSolverId;  // the solver before a deputy took over
+        internal int WaitingMinutes;
+        internal long ProcessedAt;
+        internal long? FirstProcessedAt;
         internal int ParentId;
-        internal int CategoryId;        // RequestTypeId
-        internal string Subject;        // Kind
+        internal int RequestTypeId;
+        internal string Kind;
         internal string Department;
         internal string Resolution;
         internal string Source;
@@ -81,28 +81,28 @@ internal sealed class UserRequestDao : DbHelper
             if (reader.Read())
             {
                 record.Id = GetInt32Value(reader, "ID");
-                record.Width = GetInt32Value(reader, "CategoryId");
-                record.Height = GetInt32Value(reader, "StatusId");
-                record.Month = GetValueOrNull<int?>(reader, "PriorityId");
-                record.Amount = GetValueOrNull<long?>(reader, "DueDate");
-                record.StartTicks = GetValueOrNull<long?>(reader, "Deadline");
-                record.Location = reader["Subject"].ToString();
-                record.ContactName = reader["Description"].ToString();
+                record.CategoryId = GetInt32Value(reader, "CategoryId");
+                record.StatusId = GetInt32Value(reader, "StatusId");
+                record.PriorityId = GetValueOrNull<int?>(reader, "PriorityId");
+                record.DueDate = GetValueOrNull<long?>(reader, "DueDate");
+                record.Deadline = GetValueOrNull<long?>(reader, "Deadline");
+                record.Subject = reader["Subject"].ToString();
+                record.Description = reader["Description"].ToString();
                 record.ContactEmail = reader["ContactEmail"].ToString();
-                record.Queue = reader["RequesterEmail"].ToString();
-                record.Level = GetInt32Value(reader, "RequesterId");
-                record.Score = GetValueOrNull<int?>(reader, "CustomerId");
-                record.SubCategory = reader["RequesterRemarks"].ToString();
-                record.Assignee = reader["RequesterTitle"].ToString();
-                record.Weight = GetValueOrNull<int?>(reader, "SolverGroupId");
-                record.Quantity = GetValueOrNull<int?>(reader, "SolverId");
-                record.Minimum = GetInt32Value(reader, "PreviousSolverId");
-                record.Rank = GetInt32Value(reader, "WaitingMinutes");
-                record.OpenedTicks = GetInt64Value(reader, "ProcessedAt");
-                record.EndTicks = GetValueOrNull<long?>(reader, "FirstProcessedAt");
+                record.RequesterEmail = reader["RequesterEmail"].ToString();
+                record.RequesterId = GetInt32Value(reader, "RequesterId");
+                record.CustomerId = GetValueOrNull<int?>(reader, "CustomerId");
+                record.RequesterRemarks = reader["RequesterRemarks"].ToString();
+                record.RequesterTitle = reader["RequesterTitle"].ToString();
+                record.SolverGroupId = GetValueOrNull<int?>(reader, "SolverGroupId");
+                record.SolverId = GetValueOrNull<int?>(reader, "SolverId");
+                record.PreviousSolverId = GetInt32Value(reader, "PreviousSolverId");
+                record.WaitingMinutes = GetInt32Value(reader, "WaitingMinutes");
+                record.ProcessedAt = GetInt64Value(reader, "ProcessedAt");
+                record.FirstProcessedAt = GetValueOrNull<long?>(reader, "FirstProcessedAt");
                 record.ParentId = GetInt32Value(reader, "ParentId");
-                record.CategoryId = GetInt32Value(reader, "RequestTypeId");
-                record.Subject = reader["Kind"].ToString();
+                record.RequestTypeId = GetInt32Value(reader, "RequestTypeId");
+                record.Kind = reader["Kind"].ToString();
                 record.Department = reader["Department"].ToString();
                 record.Resolution = reader["Resolution"].ToString();
                 record.Source = reader["Source"].ToString();
@@ -127,14 +127,14 @@ internal sealed class UserRequestDao : DbHelper
 
     private static string[] ColumnValues(UserRequest record)
     {
-        return new[] {NullableIntToString(record.Width), NullableIntToString(record.Height), NullableIntToString(record.Month),
-            LongText(record.Amount), LongText(record.StartTicks), SqlText(record.Location, IntConstants.Value(52)),
-            SqlText(record.ContactName, IntConstants.Value(110)), SqlText(record.ContactEmail, IntConstants.Value(99)),
-            SqlText(record.Queue, IntConstants.Value(99)), record.Level.ToString(CultureInfo.InvariantCulture), IntText(record.Score),
-            SqlText(record.SubCategory, 30), SqlText(record.Assignee, 30), NullableIntToString(record.Weight),
-            NullableIntToString(record.Quantity), NullableIntToString(record.Minimum), NullableIntToString(record.Rank),
-            LongText(record.OpenedTicks), LongText(record.EndTicks), NullableIntToString(record.ParentId),
-            NullableIntToString(record.CategoryId), SqlText(record.Subject, IntConstants.Value(6)),
+        return new[] {NullableIntToString(record.CategoryId), NullableIntToString(record.StatusId), NullableIntToString(record.PriorityId),
+            LongText(record.DueDate), LongText(record.Deadline), SqlText(record.Subject, IntConstants.Value(52)),
+            SqlText(record.Description, IntConstants.Value(110)), SqlText(record.ContactEmail, IntConstants.Value(99)),
+            SqlText(record.RequesterEmail, IntConstants.Value(99)), record.RequesterId.ToString(CultureInfo.InvariantCulture), IntText(record.CustomerId),
+            SqlText(record.RequesterRemarks, 30), SqlText(record.RequesterTitle, 30), NullableIntToString(record.SolverGroupId),
+            NullableIntToString(record.SolverId), NullableIntToString(record.PreviousSolverId), NullableIntToString(record.WaitingMinutes),
+            LongText(record.ProcessedAt), LongText(record.FirstProcessedAt), NullableIntToString(record.ParentId),
+            NullableIntToString(record.RequestTypeId), SqlText(record.Kind, IntConstants.Value(6)),
             SqlText(record.Department, IntConstants.Value(6)), SqlText(record.Resolution, IntConstants.Value(6)),
             SqlText(record.Source, IntConstants.Value(6)), SqlText(record.Notes, IntConstants.Value(6)),
             SqlText(record.Channel, IntConstants.Value(6)), SqlText(record.Label, IntConstants.Value(6))};
@@ -201,12 +201,12 @@ internal sealed class UserRequestDao : DbHelper
     {
         UserRequestDetail detail = new UserRequestDetail();
         detail.Request = LoadRecord(requestId);
-        detail.OwnerName = PersonName(detail.Request.Quantity);
-        detail.OwnerEmail = PersonStore.LoadEmail(detail.Request.Quantity);
-        detail.EmployeeFullName = PersonName(detail.Request.Level);
-        detail.ManagerFullName = PersonName(detail.Request.Score);
+        detail.OwnerName = PersonName(detail.Request.SolverId);
+        detail.OwnerEmail = PersonStore.LoadEmail(detail.Request.SolverId);
+        detail.EmployeeFullName = PersonName(detail.Request.RequesterId);
+        detail.ManagerFullName = PersonName(detail.Request.CustomerId);
         detail.DisplayName = ExecuteScalarString(string.Format(
-            "SELECT Title FROM THDRequestStatus WHERE ID = {0} AND OpyId = {1}", detail.Request.Height, GetTenantId()), null, null);
+            "SELECT Title FROM THDRequestStatus WHERE ID = {0} AND OpyId = {1}", detail.Request.StatusId, GetTenantId()), null, null);
         return detail;
     }
 
@@ -237,9 +237,9 @@ ChangedAt = {4}, ChangedBy = {5} WHERE ID = {6} AND OpyId = {7}", NullableIntToS
 
         RequestNote.NoteRecord note = RequestNote.CreateRecord(false);
         note.Version = 1;
-        note.AccountId = requestId;
-        note.Quantity = noteText;
-        note.Level = request.Height;
+        note.RequestId = requestId;
+        note.NoteText = noteText;
+        note.StatusId = request.StatusId;
         if (RequestNote.Save(note) == -1)
             return false;
 
@@ -299,11 +299,11 @@ WHERE S.Code IN ({0}) AND R.OpyId = {1} AND ", RequestStatusData.BuildStatusList
 
             UserRequest request = LoadRecord(requestId);
             List<string> recipients = new List<string>();
-            if (notificationType == 7 && request.Quantity.HasValue)
-                recipients.Add(PersonStore.LoadEmail(request.Quantity));
+            if (notificationType == 7 && request.SolverId.HasValue)
+                recipients.Add(PersonStore.LoadEmail(request.SolverId));
             else
-                recipients.AddRange(PersonStore.ListSolverEmails(request.Width, null));
-            recipients.AddRange(PersonStore.ListManagerEmails(request.Width));
+                recipients.AddRange(PersonStore.ListSolverEmails(request.CategoryId, null));
+            recipients.AddRange(PersonStore.ListManagerEmails(request.CategoryId));
             recipients.RemoveAll(address => string.IsNullOrWhiteSpace(address));
             if (recipients.Count == 0)
                 continue;
@@ -324,8 +324,8 @@ WHERE S.Code IN ({0}) AND R.OpyId = {1} AND ", RequestStatusData.BuildStatusList
             List<string> lines = new List<string>();
             foreach (UserRequest request in requestSets[i])
             {
-                long limit = notificationType == 6 ? request.StartTicks.Value : request.Amount.Value;
-                lines.Add(string.Format("{0} - {1} ({2})", request.Id, request.Location,
+                long limit = notificationType == 6 ? request.Deadline.Value : request.DueDate.Value;
+                lines.Add(string.Format("{0} - {1} ({2})", request.Id, request.Subject,
                     UnixTime.FromUnixSeconds(limit).ToString(ResourceStrings.GetString(87933), DateTimeFormatInfo.CurrentInfo)));
             }
 
@@ -359,7 +359,7 @@ WHERE S.Code IN ({0}) AND R.OpyId = {1} AND ", RequestStatusData.BuildStatusList
         return "N'" + value.Replace("'", "''") + "'";
     }
 
-    // The requester ids keep -1 (unknown person): NotificationMailer mails Queue when Level equals Score.
+    // The requester ids keep -1 (unknown person): NotificationMailer mails RequesterEmail when RequesterId equals CustomerId.
     private static string IntText(int? value)
     {
         return value.HasValue ? value.Value.ToString(CultureInfo.InvariantCulture) : GetNullText();

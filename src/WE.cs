@@ -163,17 +163,17 @@ internal sealed class InboundMailProcessor
 
       UserRequestDao.UserRequest request = UserRequestDao.CreateRecord(false);
       request.ParentId = 1;
-      request.CategoryId = 1;
-      request.Subject = ResourceStrings.GetString(48267);
+      request.RequestTypeId = 1;
+      request.Kind = ResourceStrings.GetString(48267);
       request.Department = ResourceStrings.GetString(48261);
       request.Resolution = ResourceStrings.GetString(48265);
       request.Source = ResourceStrings.GetString(48265);
       request.Notes = ResourceStrings.GetString(48265);
       request.Channel = ResourceStrings.GetString(48257);
       request.Label = ResourceStrings.GetString(48265);
-      request.Rank = 0;
-      request.Width = -1;
-      request.Height = statusId;
+      request.WaitingMinutes = 0;
+      request.CategoryId = -1;
+      request.StatusId = statusId;
 
       AttachmentRepository.AttachmentRecord attachment = AttachmentRepository.CreateRecord(false);
       attachment.DisplayOrder = 1;
@@ -183,7 +183,7 @@ internal sealed class InboundMailProcessor
       RequestNote.NoteRecord note = RequestNote.CreateRecord(false);
       note.SecondaryId = 1;
       note.Title = ResourceStrings.GetString(48267);
-      note.Owner = ResourceStrings.GetString(48263);
+      note.NoteType = ResourceStrings.GetString(48263);
       note.Reference = ResourceStrings.GetString(48257);
 
       List<Email> emails = this.mailRetriever.GetEmails();
@@ -242,31 +242,31 @@ internal sealed class InboundMailProcessor
             continue;
           }
 
-          request.Width = defaultCategoryId;
-          request.Month = null;
-          request.Amount = null;
-          request.StartTicks = null;
+          request.CategoryId = defaultCategoryId;
+          request.PriorityId = null;
+          request.DueDate = null;
+          request.Deadline = null;
           string categoryTag = NotificationMailer.ExtractTaggedValue(subject, ResourceStrings.GetString(41970));
           if (!string.IsNullOrWhiteSpace(categoryTag))
           {
-            request.Width = RequestCategoryStore.FindIdByCode(categoryTag);
+            request.CategoryId = RequestCategoryStore.FindIdByCode(categoryTag);
           }
 
-          if (request.Width == defaultCategoryId)
+          if (request.CategoryId == defaultCategoryId)
           {
             if (!string.IsNullOrWhiteSpace(ConfigStore.settings.General.DefaultCategoryCode))
             {
               int configuredCategoryId = RequestCategoryStore.FindIdByCode(ConfigStore.settings.General.DefaultCategoryCode);
               if (configuredCategoryId != -1)
               {
-                request.Width = configuredCategoryId;
+                request.CategoryId = configuredCategoryId;
               }
             }
           }
 
-          if (request.Width == -1)
+          if (request.CategoryId == -1)
           {
-            request.Width = defaultCategoryId;
+            request.CategoryId = defaultCategoryId;
           }
 
           if (categoryKeywords.Count > 0)
@@ -276,7 +276,7 @@ internal sealed class InboundMailProcessor
               if (!string.IsNullOrWhiteSpace(keyword.Value)
               && subject.IndexOf(keyword.Value, StringComparison.CurrentCultureIgnoreCase) >= 0)
               {
-                request.Width = keyword.Key;
+                request.CategoryId = keyword.Key;
                 break;
               }
             }
@@ -285,33 +285,33 @@ internal sealed class InboundMailProcessor
           string priorityTag = NotificationMailer.ExtractTaggedValue(subject, ResourceStrings.GetString(41748));
           if (!string.IsNullOrWhiteSpace(priorityTag))
           {
-            request.Month = new int?(RequestPriorityData.FindIdByCode(priorityTag, new int?(request.Width)));
-            if (request.Month.GetValueOrDefault() == -1)
+            request.PriorityId = new int?(RequestPriorityData.FindIdByCode(priorityTag, new int?(request.CategoryId)));
+            if (request.PriorityId.GetValueOrDefault() == -1)
             {
-              request.Month = default(int?);
+              request.PriorityId = default(int?);
             }
           }
 
-          if (request.Width == -1)
+          if (request.CategoryId == -1)
           {
-            request.Width = defaultCategoryId;
+            request.CategoryId = defaultCategoryId;
           }
 
-          if (request.Width != defaultCategoryId)
+          if (request.CategoryId != defaultCategoryId)
           {
-            if (request.Month.HasValue)
+            if (request.PriorityId.HasValue)
             {
-              DateTime? dueDate = UserRequestDao.CalculateDueDate(request.Width, request.Month.Value);
-              request.Amount = UnixTime.ToNullableUnixSeconds(dueDate);
+              DateTime? dueDate = UserRequestDao.CalculateDueDate(request.CategoryId, request.PriorityId.Value);
+              request.DueDate = UnixTime.ToNullableUnixSeconds(dueDate);
             }
           }
 
-          if (request.Width != defaultCategoryId)
+          if (request.CategoryId != defaultCategoryId)
           {
-            int? minutes = RequestCategoryStore.FindTimeToSolve(request.Width);
+            int? minutes = RequestCategoryStore.FindTimeToSolve(request.CategoryId);
             if (minutes.HasValue)
             {
-              request.StartTicks = new long?(UnixTime.ToUnixSeconds(RequestPriorityData.AddBusinessMinutes(new int?(request.Width), DateTime.Now, minutes.Value)));
+              request.Deadline = new long?(UnixTime.ToUnixSeconds(RequestPriorityData.AddBusinessMinutes(new int?(request.CategoryId), DateTime.Now, minutes.Value)));
             }
           }
 
@@ -334,13 +334,13 @@ internal sealed class InboundMailProcessor
 
           body = TemplateSections.StripSection(body, ResourceStrings.GetString(41659));
           request.Id = -1;
-          request.Location = TextUtil.DefaultIfBlank(subject, ResourceStrings.GetString(41709));
-          request.Location = request.Location.Replace(ResourceStrings.GetString(41678), "");
-          request.ContactName = TextUtil.DefaultIfBlank(body, ResourceStrings.GetString(41664));
-          request.ContactName = request.ContactName.Replace(ResourceStrings.GetString(41678), "");
-          request.Queue = requester;
-          request.Level = UserRequestDao.FindPersonIdByEmail(request.Queue);
-          request.Score = new int?(request.Level);
+          request.Subject = TextUtil.DefaultIfBlank(subject, ResourceStrings.GetString(41709));
+          request.Subject = request.Subject.Replace(ResourceStrings.GetString(41678), "");
+          request.Description = TextUtil.DefaultIfBlank(body, ResourceStrings.GetString(41664));
+          request.Description = request.Description.Replace(ResourceStrings.GetString(41678), "");
+          request.RequesterEmail = requester;
+          request.RequesterId = UserRequestDao.FindPersonIdByEmail(request.RequesterEmail);
+          request.CustomerId = new int?(request.RequesterId);
           string requestIdText = NotificationMailer.ExtractTaggedValue(subject, ResourceStrings.GetString(41718));
 
           if (!string.IsNullOrWhiteSpace(requestIdText))
@@ -349,12 +349,12 @@ internal sealed class InboundMailProcessor
             {
               int existingRequestId = Convert.ToInt32(requestIdText);
               note.Version = 1;
-              note.AccountId = existingRequestId;
+              note.RequestId = existingRequestId;
               note.Rate = null;
-              note.Quantity = body.Trim();
-              note.Category = request.Score;
-              note.RequestId = -1;
-              note.RecordAuditInfo.CategoryId = 0;
+              note.NoteText = body.Trim();
+              note.AuthorId = request.CustomerId;
+              note.Id = -1;
+              note.RecordAuditInfo.RowVersion = 0;
               foreach (string marker in new List<string>()
               {
                 ResourceStrings.GetString(89535), ResourceStrings.GetString(89597), ResourceStrings.GetString(89388),
@@ -366,7 +366,7 @@ internal sealed class InboundMailProcessor
                 {
                   if (body[markerIndex - 1] == '\n' || body[markerIndex - 1] == IntConstants.Value(22))
                   {
-                    note.Quantity = body.Substring(0, markerIndex).Trim();
+                    note.NoteText = body.Substring(0, markerIndex).Trim();
                     break;
                   }
                 }
@@ -385,7 +385,7 @@ internal sealed class InboundMailProcessor
 
           PersonStore.PersonRecord person;
           PersonStore.InitializeRecord(out person);
-          person = PersonStore.LoadPerson(request.Level);
+          person = PersonStore.LoadPerson(request.RequesterId);
           request.Id = DatabaseContext.GetInstance(true).IncrementCounter(ResourceStrings.GetString(89234), "");
           if (request.Id <= 0)
           {
@@ -393,9 +393,9 @@ internal sealed class InboundMailProcessor
             continue;
           }
 
-          request.SubCategory = person.Remarks;
-          request.Assignee = person.Title;
-          request.Weight = new int?(person.Level);
+          request.RequesterRemarks = person.Remarks;
+          request.RequesterTitle = person.Title;
+          request.SolverGroupId = new int?(person.Level);
           int savedRequestId = UserRequestDao.Save(request);
           if (savedRequestId != -1)
           {
@@ -451,7 +451,7 @@ internal sealed class InboundMailProcessor
           }
 
           this.statusCallback?.Invoke(string.Format(ResourceStrings.GetString(90079), (object)savedRequestId));
-          NotificationMailer.BuildAndSendNotification(savedRequestId, 1, request.Location, "", "", "", "");
+          NotificationMailer.BuildAndSendNotification(savedRequestId, 1, request.Subject, "", "", "", "");
           this.statusCallback?.Invoke(ResourceStrings.GetString(89856));
           this.DeleteFromServer(email);
         }

@@ -91,9 +91,9 @@ internal sealed class AuditEventRepository : DbHelper
 				result.Reference = dbDataReader[ResourceStrings.GetString(87168)].ToString();
 				result.Description = dbDataReader[ResourceStrings.GetString(87936)].ToString();
 				result.Context = dbDataReader[ResourceStrings.GetString(87259)].ToString();
-				result.RecordAuditInfo.Id = DbHelper.GetValueOrNull<long>(dbDataReader, ResourceStrings.GetString(87285));
-				result.RecordAuditInfo.Title = dbDataReader[ResourceStrings.GetString(87221)].ToString();
-				result.RecordAuditInfo.CategoryId = DbHelper.GetValueOrNull<long>(dbDataReader, ResourceStrings.GetString(87758));
+				result.RecordAuditInfo.CreatedAt = DbHelper.GetValueOrNull<long>(dbDataReader, ResourceStrings.GetString(87285));
+				result.RecordAuditInfo.CreatedBy = dbDataReader[ResourceStrings.GetString(87221)].ToString();
+				result.RecordAuditInfo.RowVersion = DbHelper.GetValueOrNull<long>(dbDataReader, ResourceStrings.GetString(87758));
 			}
 		}
 		finally
@@ -121,8 +121,8 @@ internal sealed class AuditEventRepository : DbHelper
 		m.Reference = DbHelper.TruncateString(m.Reference, IntConstants.Value(7));
 		m.Description = DbHelper.TruncateString(m.Description, IntConstants.Value(1));
 		m.Context = DbHelper.TruncateString(m.Context, IntConstants.Value(47));
-		m.RecordAuditInfo.Title = DbHelper.TruncateString(m.RecordAuditInfo.Title, IntConstants.Value(10));
-		m.RecordAuditInfo.Code = DbHelper.TruncateString(m.RecordAuditInfo.Code, IntConstants.Value(10));
+		m.RecordAuditInfo.CreatedBy = DbHelper.TruncateString(m.RecordAuditInfo.CreatedBy, IntConstants.Value(10));
+		m.RecordAuditInfo.ChangedBy = DbHelper.TruncateString(m.RecordAuditInfo.ChangedBy, IntConstants.Value(10));
 		return m;
 	}
 
@@ -156,7 +156,7 @@ internal sealed class AuditEventRepository : DbHelper
 		array[IntConstants.Value(25)] = m.Description;
 		array[IntConstants.Value(26)] = UnixTime.UnixSecondsNow();
 		array[IntConstants.Value(7)] = DbHelper.GetNullText();
-		array[IntConstants.Value(27)] = DbHelper.FormatNullableDouble(new double?((double)m.RecordAuditInfo.CategoryId));
+		array[IntConstants.Value(27)] = DbHelper.FormatNullableDouble(new double?((double)m.RecordAuditInfo.RowVersion));
 		if (DbHelper.ExecuteNonQuery(string.Format(format, array), null, null) == IntConstants.Value(1))
 		{
 			return m.Id;

@@ -142,10 +142,10 @@ internal sealed class AssignRuleData : DbHelper
     {
         record.Code = DbHelper.TruncateString(record.Code, 1);
         record.Remarks = DbHelper.TruncateString(record.Remarks, 1);
-        record.RecordAuditInfo.Code = DbHelper.TruncateString(record.RecordAuditInfo.Code, IntConstants.Value(8));
+        record.RecordAuditInfo.ChangedBy = DbHelper.TruncateString(record.RecordAuditInfo.ChangedBy, IntConstants.Value(8));
         record.Group = DbHelper.TruncateString(record.Group, 1);
         record.Label = DbHelper.TruncateString(record.Label, IntConstants.Value(6));
-        record.RecordAuditInfo.Title = DbHelper.TruncateString(record.RecordAuditInfo.Title, IntConstants.Value(8));
+        record.RecordAuditInfo.CreatedBy = DbHelper.TruncateString(record.RecordAuditInfo.CreatedBy, IntConstants.Value(8));
         record.Kind = DbHelper.TruncateString(record.Kind, 1);
         record.Owner = DbHelper.TruncateString(record.Owner, IntConstants.Value(6));
         record.Category = DbHelper.TruncateString(record.Category, IntConstants.Value(6));

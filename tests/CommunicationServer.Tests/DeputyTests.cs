@@ -13,18 +13,18 @@ public class DeputyTests
         foreach (int id in new[] { open, closed })
         {
             UserRequestDao.UserRequest request = UserRequestDaoTests.NewRequest(id, id == open ? "Processed" : "Resolved");
-            request.Width = category;
-            request.Quantity = solver;
+            request.CategoryId = category;
+            request.SolverId = solver;
             Assert.True(UserRequestDao.TryUpdate(request));
         }
 
         DeputyRepository.Record record = DeputyRepository.NewRecord(false);
-        record.Timestamp = today - 86400;
-        record.Ticks = today;
-        record.Quantity = category;
-        record.Rank = solver;
-        record.Status = deputy;
-        record.Level = 5;
+        record.ValidFrom = today - 86400;
+        record.ValidTo = today;
+        record.CategoryId = category;
+        record.SolverId = solver;
+        record.DeputyId = deputy;
+        record.SolverGroupId = 5;
         record.Id = DeputyRepository.Insert(record);
         Assert.True(record.Id > 0);
         Assert.Contains(record.Id, DeputyRepository.LoadToday().Select(r => r.Id));
@@ -34,15 +34,15 @@ public class DeputyTests
 
         Assert.True(UserRequestDao.ReassignSolver(open, deputy, 5, solver, record.Id, "Taken over"));
         UserRequestDao.UserRequest taken = UserRequestDao.LoadRecord(open);
-        Assert.Equal(new object[] { deputy, solver, 5 }, new object[] { taken.Quantity, taken.Minimum, taken.Weight });
+        Assert.Equal(new object[] { deputy, solver, 5 }, new object[] { taken.SolverId, taken.PreviousSolverId, taken.SolverGroupId });
         Assert.Equal(new[] { open }, UserRequestDao.ListIds(record.Id));
         Assert.DoesNotContain(record.Id, DeputyRepository.LoadEndedWithRequests().Select(r => r.Id));   // not over yet
 
-        record.Ticks = today - 86400;                     // the period is over: the requests go back
+        record.ValidTo = today - 86400;                     // the period is over: the requests go back
         Assert.True(DeputyRepository.Update(record));
         Assert.Contains(record.Id, DeputyRepository.LoadEndedWithRequests().Select(r => r.Id));
-        Assert.True(UserRequestDao.ReassignSolver(open, taken.Minimum, 5, taken.Minimum, null, "Given back"));
-        Assert.Equal(solver, UserRequestDao.LoadRecord(open).Quantity);
+        Assert.True(UserRequestDao.ReassignSolver(open, taken.PreviousSolverId, 5, taken.PreviousSolverId, null, "Given back"));
+        Assert.Equal(solver, UserRequestDao.LoadRecord(open).SolverId);
         Assert.Empty(UserRequestDao.ListIds(record.Id));
         Assert.Equal(2, DbHelper.ExecuteScalarInt("SELECT COUNT(*) FROM THDRequestNote WHERE RequestId = " + open));
         Assert.False(UserRequestDao.ReassignSolver(UserRequestDaoTests.NewId(), deputy, 5, solver, null, "No such request"));

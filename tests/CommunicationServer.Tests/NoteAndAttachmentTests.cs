@@ -16,12 +16,12 @@ public class NoteAndAttachmentTests
         int requestId = UserRequestDaoTests.NewId(), noteId = UserRequestDaoTests.NewId();
         UserRequestDaoTests.NewRequest(requestId, "Resolved");
         RequestNote.NoteRecord note = RequestNote.CreateRecord(false);
-        note.RequestId = noteId;
-        note.AccountId = requestId;
+        note.Id = noteId;
+        note.RequestId = requestId;
         note.Version = 1;
-        note.Quantity = "Thanks, it works again";
-        note.Category = 12;
-        note.Level = RequestStatusData.GetStatusId(4);
+        note.NoteText = "Thanks, it works again";
+        note.AuthorId = 12;
+        note.StatusId = RequestStatusData.GetStatusId(4);
 
         Assert.True(RequestNote.Submit(note));       // GetClosedFlag is "Y": no notification is sent
         Assert.Equal(-1, RequestNote.Save(note));    // the key is taken

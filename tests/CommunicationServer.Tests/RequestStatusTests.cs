@@ -22,9 +22,9 @@ public class RequestStatusTests
         Assert.Equal("Y", UserRequestDao.GetClosedFlag(closed));
 
         // No status for code 0 or a code without status: nothing is stored, the request keeps its status.
-        int waiting = UserRequestDao.LoadRecord(open).Height;
+        int waiting = UserRequestDao.LoadRecord(open).StatusId;
         Assert.False(RequestStatusData.TryProcessRequest(open, 0, 12, "someone@example.org", out int _));
         Assert.False(RequestStatusData.TryProcessRequest(open, 9, 12, "someone@example.org", out int _));
-        Assert.Equal(waiting, UserRequestDao.LoadRecord(open).Height);
+        Assert.Equal(waiting, UserRequestDao.LoadRecord(open).StatusId);
     }
 }

@@ -68,18 +68,18 @@ public class ServiceTimersTests
         int category = UserRequestDaoTests.NewId(), open = UserRequestDaoTests.NewId();
         int solver = NewPerson("solver" + n + "@localhost", category, "S"), deputy = NewPerson("deputy" + n + "@localhost", category, "S");
         UserRequestDao.UserRequest request = UserRequestDaoTests.NewRequest(open, "Processed");
-        request.Width = category;
-        request.Quantity = solver;
+        request.CategoryId = category;
+        request.SolverId = solver;
         Assert.True(UserRequestDao.TryUpdate(request));
 
         DeputyRepository.Record record = DeputyRepository.NewRecord(false);
         record.Id = UserRequestDaoTests.NewId();
-        record.Timestamp = today - 86400;
-        record.Ticks = today;
-        record.Quantity = category;
-        record.Rank = solver;
-        record.Status = deputy;
-        record.Level = 5;
+        record.ValidFrom = today - 86400;
+        record.ValidTo = today;
+        record.CategoryId = category;
+        record.SolverId = solver;
+        record.DeputyId = deputy;
+        record.SolverGroupId = 5;
         Assert.Equal(record.Id, DeputyRepository.Insert(record));
         AssignRuleData.AssignRuleRecord other = AssignRuleData.CreateRecord(false);
         other.Id = record.Id;                                       // another rule whose ID is the deputy record's
@@ -90,7 +90,7 @@ public class ServiceTimersTests
             monitor.SetEnabled(true);
             Assert.True(monitor.RunSync());
             UserRequestDao.UserRequest taken = UserRequestDao.LoadRecord(open);
-            Assert.Equal(new object[] { deputy, solver, 5 }, new object[] { taken.Quantity, taken.Minimum, taken.Weight });
+            Assert.Equal(new object[] { deputy, solver, 5 }, new object[] { taken.SolverId, taken.PreviousSolverId, taken.SolverGroupId });
             Assert.Equal(1, DbHelper.ExecuteScalarInt("SELECT COUNT(*) FROM THDRequestNote WHERE RequestId = " + open + " AND NoteText = '"
                 + Project.Properties.Resources.SolverAbsentNote + "'"));
             string mail = MailsTo("deputy" + n + "@localhost").Single();
@@ -98,10 +98,10 @@ public class ServiceTimersTests
             Assert.Contains(Project.Properties.Resources.SolverAbsentNote, mail);
             Assert.True(DbHelper.ExecuteScalarInt("SELECT COUNT(*) FROM MELRILIXAssignRule WHERE T_Group_Cert_User_Level = " + record.Id) > 0);
 
-            record.Ticks = today - 86400;                           // the period has ended: the request goes back
+            record.ValidTo = today - 86400;                           // the period has ended: the request goes back
             Assert.True(DeputyRepository.Update(record));
             Assert.True(monitor.RunSync());
-            Assert.Equal(solver, UserRequestDao.LoadRecord(open).Quantity);
+            Assert.Equal(solver, UserRequestDao.LoadRecord(open).SolverId);
             Assert.Empty(UserRequestDao.ListIds(record.Id));
             mail = MailsTo("solver" + n + "@localhost").Single();
             Assert.StartsWith("Deputy " + n + " " + open + "\n", mail);
@@ -156,11 +156,11 @@ public class ServiceTimersTests
         {
             requests[name] = UserRequestDaoTests.NewId();
             UserRequestDao.UserRequest request = UserRequestDaoTests.NewRequest(requests[name], status);
-            request.Width = category;
-            request.Location = name;
-            request.Quantity = solverId;
-            request.StartTicks = deadline;
-            request.Amount = due;
+            request.CategoryId = category;
+            request.Subject = name;
+            request.SolverId = solverId;
+            request.Deadline = deadline;
+            request.DueDate = due;
             Assert.True(UserRequestDao.TryUpdate(request));
         }
         ConfigStore.settings.Timers.EmailReminderTimerInterval = 60;

@@ -10,12 +10,12 @@ public class UserRequestDaoTests
         ConnectionFactory.SetConnectionString(TestDatabase.ConnectionString);
         UserRequestDao.UserRequest request = UserRequestDao.CreateRecord(false);
         request.Id = id;
-        request.Width = 7;
-        request.Height = RequestStatusData.GetStatusId(RequestStatusData.ParseStatusCode(statusCode));
-        request.Location = "Printer";
-        request.Queue = "someone@example.org";
+        request.CategoryId = 7;
+        request.StatusId = RequestStatusData.GetStatusId(RequestStatusData.ParseStatusCode(statusCode));
+        request.Subject = "Printer";
+        request.RequesterEmail = "someone@example.org";
         request.ParentId = 1;
-        request.CategoryId = 1;
+        request.RequestTypeId = 1;
         Assert.Equal(id, UserRequestDao.Save(request));
         return request;
     }
@@ -27,20 +27,20 @@ public class UserRequestDaoTests
         int id = NewId();
         UserRequestDao.UserRequest request = UserRequestDao.CreateRecord(false);
         request.Id = id;
-        request.Width = 7;
-        request.Height = 1;
-        request.Month = 2;
-        request.Amount = 1700000000L;
-        request.Location = new string('x', 254) + "'s tail";   // cut to 255 characters before the quote is doubled
-        request.ContactName = "Grüße, it's broken";
-        request.Queue = "someone@example.org";
-        request.Level = -1;                                  // an unknown requester stays -1 on both, so Level == Score
-        request.Score = -1;
-        request.Weight = 3;
-        request.Rank = 0;
-        request.OpenedTicks = 1700000100L;
+        request.CategoryId = 7;
+        request.StatusId = 1;
+        request.PriorityId = 2;
+        request.DueDate = 1700000000L;
+        request.Subject = new string('x', 254) + "'s tail";   // cut to 255 characters before the quote is doubled
+        request.Description = "Grüße, it's broken";
+        request.RequesterEmail = "someone@example.org";
+        request.RequesterId = -1;                                  // an unknown requester stays -1 on both, so Level == Score
+        request.CustomerId = -1;
+        request.SolverGroupId = 3;
+        request.WaitingMinutes = 0;
+        request.ProcessedAt = 1700000100L;
         request.ParentId = 1;
-        request.CategoryId = 1;
+        request.RequestTypeId = 1;
         request.Channel = "M";
 
         Assert.Equal(id, UserRequestDao.Save(request));
@@ -48,16 +48,16 @@ public class UserRequestDaoTests
 
         UserRequestDao.UserRequest back = UserRequestDao.LoadRecord(id);
         Assert.Equal(new object[] { id, 7, 1, 2, 1700000000L, null, new string('x', 254) + "'", "Grüße, it's broken", "someone@example.org" },
-            new object[] { back.Id, back.Width, back.Height, back.Month, back.Amount, back.StartTicks, back.Location, back.ContactName, back.Queue });
+            new object[] { back.Id, back.CategoryId, back.StatusId, back.PriorityId, back.DueDate, back.Deadline, back.Subject, back.Description, back.RequesterEmail });
         Assert.Equal(new object[] { -1, -1, 3, null, -1, 0, 1700000100L, null, 1, 1, "M", "" },
-            new object[] { back.Level, back.Score, back.Weight, back.Quantity, back.Minimum, back.Rank, back.OpenedTicks, back.EndTicks, back.ParentId, back.CategoryId, back.Channel, back.Label });
+            new object[] { back.RequesterId, back.CustomerId, back.SolverGroupId, back.SolverId, back.PreviousSolverId, back.WaitingMinutes, back.ProcessedAt, back.FirstProcessedAt, back.ParentId, back.RequestTypeId, back.Channel, back.Label });
 
-        back.Quantity = 42;
-        back.EndTicks = 1700000200L;
+        back.SolverId = 42;
+        back.FirstProcessedAt = 1700000200L;
         Assert.True(UserRequestDao.TryUpdate(back));
         UserRequestDao.UserRequest updated = UserRequestDao.LoadRecord(id);
-        Assert.Equal(42, updated.Quantity);
-        Assert.Equal(1700000200L, updated.EndTicks);
+        Assert.Equal(42, updated.SolverId);
+        Assert.Equal(1700000200L, updated.FirstProcessedAt);
 
         int person = NewId();
         Assert.Equal(1, DbHelper.ExecuteNonQuery("INSERT INTO TPerson (ID, OpyId, Email) VALUES (" + person + ", 1, 'P" + person + "@Example.org')"));

@@ -30,11 +30,11 @@ internal class DbHelper {
     internal static bool IsTraceEnabled = true;
 
     internal struct EmailRecord {
-        internal long Id;
-        internal string Title;
-        internal long ParentId;
-        internal string Code;
-        internal long CategoryId;
+        internal long CreatedAt;
+        internal string CreatedBy;
+        internal long ChangedAt;
+        internal string ChangedBy;
+        internal long RowVersion;
     }
 
 
@@ -48,18 +48,18 @@ internal class DbHelper {
 
     internal static void ResetRecord(out EmailRecord record) {
 
-        record.Id = 0;
+        record.CreatedAt = 0;
 
 
-        record.Title = "";
+        record.CreatedBy = "";
 
-        record.ParentId = 0;
-
-
-        record.Code = "";
+        record.ChangedAt = 0;
 
 
-        record.CategoryId = 0;
+        record.ChangedBy = "";
+
+
+        record.RowVersion = 0;
 
     }
 
@@ -183,11 +183,11 @@ internal class DbHelper {
     internal static EmailRecord ReadRecordFromReader(DbDataReader dr) {
         EmailRecord data;
         ResetRecord(out data);
-        data.Id = GetInt64Value(dr, ResourceStrings.GetString(92059));
-        data.Title = dr[ResourceStrings.GetString(92086)].ToString();
-        data.ParentId = GetInt64Value(dr, ResourceStrings.GetString(92076));
-        data.Code = dr[ResourceStrings.GetString(92033)].ToString();
-        data.CategoryId = GetInt64Value(dr, ResourceStrings.GetString(92127));
+        data.CreatedAt = GetInt64Value(dr, ResourceStrings.GetString(92059));
+        data.CreatedBy = dr[ResourceStrings.GetString(92086)].ToString();
+        data.ChangedAt = GetInt64Value(dr, ResourceStrings.GetString(92076));
+        data.ChangedBy = dr[ResourceStrings.GetString(92033)].ToString();
+        data.RowVersion = GetInt64Value(dr, ResourceStrings.GetString(92127));
         return data;
 
     }

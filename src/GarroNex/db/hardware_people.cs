@@ -151,11 +151,11 @@ internal sealed class PersonStore : DbHelper
 				record.Code = reader[ResourceStrings.GetString(71261)].ToString();
 				record.Flags = GetInt32Value(reader, ResourceStrings.GetString(69288));
 				record.Level = GetInt32Value(reader, ResourceStrings.GetString(69303));
-				record.RecordAuditInfo.Id = GetInt64Value(reader, ResourceStrings.GetString(69277));
-				record.RecordAuditInfo.Title = reader[ResourceStrings.GetString(69270)].ToString();
-				record.RecordAuditInfo.ParentId = GetInt64Value(reader, ResourceStrings.GetString(72715));
-				record.RecordAuditInfo.Code = reader[ResourceStrings.GetString(72732)].ToString();
-				record.RecordAuditInfo.CategoryId = GetInt64Value(reader, ResourceStrings.GetString(69152));
+				record.RecordAuditInfo.CreatedAt = GetInt64Value(reader, ResourceStrings.GetString(69277));
+				record.RecordAuditInfo.CreatedBy = reader[ResourceStrings.GetString(69270)].ToString();
+				record.RecordAuditInfo.ChangedAt = GetInt64Value(reader, ResourceStrings.GetString(72715));
+				record.RecordAuditInfo.ChangedBy = reader[ResourceStrings.GetString(72732)].ToString();
+				record.RecordAuditInfo.RowVersion = GetInt64Value(reader, ResourceStrings.GetString(69152));
 			}
 		}
 		finally
@@ -215,7 +215,7 @@ internal sealed class PersonStore : DbHelper
 		values[38] = QuoteOrNull(record.Code);
 		values[39] = UnixTime.UnixSecondsNow();
 		values[40] = GetNullText();
-		values[41] = record.RecordAuditInfo.CategoryId;
+		values[41] = record.RecordAuditInfo.RowVersion;
 		values[42] = record.Flags;
 		values[43] = record.Level;
 		if (ExecuteNonQuery(string.Format(sqlFormat, values), null, null, CreateParameter("PersNo", record.ReferenceNumber), CreateParameter("UserGroup", record.Group)) == 1)
@@ -310,7 +310,7 @@ internal sealed class PersonStore : DbHelper
 		values[36] = QuoteOrNull(record.Code);
 		values[37] = UnixTime.UnixSecondsNow();
 		values[38] = GetNullText();
-		values[39] = record.RecordAuditInfo.CategoryId;
+		values[39] = record.RecordAuditInfo.RowVersion;
 		values[40] = record.Flags;
 		values[41] = record.Level;
 		values[42] = record.RecordId;

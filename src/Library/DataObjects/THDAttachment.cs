@@ -114,8 +114,8 @@ internal sealed class AttachmentRepository : DbHelper
         returnDO.Author = TruncateString(returnDO.Author, IntConstants.Value(6));
         returnDO.Remarks = TruncateString(returnDO.Remarks, IntConstants.Value(6));
         returnDO.Owner = TruncateString(returnDO.Owner, IntConstants.Value(6));
-        returnDO.RecordAuditInfo.Title = TruncateString(returnDO.RecordAuditInfo.Title, 15);
-        returnDO.RecordAuditInfo.Code = TruncateString(returnDO.RecordAuditInfo.Code, 15);
+        returnDO.RecordAuditInfo.CreatedBy = TruncateString(returnDO.RecordAuditInfo.CreatedBy, 15);
+        returnDO.RecordAuditInfo.ChangedBy = TruncateString(returnDO.RecordAuditInfo.ChangedBy, 15);
         return returnDO;
     }
 
@@ -193,7 +193,7 @@ internal sealed class AttachmentRepository : DbHelper
         CmdStr += ResourceStrings.GetString(94012) + QuoteOrNull(returnDO.Author);
         CmdStr += ResourceStrings.GetString(94047) + QuoteOrNull(returnDO.Remarks);
         CmdStr += ResourceStrings.GetString(94047);
-        CmdStr += string.Format(ResourceStrings.GetString(94057), UnixTime.UnixSecondsNow(), GetNullText(), FormatNullableDouble((double)returnDO.RecordAuditInfo.CategoryId));
+        CmdStr += string.Format(ResourceStrings.GetString(94057), UnixTime.UnixSecondsNow(), GetNullText(), FormatNullableDouble((double)returnDO.RecordAuditInfo.RowVersion));
         CmdStr += string.Format(ResourceStrings.GetString(94069), returnDO.Version);
         CmdStr += ResourceStrings.GetString(93839);
         if (ExecuteNonQuery(CmdStr, DbConnection, DbTransaction) == 1)
@@ -234,7 +234,7 @@ internal sealed class AttachmentRepository : DbHelper
         CmdStr += ResourceStrings.GetString(91619) + QuoteOrNull(returnDO.Author);
         CmdStr += ResourceStrings.GetString(91705) + QuoteOrNull(returnDO.Remarks);
         CmdStr += ResourceStrings.GetString(91724);
-        CmdStr += string.Format(ResourceStrings.GetString(91721), UnixTime.UnixSecondsNow(), QuoteOrNull(GetNullText()), FormatNullableDouble((double)returnDO.RecordAuditInfo.CategoryId));
+        CmdStr += string.Format(ResourceStrings.GetString(91721), UnixTime.UnixSecondsNow(), QuoteOrNull(GetNullText()), FormatNullableDouble((double)returnDO.RecordAuditInfo.RowVersion));
         CmdStr += string.Format(ResourceStrings.GetString(91760), returnDO.Version);
         CmdStr += string.Format(ResourceStrings.GetString(90515), returnDO.Id);
         CmdStr += string.Format(ResourceStrings.GetString(90586), GetTenantId());

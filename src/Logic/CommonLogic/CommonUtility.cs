@@ -78,7 +78,7 @@ internal sealed class NotificationMailer
     /// <returns>The email address, or an empty string if it is not valid.</returns>
     internal static string ResolveRecipientEmail(UserRequestDao.UserRequest request)
     {
-        string email = (request.Level == request.Score) ? request.Queue : PersonStore.LoadEmail(request.Score);
+        string email = (request.RequesterId == request.CustomerId) ? request.RequesterEmail : PersonStore.LoadEmail(request.CustomerId);
         if (IsValidEmailAddress(email) == false)
         {
             return "";
@@ -149,7 +149,7 @@ internal sealed class NotificationMailer
         string generatedBody = inputBody;
 
         string ownerName = EncodeValue(detail.OwnerName, html);
-        string categoryName = RequestCategoryStore.GetNameById(Convert.ToInt32(detail.Request.Width));
+        string categoryName = RequestCategoryStore.GetNameById(Convert.ToInt32(detail.Request.CategoryId));
         if (categoryName != "")
         {
             ownerName = EncodeValue(categoryName, html) + ResourceStrings.GetString(87986) + ownerName;
@@ -159,25 +159,25 @@ internal sealed class NotificationMailer
         generatedBody = generatedBody.Replace(ResourceStrings.GetString(87817), ResourceStrings.GetString(87835) + detail.Request.Id.ToString() + ResourceStrings.GetString(87835));
         generatedBody = generatedBody.Replace(ResourceStrings.GetString(88048), EncodeValue(detail.ManagerFullName, html));
         generatedBody = generatedBody.Replace(ResourceStrings.GetString(87902), EncodeValue(detail.EmployeeFullName, html));
-        generatedBody = generatedBody.Replace(ResourceStrings.GetString(88061), EncodeValue(detail.Request.Queue, html));
-        generatedBody = generatedBody.Replace(ResourceStrings.GetString(87871), EncodeValue(PersonStore.LoadEmail(detail.Request.Score), html));
+        generatedBody = generatedBody.Replace(ResourceStrings.GetString(88061), EncodeValue(detail.Request.RequesterEmail, html));
+        generatedBody = generatedBody.Replace(ResourceStrings.GetString(87871), EncodeValue(PersonStore.LoadEmail(detail.Request.CustomerId), html));
         generatedBody = generatedBody.Replace(ResourceStrings.GetString(87844), EncodeValue(detail.DisplayName, html));
         generatedBody = generatedBody.Replace(ResourceStrings.GetString(87828), ownerName);
         generatedBody = generatedBody.Replace(ResourceStrings.GetString(87886), EncodeValue(detail.OwnerEmail, html));
 
-        if (detail.Request.StartTicks.HasValue)
+        if (detail.Request.Deadline.HasValue)
         {
-            DateTime deadline = UnixTime.FromUnixSeconds(detail.Request.StartTicks.Value);
+            DateTime deadline = UnixTime.FromUnixSeconds(detail.Request.Deadline.Value);
             generatedBody = generatedBody.Replace(ResourceStrings.GetString(87891), EncodeValue(deadline.ToString(ResourceStrings.GetString(87933), DateTimeFormatInfo.CurrentInfo), html));
         }
-        if (detail.Request.Amount.HasValue)
+        if (detail.Request.DueDate.HasValue)
         {
-            DateTime dueDate = UnixTime.FromUnixSeconds(detail.Request.Amount.Value);
+            DateTime dueDate = UnixTime.FromUnixSeconds(detail.Request.DueDate.Value);
             generatedBody = generatedBody.Replace(ResourceStrings.GetString(87935), EncodeValue(dueDate.ToString(ResourceStrings.GetString(87933), DateTimeFormatInfo.CurrentInfo), html));
         }
 
-        generatedBody = generatedBody.Replace(ResourceStrings.GetString(87689), EncodeValue(detail.Request.Location, html));
-        generatedBody = generatedBody.Replace(ResourceStrings.GetString(87707), EncodeValue(detail.Request.ContactName, html));
+        generatedBody = generatedBody.Replace(ResourceStrings.GetString(87689), EncodeValue(detail.Request.Subject, html));
+        generatedBody = generatedBody.Replace(ResourceStrings.GetString(87707), EncodeValue(detail.Request.Description, html));
         generatedBody = generatedBody.Replace(ResourceStrings.GetString(87720), EncodeValue(detail.Request.ContactEmail, html));
         return generatedBody;
     }
@@ -250,18 +250,18 @@ internal sealed class NotificationMailer
                     int? group = null;
                     if (HelpDeskSettings.IsParameterTrue(HelpDeskSettings.HdApplicationParametersEnumType.EmailNotificationNewRequestSolverGroupOnly))
                     {
-                        group = detail.Request.Weight;
+                        group = detail.Request.SolverGroupId;
                     }
                     if (HelpDeskSettings.HasParameterValue(HelpDeskSettings.HdApplicationParametersEnumType.EmailNotificationNewRequestSolverGroupOnly2))
                     {
-                        group = HelpDeskSettings.IsParameterTrue(HelpDeskSettings.HdApplicationParametersEnumType.EmailNotificationNewRequestSolverGroupOnly2) ? detail.Request.Weight : null;
+                        group = HelpDeskSettings.IsParameterTrue(HelpDeskSettings.HdApplicationParametersEnumType.EmailNotificationNewRequestSolverGroupOnly2) ? detail.Request.SolverGroupId : null;
                     }
-                    recipients.AddRange(PersonStore.ListSolverEmails(detail.Request.Width, group));
+                    recipients.AddRange(PersonStore.ListSolverEmails(detail.Request.CategoryId, group));
                 }
 
                 if (roles.Contains(ResourceStrings.GetString(87679)))
                 {
-                    recipients.AddRange(PersonStore.ListManagerEmails(detail.Request.Width));
+                    recipients.AddRange(PersonStore.ListManagerEmails(detail.Request.CategoryId));
                 }
 
                 if (string.IsNullOrWhiteSpace(parameters.EmailNotificationNewRequestTempl2) == false)
@@ -283,12 +283,12 @@ internal sealed class NotificationMailer
 
                 if (roles.Contains(ResourceStrings.GetString(87677)))
                 {
-                    recipients.Add(PersonStore.LoadEmail(detail.Request.Quantity));
+                    recipients.Add(PersonStore.LoadEmail(detail.Request.SolverId));
                 }
 
                 if (roles.Contains(ResourceStrings.GetString(87679)))
                 {
-                    recipients.AddRange(PersonStore.ListManagerEmails(detail.Request.Width));
+                    recipients.AddRange(PersonStore.ListManagerEmails(detail.Request.CategoryId));
                 }
 
                 if (string.IsNullOrWhiteSpace(parameters.EmailNotificationSolverAssignmentTempl2) == false)
@@ -310,19 +310,19 @@ internal sealed class NotificationMailer
 
                 if (roles.Contains(ResourceStrings.GetString(87677)))
                 {
-                    if (detail.Request.Quantity.HasValue)
+                    if (detail.Request.SolverId.HasValue)
                     {
-                        recipients.Add(PersonStore.LoadEmail(detail.Request.Quantity));
+                        recipients.Add(PersonStore.LoadEmail(detail.Request.SolverId));
                     }
                     else
                     {
-                        recipients.AddRange(PersonStore.ListSolverEmails(detail.Request.Width, null));
+                        recipients.AddRange(PersonStore.ListSolverEmails(detail.Request.CategoryId, null));
                     }
                 }
 
                 if (roles.Contains(ResourceStrings.GetString(87679)))
                 {
-                    recipients.AddRange(PersonStore.ListManagerEmails(detail.Request.Width));
+                    recipients.AddRange(PersonStore.ListManagerEmails(detail.Request.CategoryId));
                 }
 
                 if (string.IsNullOrWhiteSpace(parameters.EmailNotificationRequestDelegationTempl2) == false)
@@ -350,12 +350,12 @@ internal sealed class NotificationMailer
 
                 if (roles.Contains(ResourceStrings.GetString(87677)))
                 {
-                    recipients.Add(PersonStore.LoadEmail(detail.Request.Quantity));
+                    recipients.Add(PersonStore.LoadEmail(detail.Request.SolverId));
                 }
 
                 if (roles.Contains(ResourceStrings.GetString(87679)))
                 {
-                    recipients.AddRange(PersonStore.ListManagerEmails(detail.Request.Width));
+                    recipients.AddRange(PersonStore.ListManagerEmails(detail.Request.CategoryId));
                 }
 
                 if (string.IsNullOrWhiteSpace(parameters.EmailNotificationRequestDeputyDelegationTempl2) == false)
@@ -388,19 +388,19 @@ internal sealed class NotificationMailer
                         authorId = Convert.ToInt32(value2);
                     }
 
-                    if (authorId == detail.Request.Quantity)
+                    if (authorId == detail.Request.SolverId)
                     {
                         recipients.Add(ResolveRecipientEmail(detail.Request));
                     }
-                    else if (authorId == detail.Request.Level || authorId == detail.Request.Score)
+                    else if (authorId == detail.Request.RequesterId || authorId == detail.Request.CustomerId)
                     {
-                        recipients.Add(PersonStore.LoadEmail(detail.Request.Quantity));
+                        recipients.Add(PersonStore.LoadEmail(detail.Request.SolverId));
                     }
                 }
 
                 if (roles.Contains(ResourceStrings.GetString(87679)))
                 {
-                    recipients.AddRange(PersonStore.ListManagerEmails(detail.Request.Width));
+                    recipients.AddRange(PersonStore.ListManagerEmails(detail.Request.CategoryId));
                 }
 
                 if (string.IsNullOrWhiteSpace(parameters.EmailNotificationNoteAdditionTempl2.Trim()) == false)

@@ -42,15 +42,15 @@ internal sealed class ResourceMonitor
 
             foreach (DeputyRepository.Record record in records)
             {
-                if (!AssignRuleData.Exists(record.Quantity, record.Status, ResourceStrings.GetString(87416)))
+                if (!AssignRuleData.Exists(record.CategoryId, record.DeputyId, ResourceStrings.GetString(87416)))
                 {
                     AssignRuleData.AssignRuleRecord rule = AssignRuleData.CreateRecord(false);
                     rule.Group = ResourceStrings.GetString(85972);
                     rule.Cap = record.Id;
                     rule.Revision = DbHelper.GetTenantId();
-                    rule.Offset = record.Status;
+                    rule.Offset = record.DeputyId;
                     rule.Kind = ResourceStrings.GetString(87416);
-                    rule.ExpiryDays = record.Quantity;
+                    rule.ExpiryDays = record.CategoryId;
                     rule.Code = ResourceStrings.GetString(85974);
                     rule.Priority = 1;
                     AssignRuleData.Insert(rule);
@@ -59,17 +59,17 @@ internal sealed class ResourceMonitor
 
             foreach (DeputyRepository.Record record in records)
             {
-                foreach (int requestId in DeputyRepository.ListOpenRequestIds(record.Quantity, record.Rank))
+                foreach (int requestId in DeputyRepository.ListOpenRequestIds(record.CategoryId, record.SolverId))
                 {
                     UserRequestDao.UserRequest request = UserRequestDao.LoadRecord(requestId);
                     List<int> matches = records
-                        .Where(r => r.Rank == request.Quantity && r.Quantity == request.Width)
-                        .Select(r => r.Status)
+                        .Where(r => r.SolverId == request.SolverId && r.CategoryId == request.CategoryId)
+                        .Select(r => r.DeputyId)
                         .ToList();
 
                     if (matches.Count > 0)
                     {
-                        UserRequestDao.ReassignSolver(requestId, record.Status, record.Level, record.Rank, record.Id, Project.Properties.Resources.SolverAbsentNote);
+                        UserRequestDao.ReassignSolver(requestId, record.DeputyId, record.SolverGroupId, record.SolverId, record.Id, Project.Properties.Resources.SolverAbsentNote);
                     }
                 }
             }
@@ -79,7 +79,7 @@ internal sealed class ResourceMonitor
                 foreach (int requestId in UserRequestDao.ListIds(record.Id))
                 {
                     UserRequestDao.UserRequest request = UserRequestDao.LoadRecord(requestId);
-                    UserRequestDao.ReassignSolver(requestId, request.Minimum, record.Level, request.Minimum, null, Project.Properties.Resources.DeputyPeriodOverNote);
+                    UserRequestDao.ReassignSolver(requestId, request.PreviousSolverId, record.SolverGroupId, request.PreviousSolverId, null, Project.Properties.Resources.DeputyPeriodOverNote);
                 }
 
                 foreach (int ruleId in DbHelper.GetKeyList("SELECT ID FROM MELRILIXAssignRule WHERE T_Group_Cert_User_Level = " + record.Id + DbHelper.BuildTenantFilter(""), "ID"))

@@ -64,7 +64,7 @@ internal sealed class AgentEventRepository : DbHelper
 		data.Recipient = DbHelper.TruncateString(data.Recipient, IntConstants.Value(110));
 		data.Message = DbHelper.TruncateString(data.Message, IntConstants.Value(110));
 		data.Details = DbHelper.TruncateString(data.Details, IntConstants.Value(110));
-		data.RecordAuditInfo.Title = DbHelper.TruncateString(data.RecordAuditInfo.Title, IntConstants.Value(8));
+		data.RecordAuditInfo.CreatedBy = DbHelper.TruncateString(data.RecordAuditInfo.CreatedBy, IntConstants.Value(8));
 		return data;
 	}
 
@@ -158,7 +158,7 @@ internal sealed class AgentEventRepository : DbHelper
 			ResourceStrings.GetString(70160),
 			DbHelper.QuoteOrNull(data.Details),
 			ResourceStrings.GetString(70160),
-			string.Format(ResourceStrings.GetString(70184), UnixTime.UnixSecondsNow(), DbHelper.GetNullText(), DbHelper.FormatNullableDouble(data.RecordAuditInfo.CategoryId)),
+			string.Format(ResourceStrings.GetString(70184), UnixTime.UnixSecondsNow(), DbHelper.GetNullText(), DbHelper.FormatNullableDouble(data.RecordAuditInfo.RowVersion)),
 			ResourceStrings.GetString(70260)
 		});
 		if (DbHelper.ExecuteNonQuery(sql, connection, transaction, DbHelper.CreateParameter("Name", data.Name)) == 1)

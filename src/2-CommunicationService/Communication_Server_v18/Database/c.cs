@@ -13,20 +13,20 @@ internal sealed class DeputyRepository : DbHelper
     {
         internal DbHelper.OptionsRecord DOStatus;
         internal int Id;
-        internal int Number;
+        internal int TenantId;
         internal string Title;
         internal string Name;
         internal string Description;
-        internal long Timestamp;
-        internal long Ticks;
+        internal long ValidFrom;
+        internal long ValidTo;
         internal string Code;
         internal string Category;
         internal string Notes;
         internal string Remarks;
-        internal int Quantity;
-        internal int Rank;
-        internal int Status;
-        internal int Level;
+        internal int CategoryId;
+        internal int SolverId;
+        internal int DeputyId;
+        internal int SolverGroupId;
         internal DbHelper.EmailRecord RecordAuditInfo;
     }
 
@@ -49,20 +49,20 @@ internal sealed class DeputyRepository : DbHelper
             if (rdr.Read() == true)
             {
                 ret.Id = GetValueOrNull<int>(rdr, ResourceStrings.GetString(24264));
-                ret.Number = GetValueOrNull<int>(rdr, ResourceStrings.GetString(24135));
+                ret.TenantId = GetValueOrNull<int>(rdr, ResourceStrings.GetString(24135));
                 ret.Title = rdr[ResourceStrings.GetString(22186)].ToString();
                 ret.Name = rdr[ResourceStrings.GetString(22742)].ToString();
                 ret.Description = rdr[ResourceStrings.GetString(22679)].ToString();
-                ret.Timestamp = GetValueOrNull<long>(rdr, ResourceStrings.GetString(22433));
-                ret.Ticks = GetValueOrNull<long>(rdr, ResourceStrings.GetString(22691));
+                ret.ValidFrom = GetValueOrNull<long>(rdr, ResourceStrings.GetString(22433));
+                ret.ValidTo = GetValueOrNull<long>(rdr, ResourceStrings.GetString(22691));
                 ret.Code = rdr[ResourceStrings.GetString(22665)].ToString();
                 ret.Category = rdr[ResourceStrings.GetString(22698)].ToString();
                 ret.Notes = rdr[ResourceStrings.GetString(22659)].ToString();
                 ret.Remarks = rdr[ResourceStrings.GetString(22705)].ToString();
-                ret.Quantity = GetValueOrNull<int>(rdr, ResourceStrings.GetString(24121));
-                ret.Rank = GetValueOrNull<int>(rdr, ResourceStrings.GetString(22178));
-                ret.Status = GetValueOrNull<int>(rdr, ResourceStrings.GetString(22363));
-                ret.Level = GetValueOrNull<int>(rdr, ResourceStrings.GetString(24297));
+                ret.CategoryId = GetValueOrNull<int>(rdr, ResourceStrings.GetString(24121));
+                ret.SolverId = GetValueOrNull<int>(rdr, ResourceStrings.GetString(22178));
+                ret.DeputyId = GetValueOrNull<int>(rdr, ResourceStrings.GetString(22363));
+                ret.SolverGroupId = GetValueOrNull<int>(rdr, ResourceStrings.GetString(24297));
                 ret.RecordAuditInfo = DbHelper.ReadRecordFromReader(rdr);
                 return ret;
             }
@@ -87,20 +87,20 @@ internal sealed class DeputyRepository : DbHelper
             {
                 rec = DbHelper.FillStructFields<Record>(false);
                 rec.Id = GetValueOrNull<int>(rdr, ResourceStrings.GetString(20394));
-                rec.Number = GetValueOrNull<int>(rdr, ResourceStrings.GetString(17661));
+                rec.TenantId = GetValueOrNull<int>(rdr, ResourceStrings.GetString(17661));
                 rec.Title = rdr[ResourceStrings.GetString(20379)].ToString();
                 rec.Name = rdr[ResourceStrings.GetString(19542)].ToString();
                 rec.Description = rdr[ResourceStrings.GetString(19562)].ToString();
-                rec.Timestamp = GetValueOrNull<long>(rdr, ResourceStrings.GetString(28406));
-                rec.Ticks = GetValueOrNull<long>(rdr, ResourceStrings.GetString(20431));
+                rec.ValidFrom = GetValueOrNull<long>(rdr, ResourceStrings.GetString(28406));
+                rec.ValidTo = GetValueOrNull<long>(rdr, ResourceStrings.GetString(20431));
                 rec.Code = rdr[ResourceStrings.GetString(28160)].ToString();
                 rec.Category = rdr[ResourceStrings.GetString(22265)].ToString();
                 rec.Notes = rdr[ResourceStrings.GetString(28182)].ToString();
                 rec.Remarks = rdr[ResourceStrings.GetString(17413)].ToString();
-                rec.Quantity = GetValueOrNull<int>(rdr, ResourceStrings.GetString(19759));
-                rec.Rank = GetValueOrNull<int>(rdr, ResourceStrings.GetString(28216));
-                rec.Status = GetValueOrNull<int>(rdr, ResourceStrings.GetString(19820));
-                rec.Level = GetValueOrNull<int>(rdr, ResourceStrings.GetString(19510));
+                rec.CategoryId = GetValueOrNull<int>(rdr, ResourceStrings.GetString(19759));
+                rec.SolverId = GetValueOrNull<int>(rdr, ResourceStrings.GetString(28216));
+                rec.DeputyId = GetValueOrNull<int>(rdr, ResourceStrings.GetString(19820));
+                rec.SolverGroupId = GetValueOrNull<int>(rdr, ResourceStrings.GetString(19510));
                 rec.RecordAuditInfo = DbHelper.ReadRecordFromReader(rdr);
                 ret.Add(rec);
             }
@@ -121,8 +121,8 @@ internal sealed class DeputyRepository : DbHelper
         rec.Category = DbHelper.TruncateString(rec.Category, 1);
         rec.Notes = DbHelper.TruncateString(rec.Notes, IntConstants.Value(6));
         rec.Remarks = DbHelper.TruncateString(rec.Remarks, IntConstants.Value(6));
-        rec.RecordAuditInfo.Title = DbHelper.TruncateString(rec.RecordAuditInfo.Title, IntConstants.Value(8));
-        rec.RecordAuditInfo.Code = DbHelper.TruncateString(rec.RecordAuditInfo.Code, IntConstants.Value(8));
+        rec.RecordAuditInfo.CreatedBy = DbHelper.TruncateString(rec.RecordAuditInfo.CreatedBy, IntConstants.Value(8));
+        rec.RecordAuditInfo.ChangedBy = DbHelper.TruncateString(rec.RecordAuditInfo.ChangedBy, IntConstants.Value(8));
         return rec;
     }
 
@@ -160,16 +160,16 @@ internal sealed class DeputyRepository : DbHelper
         cmdObj.Parameters[ResourceStrings.GetString(26188)].Value = StringToDbValue(rec.Title);
         cmdObj.Parameters[ResourceStrings.GetString(26355)].Value = StringToDbValue(rec.Name);
         cmdObj.Parameters[ResourceStrings.GetString(48946)].Value = StringToDbValue(rec.Description);
-        cmdObj.Parameters[ResourceStrings.GetString(49140)].Value = NullableLongToDbValue(rec.Timestamp);
-        cmdObj.Parameters[ResourceStrings.GetString(26123)].Value = NullableLongToDbValue(rec.Ticks);
+        cmdObj.Parameters[ResourceStrings.GetString(49140)].Value = NullableLongToDbValue(rec.ValidFrom);
+        cmdObj.Parameters[ResourceStrings.GetString(26123)].Value = NullableLongToDbValue(rec.ValidTo);
         cmdObj.Parameters[ResourceStrings.GetString(26236)].Value = StringToDbValue(rec.Code);
         cmdObj.Parameters[ResourceStrings.GetString(48954)].Value = StringToDbValue(rec.Category);
         cmdObj.Parameters[ResourceStrings.GetString(25020)].Value = StringToDbValue(rec.Notes);
         cmdObj.Parameters[ResourceStrings.GetString(26165)].Value = StringToDbValue(rec.Remarks);
-        cmdObj.Parameters[ResourceStrings.GetString(26156)].Value = NullableIntToDbValue(rec.Quantity);
-        cmdObj.Parameters[ResourceStrings.GetString(25065)].Value = NullableIntToDbValue(rec.Rank);
-        cmdObj.Parameters[ResourceStrings.GetString(24901)].Value = NullableIntToDbValue(rec.Status);
-        cmdObj.Parameters[ResourceStrings.GetString(24862)].Value = NullableIntToDbValue(rec.Level);
+        cmdObj.Parameters[ResourceStrings.GetString(26156)].Value = NullableIntToDbValue(rec.CategoryId);
+        cmdObj.Parameters[ResourceStrings.GetString(25065)].Value = NullableIntToDbValue(rec.SolverId);
+        cmdObj.Parameters[ResourceStrings.GetString(24901)].Value = NullableIntToDbValue(rec.DeputyId);
+        cmdObj.Parameters[ResourceStrings.GetString(24862)].Value = NullableIntToDbValue(rec.SolverGroupId);
         DbHelper.AddParameterValues(cmdObj, Case);
     }
 
@@ -200,19 +200,19 @@ internal sealed class DeputyRepository : DbHelper
         pt[2] = EscapeText(rec.Title);
         pt[3] = EscapeText(rec.Name);
         pt[4] = EscapeText(rec.Description);
-        pt[5] = rec.Timestamp;
-        pt[6] = rec.Ticks;
+        pt[5] = rec.ValidFrom;
+        pt[6] = rec.ValidTo;
         pt[7] = EscapeText(rec.Code);
         pt[8] = EscapeText(rec.Category);
         pt[9] = DbHelper.QuoteOrNull(rec.Notes);
         pt[10] = DbHelper.QuoteOrNull(rec.Remarks);
         pt[11] = UnixTime.UnixSecondsNow();
         pt[12] = DbHelper.GetNullText();
-        pt[13] = DbHelper.FormatNullableDouble((double)rec.RecordAuditInfo.CategoryId);
-        pt[14] = rec.Quantity;
-        pt[15] = rec.Rank;
-        pt[16] = rec.Status;
-        pt[17] = rec.Level;
+        pt[13] = DbHelper.FormatNullableDouble((double)rec.RecordAuditInfo.RowVersion);
+        pt[14] = rec.CategoryId;
+        pt[15] = rec.SolverId;
+        pt[16] = rec.DeputyId;
+        pt[17] = rec.SolverGroupId;
         if (ExecuteNonQuery(string.Format(SQLCommand, pt), conn, trans) == 1)
         {
             return rec.Id;
@@ -246,19 +246,19 @@ internal sealed class DeputyRepository : DbHelper
         pt[0] = EscapeText(rec.Title);
         pt[1] = EscapeText(rec.Name);
         pt[2] = EscapeText(rec.Description);
-        pt[3] = rec.Timestamp;
-        pt[4] = rec.Ticks;
+        pt[3] = rec.ValidFrom;
+        pt[4] = rec.ValidTo;
         pt[5] = EscapeText(rec.Code);
         pt[6] = EscapeText(rec.Category);
         pt[7] = DbHelper.QuoteOrNull(rec.Notes);
         pt[8] = DbHelper.QuoteOrNull(rec.Remarks);
         pt[9] = UnixTime.UnixSecondsNow();
         pt[10] = DbHelper.GetNullText();
-        pt[11] = DbHelper.FormatNullableDouble((double)rec.RecordAuditInfo.CategoryId);
-        pt[12] = rec.Quantity;
-        pt[13] = rec.Rank;
-        pt[14] = rec.Status;
-        pt[15] = rec.Level;
+        pt[11] = DbHelper.FormatNullableDouble((double)rec.RecordAuditInfo.RowVersion);
+        pt[12] = rec.CategoryId;
+        pt[13] = rec.SolverId;
+        pt[14] = rec.DeputyId;
+        pt[15] = rec.SolverGroupId;
         pt[16] = rec.Id;
         pt[17] = DbHelper.GetTenantId();
         return ExecuteNonQuery(string.Format(SQLCommand, pt), conn, trans) == 1;

@@ -132,8 +132,8 @@ internal sealed class RequestPriorityData : DbHelper
         objectInfo.Code = TruncateString(objectInfo.Code, 1, false);
         objectInfo.Reference = TruncateString(objectInfo.Reference, IntConstants.Value(6));
         objectInfo.Note = TruncateString(objectInfo.Note, IntConstants.Value(6));
-        objectInfo.RecordAuditInfo.Title = TruncateString(objectInfo.RecordAuditInfo.Title, IntConstants.Value(8));
-        objectInfo.RecordAuditInfo.Code = TruncateString(objectInfo.RecordAuditInfo.Code, IntConstants.Value(8));
+        objectInfo.RecordAuditInfo.CreatedBy = TruncateString(objectInfo.RecordAuditInfo.CreatedBy, IntConstants.Value(8));
+        objectInfo.RecordAuditInfo.ChangedBy = TruncateString(objectInfo.RecordAuditInfo.ChangedBy, IntConstants.Value(8));
         return objectInfo;
     }
 
@@ -245,7 +245,7 @@ internal sealed class RequestPriorityData : DbHelper
             ResourceStrings.GetString(80919),
             QuoteOrNull(objectInfo.Note),
             ResourceStrings.GetString(80919),
-            string.Format(ResourceStrings.GetString(80942), UnixTime.UnixSecondsNow(), GetNullText(), FormatNullableDouble((double)objectInfo.RecordAuditInfo.CategoryId)),
+            string.Format(ResourceStrings.GetString(80942), UnixTime.UnixSecondsNow(), GetNullText(), FormatNullableDouble((double)objectInfo.RecordAuditInfo.RowVersion)),
             ResourceStrings.GetString(81056),
             NullableIntToString(objectInfo.Quantity),
             ResourceStrings.GetString(80919),
@@ -317,7 +317,7 @@ internal sealed class RequestPriorityData : DbHelper
             ResourceStrings.GetString(80583),
             QuoteOrNull(objectInfo.Note),
             ResourceStrings.GetString(80602),
-            string.Format(ResourceStrings.GetString(80628), UnixTime.UnixSecondsNow(), GetNullText(), FormatNullableDouble((double)objectInfo.RecordAuditInfo.CategoryId)),
+            string.Format(ResourceStrings.GetString(80628), UnixTime.UnixSecondsNow(), GetNullText(), FormatNullableDouble((double)objectInfo.RecordAuditInfo.RowVersion)),
             ResourceStrings.GetString(80436),
             NullableIntToString(objectInfo.Quantity),
             ResourceStrings.GetString(80455),
