@@ -93,7 +93,7 @@ internal sealed class RequestNote : DbHelper
 		parts[IntConstants.Value(23)] = ResourceStrings.GetString(24307);
 		parts[IntConstants.Value(10)] = DbHelper.QuoteOrNull(record.Total);
 		parts[IntConstants.Value(11)] = ResourceStrings.GetString(24307);
-		parts[IntConstants.Value(24)] = string.Format(ResourceStrings.GetString(24071), UnixTime.UnixSecondsNow(), EscapeSqlLiteral(record.RecordAuditInfo.CreatedBy), DbHelper.FormatNullableDouble((double)record.RecordAuditInfo.RowVersion));
+		parts[IntConstants.Value(24)] = string.Format(ResourceStrings.GetString(24071), UnixTime.UnixSecondsNow(), EscapeSqlLiteral(record.RecordAuditInfo.CreatedBy), DbHelper.FormatNullableDouble(record.RecordAuditInfo.RowVersion));
 		parts[IntConstants.Value(25)] = string.Format(ResourceStrings.GetString(24080), record.Version, record.RequestId, DbHelper.NullableIntToString(record.AuthorId));
 		parts[IntConstants.Value(26)] = ResourceStrings.GetString(24099);
 		parts[IntConstants.Value(7)] = DbHelper.NullableIntToString(record.StatusId);

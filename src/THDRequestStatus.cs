@@ -270,15 +270,14 @@ internal sealed class RequestStatusData :
 				string.Format( ResourceStrings.GetString( 73963 ), 
 						UnixTime.UnixSecondsNow(),
 						GetNullText(),
-						FormatNullableDouble( (double) dao.RecordAuditInfo.RowVersion ) ),
+						FormatNullableDouble( dao.RecordAuditInfo.RowVersion ) ),
 				ResourceStrings.GetString( 73975 ),
 				NullableIntToString( dao.ClosedBy ),
 				ResourceStrings.GetString( 73966 ),
 				NullableIntToString( dao.ParentId ),
 				ResourceStrings.GetString( 73968 ),
 			};
-		int insertResult = ExecuteNonQuery( string.Concat( dbConcatString ), existingConn, existingTran );
-		if ( insertResult == 1 )
+		if ( ExecuteNonQuery( string.Concat( dbConcatString ), existingConn, existingTran ) == 1 )
 			return dao.RequestId;
 		else
 			return -1;	//-- Insert Failed --
@@ -334,7 +333,7 @@ internal sealed class RequestStatusData :
 				string.Format( ResourceStrings.GetString( 122836 ),
 						UnixTime.UnixSecondsNow(),
 						QuoteOrNull( GetNullText() ),
-						FormatNullableDouble( (double) dao.RecordAuditInfo.RowVersion ) ),
+						FormatNullableDouble( dao.RecordAuditInfo.RowVersion ) ),
 				ResourceStrings.GetString( 122479 ),
 				NullableIntToString( dao.ClosedBy ),
 				ResourceStrings.GetString( 122495 ),
@@ -344,8 +343,7 @@ internal sealed class RequestStatusData :
 				string.Format( ResourceStrings.GetString( 121259 ), GetTenantId() ),
 			};
 
-		int updateResult = ExecuteNonQuery( string.Concat( dbConcatString ), existingConn, existingTran );
-		return updateResult == 1;
+		return ExecuteNonQuery( string.Concat( dbConcatString ), existingConn, existingTran ) == 1;
 	}
 
 	internal static DbCommand PrepareUpdateCommand(

@@ -61,7 +61,7 @@ internal sealed class InboundMailProcessor
   /// <param name="enabled">Se o serviço deve ser executado</param>
   internal void SetProcessingEnabled(bool enabled)
   {
-    this.timer.Interval = (double)(ConfigStore.settings.Timers.InboundMailInterval * IntConstants.Value(47) * IntConstants.Value(73));
+    this.timer.Interval = ConfigStore.settings.Timers.InboundMailInterval * IntConstants.Value(47) * IntConstants.Value(73);
     this.processingEnabled = enabled;
     this.timer.Enabled = enabled;
   }
@@ -107,7 +107,7 @@ internal sealed class InboundMailProcessor
       if (!this.mailRetriever.Connect())
       {
         message = Project.Properties.Resources.MailServerConnectionFailed;
-        message = message.Replace(ResourceStrings.GetString(33321), string.Format(ResourceStrings.GetString(33353), (object)settings.Host, (object)settings.Port, (object)this.mailRetriever.LastError));
+        message = message.Replace(ResourceStrings.GetString(33321), string.Format(ResourceStrings.GetString(33353), settings.Host, settings.Port, this.mailRetriever.LastError));
         this.statusCallback?.Invoke(message);
         return false;
       }
@@ -187,7 +187,7 @@ internal sealed class InboundMailProcessor
       note.Reference = ResourceStrings.GetString(48257);
 
       List<Email> emails = this.mailRetriever.GetEmails();
-      long totalSize = emails.Sum(mail => (long)mail.Size);
+      long totalSize = emails.Sum(mail => mail.Size);
       message = Project.Properties.Resources.MailboxCountAndSize;
       message = message.Replace(ResourceStrings.GetString(33321), emails.Count.ToString());
       message = message.Replace(ResourceStrings.GetString(33317), totalSize.ToString());
@@ -285,7 +285,7 @@ internal sealed class InboundMailProcessor
           string priorityTag = NotificationMailer.ExtractTaggedValue(subject, ResourceStrings.GetString(41748));
           if (!string.IsNullOrWhiteSpace(priorityTag))
           {
-            request.PriorityId = new int?(RequestPriorityData.FindIdByCode(priorityTag, new int?(request.CategoryId)));
+            request.PriorityId = RequestPriorityData.FindIdByCode(priorityTag, request.CategoryId);
             if (request.PriorityId.GetValueOrDefault() == -1)
             {
               request.PriorityId = default(int?);
@@ -311,7 +311,7 @@ internal sealed class InboundMailProcessor
             int? minutes = RequestCategoryStore.FindTimeToSolve(request.CategoryId);
             if (minutes.HasValue)
             {
-              request.Deadline = new long?(UnixTime.ToUnixSeconds(RequestPriorityData.AddBusinessMinutes(new int?(request.CategoryId), DateTime.Now, minutes.Value)));
+              request.Deadline = UnixTime.ToUnixSeconds(RequestPriorityData.AddBusinessMinutes(request.CategoryId, DateTime.Now, minutes.Value));
             }
           }
 
@@ -340,7 +340,7 @@ internal sealed class InboundMailProcessor
           request.Description = request.Description.Replace(ResourceStrings.GetString(41678), "");
           request.RequesterEmail = requester;
           request.RequesterId = UserRequestDao.FindPersonIdByEmail(request.RequesterEmail);
-          request.CustomerId = new int?(request.RequesterId);
+          request.CustomerId = request.RequesterId;
           string requestIdText = NotificationMailer.ExtractTaggedValue(subject, ResourceStrings.GetString(41718));
 
           if (!string.IsNullOrWhiteSpace(requestIdText))
@@ -395,7 +395,7 @@ internal sealed class InboundMailProcessor
 
           request.RequesterRemarks = person.Remarks;
           request.RequesterTitle = person.Title;
-          request.SolverGroupId = new int?(person.Level);
+          request.SolverGroupId = person.Level;
           int savedRequestId = UserRequestDao.Save(request);
           if (savedRequestId != -1)
           {
@@ -450,7 +450,7 @@ internal sealed class InboundMailProcessor
             }
           }
 
-          this.statusCallback?.Invoke(string.Format(ResourceStrings.GetString(90079), (object)savedRequestId));
+          this.statusCallback?.Invoke(string.Format(ResourceStrings.GetString(90079), savedRequestId));
           NotificationMailer.BuildAndSendNotification(savedRequestId, 1, request.Subject, "", "", "", "");
           this.statusCallback?.Invoke(ResourceStrings.GetString(89856));
           this.DeleteFromServer(email);

@@ -156,7 +156,7 @@ internal sealed class AuditEventRepository : DbHelper
 		array[IntConstants.Value(25)] = m.Description;
 		array[IntConstants.Value(26)] = UnixTime.UnixSecondsNow();
 		array[IntConstants.Value(7)] = DbHelper.GetNullText();
-		array[IntConstants.Value(27)] = DbHelper.FormatNullableDouble(new double?((double)m.RecordAuditInfo.RowVersion));
+		array[IntConstants.Value(27)] = DbHelper.FormatNullableDouble(m.RecordAuditInfo.RowVersion);
 		if (DbHelper.ExecuteNonQuery(string.Format(format, array), null, null) == IntConstants.Value(1))
 		{
 			return m.Id;

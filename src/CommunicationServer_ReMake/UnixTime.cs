@@ -31,7 +31,7 @@ internal sealed class UnixTime
 
     internal static DateTime FromUnixSeconds(long seconds)
     {
-        return UnixTime.Epoch.AddSeconds((double)seconds);
+        return UnixTime.Epoch.AddSeconds(seconds);
     }
 
     internal static DateTime? FromNullableUnixSeconds(long? seconds)
@@ -74,7 +74,7 @@ internal sealed class UnixTime
         long result;
         try
         {
-            result = UnixTime.ToUnixSeconds(DateTime.ParseExact(text.Trim(), format, (IFormatProvider)null));
+            result = UnixTime.ToUnixSeconds(DateTime.ParseExact(text.Trim(), format, null));
         }
         catch
         {
@@ -136,8 +136,7 @@ internal sealed class UnixTime
 
     internal static string FormatOptionalUnixSeconds(uint? seconds)
     {
-        uint? nullable = seconds;
-        return UnixTime.FormatUnixDate(nullable.HasValue ? new long?((long)nullable.GetValueOrDefault()) : new long?());
+        return UnixTime.FormatUnixDate(seconds);
     }
 
     internal static string FormatUnixDate(long? seconds)
@@ -167,7 +166,7 @@ internal sealed class UnixTime
         string str = text.Replace(ResourceStrings.GetString(28350), ResourceStrings.GetString(28356));
         try
         {
-            return new DateTime?(DateTime.ParseExact(str, ResourceStrings.GetString(28358), (IFormatProvider)CultureInfo.InvariantCulture));
+            return new DateTime?(DateTime.ParseExact(str, ResourceStrings.GetString(28358), CultureInfo.InvariantCulture));
         }
         catch
         {
@@ -193,14 +192,14 @@ internal sealed class UnixTime
     internal static string FormatShortTimeSpan(long seconds)
     {
         DateTime dateTime = new DateTime();
-        dateTime = dateTime.AddSeconds((double)seconds);
+        dateTime = dateTime.AddSeconds(seconds);
         return dateTime.ToShortTimeString();
     }
 
     internal static string FormatLongTimeSpan(long seconds)
     {
         DateTime dateTime = new DateTime();
-        dateTime = dateTime.AddSeconds((double)seconds);
+        dateTime = dateTime.AddSeconds(seconds);
         return dateTime.ToLongTimeString();
     }
 
@@ -208,10 +207,10 @@ internal sealed class UnixTime
     {
         long seconds = Math.Max(first, second);
         int hours = (int)(seconds / 3600L);
-        seconds -= (long)(hours * 3600);
+        seconds -= hours * 3600;
         int minutes = (int)(seconds / 60L);
-        seconds -= (long)(minutes * 60);
-        return string.Format(ResourceStrings.GetString(28370), (object)hours, (object)minutes, (object)seconds);
+        seconds -= minutes * 60;
+        return string.Format(ResourceStrings.GetString(28370), hours, minutes, seconds);
     }
 
     internal static string FormatLongTime(long seconds)
@@ -292,44 +291,44 @@ internal sealed class UnixTime
 
     internal static long DaysUntil(uint seconds)
     {
-        TimeSpan timeSpan = UnixTime.FromUnixSeconds((long)seconds).Subtract(DateTime.Now);
-        return (long)timeSpan.Days;
+        TimeSpan timeSpan = UnixTime.FromUnixSeconds(seconds).Subtract(DateTime.Now);
+        return timeSpan.Days;
     }
 
     internal static long DaysBetween(uint first, uint second)
     {
-        DateTime firstDate = UnixTime.FromUnixSeconds((long)first);
-        DateTime secondDate = UnixTime.FromUnixSeconds((long)second);
+        DateTime firstDate = UnixTime.FromUnixSeconds(first);
+        DateTime secondDate = UnixTime.FromUnixSeconds(second);
         TimeSpan timeSpan = firstDate.Subtract(secondDate);
-        return (long)timeSpan.Days;
+        return timeSpan.Days;
     }
 
     internal static long HoursUntil(uint seconds)
     {
-        TimeSpan timeSpan = UnixTime.FromUnixSeconds((long)seconds).Subtract(DateTime.Now);
+        TimeSpan timeSpan = UnixTime.FromUnixSeconds(seconds).Subtract(DateTime.Now);
         return Convert.ToInt32(timeSpan.TotalHours);
     }
 
     internal static long HoursBetween(uint first, uint second)
     {
-        DateTime firstDate = UnixTime.FromUnixSeconds((long)first);
-        DateTime secondDate = UnixTime.FromUnixSeconds((long)second);
+        DateTime firstDate = UnixTime.FromUnixSeconds(first);
+        DateTime secondDate = UnixTime.FromUnixSeconds(second);
         TimeSpan timeSpan = firstDate.Subtract(secondDate);
-        return (long)Convert.ToInt32(timeSpan.TotalHours);
+        return Convert.ToInt32(timeSpan.TotalHours);
     }
 
     internal static long MinutesUntil(uint seconds)
     {
-        TimeSpan timeSpan = UnixTime.FromUnixSeconds((long)seconds).Subtract(DateTime.Now);
+        TimeSpan timeSpan = UnixTime.FromUnixSeconds(seconds).Subtract(DateTime.Now);
         return Convert.ToInt32(timeSpan.TotalMinutes);
     }
 
     internal static long MinutesBetween(uint first, uint second)
     {
-        DateTime firstDate = UnixTime.FromUnixSeconds((long)first);
-        DateTime secondDate = UnixTime.FromUnixSeconds((long)second);
+        DateTime firstDate = UnixTime.FromUnixSeconds(first);
+        DateTime secondDate = UnixTime.FromUnixSeconds(second);
         TimeSpan timeSpan = firstDate.Subtract(secondDate);
-        return (long)Convert.ToInt32(timeSpan.TotalMinutes);
+        return Convert.ToInt32(timeSpan.TotalMinutes);
     }
 
     internal static long StartOfDayUnix(long seconds)
@@ -370,14 +369,14 @@ internal sealed class UnixTime
     internal static DateTime SummerTimeStart(int year)
     {
         DateTime dateTime = new DateTime(year, 3, 31);
-        dateTime = dateTime.AddDays((double)-(int)new DateTime(year, 3, 31).DayOfWeek);
+        dateTime = dateTime.AddDays(-(int)new DateTime(year, 3, 31).DayOfWeek);
         return dateTime.AddHours(2.0);
     }
 
     internal static DateTime SummerTimeEnd(int year)
     {
         DateTime dateTime = new DateTime(year, 10, 31);
-        dateTime = dateTime.AddDays((double)-(int)new DateTime(year, 10, 31).DayOfWeek);
+        dateTime = dateTime.AddDays(-(int)new DateTime(year, 10, 31).DayOfWeek);
         return dateTime.AddHours(2.0);
     }
 
@@ -398,6 +397,6 @@ internal sealed class UnixTime
 
     internal static DateTime ToAdjustedLocal(DateTime value)
     {
-        return value.AddHours((double)UnixTime.CurrentTimeZoneOffset());
+        return value.AddHours(UnixTime.CurrentTimeZoneOffset());
     }
 }

@@ -383,7 +383,7 @@ internal sealed class HelpDeskSettings : DbHelper
                                   ResourceStrings.GetString(97704), DbHelper.QuoteOrNull(record.Owner),
                                   ResourceStrings.GetString(97699), DbHelper.QuoteOrNull(record.Contact),
                                   ResourceStrings.GetString(97699),
-                                  string.Format(ResourceStrings.GetString(97273), UnixTime.UnixSecondsNow(), DbHelper.GetNullText(), DbHelper.FormatNullableDouble((double)record.RecordAuditInfo.RowVersion)),
+                                  string.Format(ResourceStrings.GetString(97273), UnixTime.UnixSecondsNow(), DbHelper.GetNullText(), DbHelper.FormatNullableDouble(record.RecordAuditInfo.RowVersion)),
                                   ResourceStrings.GetString(97053)
                               };
 
@@ -447,7 +447,7 @@ internal sealed class HelpDeskSettings : DbHelper
                                   ResourceStrings.GetString(95242), DbHelper.QuoteOrNull(record.Owner),
                                   ResourceStrings.GetString(95252), DbHelper.QuoteOrNull(record.Contact),
                                   ResourceStrings.GetString(95275),
-                                  string.Format(ResourceStrings.GetString(95268), UnixTime.UnixSecondsNow(), DbHelper.QuoteOrNull(DbHelper.GetNullText()), DbHelper.FormatNullableDouble((double)record.RecordAuditInfo.RowVersion)),
+                                  string.Format(ResourceStrings.GetString(95268), UnixTime.UnixSecondsNow(), DbHelper.QuoteOrNull(DbHelper.GetNullText()), DbHelper.FormatNullableDouble(record.RecordAuditInfo.RowVersion)),
                                   string.Format(ResourceStrings.GetString(95340), record.Id),
                                   string.Format(ResourceStrings.GetString(96142), DbHelper.GetTenantId())
                               };

@@ -295,8 +295,7 @@ internal sealed class MimeMessage2
         headers = new NameValueCollection();
         for (; lineIndex < textLines.Length; lineIndex++)
         {
-            string line = textLines[lineIndex];
-            lines.Add(line);
+            lines.Add(textLines[lineIndex]);
         }
         preamble = "";
         Charset = "";
@@ -325,8 +324,7 @@ internal sealed class MimeMessage2
             String[] fileLines = File.ReadAllLines(path);
             for (int i = 0; i < fileLines.Length; i++)
             {
-                string line = fileLines[i];
-                lines.Add(line);
+                lines.Add(fileLines[i]);
             }
             return true;
         }
@@ -675,8 +673,7 @@ internal sealed class MimeMessage2
         Encoding encoding = GetCharsetEncoding(charsetName);
         if (encodingType.ToLower() == ResourceStrings.GetString(44651))
         {
-            word = DecodeQuotedPrintableText(encoding, word.Replace('_', ' '));
-            return word;
+            return DecodeQuotedPrintableText(encoding, word.Replace('_', ' '));
         }
         if (encodingType.ToLower() != ResourceStrings.GetString(44656))
         {
@@ -724,8 +721,7 @@ internal sealed class MimeMessage2
         MatchCollection matches = Regex.Matches(text, ResourceStrings.GetString(43510));
         if (matches.Count <= 0)
         {
-            result = DecodeEncodedWord(text);
-            return result;
+            return DecodeEncodedWord(text);
         }
         for (int i = 0; i < matches.Count; i++)
         {

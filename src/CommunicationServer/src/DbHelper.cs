@@ -421,9 +421,9 @@ internal class DbHelper {
         } else if (ftype == typeof(short)) {
             result = sdr.IsDBNull(index) ? -1 : Convert.ToInt32(sdr.GetInt16(index));
         } else if (ftype == typeof(int)) {
-            result = sdr.IsDBNull(index) ? -1 : Convert.ToInt32(sdr.GetInt32(index));
+            result = sdr.IsDBNull(index) ? -1 : sdr.GetInt32(index);
         } else if (ftype == typeof(long)) {
-            result = sdr.IsDBNull(index) ? -1 : (int)Convert.ToInt64(sdr.GetInt64(index));
+            result = sdr.IsDBNull(index) ? -1 : (int)sdr.GetInt64(index);
         } else {
             throw new Exception(ResourceStrings.GetString(73025) + sdr.GetFieldType(index).ToString() + ResourceStrings.GetString(73040));
         }
@@ -747,8 +747,7 @@ internal class DbHelper {
     /// <returns></returns>
     internal static int ExecuteNonQuery(string strSql, DbConnection conn = null, DbTransaction trans = null, params DbParameter[] parameters) {
 
-        string notifyMessage;
-        return ExecuteNonQueryWithError(strSql, conn, trans, true, out notifyMessage, parameters);
+        return ExecuteNonQueryWithError(strSql, conn, trans, true, out _, parameters);
 
     }
 
@@ -860,9 +859,7 @@ internal class DbHelper {
 
     internal static List<int> GetKeyList(string strSql, string By) {
 
-        var tempValue = ExecuteKeyValueList<int?, string>(strSql, By, "", null, null);
-
-        return tempValue.Where(id => id.Key.HasValue).Select(id => id.Key.Value).ToList();
+        return ExecuteKeyValueList<int?, string>(strSql, By, "", null, null).Where(id => id.Key.HasValue).Select(id => id.Key.Value).ToList();
 
 
     }

@@ -193,7 +193,7 @@ internal sealed class AttachmentRepository : DbHelper
         CmdStr += ResourceStrings.GetString(94012) + QuoteOrNull(returnDO.Author);
         CmdStr += ResourceStrings.GetString(94047) + QuoteOrNull(returnDO.Remarks);
         CmdStr += ResourceStrings.GetString(94047);
-        CmdStr += string.Format(ResourceStrings.GetString(94057), UnixTime.UnixSecondsNow(), GetNullText(), FormatNullableDouble((double)returnDO.RecordAuditInfo.RowVersion));
+        CmdStr += string.Format(ResourceStrings.GetString(94057), UnixTime.UnixSecondsNow(), GetNullText(), FormatNullableDouble(returnDO.RecordAuditInfo.RowVersion));
         CmdStr += string.Format(ResourceStrings.GetString(94069), returnDO.Version);
         CmdStr += ResourceStrings.GetString(93839);
         if (ExecuteNonQuery(CmdStr, DbConnection, DbTransaction) == 1)
@@ -234,13 +234,13 @@ internal sealed class AttachmentRepository : DbHelper
         CmdStr += ResourceStrings.GetString(91619) + QuoteOrNull(returnDO.Author);
         CmdStr += ResourceStrings.GetString(91705) + QuoteOrNull(returnDO.Remarks);
         CmdStr += ResourceStrings.GetString(91724);
-        CmdStr += string.Format(ResourceStrings.GetString(91721), UnixTime.UnixSecondsNow(), QuoteOrNull(GetNullText()), FormatNullableDouble((double)returnDO.RecordAuditInfo.RowVersion));
+        CmdStr += string.Format(ResourceStrings.GetString(91721), UnixTime.UnixSecondsNow(), QuoteOrNull(GetNullText()), FormatNullableDouble(returnDO.RecordAuditInfo.RowVersion));
         CmdStr += string.Format(ResourceStrings.GetString(91760), returnDO.Version);
         CmdStr += string.Format(ResourceStrings.GetString(90515), returnDO.Id);
         CmdStr += string.Format(ResourceStrings.GetString(90586), GetTenantId());
 
 
-        return (ExecuteNonQuery(CmdStr, DbConnection, DbTransaction) < 1) == true ? false : true;
+        return ExecuteNonQuery(CmdStr, DbConnection, DbTransaction) >= 1;
     }
 
     internal static System.Data.Common.DbCommand CreateUpdateCommand(System.Data.Common.DbConnection dbConnection)
@@ -277,8 +277,7 @@ internal sealed class AttachmentRepository : DbHelper
     {
         //take away the file extension
         string sFileExt = Path.GetExtension(strName);
-        string sFileName = Path.GetFileNameWithoutExtension(strName) + "-" + iId.ToString() + sFileExt; ;
-        return sFileName;
+        return Path.GetFileNameWithoutExtension(strName) + "-" + iId.ToString() + sFileExt;
     }
 	#endregion
 

@@ -149,7 +149,7 @@ internal sealed class NotificationMailer
         string generatedBody = inputBody;
 
         string ownerName = EncodeValue(detail.OwnerName, html);
-        string categoryName = RequestCategoryStore.GetNameById(Convert.ToInt32(detail.Request.CategoryId));
+        string categoryName = RequestCategoryStore.GetNameById(detail.Request.CategoryId);
         if (categoryName != "")
         {
             ownerName = EncodeValue(categoryName, html) + ResourceStrings.GetString(87986) + ownerName;
@@ -530,7 +530,7 @@ internal sealed class NotificationMailer
     /// <returns>True if the message was sent, false otherwise</returns>
     public static bool SendSmtpMessage(HelpDeskSettings.ApplicationParameters parameters, MailMessage message)
     {
-        SmtpClient client = new SmtpClient(parameters.SmtpServerName, (int)parameters.SmtpServerPort)
+        SmtpClient client = new SmtpClient(parameters.SmtpServerName, parameters.SmtpServerPort)
         {
             Credentials = new NetworkCredential(parameters.SmtpServerUserName, parameters.SmtpServerPassword),
             EnableSsl = parameters.SmtpUseSsl,

@@ -182,10 +182,7 @@ internal sealed class MimePart
     {
         MimeMessage2 message = new MimeMessage2(File.ReadAllText(ResourceStrings.GetString(88514)));
         message.ParseMessage();
-        String strSubject = message.Subject;
-        String strFromAddress = message.FromAddress;
-
-        return (strSubject != "" && strFromAddress != "");
+        return message.Subject != "" && message.FromAddress != "";
     }
 }
 

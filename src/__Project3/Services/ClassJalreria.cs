@@ -17,7 +17,7 @@ internal sealed class OperatingSystemInfo
     {
         Int32 intPlatform = (Int32)Environment.OSVersion.Platform;
 
-        if (intPlatform == 4 || intPlatform == 6 || intPlatform == 128)
+        if (intPlatform == (int)PlatformID.Unix || intPlatform == (int)PlatformID.MacOSX || intPlatform == 128)
         {
             return 1;
         }

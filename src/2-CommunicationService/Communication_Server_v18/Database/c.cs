@@ -208,7 +208,7 @@ internal sealed class DeputyRepository : DbHelper
         pt[10] = DbHelper.QuoteOrNull(rec.Remarks);
         pt[11] = UnixTime.UnixSecondsNow();
         pt[12] = DbHelper.GetNullText();
-        pt[13] = DbHelper.FormatNullableDouble((double)rec.RecordAuditInfo.RowVersion);
+        pt[13] = DbHelper.FormatNullableDouble(rec.RecordAuditInfo.RowVersion);
         pt[14] = rec.CategoryId;
         pt[15] = rec.SolverId;
         pt[16] = rec.DeputyId;
@@ -254,7 +254,7 @@ internal sealed class DeputyRepository : DbHelper
         pt[8] = DbHelper.QuoteOrNull(rec.Remarks);
         pt[9] = UnixTime.UnixSecondsNow();
         pt[10] = DbHelper.GetNullText();
-        pt[11] = DbHelper.FormatNullableDouble((double)rec.RecordAuditInfo.RowVersion);
+        pt[11] = DbHelper.FormatNullableDouble(rec.RecordAuditInfo.RowVersion);
         pt[12] = rec.CategoryId;
         pt[13] = rec.SolverId;
         pt[14] = rec.DeputyId;

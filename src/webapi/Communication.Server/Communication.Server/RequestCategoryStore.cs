@@ -215,7 +215,7 @@ internal sealed class RequestCategoryStore : DbHelper
         MySql = MySql + ResourceStrings.GetString(70068);
         MySql = MySql + QuoteOrNull(MyValue.Status);
         MySql = MySql + ResourceStrings.GetString(70068);
-        MySql = MySql + string.Format(ResourceStrings.GetString(69890), UnixTime.UnixSecondsNow(), GetNullText(), FormatNullableDouble(new System.Nullable<double>((double)MyValue.ElapsedSeconds)));
+        MySql = MySql + string.Format(ResourceStrings.GetString(69890), UnixTime.UnixSecondsNow(), GetNullText(), FormatNullableDouble(MyValue.ElapsedSeconds));
         MySql = MySql + ResourceStrings.GetString(69990);
         MySql = MySql + NullableIntToString(MyValue.ResponseMinutes);
         MySql = MySql + ResourceStrings.GetString(70068);
@@ -283,7 +283,7 @@ internal sealed class RequestCategoryStore : DbHelper
         MySql = MySql + ResourceStrings.GetString(68505);
         MySql = MySql + QuoteOrNull(MyValue.Status);
         MySql = MySql + ResourceStrings.GetString(68524);
-        MySql = MySql + string.Format(ResourceStrings.GetString(68521), UnixTime.UnixSecondsNow(), GetNullText(), FormatNullableDouble(new System.Nullable<double>((double)MyValue.ElapsedSeconds)));
+        MySql = MySql + string.Format(ResourceStrings.GetString(68521), UnixTime.UnixSecondsNow(), GetNullText(), FormatNullableDouble(MyValue.ElapsedSeconds));
         MySql = MySql + ResourceStrings.GetString(68562);
         MySql = MySql + NullableIntToString(MyValue.ResponseMinutes);
         MySql = MySql + ResourceStrings.GetString(68578);

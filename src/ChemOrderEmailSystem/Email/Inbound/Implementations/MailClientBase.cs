@@ -351,7 +351,7 @@ internal partial class MailRetriever : MailSourceBase
 
             if (pConnect.RequireAuthentication)
             {
-                if (!myMailHelper.TryGetOAuth2Token(out MailKit.Security.SaslMechanismOAuth2 objOauth2))
+                if (!myMailHelper.TryGetOAuth2Token(out _))
                 {
                     psErrMsg = "Authcate With OAuthClientId[" + pConnect.ClientId + "] UserName[" + pConnect.UserName + "] Have Error." +
                         Environment.NewLine + myMailHelper.LastError;
@@ -376,8 +376,7 @@ internal partial class MailRetriever : MailSourceBase
                     return false;
                 }
 
-                int iFolderCount = myImapClient.GetFolders(new FolderNamespace('.', ""), StatusItems.None, false).ToList().Count;
-                if (iFolderCount <= 0)
+                if (myImapClient.GetFolders(new FolderNamespace('.', ""), StatusItems.None, false).Count <= 0)
                 {
                     psErrMsg = "IMAP Check　is An Exception　Event.The 　execute the method 'GetFolders(...)'  is 　An Exception　Event. ";
                     return false;

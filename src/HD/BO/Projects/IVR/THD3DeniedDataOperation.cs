@@ -245,7 +245,7 @@ internal sealed class RequestPriorityData : DbHelper
             ResourceStrings.GetString(80919),
             QuoteOrNull(objectInfo.Note),
             ResourceStrings.GetString(80919),
-            string.Format(ResourceStrings.GetString(80942), UnixTime.UnixSecondsNow(), GetNullText(), FormatNullableDouble((double)objectInfo.RecordAuditInfo.RowVersion)),
+            string.Format(ResourceStrings.GetString(80942), UnixTime.UnixSecondsNow(), GetNullText(), FormatNullableDouble(objectInfo.RecordAuditInfo.RowVersion)),
             ResourceStrings.GetString(81056),
             NullableIntToString(objectInfo.Quantity),
             ResourceStrings.GetString(80919),
@@ -317,7 +317,7 @@ internal sealed class RequestPriorityData : DbHelper
             ResourceStrings.GetString(80583),
             QuoteOrNull(objectInfo.Note),
             ResourceStrings.GetString(80602),
-            string.Format(ResourceStrings.GetString(80628), UnixTime.UnixSecondsNow(), GetNullText(), FormatNullableDouble((double)objectInfo.RecordAuditInfo.RowVersion)),
+            string.Format(ResourceStrings.GetString(80628), UnixTime.UnixSecondsNow(), GetNullText(), FormatNullableDouble(objectInfo.RecordAuditInfo.RowVersion)),
             ResourceStrings.GetString(80436),
             NullableIntToString(objectInfo.Quantity),
             ResourceStrings.GetString(80455),
@@ -409,9 +409,9 @@ internal sealed class RequestPriorityData : DbHelper
         {
             string dayName = current.DayOfWeek.ToString();
             int? columnValue = GetRowValue<int?>(calendarRow, dayName + ResourceStrings.GetString(75903));
-            int? startMinute = columnValue.HasValue ? columnValue.Value / IntConstants.Value(73) : (int?)null;
+            int? startMinute = columnValue.HasValue ? columnValue.Value / IntConstants.Value(73) : null;
             columnValue = GetRowValue<int?>(calendarRow, dayName + ResourceStrings.GetString(75889));
-            int? endMinute = columnValue.HasValue ? columnValue.Value / IntConstants.Value(73) : (int?)null;
+            int? endMinute = columnValue.HasValue ? columnValue.Value / IntConstants.Value(73) : null;
             if (!startMinute.HasValue && !endMinute.HasValue)
             {
                 current = current.Date.AddDays(1);
