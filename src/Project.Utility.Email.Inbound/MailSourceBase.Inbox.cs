@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using MailKit;
-using MailKit.Net.Imap;
 using MailKit.Security;
 using Project.Utility.Email.Inbound.Abstractions;
 using Project.Utility.Email.Inbound.DataObjects;
@@ -17,19 +16,4 @@ internal abstract partial class MailSourceBase
     public abstract bool TryGetOAuth2Mechanism(out SaslMechanismOAuth2 mechanism);
     public abstract Email GetEmail(int index);
     public abstract bool TryGetUniqueIds(out List<long> uniqueIds);
-}
-
-internal abstract partial class MailRetriever
-{
-    public override bool IsConnected() => mailClient.IsConnected;
-
-    public override bool IsAuthenticated() => mailClient.IsAuthenticated;
-
-    public override bool IsOpen() => (mailClient as ImapClient)?.Inbox?.IsOpen ?? mailClient.IsAuthenticated;
-
-    public override void SetPort(short port) => _connect.Port = (ushort)port;
-
-    public override bool TryGetOAuth2Mechanism(out SaslMechanismOAuth2 mechanism) => TryGetOAuth2Token(out mechanism);
-
-    public override Email GetEmail(int index) => GetEmails()[index];
 }
