@@ -388,10 +388,10 @@ internal class DbHelper {
         return inputValue;
     }
 
-    public static T GetValueOrNull<T>(DbDataReader sdr, string By) {
-        if (string.IsNullOrEmpty(By)) { return default(T); }
+    public static T GetValueOrNull<T>(DbDataReader sdr, string columnName) {
+        if (string.IsNullOrEmpty(columnName)) { return default(T); }
 
-        int index = sdr.GetOrdinal(By);
+        int index = sdr.GetOrdinal(columnName);
         if (sdr.IsDBNull(index)) { return default(T); }
         if (sdr.GetFieldType(index) == typeof(Decimal)) {
             if (typeof(T) != typeof(System.Decimal)) {
@@ -409,8 +409,8 @@ internal class DbHelper {
 
     }
 
-    internal static int GetInt32Value(DbDataReader sdr, string By) {
-        int index = sdr.GetOrdinal(By);
+    internal static int GetInt32Value(DbDataReader sdr, string columnName) {
+        int index = sdr.GetOrdinal(columnName);
 
         Type ftype = sdr.GetFieldType(index);
         int result;
@@ -432,11 +432,11 @@ internal class DbHelper {
         return result;
     }
 
-    internal static long GetInt64Value(DbDataReader sdr, string By) {
-        int index = sdr.GetOrdinal(By);
+    internal static long GetInt64Value(DbDataReader sdr, string columnName) {
+        int index = sdr.GetOrdinal(columnName);
 
         if (!sdr.IsDBNull(index)) {
-            return Convert.ToInt64(sdr[By]);
+            return Convert.ToInt64(sdr[columnName]);
         }
 
         return -1L;
@@ -792,12 +792,12 @@ internal class DbHelper {
 
     }
 
-    internal static T GetRowValue<T>(DataRow dr, string By) {
-        int index = dr.Table.Columns.IndexOf(By);
+    internal static T GetRowValue<T>(DataRow dr, string columnName) {
+        int index = dr.Table.Columns.IndexOf(columnName);
         if (dr.IsNull(index)) { return default(T); }
         object value = dr[index];
         if (string.IsNullOrEmpty(value?.ToString())) { return default(T); }
-        if (dr.Table.Columns[By].DataType == typeof(Decimal)) {
+        if (dr.Table.Columns[columnName].DataType == typeof(Decimal)) {
             if (typeof(T) != typeof(System.Decimal)) {
                 return (T)Convert.ChangeType(Convert.ToDecimal(value), Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));
             }
@@ -807,14 +807,14 @@ internal class DbHelper {
 
     }
 
-    internal static List<string> GetColumnValues(string strSql, string By) {
+    internal static List<string> GetColumnValues(string strSql, string columnName) {
 
         DbConnection conn = ConnectionFactory.OpenDefaultConnection();
         try {
             List<string> ListData = new List<string>();
             DbDataReader sdr = ExecuteReader(strSql, conn, null, true);
             while (sdr.Read()) {
-                ListData.Add(sdr[By].ToString());
+                ListData.Add(sdr[columnName].ToString());
             }
 
             return ListData;
@@ -831,12 +831,12 @@ internal class DbHelper {
 
   
 
-    public static T GetReaderValue<T>(DbDataReader sdr, string By) {
+    public static T GetReaderValue<T>(DbDataReader sdr, string columnName) {
 
 
-        int index = sdr.GetOrdinal(By);
+        int index = sdr.GetOrdinal(columnName);
 
-        if (By.EndsWith(ResourceStrings.GetString(70399), StringComparison.Ordinal) || By.EndsWith(ResourceStrings.GetString(70151), StringComparison.Ordinal)) {
+        if (columnName.EndsWith(ResourceStrings.GetString(70399), StringComparison.Ordinal) || columnName.EndsWith(ResourceStrings.GetString(70151), StringComparison.Ordinal)) {
             if (sdr.GetFieldType(index) == typeof(Decimal)) {
                 return sdr.IsDBNull(index) ? default(T) : (T)Convert.ChangeType(sdr.GetDecimal(index), typeof(T));
             }
@@ -857,9 +857,9 @@ internal class DbHelper {
 
     }
 
-    internal static List<int> GetKeyList(string strSql, string By) {
+    internal static List<int> GetKeyList(string strSql, string keyColumnName) {
 
-        return ExecuteKeyValueList<int?, string>(strSql, By, "", null, null).Where(id => id.Key.HasValue).Select(id => id.Key.Value).ToList();
+        return ExecuteKeyValueList<int?, string>(strSql, keyColumnName, "", null, null).Where(id => id.Key.HasValue).Select(id => id.Key.Value).ToList();
 
 
     }
@@ -868,10 +868,10 @@ internal class DbHelper {
     /// 讓 SQL 的 Table 資料可依給定的  Key 和 Value 傳出 List<KeyValuePair> array 出來
     /// </summary>
     /// <param name="strSql"></param>
-    /// <param name="By"></param>
-    /// <param name="By2"></param>
+    /// <param name="keyColumnName"></param>
+    /// <param name="valueColumnName"></param>
     /// <returns></returns>
-    internal static List<KeyValuePair<T0, T1>> ExecuteKeyValueList<T0, T1>(string strSql, string By, string By2, DbConnection conn = null, DbTransaction trans = null) {
+    internal static List<KeyValuePair<T0, T1>> ExecuteKeyValueList<T0, T1>(string strSql, string keyColumnName, string valueColumnName, DbConnection conn = null, DbTransaction trans = null) {
 
         List<KeyValuePair<T0, T1>> ListData = new List<KeyValuePair<T0, T1>>();
 
@@ -888,7 +888,7 @@ internal class DbHelper {
 
             sdr = ExecuteReader(strSql, conn, trans, true);
             while (sdr.Read()) {
-                ListData.Add(new KeyValuePair<T0, T1>(GetValueOrNull<T0>(sdr, By), GetValueOrNull<T1>(sdr, By2)));
+                ListData.Add(new KeyValuePair<T0, T1>(GetValueOrNull<T0>(sdr, keyColumnName), GetValueOrNull<T1>(sdr, valueColumnName)));
             }
 
         } finally {
